@@ -1,0 +1,10 @@
+using UnityEngine;
+using Auth;
+using Evmevan;
+
+/// <summary>
+/// No members; it only reuses OptionPopUp's behaviour.
+/// </summary>
+public class ChangeAccountPopUp : OptionPopUp
+{
+}
