@@ -55,20 +55,6 @@ public struct BigNumber {
     private const string POSITIVE_EXPONENT_PREFIX = "E+";
     private const string NEGATIVE_EXPONENT_PREFIX = "E";
 
-    #region Constants
-    public static BigNumber ZERO = new BigNumber(0f, 0);
-    public static BigNumber ONE = new BigNumber(1f, 0);
-    /// <summary>
-    /// These bounds clamp conversions back to native types and are built through the normal
-    /// constructors.
-    /// </summary>
-    public static BigNumber DOUBLEMAX = new BigNumber(1.7976931348623157e+308);
-    public static BigNumber DOUBLEMIN = new BigNumber(-1.7976931348623157e+308);
-    public static BigNumber FLOATMAX = new BigNumber(3.4028235e+38f);
-    public static BigNumber FLOATMIN = new BigNumber(-3.4028235e+38f);
-    public static BigNumber INTMAX = new BigNumber(2147483647);
-    public static BigNumber INTMIN = new BigNumber(-2147483648);
-    #endregion
 
 
     [SerializeField]
@@ -1084,6 +1070,21 @@ public struct BigNumber {
     static string[] decimalStrings = new string[] {
         "0", "0.0", "0.00", "0.000", "0.0000", "0.00000", "0.000000", "0.0000000", "0.00000000"
     };
+    #endregion
+
+    #region Constants
+    public static BigNumber ZERO = new BigNumber(0f, 0);
+    public static BigNumber ONE = new BigNumber(1f, 0);
+    /// <summary>
+    /// These bounds clamp conversions back to native types and are built through the normal
+    /// constructors.
+    /// </summary>
+    public static BigNumber DOUBLEMAX = new BigNumber(1.7976931348623157e+308);
+    public static BigNumber DOUBLEMIN = new BigNumber(-1.7976931348623157e+308);
+    public static BigNumber FLOATMAX = new BigNumber(3.4028235e+38f);
+    public static BigNumber FLOATMIN = new BigNumber(-3.4028235e+38f);
+    public static BigNumber INTMAX = new BigNumber(2147483647);
+    public static BigNumber INTMIN = new BigNumber(-2147483648);
     #endregion
 	public class TweenPlugin : ABSTweenPlugin<BigNumber, BigNumber, NoOptions>{
 		public override void Reset(TweenerCore<BigNumber, BigNumber, NoOptions> t){}

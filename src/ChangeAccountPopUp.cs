@@ -1,5 +1,4 @@
 using UnityEngine;
-using Auth;
 using Evmevan;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using NorreLor;
 using UnityEngine;
 
 public class MonsterGoldBoostButton : SpriteButton

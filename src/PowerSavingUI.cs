@@ -1,5 +1,4 @@
 using UnityEngine;
-using DragonAndCatsUnity;
 
 public class PowerSavingUI : MonoBehaviour 
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using DragonAndCatsUnity;
 using UnityEngine.EventSystems;
 using Evmevan;
 

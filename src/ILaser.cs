@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// A beam fired from a source at a target, with hit effects at the target.
+/// </summary>
+public interface ILaser
+{
+    void StartLaser();
+    void EndLaser();
+    void SetTarget(Vector3 targetPos);
+    void ResetLasers();
+    void PlayHitEffects();
+    void StopHitEffects();
+}

@@ -1,0 +1,44 @@
+// Stand-in for the anti-cheat toolkit (CodeStage.AntiCheat): a float kept XOR-scrambled in memory.
+using System;
+using Newtonsoft.Json;
+
+namespace CodeStage.AntiCheat.ObscuredTypes
+{
+	/// <summary>A float stored as its bit pattern XORed with a per-instance random key.</summary>
+	[Serializable, JsonConverter(typeof(ObscuredJsonConverter))]
+	public struct ObscuredFloat : IEquatable<ObscuredFloat>, IComparable<ObscuredFloat>, IComparable<float>, IComparable, IFormattable
+	{
+		private int currentCryptoKey;
+		private int hiddenValue;
+
+		private ObscuredFloat(float value)
+		{
+			currentCryptoKey = ObscuredKeys.NextInt();
+			hiddenValue = BitConverter.SingleToInt32Bits(value) ^ currentCryptoKey;
+		}
+
+		/// <summary>The plain value.</summary>
+		public float GetDecrypted() { return BitConverter.Int32BitsToSingle(hiddenValue ^ currentCryptoKey); }
+
+		public static implicit operator ObscuredFloat(float value) { return new ObscuredFloat(value); }
+		public static implicit operator float(ObscuredFloat value) { return value.GetDecrypted(); }
+		public static ObscuredFloat operator ++(ObscuredFloat value) { return new ObscuredFloat(value.GetDecrypted() + 1f); }
+		public static ObscuredFloat operator --(ObscuredFloat value) { return new ObscuredFloat(value.GetDecrypted() - 1f); }
+
+		public bool Equals(ObscuredFloat other) { return GetDecrypted().Equals(other.GetDecrypted()); }
+		public override bool Equals(object obj)
+		{
+			if (obj is ObscuredFloat o) return Equals(o);
+			if (obj is float f) return GetDecrypted().Equals(f);
+			return false;
+		}
+		public override int GetHashCode() { return GetDecrypted().GetHashCode(); }
+		public int CompareTo(ObscuredFloat other) { return GetDecrypted().CompareTo(other.GetDecrypted()); }
+		public int CompareTo(float other) { return GetDecrypted().CompareTo(other); }
+		public int CompareTo(object obj) { return obj is ObscuredFloat o ? CompareTo(o) : GetDecrypted().CompareTo(obj); }
+		public override string ToString() { return GetDecrypted().ToString(); }
+		public string ToString(string format) { return GetDecrypted().ToString(format); }
+		public string ToString(IFormatProvider provider) { return GetDecrypted().ToString(provider); }
+		public string ToString(string format, IFormatProvider provider) { return GetDecrypted().ToString(format, provider); }
+	}
+}

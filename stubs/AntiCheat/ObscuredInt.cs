@@ -1,0 +1,52 @@
+// Stand-in for the anti-cheat toolkit (CodeStage.AntiCheat): an int kept XOR-scrambled in memory.
+using System;
+using Newtonsoft.Json;
+
+namespace CodeStage.AntiCheat.ObscuredTypes
+{
+	/// <summary>An int whose plain value never sits in memory: it is stored XORed with a per-instance random key.</summary>
+	[Serializable, JsonConverter(typeof(ObscuredJsonConverter))]
+	public struct ObscuredInt : IEquatable<ObscuredInt>, IComparable<ObscuredInt>, IComparable<int>, IComparable, IFormattable
+	{
+		private int currentCryptoKey;
+		private int hiddenValue;
+
+		private ObscuredInt(int value)
+		{
+			currentCryptoKey = ObscuredKeys.NextInt();
+			hiddenValue = value ^ currentCryptoKey;
+		}
+
+		/// <summary>The plain value.</summary>
+		public int GetDecrypted() { return hiddenValue ^ currentCryptoKey; }
+
+		/// <summary>Re-encrypts the value in place under a fresh random key.</summary>
+		public void RandomizeCryptoKey()
+		{
+			int value = GetDecrypted();
+			currentCryptoKey = ObscuredKeys.NextInt();
+			hiddenValue = value ^ currentCryptoKey;
+		}
+
+		public static implicit operator ObscuredInt(int value) { return new ObscuredInt(value); }
+		public static implicit operator int(ObscuredInt value) { return value.GetDecrypted(); }
+		public static ObscuredInt operator ++(ObscuredInt value) { return new ObscuredInt(value.GetDecrypted() + 1); }
+		public static ObscuredInt operator --(ObscuredInt value) { return new ObscuredInt(value.GetDecrypted() - 1); }
+
+		public bool Equals(ObscuredInt other) { return GetDecrypted() == other.GetDecrypted(); }
+		public override bool Equals(object obj)
+		{
+			if (obj is ObscuredInt o) return Equals(o);
+			if (obj is int i) return GetDecrypted() == i;
+			return false;
+		}
+		public override int GetHashCode() { return GetDecrypted().GetHashCode(); }
+		public int CompareTo(ObscuredInt other) { return GetDecrypted().CompareTo(other.GetDecrypted()); }
+		public int CompareTo(int other) { return GetDecrypted().CompareTo(other); }
+		public int CompareTo(object obj) { return obj is ObscuredInt o ? CompareTo(o) : GetDecrypted().CompareTo(obj); }
+		public override string ToString() { return GetDecrypted().ToString(); }
+		public string ToString(string format) { return GetDecrypted().ToString(format); }
+		public string ToString(IFormatProvider provider) { return GetDecrypted().ToString(provider); }
+		public string ToString(string format, IFormatProvider provider) { return GetDecrypted().ToString(format, provider); }
+	}
+}

@@ -1,0 +1,100 @@
+// Stand-in for the Unity engine (UnityEngine): Input state (mouse, touches, keys) fed by the host through FrameLoop.Tap/PressKey.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+    public enum TouchType { Direct, Indirect, Stylus }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 rawPosition { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public float deltaTime { get; set; }
+        public int tapCount { get; set; }
+        public TouchPhase phase { get; set; }
+        public TouchType type { get; set; }
+        public float pressure { get; set; }
+    }
+
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
+        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+        RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, RightAlt = 307, LeftAlt = 308,
+        Menu = 319, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325,
+    }
+
+    public static class Input
+    {
+        enum Stage { None, Down, Up }
+        static readonly Queue<Vector3> s_taps = new Queue<Vector3>();
+        static readonly Queue<KeyCode> s_keys = new Queue<KeyCode>();
+        static Stage s_mouse;
+        static KeyCode s_key = KeyCode.None; static Stage s_keyStage;
+        static Vector3 s_mousePos;
+        static Touch[] s_touches = new Touch[0];
+        static int s_nextFinger;
+
+        public static Vector3 mousePosition => s_mousePos;
+        public static bool mousePresent => true;
+        public static bool touchSupported => true;
+        public static bool multiTouchEnabled { get; set; } = true;
+        public static bool simulateMouseWithTouches { get; set; } = true;
+        public static Vector2 mouseScrollDelta => Vector2.zero;
+        public static bool anyKey => s_mouse == Stage.Down || s_keyStage == Stage.Down;
+        public static bool anyKeyDown => anyKey;
+
+        public static bool GetMouseButtonDown(int button) => button == 0 && s_mouse == Stage.Down;
+        public static bool GetMouseButtonUp(int button) => button == 0 && s_mouse == Stage.Up;
+        public static bool GetMouseButton(int button) => button == 0 && s_mouse == Stage.Down;
+
+        public static int touchCount => s_touches.Length;
+        public static Touch[] touches => (Touch[])s_touches.Clone();
+        public static Touch GetTouch(int index) => s_touches[index];
+
+        public static bool GetKeyDown(KeyCode key) => s_keyStage == Stage.Down && s_key == key;
+        public static bool GetKeyUp(KeyCode key) => s_keyStage == Stage.Up && s_key == key;
+        public static bool GetKey(KeyCode key) => s_keyStage == Stage.Down && s_key == key;
+        public static bool GetButtonDown(string name) => name == "Cancel" ? GetKeyDown(KeyCode.Escape) : name == "Fire1" && GetMouseButtonDown(0);
+        public static bool GetButton(string name) => name == "Fire1" && GetMouseButton(0);
+        public static bool GetButtonUp(string name) => name == "Fire1" && GetMouseButtonUp(0);
+        public static float GetAxis(string name) => 0f;
+
+        internal static void QueueTap(Vector3 p) => s_taps.Enqueue(p);
+        internal static void QueueKey(KeyCode k) => s_keys.Enqueue(k);
+
+        /// <summary>Advances pressed -> released -> idle and starts the next queued tap or key.</summary>
+        internal static void BeginFrame()
+        {
+            if (s_mouse == Stage.Down)
+            {
+                s_mouse = Stage.Up;
+                var t = s_touches.Length > 0 ? s_touches[0] : default;
+                t.phase = TouchPhase.Ended; t.deltaPosition = Vector2.zero; t.deltaTime = Time.unscaledDeltaTime;
+                s_touches = new[] { t };
+            }
+            else if (s_taps.Count > 0)
+            {
+                s_mouse = Stage.Down;
+                s_mousePos = s_taps.Dequeue();
+                s_touches = new[] { new Touch { fingerId = s_nextFinger++ % 10, position = s_mousePos, rawPosition = s_mousePos, phase = TouchPhase.Began, tapCount = 1, pressure = 1f } };
+            }
+            else { s_mouse = Stage.None; s_touches = new Touch[0]; }
+
+            if (s_keyStage == Stage.Down) s_keyStage = Stage.Up;
+            else if (s_keys.Count > 0) { s_key = s_keys.Dequeue(); s_keyStage = Stage.Down; }
+            else { s_keyStage = Stage.None; s_key = KeyCode.None; }
+        }
+        internal static void ResetAll()
+        {
+            s_taps.Clear(); s_keys.Clear(); s_mouse = Stage.None; s_keyStage = Stage.None; s_key = KeyCode.None;
+            s_mousePos = Vector3.zero; s_touches = new Touch[0]; s_nextFinger = 0;
+        }
+    }
+}

@@ -1,0 +1,378 @@
+// Stand-in for the Unity engine (UnityEngine): colliders, rigidbodies and ray/overlap queries over the colliders in the scene (no dynamics).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode2D { Force, Impulse }
+    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
+    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+
+    // ---------------- 3D ----------------
+    public class Collider : Component
+    {
+        bool m_enabled = true;
+        public bool enabled { get => m_enabled; set => m_enabled = value; }
+        public bool isTrigger { get; set; }
+        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+        public PhysicMaterial material { get; set; }
+        public PhysicMaterial sharedMaterial { get; set; }
+        internal bool Live => m_enabled && gameObject != null && gameObject.activeInHierarchy;
+        /// <summary>Shape box in local space.</summary>
+        internal virtual Bounds LocalBox => new Bounds(Vector3.zero, Vector3.zero);
+        /// <summary>World axis-aligned bounds of the shape.</summary>
+        public Bounds bounds
+        {
+            get
+            {
+                var lb = LocalBox; var t = transform; var e = lb.extents;
+                var b = new Bounds(t.TransformPoint(lb.center), Vector3.zero);
+                for (int i = 0; i < 8; i++)
+                    b.Encapsulate(t.TransformPoint(lb.center + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z)));
+                return b;
+            }
+        }
+        /// <summary>Ray against this collider's shape (box in its local space; spheres exactly).</summary>
+        public virtual bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = default;
+            if (!Live) return false;
+            var t = transform;
+            Vector3 o = t.InverseTransformPoint(ray.origin), d = t.InverseTransformDirection(ray.direction);
+            var ls = t.lossyScale;
+            d = new Vector3(d.x / (ls.x == 0 ? 1 : ls.x), d.y / (ls.y == 0 ? 1 : ls.y), d.z / (ls.z == 0 ? 1 : ls.z));
+            var box = LocalBox;
+            var lr = new Ray(o, d);
+            if (!box.IntersectRay(lr, out float ld)) return false;
+            var localPoint = lr.GetPoint(ld);
+            var p = t.TransformPoint(localPoint);
+            float dist = Vector3.Distance(ray.origin, p);
+            if (dist > maxDistance) return false;
+            hitInfo = new RaycastHit { point = p, distance = dist, collider = this, normal = -ray.direction };
+            return true;
+        }
+        public Vector3 ClosestPoint(Vector3 p) => bounds.ClosestPoint(p);
+        public Vector3 ClosestPointOnBounds(Vector3 p) => bounds.ClosestPoint(p);
+    }
+    public class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
+        internal override Bounds LocalBox => new Bounds(center, size);
+    }
+    public class SphereCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        internal override Bounds LocalBox => new Bounds(center, Vector3.one * radius * 2f);
+        public override bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = default;
+            if (!Live) return false;
+            var c = transform.TransformPoint(center);
+            var ls = transform.lossyScale;
+            float r = radius * Math.Max(Math.Abs(ls.x), Math.Max(Math.Abs(ls.y), Math.Abs(ls.z)));
+            var oc = ray.origin - c;
+            float b = Vector3.Dot(oc, ray.direction), q = oc.sqrMagnitude - r * r, disc = b * b - q;
+            if (disc < 0) return false;
+            float tt = -b - (float)Math.Sqrt(disc);
+            if (tt < 0) tt = -b + (float)Math.Sqrt(disc);
+            if (tt < 0 || tt > maxDistance) return false;
+            var p = ray.GetPoint(tt);
+            hitInfo = new RaycastHit { point = p, distance = tt, collider = this, normal = (p - c).normalized };
+            return true;
+        }
+    }
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2f;
+        public int direction { get; set; } = 1;
+        internal override Bounds LocalBox { get { var s = Vector3.one * radius * 2f; s[direction] = Math.Max(height, radius * 2f); return new Bounds(center, s); } }
+    }
+    public class MeshCollider : Collider
+    {
+        public Mesh sharedMesh { get; set; }
+        public bool convex { get; set; }
+        internal override Bounds LocalBox => sharedMesh != null ? sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.zero);
+    }
+    public sealed class PhysicMaterial : Object { public float bounciness { get; set; } public float dynamicFriction { get; set; } public float staticFriction { get; set; } }
+
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public float mass { get; set; } = 1f;
+        public float drag { get; set; }
+        public bool useGravity { get; set; } = true;
+        public bool isKinematic { get; set; }
+        public Vector3 position { get => transform.position; set => transform.position = value; }
+        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
+        public void MovePosition(Vector3 p) => transform.position = p;
+        public void MoveRotation(Quaternion r) => transform.rotation = r;
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        {
+            float dt = Time.fixedDeltaTime;
+            velocity += mode switch { ForceMode.Force => force * dt / mass, ForceMode.Acceleration => force * dt, ForceMode.Impulse => force / mass, _ => force };
+        }
+        public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
+        public void WakeUp() { }
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Collider collider { get; set; }
+        public Transform transform => collider != null ? collider.transform : null;
+        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
+    }
+
+    public static class Physics
+    {
+        public const int DefaultRaycastLayers = -5;
+        public const int AllLayers = -1;
+        public const int IgnoreRaycastLayer = 4;
+        public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
+        public static bool queriesHitTriggers { get; set; } = true;
+
+        static IEnumerable<RaycastHit> Hits(Ray ray, float maxDistance, int mask, QueryTriggerInteraction q)
+        {
+            var list = new List<RaycastHit>();
+            foreach (var c in Object.FindObjectsOfType<Collider>())
+            {
+                if (!c.Live || (mask & (1 << c.gameObject.layer)) == 0) continue;
+                if (c.isTrigger && (q == QueryTriggerInteraction.Ignore || (q == QueryTriggerInteraction.UseGlobal && !queriesHitTriggers))) continue;
+                if (c.Raycast(ray, out var h, maxDistance)) list.Add(h);
+            }
+            return list.OrderBy(h => h.distance);
+        }
+        public static bool Raycast(Ray ray) => Raycast(ray, float.PositiveInfinity);
+        public static bool Raycast(Ray ray, float maxDistance, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Hits(ray, maxDistance, layerMask, q).Any();
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, float.PositiveInfinity);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
+        {
+            var h = Hits(ray, maxDistance, layerMask, q).ToList();
+            hitInfo = h.Count > 0 ? h[0] : default;
+            return h.Count > 0;
+        }
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(new Ray(origin, direction), maxDistance, layerMask);
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Hits(ray, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal).ToArray();
+        public static Collider[] OverlapSphere(Vector3 p, float radius, int layerMask = AllLayers) =>
+            Object.FindObjectsOfType<Collider>().Where(c => c.Live && (layerMask & (1 << c.gameObject.layer)) != 0 && c.bounds.SqrDistance(p) <= radius * radius).ToArray();
+    }
+
+    // ---------------- 2D ----------------
+    public class Collider2D : Behaviour
+    {
+        public bool isTrigger { get; set; }
+        public Vector2 offset { get; set; }
+        public bool usedByEffector { get; set; }
+        public PhysicsMaterial2D sharedMaterial { get; set; }
+        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
+        internal bool Live => enabled && gameObject != null && gameObject.activeInHierarchy && !m_destroyed;
+        internal Vector2 WorldCenter => transform.TransformPoint(offset);
+        /// <summary>True when the world point lies inside the shape.</summary>
+        public virtual bool OverlapPoint(Vector2 point) => false;
+        internal virtual bool OverlapCircle(Vector2 c, float r) => OverlapPoint(c);
+        internal virtual Bounds LocalBox => new Bounds(offset, Vector3.zero);
+        public Bounds bounds
+        {
+            get
+            {
+                var lb = LocalBox; var t = transform; var e = lb.extents;
+                var b = new Bounds(t.TransformPoint(lb.center), Vector3.zero);
+                for (int i = 0; i < 4; i++) b.Encapsulate(t.TransformPoint(lb.center + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, 0)));
+                return b;
+            }
+        }
+        public bool IsTouching(Collider2D other) => other != null && Physics2D.Overlaps(this, other);
+    }
+    public class BoxCollider2D : Collider2D
+    {
+        public Vector2 size { get; set; } = Vector2.one;
+        public float edgeRadius { get; set; }
+        internal override Bounds LocalBox => new Bounds(offset, size);
+        public override bool OverlapPoint(Vector2 p)
+        {
+            if (!Live) return false;
+            Vector2 l = transform.InverseTransformPoint(new Vector3(p.x, p.y, transform.position.z));
+            return Math.Abs(l.x - offset.x) <= size.x / 2f && Math.Abs(l.y - offset.y) <= size.y / 2f;
+        }
+        internal override bool OverlapCircle(Vector2 c, float r)
+        {
+            var b = bounds;
+            var q = new Vector2(Mathf.Clamp(c.x, b.min.x, b.max.x), Mathf.Clamp(c.y, b.min.y, b.max.y));
+            return (q - c).sqrMagnitude <= r * r;
+        }
+    }
+    public class CircleCollider2D : Collider2D
+    {
+        public float radius { get; set; } = 0.5f;
+        internal float WorldRadius { get { var s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y)); } }
+        internal override Bounds LocalBox => new Bounds(offset, new Vector3(radius * 2, radius * 2, 0));
+        public override bool OverlapPoint(Vector2 p) => Live && (p - WorldCenter).sqrMagnitude <= WorldRadius * WorldRadius;
+        internal override bool OverlapCircle(Vector2 c, float r) { float rr = r + WorldRadius; return (c - WorldCenter).sqrMagnitude <= rr * rr; }
+    }
+    public class PolygonCollider2D : Collider2D
+    {
+        public Vector2[] points { get; set; } = new Vector2[0];
+        internal override Bounds LocalBox
+        {
+            get
+            {
+                if (points.Length == 0) return new Bounds(offset, Vector3.zero);
+                var b = new Bounds(points[0] + offset, Vector3.zero);
+                foreach (var p in points) b.Encapsulate(p + offset);
+                return b;
+            }
+        }
+        public override bool OverlapPoint(Vector2 p)
+        {
+            if (!Live) return false;
+            Vector2 l = (Vector2)transform.InverseTransformPoint(new Vector3(p.x, p.y, transform.position.z)) - offset;
+            bool inside = false;
+            for (int i = 0, j = points.Length - 1; i < points.Length; j = i++)
+                if ((points[i].y > l.y) != (points[j].y > l.y) && l.x < (points[j].x - points[i].x) * (l.y - points[i].y) / (points[j].y - points[i].y) + points[i].x)
+                    inside = !inside;
+            return inside;
+        }
+    }
+    public sealed class PhysicsMaterial2D : Object { public float bounciness { get; set; } public float friction { get; set; } }
+
+    public class Rigidbody2D : Component
+    {
+        public Vector2 velocity { get; set; }
+        public float angularVelocity { get; set; }
+        public float mass { get; set; } = 1f;
+        public float gravityScale { get; set; } = 1f;
+        public float drag { get; set; }
+        public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
+        public RigidbodyType2D bodyType { get; set; }
+        public bool simulated { get; set; } = true;
+        public bool freezeRotation { get; set; }
+        public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
+        public float rotation { get => transform.eulerAngles.z; set => transform.eulerAngles = new Vector3(0, 0, value); }
+        public void MovePosition(Vector2 p) => position = p;
+        public void MoveRotation(float angle) => rotation = angle;
+        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) => velocity += mode == ForceMode2D.Impulse ? force / mass : force * Time.fixedDeltaTime / mass;
+        public void AddTorque(float torque) => angularVelocity += torque / mass;
+        public void Sleep() { velocity = Vector2.zero; angularVelocity = 0f; }
+        public void WakeUp() { }
+    }
+
+    public struct RaycastHit2D
+    {
+        public Vector2 point { get; set; }
+        public Vector2 normal { get; set; }
+        public float distance { get; set; }
+        public float fraction { get; set; }
+        public Collider2D collider { get; set; }
+        public Transform transform => collider != null ? collider.transform : null;
+        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
+        public static implicit operator bool(RaycastHit2D h) => h.collider != null;
+    }
+
+    /// <summary>2D queries over the colliders present; trigger enter/stay/exit messages between overlapping colliders (one needs a Rigidbody2D).</summary>
+    public static class Physics2D
+    {
+        public const int DefaultRaycastLayers = -5;
+        public const int AllLayers = -1;
+        public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
+        public static bool queriesHitTriggers { get; set; } = true;
+
+        static IEnumerable<Collider2D> Candidates(int mask, float minDepth, float maxDepth) =>
+            Object.FindObjectsOfType<Collider2D>().Where(c => c.Live && (mask & (1 << c.gameObject.layer)) != 0
+                && (!c.isTrigger || queriesHitTriggers) && c.transform.position.z >= minDepth && c.transform.position.z <= maxDepth);
+
+        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity) =>
+            Candidates(layerMask, minDepth, maxDepth).OrderBy(c => c.transform.position.z).FirstOrDefault(c => c.OverlapPoint(point));
+        public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity) =>
+            Candidates(layerMask, minDepth, maxDepth).Where(c => c.OverlapPoint(point)).ToArray();
+        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity) =>
+            Candidates(layerMask, minDepth, maxDepth).FirstOrDefault(c => c.OverlapCircle(point, radius));
+        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity) =>
+            Candidates(layerMask, minDepth, maxDepth).Where(c => c.OverlapCircle(point, radius)).ToArray();
+        public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
+        {
+            int n = 0;
+            foreach (var c in Candidates(layerMask, minDepth, maxDepth))
+            {
+                if (n >= results.Length) break;
+                if (c.OverlapCircle(point, radius)) results[n++] = c;
+            }
+            return n;
+        }
+        public static int OverlapPointNonAlloc(Vector2 point, Collider2D[] results, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
+        {
+            int n = 0;
+            foreach (var c in Candidates(layerMask, minDepth, maxDepth))
+            {
+                if (n >= results.Length) break;
+                if (c.OverlapPoint(point)) results[n++] = c;
+            }
+            return n;
+        }
+        /// <summary>Marches along the ray and reports the first collider containing a sample point.</summary>
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
+        {
+            var cands = Candidates(layerMask, minDepth, maxDepth).ToList();
+            if (cands.Count == 0 || direction.sqrMagnitude == 0) return default;
+            var dir = direction.normalized;
+            float max = float.IsInfinity(distance) ? 1000f : distance, step = Math.Max(max / 2000f, 0.005f);
+            for (float s = 0; s <= max; s += step)
+            {
+                var p = origin + dir * s;
+                foreach (var c in cands)
+                    if (c.OverlapPoint(p)) return new RaycastHit2D { point = p, distance = s, fraction = s / max, collider = c, normal = -dir };
+            }
+            return default;
+        }
+
+        internal static bool Overlaps(Collider2D a, Collider2D b)
+        {
+            if (!a.Live || !b.Live) return false;
+            if (a is CircleCollider2D ca) return b.OverlapCircle(ca.WorldCenter, ca.WorldRadius);
+            if (b is CircleCollider2D cb) return a.OverlapCircle(cb.WorldCenter, cb.WorldRadius);
+            return a.bounds.Intersects(b.bounds) || IntersectsXY(a.bounds, b.bounds);
+        }
+        static bool IntersectsXY(Bounds a, Bounds b) => a.min.x <= b.max.x && a.max.x >= b.min.x && a.min.y <= b.max.y && a.max.y >= b.min.y;
+
+        static readonly HashSet<(Collider2D, Collider2D)> s_touching = new HashSet<(Collider2D, Collider2D)>();
+        /// <summary>Called by the frame loop before Update: sends OnTriggerEnter2D/Stay2D/Exit2D.</summary>
+        internal static void Step()
+        {
+            var all = Object.FindObjectsOfType<Collider2D>().Where(c => c.Live).ToArray();
+            if (all.Length < 2 && s_touching.Count == 0) return;
+            var now = new HashSet<(Collider2D, Collider2D)>();
+            var rbs = all.Select(c => c.attachedRigidbody).ToArray();
+            var boxes = all.Select(c => c.bounds).ToArray();
+            for (int i = 0; i < all.Length; i++)
+                for (int j = i + 1; j < all.Length; j++)
+                {
+                    var a = all[i]; var b = all[j];
+                    if (!(a.isTrigger || b.isTrigger) || rbs[i] == null && rbs[j] == null) continue;
+                    if (rbs[i] != null && rbs[i] == rbs[j]) continue;
+                    if (!IntersectsXY(boxes[i], boxes[j]) || !Overlaps(a, b)) continue;
+                    now.Add(a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a));
+                }
+            foreach (var p in now)
+                Send(p, s_touching.Contains(p) ? "OnTriggerStay2D" : "OnTriggerEnter2D");
+            foreach (var p in s_touching.ToArray())
+                if (!now.Contains(p)) Send(p, "OnTriggerExit2D");
+            s_touching.Clear();
+            foreach (var p in now) s_touching.Add(p);
+        }
+        static void Send((Collider2D a, Collider2D b) p, string msg)
+        {
+            if (p.a && p.a.gameObject.activeInHierarchy) p.a.gameObject.SendMessage(msg, p.b, SendMessageOptions.DontRequireReceiver);
+            if (p.b && p.b.gameObject.activeInHierarchy) p.b.gameObject.SendMessage(msg, p.a, SendMessageOptions.DontRequireReceiver);
+        }
+        internal static void ResetState() => s_touching.Clear();
+    }
+}
