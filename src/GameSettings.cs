@@ -6,13 +6,16 @@ using Parse;
 using UnityEngine;
 
 /// <summary>
-/// Settings the game reads from the server's remote config at loading: the lowest version code
-/// still allowed to play (MinimumVersion) and the newest one released (CurrentVersion), per
-/// platform. IsLoaded stays false when the config could not be fetched, and the version checks
-/// are then skipped.
+/// Settings the game reads from the game server at loading: the lowest version code still allowed
+/// to play (MinimumVersion) and the newest one released (CurrentVersion). They are the row of the
+/// server class "GameSettings" whose "platform" is this platform ("minimumVersion",
+/// "currentVersion"). IsLoaded stays false when the server could not be reached in time, and the
+/// version checks are then skipped.
 /// </summary>
 public class GameSettings : MonoSingleton<GameSettings>
 {
+    private const string SETTINGS_CLASS_NAME = "GameSettings";
+    private const string PLATFORM_KEY = "platform";
     private const string MINIMUM_VERSION_KEY = "minimumVersion";
     private const string CURRENT_VERSION_KEY = "currentVersion";
 
@@ -38,10 +41,9 @@ public class GameSettings : MonoSingleton<GameSettings>
     }
 
     /// <summary>
-    /// Fetches the remote config, waiting at most loadTimeout seconds, then calls back with
-    /// whether the settings were loaded. A second call while one is running waits for it.
-    /// Version keys are read per platform first ("minimumVersion_android"), then shared
-    /// ("minimumVersion"); a missing key leaves 0, which never asks for an update.
+    /// Fetches the settings, waiting at most loadTimeout seconds, then calls back with whether
+    /// they were loaded. A second call while one is running waits for it. A missing row or key
+    /// gives 0, which never asks for an update.
     /// </summary>
     public IEnumerator LoadSettingsCoroutine(Action<bool> callback)
     {
@@ -56,14 +58,14 @@ public class GameSettings : MonoSingleton<GameSettings>
         {
             isLoading = true;
 
-            Task<ParseConfig> task = null;
+            Task<ParseObject> task = null;
             try
             {
-                task = ParseConfig.GetAsync();
+                task = ParseObject.GetQuery(SETTINGS_CLASS_NAME).WhereEqualTo(PLATFORM_KEY, Platform).FirstOrDefaultAsync();
             }
             catch (Exception e)
             {
-                Debug.LogWarning("GameSettings: config request failed: " + e.Message);
+                Debug.LogWarning("GameSettings: settings request failed: " + e.Message);
             }
 
             if (task != null)
@@ -76,9 +78,9 @@ public class GameSettings : MonoSingleton<GameSettings>
 
                 if (ParseUtils.CheckTaskSuccess("LoadSettingsCoroutine", task, timeout))
                 {
-                    ParseConfig config = task.Result;
-                    MinimumVersion = ReadVersion(config, MINIMUM_VERSION_KEY);
-                    CurrentVersion = ReadVersion(config, CURRENT_VERSION_KEY);
+                    ParseObject settings = task.Result;
+                    MinimumVersion = ReadVersion(settings, MINIMUM_VERSION_KEY);
+                    CurrentVersion = ReadVersion(settings, CURRENT_VERSION_KEY);
                     IsLoaded = true;
                 }
             }
@@ -92,10 +94,10 @@ public class GameSettings : MonoSingleton<GameSettings>
         }
     }
 
-    private int ReadVersion(ParseConfig config, string key)
+    private static int ReadVersion(ParseObject settings, string key)
     {
         object value;
-        if (config.TryGetValue(key + "_" + Platform, out value) || config.TryGetValue(key, out value))
+        if (settings != null && settings.TryGetValue(key, out value) && value != null)
         {
             try
             {

@@ -26,7 +26,7 @@ public static class RandomEx
     /// <summary>
     /// A uniformly chosen element. Throws on an empty collection.
     /// </summary>
-    public static T Choice<T>(IList<T> choices)
+    public static T Choice<T>(this IList<T> choices)
     {
         if (choices == null || choices.Count == 0)
         {

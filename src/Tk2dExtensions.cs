@@ -202,4 +202,70 @@ public static class Tk2dExtensions
         return layout.transform.InverseTransformVector(worldDelta);
     }
     #endregion
+
+    #region Sprite data
+    /// <summary>
+    /// Shows the sprite the data names (from its collection, or the sprite's own when it has
+    /// none). Null data or data without a name leaves the sprite as it is and returns false.
+    /// </summary>
+    public static bool SetSprite(this tk2dBaseSprite sprite, tk2dSpriteData spriteData)
+    {
+        if (spriteData == null || string.IsNullOrEmpty(spriteData.SpriteName))
+        {
+            Debug.LogWarning("SetSprite - no sprite data for " + sprite.name);
+            return false;
+        }
+        return sprite.SetSprite(spriteData.Collection, spriteData.SpriteName);
+    }
+
+    /// <summary>
+    /// The collection and name of the sprite shown now, e.g. to hand it to another sprite.
+    /// </summary>
+    public static tk2dSpriteData GetCurrentSpriteData(this tk2dBaseSprite sprite)
+    {
+        return new tk2dSpriteData(sprite.Collection, sprite.CurrentSpriteName);
+    }
+    #endregion
+
+    #region Animation
+    /// <summary>
+    /// Plays the clip the data names, from its library or else the animator's own. Null data or
+    /// data without a clip name leaves the animator as it is.
+    /// </summary>
+    public static void Play(this tk2dSpriteAnimator animator, tk2dSpriteAnimationClipData clipData)
+    {
+        if (clipData == null || string.IsNullOrEmpty(clipData.ClipName))
+        {
+            Debug.LogWarning("Play - no clip data for " + animator.name);
+            return;
+        }
+        tk2dSpriteAnimation library = clipData.Library != null ? clipData.Library : animator.Library;
+        animator.Play(library.GetOrAddClip(clipData.ClipName));
+    }
+    #endregion
+
+    #region Scrolling
+    /// <summary>
+    /// Scrolls so the item (a transform inside the area's content) sits at the start of the
+    /// visible area, or as near as the content allows. The content starts at its container's
+    /// origin and runs down (vertical areas) or right (horizontal ones).
+    /// </summary>
+    public static void ScrollTo(this tk2dUIScrollableArea area, Transform item)
+    {
+        if (area.contentContainer == null || item == null)
+        {
+            return;
+        }
+        float scrollLength = area.ContentLength - area.VisibleAreaLength;
+        if (scrollLength <= 0f)
+        {
+            area.Value = 0f;
+            return;
+        }
+        // In the content's own space the item's place doesn't change as the content scrolls.
+        Vector3 local = area.contentContainer.transform.InverseTransformPoint(item.position);
+        float offset = area.scrollAxes == tk2dUIScrollableArea.Axes.YAxis ? -local.y : local.x;
+        area.Value = Mathf.Clamp01(offset / scrollLength);
+    }
+    #endregion
 }

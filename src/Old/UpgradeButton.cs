@@ -1,5 +1,3 @@
-namespace Old
-{
     using UnityEngine;
     using UnityEngine.Serialization;
 
@@ -100,4 +98,3 @@ namespace Old
             this.costBackgroundSprite.gameObject.SetActive(false);
         }
     }
-}

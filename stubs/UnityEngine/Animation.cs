@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): AnimationCurve (real Hermite evaluation), Gradient, Animator and Animation state keeping.
+// Stand-in for the Unity engine (UnityEngine): AnimationCurve (real Hermite evaluation) and Animator state keeping.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -92,42 +92,7 @@ namespace UnityEngine
         }
     }
 
-    public enum GradientMode { Blend = 0, Fixed = 1 }
-    [Serializable] public struct GradientColorKey { public Color color; public float time; public GradientColorKey(Color col, float time) { color = col; this.time = time; } }
-    [Serializable] public struct GradientAlphaKey { public float alpha; public float time; public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; } }
-
-    [Serializable]
-    public class Gradient
-    {
-        [SerializeField] GradientColorKey[] m_Color = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
-        [SerializeField] GradientAlphaKey[] m_Alpha = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
-        public GradientMode mode = GradientMode.Blend;
-        public GradientColorKey[] colorKeys { get => (GradientColorKey[])m_Color.Clone(); set => m_Color = value.OrderBy(k => k.time).ToArray(); }
-        public GradientAlphaKey[] alphaKeys { get => (GradientAlphaKey[])m_Alpha.Clone(); set => m_Alpha = value.OrderBy(k => k.time).ToArray(); }
-        public void SetKeys(GradientColorKey[] c, GradientAlphaKey[] a) { colorKeys = c; alphaKeys = a; }
-        public Color Evaluate(float t)
-        {
-            Color c = Sample(m_Color, t, k => k.time, k => k.color, Color.Lerp);
-            c.a = Sample(m_Alpha, t, k => k.time, k => k.alpha, Mathf.Lerp);
-            return c;
-        }
-        T Sample<K, T>(K[] keys, float t, Func<K, float> time, Func<K, T> val, Func<T, T, float, T> lerp)
-        {
-            if (keys.Length == 0) return default;
-            if (t <= time(keys[0])) return val(keys[0]);
-            for (int i = 0; i < keys.Length - 1; i++)
-                if (t <= time(keys[i + 1]))
-                {
-                    if (mode == GradientMode.Fixed) return val(keys[i + 1]);
-                    float d = time(keys[i + 1]) - time(keys[i]);
-                    return lerp(val(keys[i]), val(keys[i + 1]), d <= 0 ? 1f : (t - time(keys[i])) / d);
-                }
-            return val(keys[keys.Length - 1]);
-        }
-    }
-
     // ---------------- Animator ----------------
-    public class RuntimeAnimatorController : Object { public AnimationClip[] animationClips { get; set; } = new AnimationClip[0]; }
     public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
     public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
 
@@ -158,13 +123,13 @@ namespace UnityEngine
         string m_state = ""; double m_stateStart; float m_stateLength = 1f;
 
         public float speed { get; set; } = 1f;
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        /// <summary>Length in seconds given to states (no clips headless; host-settable).</summary>
+        public float StateLength { get; set; } = 1f;
         public AnimatorUpdateMode updateMode { get; set; }
         public AnimatorCullingMode cullingMode { get; set; }
         public bool applyRootMotion { get; set; }
         public bool keepAnimatorControllerStateOnDisable { get; set; }
         public bool isInitialized => true;
-        public bool hasBoundPlayables => runtimeAnimatorController != null;
         public int layerCount => 1;
         public float playbackTime => (float)Elapsed;
         /// <summary>Name of the state most recently started with Play/CrossFade.</summary>
@@ -191,8 +156,7 @@ namespace UnityEngine
         public void Play(string stateName, int layer, float normalizedTime)
         {
             m_state = stateName ?? "";
-            var clip = runtimeAnimatorController?.animationClips?.FirstOrDefault(c => c != null && c.name == m_state);
-            m_stateLength = clip != null ? clip.length : 1f;
+            m_stateLength = StateLength;
             m_stateStart = Now - (float.IsNegativeInfinity(normalizedTime) ? 0 : normalizedTime) * m_stateLength / Math.Max(speed, 1e-6f);
         }
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) => Play(m_names.TryGetValue(stateNameHash, out var n) ? n : stateNameHash.ToString(), layer, normalizedTime);
@@ -235,71 +199,4 @@ namespace UnityEngine
         public void Update(float deltaTime) { m_stateStart -= deltaTime; }
         public void StopPlayback() { }
     }
-
-    public sealed class AnimationClip : Object
-    {
-        [SerializeField] float m_Length = 1f;
-        public float length { get => m_Length; set => m_Length = value; }
-        public float frameRate { get; set; } = 60f;
-        public WrapMode wrapMode { get; set; }
-        public bool legacy { get; set; }
-        public bool isLooping => wrapMode == WrapMode.Loop;
-        public void SampleAnimation(GameObject go, float time) { }
-    }
-
-    public sealed class AnimationState
-    {
-        public string name { get; internal set; }
-        public AnimationClip clip { get; internal set; }
-        public float time { get; set; }
-        public float speed { get; set; } = 1f;
-        public float weight { get; set; } = 1f;
-        public bool enabled { get; set; }
-        public WrapMode wrapMode { get; set; }
-        public float length => clip?.length ?? 0f;
-        public float normalizedTime { get => length > 0 ? time / length : 0f; set => time = value * length; }
-    }
-
-    /// <summary>Legacy Animation: clips by name; playing state ends after the clip length (scaled time) unless looping.</summary>
-    public class Animation : Behaviour, IEnumerable
-    {
-        readonly List<AnimationState> m_states = new List<AnimationState>();
-        AnimationState m_playing; double m_start;
-        public AnimationClip clip { get; set; }
-        public bool playAutomatically { get; set; } = true;
-        public WrapMode wrapMode { get; set; }
-        public AnimationState this[string name] => m_states.FirstOrDefault(s => s.name == name);
-        public void AddClip(AnimationClip c, string name) { RemoveClip(name); m_states.Add(new AnimationState { name = name, clip = c }); }
-        public void RemoveClip(string name) => m_states.RemoveAll(s => s.name == name);
-        public int GetClipCount() => m_states.Count;
-        public bool Play() => clip != null ? Play(clip.name) : m_states.Count > 0 && Play(m_states[0].name);
-        public bool Play(string name)
-        {
-            var s = this[name];
-            if (s == null && clip != null && clip.name == name) { AddClip(clip, name); s = this[name]; }
-            if (s == null) return false;
-            m_playing = s; s.enabled = true; s.time = 0; m_start = Time.s_time;
-            return true;
-        }
-        public bool Play(PlayMode mode) => Play();
-        public AnimationState CrossFade(string name, float fadeLength = 0.3f) { Play(name); return this[name]; }
-        public AnimationState PlayQueued(string name) { if (!isPlaying) Play(name); return this[name]; }
-        public void Stop() { if (m_playing != null) m_playing.enabled = false; m_playing = null; }
-        public void Stop(string name) { if (m_playing?.name == name) Stop(); }
-        public void Sample() { }
-        public void Rewind() => m_start = Time.s_time;
-        public bool isPlaying
-        {
-            get
-            {
-                if (m_playing == null || !m_playing.enabled) return false;
-                var w = m_playing.wrapMode != WrapMode.Default ? m_playing.wrapMode : (wrapMode != WrapMode.Default ? wrapMode : m_playing.clip?.wrapMode ?? WrapMode.Once);
-                return w == WrapMode.Loop || w == WrapMode.PingPong || w == WrapMode.ClampForever || (Time.s_time - m_start) * m_playing.speed < m_playing.length;
-            }
-        }
-        public bool IsPlaying(string name) => m_playing?.name == name && isPlaying;
-        public IEnumerator GetEnumerator() => m_states.ToList().GetEnumerator();
-        internal override void HookOnEnable() { if (playAutomatically && clip != null) Play(); }
-    }
-    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Application, Screen, SystemInfo, QualitySettings and Handheld with host-settable state.
+// Stand-in for the Unity engine (UnityEngine): Application, Screen, SystemInfo, and QualitySettings with host-settable state.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -135,11 +135,5 @@ namespace UnityEngine
         public static int antiAliasing { get; set; }
         public static int GetQualityLevel() => 0;
         public static void SetQualityLevel(int level) { }
-    }
-
-    public static class Handheld
-    {
-        public static int VibrateCount { get; private set; }
-        public static void Vibrate() { VibrateCount++; }
     }
 }

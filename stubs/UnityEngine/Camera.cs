@@ -21,12 +21,9 @@ namespace UnityEngine
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-        public RenderTexture targetTexture { get; set; }
         public bool allowHDR { get; set; }
         public bool allowMSAA { get; set; }
         public bool useOcclusionCulling { get; set; }
-        public Matrix4x4 projectionMatrix { get; set; } = Matrix4x4.identity;
-        public void ResetProjectionMatrix() { projectionMatrix = Matrix4x4.identity; }
         public void ResetAspect() { m_aspect = null; }
         public void Render() { }
 
@@ -77,8 +74,6 @@ namespace UnityEngine
             return new Ray(transform.position, p - transform.position);
         }
         public Ray ScreenPointToRay(Vector3 s) => ViewportPointToRay(ScreenToViewportPoint(s));
-        public Matrix4x4 worldToCameraMatrix => Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse;
-        public Matrix4x4 cameraToWorldMatrix => Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one);
     }
 
     [Serializable]

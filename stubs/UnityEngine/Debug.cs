@@ -17,7 +17,6 @@ namespace UnityEngine
         public static int ErrorCount { get; private set; }
         public static bool isDebugBuild => true;
         public static bool developerConsoleVisible { get; set; }
-        public static ILogger unityLogger { get; } = new Logger();
 
         static void Write(LogType type, object message, Object context = null)
         {
@@ -59,16 +58,5 @@ namespace UnityEngine
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { }
         public static void Break() { }
         public static void ClearDeveloperConsole() { }
-    }
-
-    public interface ILogger
-    {
-        bool logEnabled { get; set; }
-        void Log(object message);
-    }
-    sealed class Logger : ILogger
-    {
-        public bool logEnabled { get => Debug.Enabled; set => Debug.Enabled = value; }
-        public void Log(object message) => Debug.Log(message);
     }
 }

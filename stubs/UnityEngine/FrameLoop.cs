@@ -83,6 +83,12 @@ namespace UnityEngine
 
         /// <summary>A tap/click at a screen position: mouse button 0 (and one touch) is down next frame, up the frame after.</summary>
         public static void Tap(Vector3 screenPosition) => Input.QueueTap(screenPosition);
+        /// <summary>Starts a held touch/mouse press at a screen position next frame (Began, then Stationary/Moved each frame) until TouchUp.</summary>
+        public static void TouchDown(Vector3 screenPosition) => Input.QueuePress(screenPosition);
+        /// <summary>Moves the held touch (phase Moved next frame).</summary>
+        public static void TouchMove(Vector3 screenPosition) => Input.MoveTouch(screenPosition);
+        /// <summary>Releases the held touch: phase Ended / GetMouseButtonUp next frame.</summary>
+        public static void TouchUp() => Input.QueueRelease();
         /// <summary>A key press: GetKeyDown(key) is true next frame, GetKeyUp the frame after.</summary>
         public static void PressKey(KeyCode key) => Input.QueueKey(key);
 

@@ -216,14 +216,6 @@ namespace UnityEngine
         public static GameObject FindGameObjectWithTag(string tag) => FrameLoop.SceneObjects.ToArray().FirstOrDefault(g => g && g.activeInHierarchy && g.tag == tag);
         public static GameObject[] FindGameObjectsWithTag(string tag) => FrameLoop.SceneObjects.ToArray().Where(g => g && g.activeInHierarchy && g.tag == tag).ToArray();
 
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            var go = new GameObject(type.ToString());
-            go.AddComponent<MeshFilter>();
-            go.AddComponent<MeshRenderer>();
-            return go;
-        }
-
         // ---- destruction ----
         internal override void DestroyNow()
         {
@@ -252,5 +244,4 @@ namespace UnityEngine
     }
 
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 }

@@ -32,14 +32,15 @@ namespace UnityEngine
 
     public static class Input
     {
-        enum Stage { None, Down, Up }
-        static readonly Queue<Vector3> s_taps = new Queue<Vector3>();
+        enum Stage { None, Began, Held, Ended }
+        static readonly Queue<(Vector3 pos, bool tap)> s_presses = new Queue<(Vector3, bool)>();
         static readonly Queue<KeyCode> s_keys = new Queue<KeyCode>();
-        static Stage s_mouse;
+        static Stage s_stage;
+        static bool s_autoRelease, s_releaseRequested, s_moved;
+        static Vector3 s_mousePos, s_lastPos;
         static KeyCode s_key = KeyCode.None; static Stage s_keyStage;
-        static Vector3 s_mousePos;
         static Touch[] s_touches = new Touch[0];
-        static int s_nextFinger;
+        static int s_finger;
 
         public static Vector3 mousePosition => s_mousePos;
         public static bool mousePresent => true;
@@ -47,54 +48,63 @@ namespace UnityEngine
         public static bool multiTouchEnabled { get; set; } = true;
         public static bool simulateMouseWithTouches { get; set; } = true;
         public static Vector2 mouseScrollDelta => Vector2.zero;
-        public static bool anyKey => s_mouse == Stage.Down || s_keyStage == Stage.Down;
-        public static bool anyKeyDown => anyKey;
+        public static bool anyKey => s_stage == Stage.Began || s_stage == Stage.Held || s_keyStage == Stage.Began;
+        public static bool anyKeyDown => s_stage == Stage.Began || s_keyStage == Stage.Began;
 
-        public static bool GetMouseButtonDown(int button) => button == 0 && s_mouse == Stage.Down;
-        public static bool GetMouseButtonUp(int button) => button == 0 && s_mouse == Stage.Up;
-        public static bool GetMouseButton(int button) => button == 0 && s_mouse == Stage.Down;
+        public static bool GetMouseButtonDown(int button) => button == 0 && s_stage == Stage.Began;
+        public static bool GetMouseButtonUp(int button) => button == 0 && s_stage == Stage.Ended;
+        public static bool GetMouseButton(int button) => button == 0 && (s_stage == Stage.Began || s_stage == Stage.Held);
 
         public static int touchCount => s_touches.Length;
         public static Touch[] touches => (Touch[])s_touches.Clone();
         public static Touch GetTouch(int index) => s_touches[index];
 
-        public static bool GetKeyDown(KeyCode key) => s_keyStage == Stage.Down && s_key == key;
-        public static bool GetKeyUp(KeyCode key) => s_keyStage == Stage.Up && s_key == key;
-        public static bool GetKey(KeyCode key) => s_keyStage == Stage.Down && s_key == key;
+        public static bool GetKeyDown(KeyCode key) => s_keyStage == Stage.Began && s_key == key;
+        public static bool GetKeyUp(KeyCode key) => s_keyStage == Stage.Ended && s_key == key;
+        public static bool GetKey(KeyCode key) => s_keyStage == Stage.Began && s_key == key;
         public static bool GetButtonDown(string name) => name == "Cancel" ? GetKeyDown(KeyCode.Escape) : name == "Fire1" && GetMouseButtonDown(0);
         public static bool GetButton(string name) => name == "Fire1" && GetMouseButton(0);
         public static bool GetButtonUp(string name) => name == "Fire1" && GetMouseButtonUp(0);
         public static float GetAxis(string name) => 0f;
 
-        internal static void QueueTap(Vector3 p) => s_taps.Enqueue(p);
+        internal static void QueueTap(Vector3 p) => s_presses.Enqueue((p, true));
+        internal static void QueuePress(Vector3 p) => s_presses.Enqueue((p, false));
+        internal static void MoveTouch(Vector3 p) { s_mousePos = p; s_moved = true; }
+        internal static void QueueRelease() => s_releaseRequested = true;
         internal static void QueueKey(KeyCode k) => s_keys.Enqueue(k);
 
-        /// <summary>Advances pressed -> released -> idle and starts the next queued tap or key.</summary>
+        /// <summary>Advances began -> held -> ended -> idle and starts the next queued press or key.</summary>
         internal static void BeginFrame()
         {
-            if (s_mouse == Stage.Down)
+            if (s_stage == Stage.Began || s_stage == Stage.Held)
             {
-                s_mouse = Stage.Up;
-                var t = s_touches.Length > 0 ? s_touches[0] : default;
-                t.phase = TouchPhase.Ended; t.deltaPosition = Vector2.zero; t.deltaTime = Time.unscaledDeltaTime;
-                s_touches = new[] { t };
+                if (s_autoRelease || s_releaseRequested) { s_stage = Stage.Ended; s_releaseRequested = false; }
+                else s_stage = Stage.Held;
             }
-            else if (s_taps.Count > 0)
+            else if (s_presses.Count > 0)
             {
-                s_mouse = Stage.Down;
-                s_mousePos = s_taps.Dequeue();
-                s_touches = new[] { new Touch { fingerId = s_nextFinger++ % 10, position = s_mousePos, rawPosition = s_mousePos, phase = TouchPhase.Began, tapCount = 1, pressure = 1f } };
+                var (p, tap) = s_presses.Dequeue();
+                s_stage = Stage.Began; s_autoRelease = tap; s_mousePos = s_lastPos = p; s_moved = false; s_finger = (s_finger + 1) % 10;
             }
-            else { s_mouse = Stage.None; s_touches = new Touch[0]; }
+            else s_stage = Stage.None;
 
-            if (s_keyStage == Stage.Down) s_keyStage = Stage.Up;
-            else if (s_keys.Count > 0) { s_key = s_keys.Dequeue(); s_keyStage = Stage.Down; }
+            if (s_stage == Stage.None) s_touches = new Touch[0];
+            else
+            {
+                var phase = s_stage == Stage.Began ? TouchPhase.Began : s_stage == Stage.Ended ? TouchPhase.Ended : s_moved ? TouchPhase.Moved : TouchPhase.Stationary;
+                s_touches = new[] { new Touch { fingerId = s_finger, position = s_mousePos, rawPosition = s_mousePos, deltaPosition = (Vector2)(s_mousePos - s_lastPos), deltaTime = Time.unscaledDeltaTime, phase = phase, tapCount = 1, pressure = 1f } };
+                s_lastPos = s_mousePos; s_moved = false;
+            }
+
+            if (s_keyStage == Stage.Began) s_keyStage = Stage.Ended;
+            else if (s_keys.Count > 0) { s_key = s_keys.Dequeue(); s_keyStage = Stage.Began; }
             else { s_keyStage = Stage.None; s_key = KeyCode.None; }
         }
         internal static void ResetAll()
         {
-            s_taps.Clear(); s_keys.Clear(); s_mouse = Stage.None; s_keyStage = Stage.None; s_key = KeyCode.None;
-            s_mousePos = Vector3.zero; s_touches = new Touch[0]; s_nextFinger = 0;
+            s_presses.Clear(); s_keys.Clear(); s_stage = Stage.None; s_keyStage = Stage.None; s_key = KeyCode.None;
+            s_autoRelease = s_releaseRequested = s_moved = false;
+            s_mousePos = s_lastPos = Vector3.zero; s_touches = new Touch[0]; s_finger = 0;
         }
     }
 }

@@ -10,8 +10,8 @@ namespace UnityEngine
 {
     /// <summary>
     /// Clones like Unity's Instantiate: each component is a new instance whose serialized fields (public or
-    /// [SerializeField]; all fields of stand-in types) are copied from the original, lists/arrays/[Serializable]
-    /// classes deep-copied, and references into the cloned hierarchy remapped to the clones.
+    /// [SerializeField]; all fields of stand-in types except [NonSerialized] ones) are copied from the original,
+    /// lists/arrays/[Serializable] classes deep-copied, and references into the cloned hierarchy remapped to the clones.
     /// </summary>
     internal static class Cloner
     {
@@ -82,7 +82,7 @@ namespace UnityEngine
                     if (ty == typeof(Component) || ty == typeof(Behaviour) || ty == typeof(MonoBehaviour) || ty == typeof(Transform)) break;
                     foreach (var fi in ty.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (fi.IsNotSerialized && fi.DeclaringType.Assembly != s_stubs) continue;
+                        if (fi.IsNotSerialized) continue;
                         bool stub = fi.DeclaringType.Assembly == s_stubs;
                         if (!stub && (fi.IsInitOnly || !(fi.IsPublic || fi.IsDefined(typeof(SerializeField), false)))) continue;
                         list.Add(fi);
@@ -98,6 +98,15 @@ namespace UnityEngine
         {
             foreach (var fi in FieldsOf(src.GetType()))
                 fi.SetValue(dst, CopyValue(fi.GetValue(src), map, 0));
+        }
+
+        static object CopyCollection(object v, Type t)
+        {
+            var args = t.GetGenericArguments();
+            var src = t.GetGenericTypeDefinition() == typeof(HashSet<>) ? typeof(IEnumerable<>).MakeGenericType(args) : typeof(IDictionary<,>).MakeGenericType(args);
+            var cmp = typeof(IEqualityComparer<>).MakeGenericType(args[0]);
+            var ctor = t.GetConstructor(new[] { src, cmp });
+            return ctor.Invoke(new[] { v, t.GetProperty("Comparer").GetValue(v) });
         }
 
         /// <summary>Copies a serialized value: objects remapped, collections and [Serializable] classes deep-copied.</summary>
@@ -133,6 +142,8 @@ namespace UnityEngine
                 return v;
             }
             if (v is Events.UnityEventBase ev) return ev.CloneForInstantiate();
+            if (t.IsGenericType && (t.GetGenericTypeDefinition() == typeof(Dictionary<,>) || t.GetGenericTypeDefinition() == typeof(HashSet<>)))
+                return CopyCollection(v, t); // stand-in state: a copy, not shared with the original
             if (t.Namespace != null && t.Namespace.StartsWith("System")) return v;
             if (t.IsDefined(typeof(SerializableAttribute), false) && t.IsClass && !typeof(IDictionary).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t))
             {

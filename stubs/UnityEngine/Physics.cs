@@ -17,8 +17,6 @@ namespace UnityEngine
         public bool enabled { get => m_enabled; set => m_enabled = value; }
         public bool isTrigger { get; set; }
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
-        public PhysicMaterial material { get; set; }
-        public PhysicMaterial sharedMaterial { get; set; }
         internal bool Live => m_enabled && gameObject != null && gameObject.activeInHierarchy;
         /// <summary>Shape box in local space.</summary>
         internal virtual Bounds LocalBox => new Bounds(Vector3.zero, Vector3.zero);
@@ -62,45 +60,6 @@ namespace UnityEngine
         public Vector3 size { get; set; } = Vector3.one;
         internal override Bounds LocalBox => new Bounds(center, size);
     }
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        internal override Bounds LocalBox => new Bounds(center, Vector3.one * radius * 2f);
-        public override bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            hitInfo = default;
-            if (!Live) return false;
-            var c = transform.TransformPoint(center);
-            var ls = transform.lossyScale;
-            float r = radius * Math.Max(Math.Abs(ls.x), Math.Max(Math.Abs(ls.y), Math.Abs(ls.z)));
-            var oc = ray.origin - c;
-            float b = Vector3.Dot(oc, ray.direction), q = oc.sqrMagnitude - r * r, disc = b * b - q;
-            if (disc < 0) return false;
-            float tt = -b - (float)Math.Sqrt(disc);
-            if (tt < 0) tt = -b + (float)Math.Sqrt(disc);
-            if (tt < 0 || tt > maxDistance) return false;
-            var p = ray.GetPoint(tt);
-            hitInfo = new RaycastHit { point = p, distance = tt, collider = this, normal = (p - c).normalized };
-            return true;
-        }
-    }
-    public class CapsuleCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
-        public int direction { get; set; } = 1;
-        internal override Bounds LocalBox { get { var s = Vector3.one * radius * 2f; s[direction] = Math.Max(height, radius * 2f); return new Bounds(center, s); } }
-    }
-    public class MeshCollider : Collider
-    {
-        public Mesh sharedMesh { get; set; }
-        public bool convex { get; set; }
-        internal override Bounds LocalBox => sharedMesh != null ? sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.zero);
-    }
-    public sealed class PhysicMaterial : Object { public float bounciness { get; set; } public float dynamicFriction { get; set; } public float staticFriction { get; set; } }
-
     public class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
@@ -163,8 +122,6 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(new Ray(origin, direction), maxDistance, layerMask);
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Hits(ray, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal).ToArray();
-        public static Collider[] OverlapSphere(Vector3 p, float radius, int layerMask = AllLayers) =>
-            Object.FindObjectsOfType<Collider>().Where(c => c.Live && (layerMask & (1 << c.gameObject.layer)) != 0 && c.bounds.SqrDistance(p) <= radius * radius).ToArray();
     }
 
     // ---------------- 2D ----------------
@@ -173,7 +130,6 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
         public bool usedByEffector { get; set; }
-        public PhysicsMaterial2D sharedMaterial { get; set; }
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
         internal bool Live => enabled && gameObject != null && gameObject.activeInHierarchy && !m_destroyed;
         internal Vector2 WorldCenter => transform.TransformPoint(offset);
@@ -219,32 +175,6 @@ namespace UnityEngine
         public override bool OverlapPoint(Vector2 p) => Live && (p - WorldCenter).sqrMagnitude <= WorldRadius * WorldRadius;
         internal override bool OverlapCircle(Vector2 c, float r) { float rr = r + WorldRadius; return (c - WorldCenter).sqrMagnitude <= rr * rr; }
     }
-    public class PolygonCollider2D : Collider2D
-    {
-        public Vector2[] points { get; set; } = new Vector2[0];
-        internal override Bounds LocalBox
-        {
-            get
-            {
-                if (points.Length == 0) return new Bounds(offset, Vector3.zero);
-                var b = new Bounds(points[0] + offset, Vector3.zero);
-                foreach (var p in points) b.Encapsulate(p + offset);
-                return b;
-            }
-        }
-        public override bool OverlapPoint(Vector2 p)
-        {
-            if (!Live) return false;
-            Vector2 l = (Vector2)transform.InverseTransformPoint(new Vector3(p.x, p.y, transform.position.z)) - offset;
-            bool inside = false;
-            for (int i = 0, j = points.Length - 1; i < points.Length; j = i++)
-                if ((points[i].y > l.y) != (points[j].y > l.y) && l.x < (points[j].x - points[i].x) * (l.y - points[i].y) / (points[j].y - points[i].y) + points[i].x)
-                    inside = !inside;
-            return inside;
-        }
-    }
-    public sealed class PhysicsMaterial2D : Object { public float bounciness { get; set; } public float friction { get; set; } }
-
     public class Rigidbody2D : Component
     {
         public Vector2 velocity { get; set; }
@@ -264,18 +194,6 @@ namespace UnityEngine
         public void AddTorque(float torque) => angularVelocity += torque / mass;
         public void Sleep() { velocity = Vector2.zero; angularVelocity = 0f; }
         public void WakeUp() { }
-    }
-
-    public struct RaycastHit2D
-    {
-        public Vector2 point { get; set; }
-        public Vector2 normal { get; set; }
-        public float distance { get; set; }
-        public float fraction { get; set; }
-        public Collider2D collider { get; set; }
-        public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-        public static implicit operator bool(RaycastHit2D h) => h.collider != null;
     }
 
     /// <summary>2D queries over the colliders present; trigger enter/stay/exit messages between overlapping colliders (one needs a Rigidbody2D).</summary>
@@ -318,22 +236,6 @@ namespace UnityEngine
             }
             return n;
         }
-        /// <summary>Marches along the ray and reports the first collider containing a sample point.</summary>
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-        {
-            var cands = Candidates(layerMask, minDepth, maxDepth).ToList();
-            if (cands.Count == 0 || direction.sqrMagnitude == 0) return default;
-            var dir = direction.normalized;
-            float max = float.IsInfinity(distance) ? 1000f : distance, step = Math.Max(max / 2000f, 0.005f);
-            for (float s = 0; s <= max; s += step)
-            {
-                var p = origin + dir * s;
-                foreach (var c in cands)
-                    if (c.OverlapPoint(p)) return new RaycastHit2D { point = p, distance = s, fraction = s / max, collider = c, normal = -dir };
-            }
-            return default;
-        }
-
         internal static bool Overlaps(Collider2D a, Collider2D b)
         {
             if (!a.Live || !b.Live) return false;

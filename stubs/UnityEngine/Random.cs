@@ -8,18 +8,10 @@ namespace UnityEngine
         static System.Random s_rng = new System.Random();
         static int s_seed;
 
-        public struct State { internal int seed; internal int draws; }
-        static int s_draws;
-
-        public static void InitState(int seed) { s_seed = seed; s_rng = new System.Random(seed); s_draws = 0; }
+        public static void InitState(int seed) { s_seed = seed; s_rng = new System.Random(seed); }
         public static int seed { get => s_seed; set => InitState(value); }
-        public static State state
-        {
-            get => new State { seed = s_seed, draws = s_draws };
-            set { InitState(value.seed); for (int i = 0; i < value.draws; i++) Next(); }
-        }
 
-        static double Next() { s_draws++; return s_rng.NextDouble(); }
+        static double Next() => s_rng.NextDouble();
 
         /// <summary>A float in [0, 1] inclusive.</summary>
         public static float value => (float)Math.Min(1.0, Next() * (1.0 + 1e-7));
@@ -41,16 +33,6 @@ namespace UnityEngine
                 double z = Next() * 2 - 1, a = Next() * Math.PI * 2, r = Math.Sqrt(1 - z * z);
                 return new Vector3((float)(r * Math.Cos(a)), (float)(r * Math.Sin(a)), (float)z);
             }
-        }
-        public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Pow(Next(), 1.0 / 3.0);
-        public static Quaternion rotation => Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f));
-        public static Quaternion rotationUniform => rotation;
-        public static Color ColorHSV() => ColorHSV(0f, 1f, 0f, 1f, 0f, 1f, 1f, 1f);
-        public static Color ColorHSV(float hMin, float hMax, float sMin = 0f, float sMax = 1f, float vMin = 0f, float vMax = 1f, float aMin = 1f, float aMax = 1f)
-        {
-            var c = Color.HSVToRGB(Range(hMin, hMax), Range(sMin, sMax), Range(vMin, vMax));
-            c.a = Range(aMin, aMax);
-            return c;
         }
     }
 }

@@ -46,7 +46,7 @@ namespace UnityEngine
             }
             set { sharedMaterial = value; }
         }
-        bool m_ownsFirst;
+        [NonSerialized] bool m_ownsFirst;
         public Material sharedMaterial
         {
             get => m_materials.Length > 0 ? m_materials[0] : null;
@@ -109,7 +109,7 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        Mesh m_mesh; bool m_owns;
+        Mesh m_mesh; [NonSerialized] bool m_owns;
         public Mesh sharedMesh { get => m_mesh; set { m_mesh = value; m_owns = false; } }
         public Mesh mesh
         {
@@ -159,7 +159,6 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, Shader> s_shaders = new Dictionary<string, Shader>();
         static readonly Dictionary<string, int> s_ids = new Dictionary<string, int>();
-        static readonly Dictionary<string, float> s_globalFloats = new Dictionary<string, float>();
         Shader(string name) { this.name = name; }
         /// <summary>Any name gives a shader (there are no missing shaders headless).</summary>
         public static Shader Find(string name)
@@ -174,8 +173,6 @@ namespace UnityEngine
             return id;
         }
         internal static string IdToName(int id) { foreach (var kv in s_ids) if (kv.Value == id) return kv.Key; return "#" + id; }
-        public static void SetGlobalFloat(string name, float v) => s_globalFloats[name] = v;
-        public static float GetGlobalFloat(string name) => s_globalFloats.TryGetValue(name, out var v) ? v : 0f;
         public bool isSupported => true;
         public int renderQueue => 2000;
     }
@@ -184,11 +181,9 @@ namespace UnityEngine
     {
         Dictionary<string, Color> m_colors = new Dictionary<string, Color>();
         Dictionary<string, float> m_floats = new Dictionary<string, float>();
-        Dictionary<string, Vector4> m_vectors = new Dictionary<string, Vector4>();
         Dictionary<string, Texture> m_textures = new Dictionary<string, Texture>();
         Dictionary<string, Vector2> m_offsets = new Dictionary<string, Vector2>();
         Dictionary<string, Vector2> m_scales = new Dictionary<string, Vector2>();
-        HashSet<string> m_keywords = new HashSet<string>();
         int m_renderQueue = -1;
 
         public Material(Shader shader) { this.shader = shader; name = shader?.name ?? "Material"; }
@@ -199,8 +194,6 @@ namespace UnityEngine
         }
         public Shader shader { get; set; }
         public int renderQueue { get => m_renderQueue >= 0 ? m_renderQueue : (shader?.renderQueue ?? 2000); set => m_renderQueue = value; }
-        public string[] shaderKeywords { get { var a = new string[m_keywords.Count]; m_keywords.CopyTo(a); return a; } set { m_keywords = new HashSet<string>(value ?? new string[0]); } }
-        public int passCount => 1;
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
@@ -217,10 +210,6 @@ namespace UnityEngine
         public float GetFloat(int id) => GetFloat(Shader.IdToName(id));
         public void SetInt(string n, int v) => SetFloat(n, v);
         public int GetInt(string n) => (int)GetFloat(n);
-        public void SetVector(string n, Vector4 v) => m_vectors[n] = v;
-        public void SetVector(int id, Vector4 v) => SetVector(Shader.IdToName(id), v);
-        public Vector4 GetVector(string n) => m_vectors.TryGetValue(n, out var v) ? v : Vector4.zero;
-        public Vector4 GetVector(int id) => GetVector(Shader.IdToName(id));
         public void SetTexture(string n, Texture t) => m_textures[n] = t;
         public void SetTexture(int id, Texture t) => SetTexture(Shader.IdToName(id), t);
         public Texture GetTexture(string n) => m_textures.TryGetValue(n, out var t) ? t : null;
@@ -231,17 +220,13 @@ namespace UnityEngine
         public Vector2 GetTextureOffset(int id) => GetTextureOffset(Shader.IdToName(id));
         public void SetTextureScale(string n, Vector2 v) => m_scales[n] = v;
         public Vector2 GetTextureScale(string n) => m_scales.TryGetValue(n, out var v) ? v : Vector2.one;
-        public bool HasProperty(string n) => m_colors.ContainsKey(n) || m_floats.ContainsKey(n) || m_vectors.ContainsKey(n) || m_textures.ContainsKey(n) || n == "_Color" || n == "_MainTex";
+        public bool HasProperty(string n) => m_colors.ContainsKey(n) || m_floats.ContainsKey(n) || m_textures.ContainsKey(n) || n == "_Color" || n == "_MainTex";
         public bool HasProperty(int id) => HasProperty(Shader.IdToName(id));
-        public void EnableKeyword(string k) => m_keywords.Add(k);
-        public void DisableKeyword(string k) => m_keywords.Remove(k);
-        public bool IsKeywordEnabled(string k) => m_keywords.Contains(k);
         public void CopyPropertiesFromMaterial(Material m)
         {
             m_colors = new Dictionary<string, Color>(m.m_colors); m_floats = new Dictionary<string, float>(m.m_floats);
-            m_vectors = new Dictionary<string, Vector4>(m.m_vectors); m_textures = new Dictionary<string, Texture>(m.m_textures);
+            m_textures = new Dictionary<string, Texture>(m.m_textures);
             m_offsets = new Dictionary<string, Vector2>(m.m_offsets); m_scales = new Dictionary<string, Vector2>(m.m_scales);
-            m_keywords = new HashSet<string>(m.m_keywords);
         }
         internal override Object CloneAsset() { var c = new Material(this) { name = name + "(Clone)" }; return c; }
     }
@@ -261,34 +246,10 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        Color[] m_pixels;
         public TextureFormat format { get; }
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain)
-        {
-            this.width = width; this.height = height; this.format = format;
-            m_pixels = new Color[Math.Max(0, width * height)];
-        }
-        public static Texture2D whiteTexture { get { var t = new Texture2D(4, 4); t.SetPixels(Fill(16, Color.white)); return t; } }
-        public static Texture2D blackTexture { get { var t = new Texture2D(4, 4); t.SetPixels(Fill(16, Color.black)); return t; } }
-        static Color[] Fill(int n, Color c) { var a = new Color[n]; for (int i = 0; i < n; i++) a[i] = c; return a; }
-        public Color GetPixel(int x, int y) => m_pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) m_pixels[y * width + x] = c; }
-        public Color[] GetPixels() => (Color[])m_pixels.Clone();
-        public void SetPixels(Color[] colors) { Array.Copy(colors, m_pixels, Math.Min(colors.Length, m_pixels.Length)); }
-        public Color32[] GetPixels32() { var a = new Color32[m_pixels.Length]; for (int i = 0; i < a.Length; i++) a[i] = m_pixels[i]; return a; }
-        public void SetPixels32(Color32[] colors) { for (int i = 0; i < Math.Min(colors.Length, m_pixels.Length); i++) m_pixels[i] = colors[i]; }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) { this.width = width; this.height = height; this.format = format; }
         public void Apply() { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
-        public bool Resize(int w, int h) { width = w; height = h; m_pixels = new Color[w * h]; return true; }
-        public bool LoadImage(byte[] data) => data != null && data.Length > 0;
-        public byte[] EncodeToPNG() => new byte[0];
-    }
-
-    public class RenderTexture : Texture
-    {
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
-        public static RenderTexture active { get; set; }
     }
 
     public enum SpriteMeshType { FullRect, Tight }
@@ -322,26 +283,13 @@ namespace UnityEngine
         public int vertexCount => m_vertices.Length;
         public int[] triangles { get; set; } = new int[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
-        public Vector2[] uv2 { get; set; } = new Vector2[0];
         public Vector3[] normals { get; set; } = new Vector3[0];
-        public Vector4[] tangents { get; set; } = new Vector4[0];
         public Color[] colors { get; set; } = new Color[0];
-        public Color32[] colors32 { get; set; } = new Color32[0];
         public Bounds bounds { get; set; }
-        public int subMeshCount { get; set; } = 1;
-        public bool isReadable => true;
 
-        public void SetVertices(List<Vector3> v) => vertices = v.ToArray();
-        public void SetTriangles(int[] t, int submesh) => triangles = (int[])t.Clone();
-        public void SetTriangles(List<int> t, int submesh) => triangles = t.ToArray();
-        public void SetUVs(int channel, List<Vector2> uvs) { if (channel == 0) uv = uvs.ToArray(); else uv2 = uvs.ToArray(); }
-        public void SetColors(List<Color> c) => colors = c.ToArray();
-        public int[] GetTriangles(int submesh) => (int[])triangles.Clone();
-        public void Clear() => Clear(true);
-        public void Clear(bool keepVertexLayout)
+        public void Clear()
         {
-            m_vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; uv2 = new Vector2[0];
-            normals = new Vector3[0]; tangents = new Vector4[0]; colors = new Color[0]; colors32 = new Color32[0]; bounds = default;
+            m_vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; normals = new Vector3[0]; colors = new Color[0]; bounds = default;
         }
         public void RecalculateBounds()
         {
@@ -350,26 +298,10 @@ namespace UnityEngine
             foreach (var v in m_vertices) b.Encapsulate(v);
             bounds = b;
         }
-        public void RecalculateNormals()
-        {
-            var n = new Vector3[m_vertices.Length];
-            var t = triangles;
-            for (int i = 0; i + 2 < t.Length; i += 3)
-            {
-                var f = Vector3.Cross(m_vertices[t[i + 1]] - m_vertices[t[i]], m_vertices[t[i + 2]] - m_vertices[t[i]]);
-                n[t[i]] += f; n[t[i + 1]] += f; n[t[i + 2]] += f;
-            }
-            for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-            normals = n;
-        }
-        public void RecalculateTangents() { tangents = new Vector4[m_vertices.Length]; }
-        public void MarkDynamic() { }
-        public void UploadMeshData(bool markNoLongerReadable) { }
         internal void CopyFrom(Mesh m)
         {
-            vertices = m.m_vertices; triangles = (int[])m.triangles.Clone(); uv = (Vector2[])m.uv.Clone(); uv2 = (Vector2[])m.uv2.Clone();
-            normals = (Vector3[])m.normals.Clone(); tangents = (Vector4[])m.tangents.Clone(); colors = (Color[])m.colors.Clone();
-            colors32 = (Color32[])m.colors32.Clone(); bounds = m.bounds; subMeshCount = m.subMeshCount;
+            vertices = m.m_vertices; triangles = (int[])m.triangles.Clone(); uv = (Vector2[])m.uv.Clone();
+            normals = (Vector3[])m.normals.Clone(); colors = (Color[])m.colors.Clone(); bounds = m.bounds;
         }
         internal override Object CloneAsset() { var c = new Mesh(); c.CopyFrom(this); c.name = name + "(Clone)"; return c; }
     }
@@ -393,7 +325,6 @@ namespace UnityEngine
     public static class Gizmos
     {
         public static Color color { get; set; } = Color.white;
-        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawRay(Vector3 from, Vector3 direction) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
@@ -403,11 +334,6 @@ namespace UnityEngine
         public static void DrawIcon(Vector3 center, string name) { }
     }
 
-    public struct SortingLayer
-    {
-        public static int NameToID(string name) => name == "Default" ? 0 : Math.Abs(name?.GetHashCode() ?? 0);
-        public static string IDToName(int id) => id == 0 ? "Default" : "";
-    }
 }
 
 namespace UnityEngine.Rendering

@@ -17,8 +17,9 @@ namespace UnityEngine
     {
         static readonly Dictionary<Type, Type> s_concrete = new Dictionary<Type, Type>
         {
+            // base types that Unity can't add as such
             { typeof(Renderer), typeof(SpriteRenderer) }, { typeof(Collider), typeof(BoxCollider) }, { typeof(Collider2D), typeof(BoxCollider2D) },
-            { typeof(Behaviour), typeof(MonoBehaviour) }, { typeof(Component), typeof(Transform) },
+            { typeof(Component), typeof(Transform) },
         };
 
         /// <summary>Number of placeholders made since the last Reset (diagnostics).</summary>
@@ -78,8 +79,8 @@ namespace UnityEngine
 
         static Type Concrete(Type t)
         {
-            if (!t.IsAbstract && !t.IsInterface) return t;
             if (s_concrete.TryGetValue(t, out var c)) return c;
+            if (!t.IsAbstract && !t.IsInterface) return t;
             lock (s_concrete)
             {
                 c = AppDomain.CurrentDomain.GetAssemblies()

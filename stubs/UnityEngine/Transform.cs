@@ -110,9 +110,6 @@ namespace UnityEngine
         public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
 
-        public Matrix4x4 localToWorldMatrix => m_parent == null ? LocalMatrix() : m_parent.localToWorldMatrix * LocalMatrix();
-        public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
-        Matrix4x4 LocalMatrix() => Matrix4x4.TRS(m_localPosition, m_localRotation, m_localScale);
 
         // ---- conversions ----
         public Vector3 TransformPoint(Vector3 p)
