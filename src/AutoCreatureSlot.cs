@@ -28,11 +28,6 @@ public class AutoCreatureSlot : CreatureSlot, IAutoSpawnCreatureSlot
 
 	public ObscuredInt EvolveLevel { get; private set; }
 
-	public bool IsEvolved
-	{
-		get { return EvolveLevel > 0 && Level >= EvolveLevel; }
-	}
-
 	/// <summary>A veteran queen keeps the title through prestiges.</summary>
 	public bool IsVeteran { get; private set; }
 

@@ -40,7 +40,7 @@ public class BuyArtifactButton : BuyButton
 		int artifactCost = FormulaCalculations.CalculateBuyArtifactCost(ArtifactManager.Instance.ArtifactsCount);
 		// Both the real and the displayed balance must cover the cost, so an animated counter that
 		// lags behind cannot be overspent.
-		if (artifactCost > 0 && PlayerSystem.Instance.DisplayedRelics >= artifactCost && PlayerSystem.Instance.Relics >= artifactCost)
+		if (artifactCost > 0 && PlayerSystem.Instance.DisplayedRelics >= artifactCost && (BigNumber)PlayerSystem.Instance.Relics >= artifactCost)
 		{
 			// Relics are deducted before buying; if BuyArtifact returns null the same amount is
 			// refunded to both balances below.

@@ -64,8 +64,6 @@ public class CreatureSlot
 	/// <summary>The creature itself changed (an evolution, a skin): its name or look is new.</summary>
 	public event Action<CreatureSlot> OnCreatureChanged;
 	public event Action<CreatureSlot> OnUnlocked;
-	/// <summary>Levels were added; the argument is the number of levels.</summary>
-	public event Action<CreatureSlot, int> OnLevelUpgraded;
 	#endregion
 
 	#region Creature data
@@ -184,10 +182,6 @@ public class CreatureSlot
 			return;
 		}
 		Level = Level + levels;
-		if (OnLevelUpgraded != null)
-		{
-			OnLevelUpgraded(this, levels);
-		}
 		TriggerStatsChanged();
 	}
 	#endregion

@@ -49,6 +49,19 @@ public class CreatureSpawnManager : MonoSingleton<CreatureSpawnManager>
 		}
 	}
 
+	/// <summary>
+	/// Redoes the creature systems' totals (queens' DPS, crabs' average damage) once a frame when
+	/// their slots changed without it, e.g. after the queens were rebuilt at a prestige.
+	/// </summary>
+	void LateUpdate()
+	{
+		AutoCreatureSystem.Instance.RecalculateTotalsIfRequired();
+		if (PlayerCreatureSystem.IsInstanceReady)
+		{
+			PlayerCreatureSystem.Instance.RecalculateTotalsIfRequired();
+		}
+	}
+
 	/// <summary>A tap on the field sends one of the player's unlocked crabs from that point.</summary>
 	void TapHandler(Vector3 tapPosition)
 	{
@@ -86,6 +99,10 @@ public class CreatureSpawnManager : MonoSingleton<CreatureSpawnManager>
 		}
 		Creature creature = creatureObject.GetComponent<Creature>();
 		creature.OriginCreatureSlot = slot;
+		if (pool.pooledObjectPrefab == defaultCreaturePrefab)
+		{
+			creature.spawnEffect = GetDefaultSpawnEffect(slot);
+		}
 		creature.Transform.position = new Vector3(position.x, position.y, GetNextSpawnedCreaturePositionZ());
 		creature.Transform.eulerAngles = Vector3.zero;
 		if (MonoSingleton<MonsterSystem>.isInstanceReady)
@@ -123,6 +140,21 @@ public class CreatureSpawnManager : MonoSingleton<CreatureSpawnManager>
 		}
 		creaturePools[key] = pool;
 		return pool;
+	}
+
+	/// <summary>The family's spawn effect, the queens' own for auto creatures.</summary>
+	static EffectsManager.Effects GetDefaultSpawnEffect(CreatureSlot slot)
+	{
+		bool isAuto = slot.CreatureType == UpgradeSystem.CreatureUpgradeType.AutoCreature;
+		switch (slot.CreatureFamily)
+		{
+			case Creature.Family.Crab:
+				return isAuto ? EffectsManager.Effects.AutoCreature_Spawn_B : EffectsManager.Effects.Creature_Spawn_B;
+			case Creature.Family.Lobster:
+				return isAuto ? EffectsManager.Effects.AutoCreature_Spawn_C : EffectsManager.Effects.Creature_Spawn_C;
+			default:
+				return isAuto ? EffectsManager.Effects.AutoCreature_Spawn_A : EffectsManager.Effects.Creature_Spawn_A;
+		}
 	}
 
 	static string GetCreatureKey(CreatureSlot slot)

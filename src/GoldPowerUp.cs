@@ -139,7 +139,7 @@ public class GoldPowerUp : PowerUp
                     // The bonus coin drop is a percentage of the running total, not of one tap, so
                     // it grows as the leech fills. Example: totalGold 500 with SkillGoldEnhance 10
                     // pays 50 now; the result is rounded and never less than 1.
-                    BigNumber goldValue = BigNumber.Max((totalGold * (MonoSingleton<GlobalStatSystem>.Instance.SkillGoldEnhance / 100.0f)).Round(), BigNumber.ONE);
+                    BigNumber goldValue = BigNumber.Max(BigNumber.Round(totalGold * (MonoSingleton<GlobalStatSystem>.Instance.SkillGoldEnhance / 100.0f)), BigNumber.ONE);
                     Vector3 startPos = goldCreature.GetShootGoldPosition();
                     Vector3 midPos = startPos + (Quaternion.AngleAxis(UnityEngine.Random.Range(-30.0f, 30.0f), Vector3.forward) * Vector3.down * UnityEngine.Random.Range(200.0f, 350.0f));
                     // This drop is paid straight away and is separate from totalGold, which is

@@ -60,4 +60,11 @@ public abstract class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T
     protected virtual void init()
     {
     }
+
+    /// <summary>
+    /// Unity's quit message; subclasses that write state on quit override it and call the base.
+    /// </summary>
+    protected virtual void OnApplicationQuit()
+    {
+    }
 }

@@ -216,7 +216,7 @@ public class NukePowerUp : PowerUp
                 if (!creature.hasBubbleShield)
                 {
                     creature.hasBubbleShield = true;
-                    if(creature.OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.Creature)
+                    if(creature.OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.PlayerCreature)
                     {
                         GameObject effectGo = MonoSingleton<ObjectPoolManager>.Instance.GetPool("GeneticSplit_BubbleShield").RequestObject();
                         creature.AttachEffect("GeneticSplit_BubbleShield", effectGo.GetComponent<AttachedEffect>());
@@ -238,7 +238,7 @@ public class NukePowerUp : PowerUp
 
             foreach (Creature creature in MonoSingleton<CreatureSpawnManager>.Instance.allActiveCreatures)
             {
-                if (creature.OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.Creature)
+                if (creature.OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.PlayerCreature)
                 {
                     GameObject effectGo = MonoSingleton<ObjectPoolManager>.Instance.GetPool("ColossalCrab_CommanderAura").RequestObject();
                     // The trailing true is passed only for the aura; Deactivate removes it by the

@@ -22,12 +22,6 @@ public class PlayerCreatureSlot : CreatureSlot
 		set { base.BaseSetting = value; }
 	}
 
-	/// <summary>The choice made at each evolution tier so far.</summary>
-	public List<int> EvolutionSelections
-	{
-		get { return evolutionSelections; }
-	}
-
 	/// <summary>Damage percent given to this crab alone (its evolutions).</summary>
 	public int DamageIncrease
 	{

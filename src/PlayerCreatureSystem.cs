@@ -64,7 +64,6 @@ public class PlayerCreatureSystem : CreatureSystem
 	/// <summary>The crabs went back to their start (a prestige).</summary>
 	public event Action OnCreatureReset;
 	public event Action OnCreatureLevelUpgraded;
-	public event Action<PlayerCreatureSlot, EvolutionData> OnCreatureEvolved;
 
 	private PlayerCreatureSystem()
 	{
@@ -112,11 +111,6 @@ public class PlayerCreatureSystem : CreatureSystem
 			CreatureSlots[i].OnStatsChanged += CreatureSlotStatsChanged;
 		}
 		RecalculateAllCreatureSlotStats();
-	}
-
-	public PlayerCreatureSlot GetCreatureSlot(int index)
-	{
-		return CreatureSlots.HasIndex(index) ? CreatureSlots[index] as PlayerCreatureSlot : null;
 	}
 
 	/// <summary>The crabs' level (they are levelled together; the first crab's).</summary>
@@ -220,11 +214,6 @@ public class PlayerCreatureSystem : CreatureSystem
 		slot.TriggerCreatureChanged();
 		RecalculateCreatureSlotStats(slot);
 		RecalculateTotalsIfRequired();
-
-		if (OnCreatureEvolved != null)
-		{
-			OnCreatureEvolved(slot, evolution);
-		}
 		return true;
 	}
 

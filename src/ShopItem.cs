@@ -9,6 +9,8 @@ using Evmevan;
 public class ShopItem
 {
     private const string LOCALIZATION_SHEET_NAME = "Shop";
+    // Positions of the power-up items in ShopManager.Items.
+    public const int AllCreatureBuff = 1, AutoSummoning = 2, AbyssDistanceBoost = 5;
 
     public enum CurrencyType
     {

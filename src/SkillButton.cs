@@ -30,14 +30,7 @@ public class SkillButton : SpriteButton
 
     public void AssignPowerUp(PowerUp newPowerUp)
     {
-        if (powerUp != null)
-        {
-            powerUp.OnUnlocked -= RefreshIcon;
-            powerUp.OnTalentChanged -= RefreshIcon;
-            powerUp.OnDataLoaded -= RefreshIcon;
-            powerUp.OnCooldownReset -= CooldownResetHandler;
-        }
-
+        Unsubscribe();
         powerUp = newPowerUp;
         if (powerUp != null)
         {
@@ -57,7 +50,18 @@ public class SkillButton : SpriteButton
 
     private void OnDestroy()
     {
-        AssignPowerUp(null);
+        Unsubscribe();
+    }
+
+    private void Unsubscribe()
+    {
+        if (powerUp != null)
+        {
+            powerUp.OnUnlocked -= RefreshIcon;
+            powerUp.OnTalentChanged -= RefreshIcon;
+            powerUp.OnDataLoaded -= RefreshIcon;
+            powerUp.OnCooldownReset -= CooldownResetHandler;
+        }
     }
 
     private void ClickHandler()
