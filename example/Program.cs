@@ -46,10 +46,25 @@ public static class Program
         Console.WriteLine("[{0,5:0.00}s] game started: {1}", Time.time, game.CurrentGameState);
         SaveGameSystem.Instance.OnGameSaved += () => Console.WriteLine("[{0,5:0.00}s] saved ({1} bytes)", Time.time, SaveGameSystem.Instance.LastSaveGameData.Length);
 
-        FrameLoop.RunFrames(PlayFrames);
+        // Play: a tap every 10 frames for the first 20 seconds, then idle; print what changes.
+        string last = null;
+        for (int i = 0; i < PlayFrames; i++)
+        {
+            if (i < 60 * 20 && i % 10 == 0)
+            {
+                FrameLoop.Tap(new Vector3(Screen.width / 2f, Screen.height / 3f, 0f));
+            }
+            FrameLoop.RunFrame();
+            string now = string.Format("gold {0}, progress {1}, monsters killed {2}, crabs on the field {3}", ((BigNumber)PlayerSystem.Instance.Gold).ToGameDisplayString(true),
+                (int)PlayerSystem.Instance.Progress, MonsterSystem.Instance.MonstersKilled, CreatureSpawnManager.Instance.allActiveCreatures.Count);
+            if (now != last && (i % 60 == 0 || last == null))
+            {
+                Console.WriteLine("[{0,5:0.00}s] {1}", Time.time, last = now);
+            }
+        }
 
-        Console.WriteLine("[{0,5:0.00}s] done: {1} frames, state {2}", Time.time, FrameLoop.Frame, game.CurrentGameState);
-        return 0;
+        Console.WriteLine("[{0,5:0.00}s] done: {1} frames, state {2}, {3} exceptions", Time.time, FrameLoop.Frame, game.CurrentGameState, FrameLoop.Exceptions.Count);
+        return FrameLoop.Exceptions.Count == 0 ? 0 : 2;
     }
 
     /// <summary>
@@ -81,15 +96,10 @@ public static class Program
     }
 
     /// <summary>
-    /// The "Main" scene, loaded additively by the loading screen.
+    /// The "Main" scene, loaded additively by the loading screen (example/MainScene.cs).
     /// </summary>
     public static void BuildMainScene()
     {
-        GameObject gameObject = new GameObject("GameManager");
-        gameObject.SetActive(false);
-        GameManager game = gameObject.AddComponent<GameManager>();
-        game.gameCamera = new GameObject("GameCamera").AddComponent<Camera>();
-        SceneWiring.FillReferences(game);
-        gameObject.SetActive(true);
+        MainScene.Build();
     }
 }

@@ -151,7 +151,7 @@ public class AllPlayerCreatureUpgradeListItem : MonoBehaviour
 
 		// Per-slot increase is rounded, averaged over the unlocked slots and floored. With no
 		// unlocked slots this divides by zero.
-		averageDmgIncrease = (averageDmgIncrease.Round() / (BigNumber)aliveSlotCount).Floor();
+		averageDmgIncrease = BigNumber.Floor(BigNumber.Round(averageDmgIncrease) / (BigNumber)aliveSlotCount);
 
 		upgradeButton.UpdateButtonText2(string.Format(text1, averageDmgIncrease.ToGameDisplayString(true)));
 		// Enabling compares against displayed gold, so the button follows what the player sees
@@ -193,7 +193,7 @@ public class AllPlayerCreatureUpgradeListItem : MonoBehaviour
 		// current level; stops early at the first level the displayed gold cannot cover.
 		for (int i = 0; i < LevelIntervals[extraButtonNumber -1]; i++)
 		{
-			addedCost = (addedCost + FormulaCalculations.CalculateCreatureUpgradeCost(playerCreatureSlot, playerLevel + i, false)).Round();
+			addedCost = BigNumber.Round(addedCost + FormulaCalculations.CalculateCreatureUpgradeCost(playerCreatureSlot, playerLevel + i, false));
 			if (PlayerSystem.Instance.DisplayedGold < addedCost)
 			{
 				// Once gold runs out, the current interval is replaced by the reached count i only
@@ -205,7 +205,7 @@ public class AllPlayerCreatureUpgradeListItem : MonoBehaviour
 					LevelIntervals[actualLevelInterval] = i;
 					// Subtracts the level that overflowed, so the stored cost is exactly what the
 					// i affordable levels total.
-					IntervalCosts[actualLevelInterval] = (addedCost - FormulaCalculations.CalculateCreatureUpgradeCost(playerCreatureSlot, playerLevel + i, false)).Round();
+					IntervalCosts[actualLevelInterval] = BigNumber.Round(addedCost - FormulaCalculations.CalculateCreatureUpgradeCost(playerCreatureSlot, playerLevel + i, false));
 					maxedIndex = actualLevelInterval;
 				}
 				break;

@@ -148,7 +148,7 @@ public class EasterRabbitEffect : VisualEffect
 				.Join(rainbowAddSprite.DODimensionsY(300f, 0.4f).SetRelative(isRelative: true))
 				.Append(transform.DOLocalMoveY(300f, 0.4f).SetRelative(isRelative: true).OnComplete(delegate
 				{
-					MonoSingleton<UIManager>.Instance.ShowConchExplosionEffect(6, play_high_conch_sound: false, MonoSingleton<UIManager>.Instance.GameWorldToUiPosition(transform.position), -40f);
+					MonoSingleton<UIManager>.Instance.ShowConchExplosionEffect(6, isLegendary: false, MonoSingleton<UIManager>.Instance.GameWorldToUiPosition(transform.position), -40f);
 					pearlExplodeParticleSystem.transform.position = MonoSingleton<UIManager>.Instance.GameWorldToUiPosition(transform.position);
 					pearlExplodeParticleSystem.Play();
 					MonoSingleton<AudioManager>.Instance.PlaySoundEffect(Audio.EASTER_SPECIAL_BURST);
@@ -157,7 +157,7 @@ public class EasterRabbitEffect : VisualEffect
 				.Join(rainbowAddSprite.DODimensionsY(300f, 0.4f).SetRelative(isRelative: true))
 				.Append(transform.DOLocalMoveY(300f, 0.4f).SetRelative(isRelative: true).OnComplete(delegate
 				{
-					MonoSingleton<UIManager>.Instance.ShowConchExplosionEffect(2, play_high_conch_sound: true, MonoSingleton<UIManager>.Instance.GameWorldToUiPosition(transform.position), -40f);
+					MonoSingleton<UIManager>.Instance.ShowConchExplosionEffect(2, isLegendary: true, MonoSingleton<UIManager>.Instance.GameWorldToUiPosition(transform.position), -40f);
 					pearlExplodeParticleSystem.transform.position = MonoSingleton<UIManager>.Instance.GameWorldToUiPosition(transform.position);
 					pearlExplodeParticleSystem.Play();
 					MonoSingleton<AudioManager>.Instance.PlaySoundEffect(Audio.EASTER_SPECIAL_BURST);

@@ -38,7 +38,7 @@ public class GiftPopUp : AutoSizeMessagePopUp
 			MonoSingleton<UIManager>.Instance.ShowGemExplosionEffect(
 				claimGemAmount, 
 				Mathf.FloorToInt(Mathf.Lerp(10, 50, claimGemAmount / 12000f)), 
-				verticalOffset: -40
+				zPosition: -40
 			);
 		}
 	}

@@ -16,18 +16,24 @@ public static class Tk2dExtensions
 
     #region Text
     /// <summary>
-    /// Sets the text. With fitMaxChars the mesh's character limit grows to hold the whole text,
-    /// so nothing is cut off; with commit the mesh is rebuilt at once.
+    /// Sets the text, growing the mesh's character limit so nothing is cut off. Text in the
+    /// player's language (isLocalized) takes that language's font from the mesh's
+    /// tk2dLocalizedFont; with commit the mesh is rebuilt at once.
     /// </summary>
-    public static void SetText(this tk2dTextMesh textMesh, string text, bool fitMaxChars = true, bool commit = true)
+    public static void SetText(this tk2dTextMesh textMesh, string text, bool isLocalized = false, bool commit = true)
     {
         if (text == null)
         {
             text = string.Empty;
         }
-        if (fitMaxChars && textMesh.maxChars < text.Length)
+        if (textMesh.maxChars < text.Length)
         {
             textMesh.maxChars = text.Length;
+        }
+        tk2dLocalizedFont localizedFont = textMesh.GetComponent<tk2dLocalizedFont>();
+        if (isLocalized && localizedFont != null)
+        {
+            localizedFont.LocalizeAsset();
         }
         textMesh.text = text;
         if (commit)
@@ -41,7 +47,7 @@ public static class Tk2dExtensions
     /// </summary>
     public static void SetLanguageText(this tk2dTextMesh textMesh, string key, string sheet = null)
     {
-        textMesh.SetText(GetLanguageText(key, sheet));
+        textMesh.SetText(GetLanguageText(key, sheet), true);
     }
 
     /// <summary>
@@ -58,7 +64,7 @@ public static class Tk2dExtensions
                 formatArgs[i] = ((Color)formatArgs[i]).ToTk2dTextColorCode();
             }
         }
-        textMesh.SetText(string.Format(GetLanguageText(key, sheet), formatArgs));
+        textMesh.SetText(string.Format(GetLanguageText(key, sheet), formatArgs), true);
     }
 
     private static string GetLanguageText(string key, string sheet)

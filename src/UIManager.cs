@@ -2142,7 +2142,7 @@ public class UIManager : MonoSingleton<UIManager>
         }
     } // end HideReceiveRewardEffect
 
-    public void ShowReceiveTournamentRewardEffect(int gemAmount, int gemCount, List<CrystalData> crystalDataList, int skillPointAmount, int trophies, Action onCompleteCallback = null)
+    public void ShowReceiveTournamentRewardEffect(int gemAmount, int gemCount, List<CrystalData> crystalDataList = null, int skillPointAmount = 0, int trophies = 0, Action onCompleteCallback = null)
     {
         SetReceiveTournamentRewardEffect(gemAmount, gemCount, crystalDataList, skillPointAmount, trophies);
         PlayReceiveTournamentRewardEffect(onCompleteCallback);
@@ -2162,7 +2162,7 @@ public class UIManager : MonoSingleton<UIManager>
         receiveTournamentRewardEffect.PlayEffect(onCompleteCallback, null);
     }
 
-    public void ShowReceiveRewardGravityEffect(int gemAmount, int gemCount, List<CrystalData> crystalDataList, int skillPointAmount, int trophies, int chestAmount, Action onCompleteCallback = null, Vector3 pos = default(Vector3), int eventChest=0, int burrowCrabAmount=0)
+    public void ShowReceiveRewardGravityEffect(int gemAmount, int gemCount, List<CrystalData> crystalDataList = null, int skillPointAmount = 0, int trophies = 0, int chestAmount = 0, Action onCompleteCallback = null, Vector3 pos = default(Vector3), int eventChest=0, int burrowCrabAmount=0)
     {
         receiveRewardGravityEffect.gemAmount = gemAmount;
         receiveRewardGravityEffect.gemCount = gemCount;

@@ -17,7 +17,32 @@ public abstract class GameTest
         FrameLoop.Reset();
         SaveGameSystem.DestroyInstance();
         ParseServerStandIn.Reset();
+        GameAgent.SimulateSignOut();
         Debug.MinimumLevel = LogType.Warning;
+    }
+
+    /// <summary>Runs the loading screen until it asks for the tap that starts the game.</summary>
+    protected static void LoadUntilTouch()
+    {
+        LoadingManager loading = Program.BuildLoadingScene();
+        string touchText = Evmevan.Language.Get("ui_text_touchscreen", "Game");
+        Assert.True(FrameLoop.RunUntil(() => loading.loadingText.text == touchText, 60 * 30));
+    }
+
+    /// <summary>Loads and taps: the game is playing and has saved once.</summary>
+    protected static void StartGame()
+    {
+        LoadUntilTouch();
+        Tap();
+        FrameLoop.RunFrames(2);
+    }
+
+    /// <summary>The app is closed and opened again; with keepLocalData false the device's prefs
+    /// (and so its local save) are gone. The game server and its session stay.</summary>
+    protected static void Reopen(bool keepLocalData)
+    {
+        FrameLoop.Reset(keepLocalData);
+        SaveGameSystem.DestroyInstance();
     }
 
     protected static void Tap()

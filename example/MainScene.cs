@@ -1,0 +1,306 @@
+// The "Main" scene as a Unity scene file would hold it: the game's systems, each on its own object
+// with its saved values, the references between them, blank art, and the data assets it points to
+// (src/Resources/Data, Prefabs). Only creation and wiring; the game's own code does the rest.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+public static class MainScene
+{
+    static Transform root;
+
+    /// <summary>Builds the scene under one inactive root, then activates it, so every Awake sees its references.</summary>
+    public static void Build()
+    {
+        GameObject rootObject = new GameObject("Main");
+        rootObject.SetActive(false);
+        root = rootObject.transform;
+
+        // Cameras: the field and the UI, one world unit a pixel.
+        Camera gameCamera = Add<Camera>("GameCamera");
+        Camera uiCamera = Add<Camera>("UICamera");
+        foreach (Camera camera in new[] { gameCamera, uiCamera })
+        {
+            camera.orthographicSize = Screen.height / 2f;
+            camera.transform.position = new Vector3(0f, 0f, -1000f);
+        }
+        Transform creatures = Add<Transform>("Creatures");
+
+        GameManager game = Add<GameManager>(json: """{"distancePerProgress":10,"autoSaveInterval":30,"minimumSaveInterval":5}""");
+        game.gameCamera = gameCamera;
+        game.creaturesContainer = creatures;
+        game.bossSpawnPosition = Add<Transform>("BossSpawnPosition", parent: game.transform);
+        game.bossSpawnPosition.localPosition = new Vector3(0f, 200f, 0f);
+
+        InputManager input = Add<InputManager>(json: """{"autoTapCooldown":0.05}""");
+        input.mainCamera = gameCamera;
+        input.uiCamera = uiCamera;
+        BoxCollider tapArea = Add<BoxCollider>("TapArea", parent: input.transform);
+        tapArea.size = new Vector3(Screen.width, Screen.height, 1f);
+        input.tapCollider = tapArea;
+
+        CreatureSpawnManager spawner = Add<CreatureSpawnManager>(json: """{"defaultCreatureRadius":40,"initialPoolSize":10,"hasEffect":true}""");
+        spawner.creaturesContainer = creatures;
+        spawner.autoSpawnArea = Piece<RectangleArea>(spawner, "AutoSpawnArea", """{"width":600,"height":200}""");
+        spawner.autoSpawnArea.transform.localPosition = new Vector3(0f, -450f, 0f);
+        MonsterSystem monsters = Add<MonsterSystem>(json: """
+            {"areaSettings":["Data/Areas/Reef","Data/Areas/Kelp"],"bossTimeLimit":30,"nextSpawnDelay":0.6,"normalCoinCount":5,"bossCoinCount":15,
+             "goldenMonsterChance":5,"abysswyrmChancePerStat":2.5,"abysswyrmDistance":5}
+            """);
+        monsters.monstersContainer = Add<Transform>("Monsters", parent: monsters.transform);
+        monsters.spawnPoint = Add<Transform>("SpawnPoint", parent: monsters.transform);
+        monsters.spawnPoint.localPosition = new Vector3(0f, 250f, 0f);
+        CoinManager coins = Add<CoinManager>(json: """{"maxCoinsPerBurst":10,"coinRadius":30,"burstSpreadFactor":1,"singleCoinFall":50}""");
+        Add<DropsManager>(json: """{"pickUpRadius":80,"explosionForce":300,"explosionForceVariance":100}""");
+
+        // The skills: by PowerUpManager.PowerUpType index, each with its data and its skill button.
+        PowerUpManager powerUps = Add<PowerUpManager>();
+        Transform p = powerUps.transform;
+        powerUps.powerUps = new[]
+        {
+            (PowerUp)Add(UnityJson.FindType("NukePowerUp") ?? typeof(PowerUp), "Nuke", """{"powerUpData":"Data/PowerUps/nuke","defaultDuration":10,"defaultCooldown":600}""", p),
+            Add<PowerUp>("AutoSpawn", """{"powerUpData":"Data/PowerUps/autospawn","defaultDuration":30,"durationIncreasePerLevel":1,"defaultCooldown":600}""", p),
+            Add<PowerUp>("Critical", """{"powerUpData":"Data/PowerUps/critical","defaultDuration":30,"durationIncreasePerLevel":1,"defaultCooldown":900,"statType":"AllCreatureCriticalChanceIncrease","statAmountBase":10,"statAmountPerLevel":1}""", p),
+            Add<PowerUp>("ExtraAutoCreature", """{"powerUpData":"Data/PowerUps/extraauto","defaultDuration":30,"durationIncreasePerLevel":1,"defaultCooldown":1200,"statType":"AllAutoCreatureDamageIncrease","statAmountBase":50,"statAmountPerLevel":5}""", p),
+            Add<PowerUp>("ExtraPlayerCreature", """{"powerUpData":"Data/PowerUps/extraplayer","defaultDuration":30,"durationIncreasePerLevel":1,"defaultCooldown":1200,"statType":"AllPlayerCreatureDamageIncrease","statAmountBase":50,"statAmountPerLevel":5}""", p),
+            Add<GoldPowerUp>("Gold", """{"powerUpData":"Data/PowerUps/gold","defaultDuration":30,"durationIncreasePerLevel":1,"defaultCooldown":1800}""", p),
+        };
+        powerUps.skillButtons = Pieces<SkillButton>(powerUps, "SkillButton", powerUps.powerUps.Length);
+        powerUps.speedBoostPowerUp = Add<PowerUp>("SpeedBoost", """{"defaultDuration":60,"statType":"AllCreatureSpeedIncrease","statAmountBase":100}""", p);
+        powerUps.goldenMonsterBoostPowerUp = Add<GoldenMonsterBoostPowerUp>("GoldenMonsterBoost", """{"defaultDuration":60}""", p);
+        powerUps.massiveGoldSpecialPowerUp = Add<MassiveGoldSpecialPowerUp>("MassiveGold", null, p);
+        powerUps.instantKillSpecialPowerUp = Add<PowerUp>("InstantKill", null, p);
+        powerUps.refreshSkillSpecialPowerUp = Add<PowerUp>("RefreshSkill", null, p);
+        powerUps.autoTapSpecialPowerUp = Add<AutoTapSpecialPowerUp>("AutoTap", """{"defaultDuration":30}""", p);
+        powerUps.monsterGoldBoostSpecialPowerUp = Add<MonsterGoldBoostSpecialPowerUp>("MonsterGoldBoost", """{"defaultDuration":300}""", p);
+        powerUps.abyssDistanceBoostSpecialPowerUp = Add<AbyssDistanceBoostSpecialPowerUp>("AbyssDistanceBoost", """{"defaultDuration":300}""", p);
+        powerUps.dmgBoostSpecialPowerUp = Add<DmgBoostSpecialPowerUp>("DmgBoost", """{"defaultDuration":60,"statType":"AllCreatureDamageIncrease","statAmountBase":100}""", p);
+        powerUps.autoSpawnSpecialPowerUp = Add<AutoSpawnSpecialPowerUp>("AutoSpawnSpecial", """{"defaultDuration":30}""", p);
+        powerUps.burrowCrabSpecialPowerUp = Add<BurrowCrabSpecialPowerUp>("BurrowCrab", null, p);
+
+        // Named pools of the floating texts and particles the game asks for, each with its template.
+        ObjectPoolManager pools = Add<ObjectPoolManager>();
+        foreach ((string name, Type[] parts) in PoolTemplates)
+        {
+            ObjectPool pool = pools.gameObject.AddComponent<ObjectPool>();
+            pool.poolName = name;
+            pool.pooledObjectPrefab = Prefab(name, parts);
+            pool.initialSize = 5;
+            pool.autoReturnWhenDisabled = true;
+        }
+
+        // The pop-ups the game opens by type, hidden until shown.
+        PopUpManager popUps = Add<PopUpManager>();
+        popUps.popUps = PopUpTypes.Select(e => new PopUpManager.PopUpEntry { type = e.Key, popUp = (PopUp)Add(e.Value, e.Key.ToString(), null, popUps.transform) }).ToArray();
+        NotEnoughGemPopUp notEnoughGem = (NotEnoughGemPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.NOT_ENOUGH_GEM).popUp;
+        notEnoughGem.items = Pieces<NotEnoughGemPopUpListItem>(notEnoughGem, "Item", 2);
+
+        // The HUD and menus, with the pieces the game reaches by type.
+        SkillTreeManager skillTree = Add<SkillTreeManager>(json: """{"cameraTargetAspectRatio":{"x":9,"y":16}}""");
+        skillTree.uiCamera = uiCamera;
+        skillTree.notEnoughGemPopUp = notEnoughGem;
+        skillTree.skillNodes = new[] { 0, 1, 2, 3 }.Select(id => Piece<SkillTreeNodeItem>(skillTree, "SkillNode" + id, "{\"skillNodeId\":" + id + ",\"isBaseNode\":" + (id == 0 ? "true" : "false") + "}")).ToList();
+        skillTree.baseNode = skillTree.skillNodes[0];
+        foreach ((int node, int[] adjacent) in new[] { (0, new[] { 1, 2 }), (1, new[] { 0, 3 }), (2, new[] { 0 }), (3, new[] { 1 }) })
+        {
+            skillTree.skillNodes[node].adjacentItems = adjacent.Select(i => skillTree.skillNodes[i]).ToList();
+        }
+        skillTree.skillLabUpgradeItems = Pieces<SkillLabUpgradeItem>(skillTree, "LabUpgrade", 2);
+        skillTree.skillLabShopItems = Pieces<SkillShopItem>(skillTree, "LabShop", 2);
+        skillTree.skillTreeObject = Piece<Transform>(skillTree, "SkillTree").gameObject;
+        skillTree.skillTreeObject.SetActive(false);
+
+        UIManager ui = Add<UIManager>(json: """{"menuHeight":400,"playerGemTextShowDuration":3,"showFloatingText":true}""");
+        ui.uiCamera = uiCamera;
+        ui.skillTreeManager = skillTree;
+        ui.uiMenuTabButtons = Pieces<MenuTabButton>(ui, "MenuTab", 5);
+        ui.menuTabButtonAlertIcons = Pieces<AlertIcon>(ui, "MenuTabAlert", 5);
+        ui.uiPlayerCreatureList = Piece<PlayerCreatureUpgradeList>(ui, "PlayerCreatureList").gameObject;
+        ui.uiAutoCreatureList = Piece<AutoCreatureUpgradeList>(ui, "AutoCreatureList").gameObject;
+        ui.uiPowerUpList = Piece<PowerUpUpgradeList>(ui, "PowerUpList").gameObject;
+        ui.uiArtifactList = Piece<ArtifactUpgradeList>(ui, "ArtifactList").gameObject;
+        ShopMenuList shop = Piece<ShopMenuList>(ui, "Shop");
+        ui.uiShop = shop.gameObject;
+        shop.dividerTemplate = Piece<ShopMenuDivider>(shop, "Divider");
+        shop.dividerTemplate.gameObject.AddComponent<tk2dUILayout>();
+        ui.goldIcon = Piece<tk2dSprite>(ui, "GoldIcon");
+        ui.goldIcon.transform.localPosition = new Vector3(-250f, 580f, 0f);
+        coins.goldTarget = ui.goldIcon.transform;
+        ui.launchBurrowCrabButton = Piece<BurrowCrabLaunchButton>(ui, "LaunchBurrowCrabButton");
+        powerUps.launchBurrowCrabButton = ui.launchBurrowCrabButton;
+        ui.progressRuler = Piece<ProgressRuler>(ui, "ProgressRuler", """
+            {"numberOfMetrics":5,"normalColor":{"r":1,"g":1,"b":1,"a":1},"miniBossColor":{"r":1,"g":0.8,"b":0.2,"a":1},"bossColor":{"r":1,"g":0.2,"b":0.2,"a":1}}
+            """);
+        ui.idolQuestButton = Piece<SpriteButton>(ui, "IdolQuestButton");
+        ui.idolQuestButton.gameObject.AddComponent<IdolQuestSpriteButton>();
+
+
+        // Systems holding data assets.
+        Add<AchievementsManager>(json: """
+            {"achievementDataList":["Data/Achievements/clicker","Data/Achievements/hunter","Data/Achievements/bosshunter","Data/Achievements/rich"],
+             "tournamentsJoinedAchievementData":"Data/Achievements/tournaments"}
+            """);
+        Add<ArtifactManager>(json: """{"artifactSettings":"Data/Artifacts/ArtifactSettings"}""");
+        Add<SkillManager>(json: """
+            {"skillSettingsList":["Data/Skills/base","Data/Skills/claws","Data/Skills/queens","Data/Skills/fortune"],"baseSkillId":0,
+             "upgradeSkillSettingsList":["Data/Skills/labdamage","Data/Skills/labgold"],"shopSkillSettingsList":["Data/Skills/skillreset","Data/Skills/skillpoints"],
+             "startingFreeResets":1}
+            """);
+        Add<TournamentManager>(json: """
+            {"defaultMaxPlayersPerRoom":50,"tiers":["Data/Tournament/bronze","Data/Tournament/silver","Data/Tournament/gold"],
+             "allTiers":["Data/Tournament/bronze","Data/Tournament/silver","Data/Tournament/gold"]}
+            """);
+        Add<EventsManager>(json: """{"eventDataList":["Data/Events/MONTHLY","Data/Events/MONTHLY_GENE","Data/Events/TRADEWAR2019","Data/Events/TRADEWAR2019_BFLY"]}""");
+        Add<MissionManager>(json: """
+            {"watchAdMissionData":"Data/Missions/watchad","coopEventMissionData":"Data/Missions/coopevent","coop2EventMissionData":"Data/Missions/coop2event",
+             "fairyEventMissionData":"Data/Missions/fairyevent","fairyEventEndlessMissionData":"Data/Missions/fairyendless",
+             "goldenRayIdolQuest":{"mainMissionData":"Data/Missions/idol_goldenray"},"burrowerCrabIdolQuest":{"mainMissionData":"Data/Missions/idol_burrower"},
+             "evmevanMiniCrabIdolQuest":{"mainMissionData":"Data/Missions/idol_minicrab"}}
+            """);
+        Add<MonthlySkillManager>(json: """
+            {"monthlySkillSettingsList":["Data/Monthly/Rune1","Data/Monthly/Rune2","Data/Monthly/Rune3","Data/Monthly/Rune4","Data/Monthly/Rune5"],
+             "finalSkillSettingsList":["Data/Monthly/Final"],"defaultSkillSetting":"Data/Monthly/Default","finalSkillSetting":"Data/Monthly/Final",
+             "chestRewardDataSets":["Data/Monthly/Chests"]}
+            """);
+        Add<CustomCreatureManager>(json: """
+            {"commonStartWeight":70,"rareStartWeight":25,"legendaryStartWeight":5,"dropSetMultiplier":1,
+             "allCustomCreaturePartSettings":["Data/CustomCreatures/kc_1_body_common","Data/CustomCreatures/kc_1_body_rare","Data/CustomCreatures/kc_2_clawleft_common",
+               "Data/CustomCreatures/kc_2_clawleft_rare","Data/CustomCreatures/kc_3_clawright_common","Data/CustomCreatures/kc_3_clawright_rare",
+               "Data/CustomCreatures/kc_4_legs_common","Data/CustomCreatures/kc_4_legs_rare"],
+             "defaultBodyPartSettings":"Data/CustomCreatures/kc_1_body_common","defaultLeftClawPartSettings":"Data/CustomCreatures/kc_2_clawleft_common",
+             "defaultRightClawPartSettings":"Data/CustomCreatures/kc_3_clawright_common","defaultLegsPartSettings":"Data/CustomCreatures/kc_4_legs_common",
+             "setData":"Data/CustomCreatures/Sets"}
+            """);
+        Add<FairyManager>(json: """{"settings":"Settings/FairySettings","boostDuration":30,"damageBoostPercent":100,"goldBoostPercent":100,"goldCoinCount":10}""");
+        foreach (Type t in new[] { typeof(KingMountManager), typeof(EffectsManager), typeof(CrystalManager), typeof(EvolutionManager), typeof(IdolQuestManager),
+            typeof(TutorialManager), typeof(SpriteSettingManager), typeof(BackgroundManager) })
+        {
+            Add(t, t.Name, null, root);
+        }
+
+        foreach (MonoBehaviour c in root.GetComponentsInChildren<MonoBehaviour>(true).ToArray())
+        {
+            FillArt(c, new List<Type>());
+        }
+        rootObject.SetActive(true);
+    }
+
+    /// <summary>The pools the game asks for by name, with the parts of their objects as the callers use them.</summary>
+    static readonly (string, Type[])[] PoolTemplates = new[] { "DamageNumber", "CriticalDamageNumber", "CoinAmount", "ProgressRulerText", "DodgeText", "BlockText" }
+        .Select(n => (n, new[] { typeof(tk2dTextMesh) }))
+        .Concat(new[] { "SkillPointParticle", "ChestParticle", "EventChestParticle", "BurrowCrabParticle", "TrophyParticle", "JadeParticle" }
+        .Select(n => (n, new[] { typeof(ExplosionParticle) })))
+        .Concat(new[]
+        {
+            ("DisplayText", new[] { typeof(DisplayTextWithTimer) }), ("Gem", new[] { typeof(Gem) }),
+            ("GemParticle", new[] { typeof(ExplosionParticle), typeof(GemParticle) }), ("CrystalParticle", new[] { typeof(ExplosionParticle), typeof(CrystalParticle) }),
+            ("RelicEffect", new[] { typeof(ExplosionParticle), typeof(RelicParticle) }), ("SpinningGlowEffect", new[] { typeof(AttachedEffect) }),
+        }).ToArray();
+
+    /// <summary>The pop-up each type opens (PopUpManager.PopUpType), as the game's callers cast them; every value pack has its own.</summary>
+    static readonly Dictionary<PopUpManager.PopUpType, Type> PopUpTypes = new Dictionary<string, Type>
+    {
+        { "MENU", typeof(MenuPopUp) }, { "GENERAL_MESSAGE", typeof(GeneralMessagePopUp) }, { "ERROR", typeof(GeneralMessagePopUp) },
+        { "INTERNET_REQUIRED", typeof(GeneralMessagePopUp) }, { "TOURNAMENT_INTERNET_REQUIRED", typeof(GeneralMessagePopUp) },
+        { "AUTOSIZE_MESSAGE", typeof(AutoSizeMessagePopUp) }, { "ERROR_CODE", typeof(ErrorCodePopUp) }, { "NOT_ENOUGH_GEM", typeof(NotEnoughGemPopUp) },
+        { "CHANGE_ACCOUNT", typeof(ChangeAccountPopUp) }, { "PRESTIGE", typeof(RestartPopUp) }, { "ARTIFACT_DETAILS", typeof(ArtifactPopUp) },
+        { "AUTO_CREATURE_DETAILS", typeof(AutoCreatureDetailsPopUp) }, { "PLAYER_CREATURE_DETAILS", typeof(PlayerCreatureDetailsPopUp) },
+        { "SPECIAL_CREATURE_DETAILS", typeof(SpecialCreatureDetailsPopUp) }, { "POWERUP_DETAILS", typeof(PowerUpDetailsPopUp) },
+        { "BUY_SKIN", typeof(BuySkinPopUp) }, { "FAIRY_AD", typeof(FairyAdPopUp) }, { "COOP_MAIN", typeof(CoopMainPopUp) },
+        { "ANCIENT_SCARAB_POPUP", typeof(PremiumBurstSpawnPopup) }, { "FACTION", typeof(FactionPopUp) }, { "FACTION_SELECT", typeof(FactionSelectPopUp) },
+        { "EVENTNOTICE", typeof(EventNoticePopup) }, { "EVENTINSTANTCHEST", typeof(EventInstantChestPopUp) }, { "DYNAMIC_REWARD", typeof(DynamicRewardPopUp) },
+        { "UNLOCKAT", typeof(UnlockAtPopup) }, { "PEARL_VALUE_PACK_LIMITED_OFFER", typeof(PearlValuePackOfferPopUp) },
+        { "GARNET_GEMS_PACK_LIMITED_OFFER", typeof(GarnetGemsPackOfferPopUp) }, { "SUPER_BUNDLE_OFFER", typeof(SuperBundleOfferPopUp) },
+        { "VIP_PACK_OFFER", typeof(VipSubscriptionOfferPopUp) }, { "VIP_PACK_OFFER_PROMO", typeof(VipSubscriptionOfferPopUp) },
+        { "VIP_PACK_CLAIM", typeof(VipSubscriptionClaimPopUp) },
+    }.Concat(Enum.GetNames(typeof(PopUpManager.PopUpType)).Where(n => n.StartsWith("VALUEPACK_")).Select(n => new KeyValuePair<string, Type>(n, typeof(ValuePackPopUp))))
+     .ToDictionary(e => Enum.Parse<PopUpManager.PopUpType>(e.Key), e => e.Value);
+
+    /// <summary>
+    /// Blank placeholders for the art and UI pieces a component still lacks, and theirs in turn. The game's managers
+    /// are left to resolve through their Instance, prefabs are assets rather than art, and a piece's reference back
+    /// to what holds it (a list item's list) stays empty, as the game sets it. Sprite names are blank ones named after
+    /// their field. Pop-ups and effects start hidden.
+    /// </summary>
+    static void FillArt(Component c, List<Type> holders)
+    {
+        if (holders.Count > 8) return;
+        holders.Add(c.GetType());
+        var before = new HashSet<Transform>(c.transform.Cast<Transform>());
+        SceneWiring.FillReferences(c, 0, f => IsArt(f, holders));
+        foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public).Where(f => f.FieldType == typeof(tk2dSpriteData)))
+        {
+            if (f.GetValue(c) == null) f.SetValue(c, new tk2dSpriteData(null, f.Name));
+        }
+        foreach (Transform made in c.transform.Cast<Transform>().Where(t => !before.Contains(t)).ToArray())
+        {
+            foreach (MonoBehaviour piece in made.GetComponents<MonoBehaviour>())
+            {
+                FillArt(piece, holders);
+                if (piece is PopUp || piece.GetType().Name.EndsWith("Effect")) made.gameObject.SetActive(false);
+            }
+        }
+        holders.RemoveAt(holders.Count - 1);
+    }
+
+    static bool IsArt(FieldInfo field, List<Type> holders)
+    {
+        Type type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType;
+        if (field.Name.EndsWith("Prefab") || holders.Any(h => type.IsAssignableFrom(h))) return false;
+        for (Type t = type; t != null; t = t.BaseType)
+        {
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(MonoSingleton<>)) return false;
+        }
+        return true;
+    }
+
+    /// <summary>A new scene object holding a component of type T, with its saved values from JSON.</summary>
+    static T Add<T>(string name = null, string json = null, Transform parent = null) where T : Component
+    {
+        return (T)Add(typeof(T), name ?? typeof(T).Name, json, parent ?? root);
+    }
+
+    static Component Add(Type type, string name, string json, Transform parent)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        Component c = type == typeof(Transform) ? go.transform : go.AddComponent(type);
+        if (json != null) UnityJson.Populate(json, c);
+        if (c is PopUp) go.SetActive(false);
+        return c;
+    }
+
+    /// <summary>A UI piece of a specific type under its owner (where the owner's field type is less specific).</summary>
+    static T Piece<T>(Component owner, string name, string json = null) where T : Component
+    {
+        return Add<T>(name, json, owner.transform);
+    }
+
+    static T[] Pieces<T>(Component owner, string name, int count) where T : Component
+    {
+        return Enumerable.Range(0, count).Select(i => Piece<T>(owner, name + i)).ToArray();
+    }
+
+    /// <summary>
+    /// An inactive template the scene keeps (what a prefab asset is in Unity): its parts on one object, each part's
+    /// reference to another of them wired.
+    /// </summary>
+    static GameObject Prefab(string name, Type[] parts)
+    {
+        GameObject template = new GameObject(name);
+        template.transform.SetParent(root, false);
+        template.SetActive(false);
+        Component[] components = parts.Select(t => template.AddComponent(t)).ToArray();
+        foreach (Component c in components)
+        {
+            foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+            {
+                Component part = components.FirstOrDefault(o => o != c && f.FieldType.IsInstanceOfType(o));
+                if (part != null) f.SetValue(c, part);
+            }
+        }
+        return template;
+    }
+}

@@ -1,0 +1,22 @@
+using UnityEngine;
+
+/// <summary>
+/// Pop-up telling the player that a feature opens later; the caller picks the message by its
+/// localization id after showing it.
+/// </summary>
+public class UnlockAtPopup : PopUp
+{
+    public tk2dTextMesh messageText;
+
+    /// <summary>Localization id of the message shown, null until one is set.</summary>
+    public string MessageTextId { get; private set; }
+
+    public void SetMessageTextId(string textId)
+    {
+        MessageTextId = textId;
+        if (messageText != null)
+        {
+            messageText.SetLanguageText(textId, "Game");
+        }
+    }
+}
