@@ -96,6 +96,36 @@ public static class MainScene
         popUps.popUps = PopUpTypes.Select(e => new PopUpManager.PopUpEntry { type = e.Key, popUp = (PopUp)Add(e.Value, e.Key.ToString(), null, popUps.transform) }).ToArray();
         NotEnoughGemPopUp notEnoughGem = (NotEnoughGemPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.NOT_ENOUGH_GEM).popUp;
         notEnoughGem.items = Pieces<NotEnoughGemPopUpListItem>(notEnoughGem, "Item", 2);
+        DynamicRewardPopUp dynamicReward = (DynamicRewardPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.DYNAMIC_REWARD).popUp;
+        dynamicReward.rewardPopUpItems = Pieces<DynamicRewardPopUpItem>(dynamicReward, "Choice", 3);
+        // The coop chest shows the three parts a chest gives.
+        CoopMainPopUp coopMain = (CoopMainPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.COOP_MAIN).popUp;
+        coopMain.chestPopUp = Piece<CoopChestPopUp>(coopMain, "ChestPopUp");
+        coopMain.chestPopUp.chestCustomCreatureParts = Pieces<ChestCustomCreaturePartUI>(coopMain.chestPopUp, "Part", 3);
+        // The faction pop-up's winning and losing backgrounds of each team and the player's team icons.
+        FactionPopUp faction = (FactionPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.FACTION).popUp;
+        faction.factionBG = Pieces<Transform>(faction, "Team1Background", 2).Select(t => t.gameObject).ToArray();
+        faction.faction2BG = Pieces<Transform>(faction, "Team2Background", 2).Select(t => t.gameObject).ToArray();
+        faction.playerIcons = Pieces<Transform>(faction, "PlayerTeamIcon", 2).Select(t => t.gameObject).ToArray();
+        foreach (TournamentPopUp tournament in popUps.popUps.Select(e => e.popUp).OfType<TournamentPopUp>())
+        {
+            tournament.leaderboardItems = Pieces<TournamentLeaderboardItem>(tournament, "Rank", 5);
+            tournament.prizeItems = Pieces<TournamentPrizeItem>(tournament, "Prize", 3);
+        }
+        DailyDungeonPopUp dailyDungeon = (DailyDungeonPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.DAILY_DUNGEON).popUp;
+        dailyDungeon.dayItems = Pieces<DailyDungeonPopUpDayItem>(dailyDungeon, "Day", 7);
+        IdolQuestPopUp idolQuest = (IdolQuestPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.IDOLQUEST).popUp;
+        idolQuest.subMissionTexts = Pieces<tk2dTextMesh>(idolQuest, "SubMission", 5);
+        PowerUpDetailsPopUp powerUpDetails = (PowerUpDetailsPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.POWERUP_DETAILS).popUp;
+        powerUpDetails.talentItemPrefab = Prefab("TalentItem", new[] { typeof(tk2dUIItem), typeof(PowerUpDetailsPopUpTalentItem) }, active: true);
+        // The menu's buttons and the pop-ups they open.
+        MenuPopUp menu = (MenuPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.MENU).popUp;
+        menu.entries = new[] { typeof(AchievementsPopUp), typeof(StatisticsPopUp) }
+            .Select(t => new MenuPopUp.Entry { button = Piece<SpriteButton>(menu, t.Name + "Button"), popUp = (PopUp)Add(t, t.Name, null, popUps.transform) }).ToArray();
+        AchievementList achievementList = Piece<AchievementList>(menu.entries[0].popUp, "AchievementList");
+        ((AchievementsPopUp)menu.entries[0].popUp).achievementList = achievementList;
+        achievementList.listItemTemplate = Piece<AchievementListItem>(achievementList, "Row");
+        achievementList.listItemTemplate.starSprites = Pieces<ToggleSprite>(achievementList.listItemTemplate, "Star", 3);
 
         // The HUD and menus, with the pieces the game reaches by type.
         SkillTreeManager skillTree = Add<SkillTreeManager>(json: """{"cameraTargetAspectRatio":{"x":9,"y":16}}""");
@@ -117,8 +147,25 @@ public static class MainScene
         ui.skillTreeManager = skillTree;
         ui.uiMenuTabButtons = Pieces<MenuTabButton>(ui, "MenuTab", 5);
         ui.menuTabButtonAlertIcons = Pieces<AlertIcon>(ui, "MenuTabAlert", 5);
-        ui.uiPlayerCreatureList = Piece<PlayerCreatureUpgradeList>(ui, "PlayerCreatureList").gameObject;
-        ui.uiAutoCreatureList = Piece<AutoCreatureUpgradeList>(ui, "AutoCreatureList").gameObject;
+        PlayerCreatureUpgradeList crabList = Piece<PlayerCreatureUpgradeList>(ui, "PlayerCreatureList");
+        ui.uiPlayerCreatureList = crabList.gameObject;
+        // The crab row template with a choice per evolution of a tier, and the row that levels all crabs with its quick buttons.
+        crabList.listItemTemplate = Template<PlayerCreatureUpgradeListItem>(crabList, "CrabRowTemplate");
+        crabList.specialCreatureListItemTemplate = Template<SpecialCreatureUpgradeListItem>(crabList, "SpecialCrabRowTemplate");
+        crabList.listItemTemplate.evolutionChoices = Pieces<PlayerCreatureEvolutionChoiceItem>(crabList.listItemTemplate, "EvolutionChoice", 2);
+        AllPlayerCreatureUpgradeListItem allCrabs = Piece<AllPlayerCreatureUpgradeListItem>(crabList, "AllCrabsRow");
+        allCrabs.playerCreatureUpgradeList = crabList;
+        allCrabs.upgradeButton = Piece<UpgradeButton>(allCrabs, "UpgradeButton");
+        allCrabs.upgradeButton.uiItem = allCrabs.upgradeButtonUiItemEx = allCrabs.upgradeButton.gameObject.AddComponent<tk2dUIItemEx>();
+        allCrabs.extraUpgradeButtonsContainer = Piece<Transform>(allCrabs, "ExtraUpgradeButtons").gameObject;
+        allCrabs.extraUpgradeButtons = Pieces<UpgradeButton>(allCrabs.extraUpgradeButtonsContainer.transform, "ExtraUpgradeButton", 3);
+        AutoCreatureUpgradeList queenList = Piece<AutoCreatureUpgradeList>(ui, "AutoCreatureList");
+        ui.uiAutoCreatureList = queenList.gameObject;
+        // The queens' rows go in the scroll area's content container.
+        queenList.scrollableArea = Piece<tk2dUIScrollableArea>(queenList, "ScrollableArea");
+        queenList.layoutContainerSizer = Piece<tk2dUILayoutContainerSizer>(queenList.scrollableArea, "Content");
+        queenList.scrollableArea.ContentLayoutContainer = queenList.layoutContainerSizer;
+        queenList.listItemTemplate = Template<AutoCreatureUpgradeListItem>(queenList, "QueenRowTemplate");
         ui.uiPowerUpList = Piece<PowerUpUpgradeList>(ui, "PowerUpList").gameObject;
         ui.uiArtifactList = Piece<ArtifactUpgradeList>(ui, "ArtifactList").gameObject;
         ShopMenuList shop = Piece<ShopMenuList>(ui, "Shop");
@@ -130,11 +177,16 @@ public static class MainScene
         coins.goldTarget = ui.goldIcon.transform;
         ui.launchBurrowCrabButton = Piece<BurrowCrabLaunchButton>(ui, "LaunchBurrowCrabButton");
         powerUps.launchBurrowCrabButton = ui.launchBurrowCrabButton;
+        ui.launchBurrowCrabButton.inputCamera = uiCamera;
         ui.progressRuler = Piece<ProgressRuler>(ui, "ProgressRuler", """
             {"numberOfMetrics":5,"normalColor":{"r":1,"g":1,"b":1,"a":1},"miniBossColor":{"r":1,"g":0.8,"b":0.2,"a":1},"bossColor":{"r":1,"g":0.2,"b":0.2,"a":1}}
             """);
         ui.idolQuestButton = Piece<SpriteButton>(ui, "IdolQuestButton");
         ui.idolQuestButton.gameObject.AddComponent<IdolQuestSpriteButton>();
+        // The offer buttons that spin their particles (the game reaches those through the button's object).
+        ui.garnetGemsPackOfferButton = Piece<RotateLoopParticleButton>(ui, "GarnetGemsPackOfferButton");
+        ui.gemsPackOfferButton = Piece<RotateLoopParticleButton>(ui, "GemsPackOfferButton");
+        ui.superBundleOfferButton = Piece<RotateLoopParticleButton>(ui, "SuperBundleOfferButton");
 
 
         // Systems holding data assets.
@@ -153,12 +205,15 @@ public static class MainScene
              "allTiers":["Data/Tournament/bronze","Data/Tournament/silver","Data/Tournament/gold"]}
             """);
         Add<EventsManager>(json: """{"eventDataList":["Data/Events/MONTHLY","Data/Events/MONTHLY_GENE","Data/Events/TRADEWAR2019","Data/Events/TRADEWAR2019_BFLY"]}""");
+        // Each idol quest: five missions, each one done a fragment of the idol.
+        string idolSubMissions = """["Data/Missions/idol_sub_kills","Data/Missions/idol_sub_clicks","Data/Missions/idol_sub_boss","Data/Missions/idol_sub_fairy","Data/Missions/idol_sub_crab"]""";
         Add<MissionManager>(json: """
             {"watchAdMissionData":"Data/Missions/watchad","coopEventMissionData":"Data/Missions/coopevent","coop2EventMissionData":"Data/Missions/coop2event",
              "fairyEventMissionData":"Data/Missions/fairyevent","fairyEventEndlessMissionData":"Data/Missions/fairyendless",
-             "goldenRayIdolQuest":{"mainMissionData":"Data/Missions/idol_goldenray"},"burrowerCrabIdolQuest":{"mainMissionData":"Data/Missions/idol_burrower"},
-             "evmevanMiniCrabIdolQuest":{"mainMissionData":"Data/Missions/idol_minicrab"}}
-            """);
+             "goldenRayIdolQuest":{"mainMissionData":"Data/Missions/idol_goldenray","subMissionData":SUBS},
+             "burrowerCrabIdolQuest":{"mainMissionData":"Data/Missions/idol_burrower","subMissionData":SUBS},
+             "evmevanMiniCrabIdolQuest":{"mainMissionData":"Data/Missions/idol_minicrab","subMissionData":SUBS}}
+            """.Replace("SUBS", idolSubMissions));
         Add<MonthlySkillManager>(json: """
             {"monthlySkillSettingsList":["Data/Monthly/Rune1","Data/Monthly/Rune2","Data/Monthly/Rune3","Data/Monthly/Rune4","Data/Monthly/Rune5"],
              "finalSkillSettingsList":["Data/Monthly/Final"],"defaultSkillSetting":"Data/Monthly/Default","finalSkillSetting":"Data/Monthly/Final",
@@ -166,11 +221,11 @@ public static class MainScene
             """);
         Add<CustomCreatureManager>(json: """
             {"commonStartWeight":70,"rareStartWeight":25,"legendaryStartWeight":5,"dropSetMultiplier":1,
-             "allCustomCreaturePartSettings":["Data/CustomCreatures/kc_1_body_common","Data/CustomCreatures/kc_1_body_rare","Data/CustomCreatures/kc_2_clawleft_common",
-               "Data/CustomCreatures/kc_2_clawleft_rare","Data/CustomCreatures/kc_3_clawright_common","Data/CustomCreatures/kc_3_clawright_rare",
-               "Data/CustomCreatures/kc_4_legs_common","Data/CustomCreatures/kc_4_legs_rare"],
-             "defaultBodyPartSettings":"Data/CustomCreatures/kc_1_body_common","defaultLeftClawPartSettings":"Data/CustomCreatures/kc_2_clawleft_common",
-             "defaultRightClawPartSettings":"Data/CustomCreatures/kc_3_clawright_common","defaultLegsPartSettings":"Data/CustomCreatures/kc_4_legs_common",
+             "allCustomCreaturePartSettings":["Data/CustomCreatures/kc_1_body","Data/CustomCreatures/kc_2_body","Data/CustomCreatures/kc_1_clawleft",
+               "Data/CustomCreatures/kc_2_clawleft","Data/CustomCreatures/kc_1_clawright","Data/CustomCreatures/kc_2_clawright",
+               "Data/CustomCreatures/kc_1_legs","Data/CustomCreatures/kc_2_legs"],
+             "defaultBodyPartSettings":"Data/CustomCreatures/kc_1_body","defaultLeftClawPartSettings":"Data/CustomCreatures/kc_1_clawleft",
+             "defaultRightClawPartSettings":"Data/CustomCreatures/kc_1_clawright","defaultLegsPartSettings":"Data/CustomCreatures/kc_1_legs",
              "setData":"Data/CustomCreatures/Sets"}
             """);
         Add<FairyManager>(json: """{"settings":"Settings/FairySettings","boostDuration":30,"damageBoostPercent":100,"goldBoostPercent":100,"goldCoinCount":10}""");
@@ -184,6 +239,20 @@ public static class MainScene
         {
             FillArt(c, new List<Type>());
         }
+        // The offline gold's collect effect, played by name.
+        root.GetComponentInChildren<EffectsManager>(true).effectObjects.Add(new EffectsManager.EffectObject { effect = EffectsManager.Effects.Offline_Gold, effectObject = ui.offlineGoldEffect.gameObject });
+        // The three families' evolve effects, played by name.
+        EffectsManager effects = root.GetComponentInChildren<EffectsManager>(true);
+        foreach (EffectsManager.Effects evolve in new[] { EffectsManager.Effects.Evolve_A, EffectsManager.Effects.Evolve_B, EffectsManager.Effects.Evolve_C })
+        {
+            EvolveEffect effect = Piece<EvolveEffect>(effects, evolve.ToString());
+            FillArt(effect, new List<Type>());
+            effects.effectObjects.Add(new EffectsManager.EffectObject { effect = evolve, effectObject = effect.gameObject });
+        }
+        // The artifact row's item prefab, filled like the rest.
+        ArtifactItem artifactItem = Prefab("ArtifactItem", new[] { typeof(ArtifactItem) }, active: true).GetComponent<ArtifactItem>();
+        FillArt(artifactItem, new List<Type>());
+        ui.uiArtifactList.GetComponent<ArtifactUpgradeList>().listItemTemplate.artifactItemPrefab = artifactItem;
         rootObject.SetActive(true);
     }
 
@@ -214,7 +283,12 @@ public static class MainScene
         { "UNLOCKAT", typeof(UnlockAtPopup) }, { "PEARL_VALUE_PACK_LIMITED_OFFER", typeof(PearlValuePackOfferPopUp) },
         { "GARNET_GEMS_PACK_LIMITED_OFFER", typeof(GarnetGemsPackOfferPopUp) }, { "SUPER_BUNDLE_OFFER", typeof(SuperBundleOfferPopUp) },
         { "VIP_PACK_OFFER", typeof(VipSubscriptionOfferPopUp) }, { "VIP_PACK_OFFER_PROMO", typeof(VipSubscriptionOfferPopUp) },
-        { "VIP_PACK_CLAIM", typeof(VipSubscriptionClaimPopUp) },
+        { "VIP_PACK_CLAIM", typeof(VipSubscriptionClaimPopUp) }, { "OFFLINE_GOLD", typeof(OfflineGoldPopUp) }, { "IDOLQUEST", typeof(IdolQuestPopUp) },
+        { "DAILY_DUNGEON", typeof(DailyDungeonPopUp) }, { "DAILY_DUNGEON_REWARD", typeof(DailyDungeonRewardPopUp) },
+        { "TOURNAMENT", typeof(TournamentPopUp) }, { "TOURNAMENT_CLAIM_OLD", typeof(TournamentClaimOldPopUp) },
+        { "MONSTER_GOLD_BOOST", typeof(MonsterGoldBoostPopUp) }, { "MONSTER_GOLD_ABYSS_BOOST", typeof(MonsterGoldBoostPopUp) },
+        { "EVMEVAN_CRAB_LIMITED_OFFER", typeof(EvmevanCrabOfferPopUp) }, { "EVMEVAN_CRAB_LIMITED_OFFER_PROMO", typeof(EvmevanCrabOfferPopUp) },
+        { "GEMS_PACK_LIMITED_OFFER", typeof(GemsPackOfferPopUp) },
     }.Concat(Enum.GetNames(typeof(PopUpManager.PopUpType)).Where(n => n.StartsWith("VALUEPACK_")).Select(n => new KeyValuePair<string, Type>(n, typeof(ValuePackPopUp))))
      .ToDictionary(e => Enum.Parse<PopUpManager.PopUpType>(e.Key), e => e.Value);
 
@@ -229,6 +303,13 @@ public static class MainScene
         if (holders.Count > 8) return;
         holders.Add(c.GetType());
         var before = new HashSet<Transform>(c.transform.Cast<Transform>());
+        // A button's touch item sits on the button's own object (its handlers look the button up from the item),
+        // and an upgrade button buys one level until the game sets another count.
+        if (c is SpriteButton button && button.uiItem == null)
+            button.uiItem = c.GetComponent<tk2dUIItem>() ?? c.gameObject.AddComponent<tk2dUIItem>();
+        if (c is UpgradeButton upgrade && upgrade.upgradeLevels == 0) upgrade.upgradeLevels = 1;
+        // Sprite toggles draw on a sprite of their own object.
+        if ((c is ThreeModeSprite || c is ToggleSprite) && c.GetComponent<tk2dBaseSprite>() == null) c.gameObject.AddComponent<tk2dSprite>();
         SceneWiring.FillReferences(c, 0, f => IsArt(f, holders));
         foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public).Where(f => f.FieldType == typeof(tk2dSpriteData)))
         {
@@ -278,6 +359,16 @@ public static class MainScene
         return Add<T>(name, json, owner.transform);
     }
 
+    /// <summary>A list's row template (a prefab in Unity, so inactive): the row's layout is on the row itself.</summary>
+    static T Template<T>(Component list, string name) where T : Component
+    {
+        T row = Piece<T>(list, name);
+        row.gameObject.SetActive(false);
+        row.GetType().GetField("uiLayout").SetValue(row, row.gameObject.AddComponent<tk2dUILayout>());
+        row.GetType().GetField("parentList")?.SetValue(row, list);
+        return row;
+    }
+
     static T[] Pieces<T>(Component owner, string name, int count) where T : Component
     {
         return Enumerable.Range(0, count).Select(i => Piece<T>(owner, name + i)).ToArray();
@@ -287,11 +378,20 @@ public static class MainScene
     /// An inactive template the scene keeps (what a prefab asset is in Unity): its parts on one object, each part's
     /// reference to another of them wired.
     /// </summary>
-    static GameObject Prefab(string name, Type[] parts)
+    static GameObject Prefab(string name, Type[] parts, bool active = false)
     {
         GameObject template = new GameObject(name);
         template.transform.SetParent(root, false);
         template.SetActive(false);
+        if (active)
+        {
+            // A prefab whose copies start active: kept active under an inactive holder.
+            GameObject holder = new GameObject(name + "Prefab");
+            holder.SetActive(false);
+            holder.transform.SetParent(root, false);
+            template.transform.SetParent(holder.transform, false);
+            template.SetActive(true);
+        }
         Component[] components = parts.Select(t => template.AddComponent(t)).ToArray();
         foreach (Component c in components)
         {

@@ -91,6 +91,16 @@ public static class Program
         SceneWiring.FillReferences(loading);
         loading.loadingText.gameObject.AddComponent<tk2dLocalizedFont>();
         loading.newVersionPopUp.gameObject.SetActive(false);
+        // The two event fairies the loading screen flies while the faction event runs, hidden until then.
+        loading.loadingEventFairies = new GameObject[2];
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject fairy = new GameObject("LoadingEventFairy" + i);
+            fairy.SetActive(false);
+            fairy.transform.SetParent(loadingObject.transform, false);
+            fairy.AddComponent<PathTweenLoop>().tweenObject = fairy;
+            loading.loadingEventFairies[i] = fairy;
+        }
         loadingObject.SetActive(true);
         return loading;
     }

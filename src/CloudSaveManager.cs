@@ -250,7 +250,7 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
             // Local progress from another account (or none) against this account's own: the player
             // chooses. With no pop-up to ask (loading screen), the account's progress is taken.
             bool? change = null;
-            ChangeAccountPopUp popUp = MonoSingleton<PopUpManager>.isInstanceReady
+            ChangeAccountPopUp popUp = MonoSingleton<UIManager>.isInstanceReady
                 ? PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.CHANGE_ACCOUNT) as ChangeAccountPopUp
                 : null;
             if (popUp == null)
@@ -259,12 +259,11 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
             }
             else
             {
-                popUp.SetCallbacks(() =>
+                UIManager.Instance.ShowChangeAccountPopUp(() =>
                 {
                     change = true;
                     popUp.HidePopUp();
                 }, () => change = false);
-                PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.CHANGE_ACCOUNT);
                 while (change == null && popUp != null)
                 {
                     yield return null;

@@ -82,6 +82,8 @@ public class GameManager : MonoSingleton<GameManager>
         SpecialCreatureSystem.Init();
         MonoSingleton<EvolutionManager>.Instance.Load();
         MonoSingleton<PowerUpManager>.Instance.Load();
+        // The mount starts ready before its save restores when its skill was last used.
+        MonoSingleton<KingMountManager>.Instance.Init();
         MonoSingleton<KingMountManager>.Instance.Load();
         onProgress(0.55f);
 
@@ -100,21 +102,21 @@ public class GameManager : MonoSingleton<GameManager>
         yield return StartCoroutine(MonoSingleton<UIManager>.Instance.LoadAsyncCoroutine());
         // The HUD shows the loaded game: progress ruler, gold, gems, relics, name and rank.
         MonoSingleton<UIManager>.Instance.RefreshAllUI();
-        MonoSingleton<KingMountManager>.Instance.Init();
         MonoSingleton<NotificationManager>.Instance.Load();
         onProgress(0.95f);
     }
 
     /// <summary>
-    /// Applies what a newer version changes in a save made by an older one, then records that
-    /// the save is now of this version.
+    /// Applies what a newer version changes in a save made by an older one: a player from
+    /// before the trophy tiers gets the tier that their crystals and skill points earn. One still
+    /// in a tournament of the old tiers converts when claiming it instead.
     /// </summary>
     public void HandleVersionUpgradeChanges()
     {
-        int loadedVersion = SaveGameSystem.Instance.LoadedGameDataVersion;
-        if (SaveGameSystem.Instance.IsGameDataLoaded && loadedVersion < SaveGameSystem.Instance.CurrentGameDataVersion)
+        TournamentManager tournament = MonoSingleton<TournamentManager>.Instance;
+        if (tournament.CurrentPlayerStatus != TournamentManager.PlayerStatus.Joined && tournament.CurrentPlayerStatus != TournamentManager.PlayerStatus.Left)
         {
-            Debug.LogFormat("GameManager : save data upgraded from version {0} to {1}", loadedVersion, SaveGameSystem.Instance.CurrentGameDataVersion);
+            tournament.ConvertFromOldTier();
         }
     }
 
@@ -131,6 +133,7 @@ public class GameManager : MonoSingleton<GameManager>
         CheckValuePackOfferButton();
         CheckFirstGeneValuePackOfferButton();
         CheckFirstConchValuePackOfferButton();
+        OfflineGoldPopUp.CheckOfflineGold();
         SaveGame(true);
     }
 
@@ -318,6 +321,8 @@ public class GameManager : MonoSingleton<GameManager>
             return;
         }
         CurrentGameState = GameState.Paused;
+        MonoSingleton<PowerUpManager>.Instance.PauseAllPowerUps();
+        MonoSingleton<KingMountManager>.Instance.InstantPause();
         if (OnGamePaused != null)
         {
             OnGamePaused();
@@ -331,6 +336,8 @@ public class GameManager : MonoSingleton<GameManager>
             return;
         }
         CurrentGameState = GameState.Playing;
+        MonoSingleton<PowerUpManager>.Instance.ResumeAllPowerUps();
+        MonoSingleton<KingMountManager>.Instance.InstantResume();
         if (OnGameResumed != null)
         {
             OnGameResumed();

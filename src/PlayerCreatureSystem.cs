@@ -384,11 +384,9 @@ public class PlayerCreatureSystem : CreatureSystem
 			slot.ClearEvolutionSelections();
 			slot.Level = STARTING_LEVEL;
 		}
+		// No OnCreatureChanged here: its listeners (the crab rows) take it for an evolution. The rows are rebuilt
+		// by the list's own prestige reset.
 		UpdateSlotLocks(true, false);
-		for (int i = 0; i < CreatureSlots.Length; i++)
-		{
-			CreatureSlots[i].TriggerCreatureChanged();
-		}
 		RecalculateAllCreatureSlotStats();
 
 		if (OnCreatureReset != null)

@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using Xunit;
+
+/// <summary>Job 21: the custom crab's parts, collected from chests, and the sets they complete.</summary>
+public class CustomCreatureTests : EconomyTest
+{
+    static CustomCreaturePartData Acquire(string shortKey)
+    {
+        CustomCreatureManager creatures = CustomCreatureManager.Instance;
+        return creatures.AcquireNewPart(creatures.GetAllPartsDictionary()[shortKey].PartSettings);
+    }
+
+    [Fact]
+    public void CustomCreatures_TheFourPartsOfASetCompleteItOnceAndItsBonusCounts()
+    {
+        StartGame();
+        CustomCreatureManager creatures = CustomCreatureManager.Instance;
+        int newSets = 0;
+        creatures.OnNewSetAcquired += () => newSets++;
+
+        foreach (string part in new[] { "kc_1_body", "kc_1_clawleft", "kc_1_clawright", "kc_2_legs" })
+            Assert.True(Acquire(part).IsNew);
+        Assert.Equal((0, 0), (newSets, creatures.CurrentBonusSetDmg));
+
+        Acquire("kc_1_legs");
+        Assert.Equal((1, 1), (newSets, creatures.CurrentBonusSetDmg));
+        CreatureSetData set = creatures.GetCreatureSetNoDict()["kc_1_set"];
+        Assert.True(set.isNew);
+        Assert.Equal(1, set.noOfSet);
+
+        // A second copy of one part levels it but makes no second set.
+        Assert.Equal(2, Acquire("kc_1_body").Level);
+        Assert.Equal((1, 1, 1), (newSets, creatures.CurrentBonusSetDmg, creatures.TotalUniqueBodyPartsCollected));
+    }
+
+    [Fact]
+    public void ARareSetCountsThreeTimesACommonOne()
+    {
+        StartGame();
+        foreach (string part in new[] { "body", "clawleft", "clawright", "legs" })
+            Acquire("kc_2_" + part);
+        Assert.Equal(3, CustomCreatureManager.Instance.CurrentBonusSetDmg);
+        Assert.True(CustomCreatureManager.Instance.GetCreatureSetNoDict()["kc_2_set"].isNew);
+    }
+}

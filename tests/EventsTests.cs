@@ -1,0 +1,100 @@
+using System;
+using System.Linq;
+using Parse;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The events the game server runs: the faction event (a team to pick, the team scores the players'
+/// fairy taps make, the end rewards), the event list's states and the event chests.
+/// </summary>
+public class EventsTests : OnlineTest
+{
+    public EventsTests()
+    {
+        GameAgent.SimulateSignIn("alice");
+    }
+
+    static EventsManager Events => EventsManager.Instance;
+
+    /// <summary>The faction event runs from an hour ago for two days.</summary>
+    void FactionEventRuns()
+    {
+        ParseServerStandIn.AddEvent("TRADEWAR2019", ServerNow.AddHours(-1), ServerNow.AddDays(2));
+    }
+
+    static ParseObject Faction(string name)
+    {
+        return new ParseQuery<ParseObject>("EventFaction").WhereEqualTo("factionName", name).FirstOrDefaultAsync().Result;
+    }
+
+    [Fact]
+    public void Events_PickATeamAndTheFairiesTappedRaiseItsScore()
+    {
+        FactionEventRuns();
+        StartGame();
+        Assert.True(Events.CheckIsEventActive("TRADEWAR2019"));
+
+        Click(UIManager.Instance.butterflyEventButton);
+        FrameLoop.RunSeconds(1);
+        var select = (FactionSelectPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.FACTION_SELECT);
+        Assert.True(select.gameObject.activeSelf);
+        Click(select.selectButton);
+        Assert.True(select.confirmButton.gameObject.activeSelf);
+        Click(select.confirmButton);
+        FrameLoop.RunFrames(5);
+        Assert.True(PlayerSystem.Instance.IsFirstFaction);
+        Assert.Equal(1, Faction("Red").Get<int>("totalPlayers"));
+
+        MissionManager.Instance.UpdateObjective(MissionManager.Objective.FairiesActivated, 3);
+        FrameLoop.RunSeconds(2);
+        Assert.Equal(3, Faction("Red").Get<int>("totalCount"));
+        Assert.Equal(3, (int)Events.FactionScore1);
+        Assert.Equal(1, (int)Events.FactionPlayerCount1);
+
+        Click(UIManager.Instance.butterflyEventButton);
+        FrameLoop.RunSeconds(1);
+        var faction = (FactionPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.FACTION);
+        Assert.True(faction.gameObject.activeSelf);
+        Assert.Equal("3", faction.score1.text);
+    }
+
+    [Fact]
+    public void Offline_TheLastEventListIsKeptButReadsOfflineUntilTheServerAnswersAgain()
+    {
+        ParseServerStandIn.AddEvent("TRADEWAR2019_BFLY", ServerNow.AddHours(-1), ServerNow.AddDays(1));
+        StartGame();
+        Assert.Equal(EventsManager.EventStatus.Active, Events.CheckEventStatus("TRADEWAR2019_BFLY"));
+
+        Reopen(keepLocalData: true);
+        ParseServerStandIn.IsReachable = false;
+        StartGame();
+        Assert.False(Events.IsEventLoadedFromServer);
+        Assert.Equal(EventsManager.EventStatus.Offline, Events.CheckEventStatus("TRADEWAR2019_BFLY"));
+        Assert.True(Events.CheckIsEventActive("TRADEWAR2019_BFLY", checkIsFromServer: false));
+
+        ParseServerStandIn.IsReachable = true;
+        FrameLoop.RunSeconds(121);
+        Assert.True(Events.IsEventLoadedFromServer);
+        Assert.Equal(EventsManager.EventStatus.Active, Events.CheckEventStatus("TRADEWAR2019_BFLY"));
+
+        PassTime(TimeSpan.FromDays(1));
+        Assert.Equal(EventsManager.EventStatus.Ended, Events.CheckEventStatus("TRADEWAR2019_BFLY"));
+    }
+
+    [Fact]
+    public void FutureEvent_TheFactionEventAnnouncedIsNotYetActive()
+    {
+        ParseServerStandIn.AddEvent("TRADEWAR2019", ServerNow.AddDays(7), ServerNow.AddDays(21));
+        StartGame();
+        Assert.True(Events.CheckIsEventFromTheFuture("TRADEWAR2019"));
+        Assert.False(Events.CheckIsEventActive("TRADEWAR2019"));
+
+        // Picking a team before it starts is refused by the game and the server.
+        EventsManager.ServerResult result = EventsManager.ServerResult.SUCCESS;
+        Events.InitializeFaction("Blue", r => result = r);
+        FrameLoop.RunFrames(3);
+        Assert.Equal(EventsManager.ServerResult.FEATURE_NOT_AVAILABLE, result);
+        Assert.Null(Faction("Blue"));
+    }
+}

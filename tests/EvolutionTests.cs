@@ -1,0 +1,85 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Job 7: a crab evolves at each tier's level into the evolution the player chooses.</summary>
+public class EvolutionTests : CombatTest
+{
+    static PlayerCreatureSlot Krill
+    {
+        get { return (PlayerCreatureSlot)PlayerCreatureSystem.Instance.CreatureSlots[0]; }
+    }
+
+    static PlayerCreatureUpgradeListItem RowOf(PlayerCreatureSlot crab)
+    {
+        return UIManager.Instance.uiPlayerCreatureList.GetComponentsInChildren<PlayerCreatureUpgradeListItem>()
+            .Single(r => r.nameText.text.Contains(crab.CreatureName));
+    }
+
+    /// <summary>Levels the crabs with gold, as the upgrade row's buttons do, and opens their list.</summary>
+    static void LevelCrabsTo(int level)
+    {
+        PlayerSystem.Instance.AddGold(new BigNumber(1, 6));
+        PlayerSystem.Instance.SyncDisplayedGold();
+        UpgradeSystem.UpdatePlayerCreatures(level - (int)Krill.Level);
+        Assert.Equal(level, (int)Krill.Level);
+        OpenMenuTab(0);
+    }
+
+    /// <summary>The choices panel has slid in to its place on the row.</summary>
+    static bool IsPanelShown(PlayerCreatureUpgradeListItem row)
+    {
+        return row.evolvePanel.activeSelf && row.evolvePanel.transform.localPosition.x == 172f;
+    }
+
+    [Fact]
+    public void Evolution_AtTheTierLevelTheChosenEvolutionReplacesTheCrabWithItsBonus()
+    {
+        StartGame();
+        EvolutionTierData tier = Krill.NextEvolutionTierData;
+        LevelCrabsTo(tier.levelRequirement);
+        PlayerCreatureUpgradeListItem row = RowOf(Krill);
+        Assert.True(row.evolveButton.IsEnabled);
+
+        Assert.True(row.evolveButton.GetUIItem().SimulateClick());
+        FrameLoop.RunFrames(30);
+        Assert.True(IsPanelShown(row));
+        EvolutionData choice = tier.evolutionChoices[1];
+        Assert.Same(choice, row.evolutionChoices[1].GetEvolutionData());
+        int familyBonus = GlobalStatSystem.Instance.GetStat(choice.statBonus[0].type);
+
+        Assert.True(row.evolutionChoices[1].uiItem.SimulateClick());
+        FrameLoop.RunFrames(30);
+
+        Assert.Equal(1, Krill.CurrentTier);
+        Assert.Same(choice, Krill.CurrentEvolutionData);
+        Assert.Equal(choice.creatureData, Krill.CreatureData);
+        Assert.Equal(familyBonus + choice.statBonus[0].amount, GlobalStatSystem.Instance.GetStat(choice.statBonus[0].type));
+        Assert.Equal(1, EvolutionManager.Instance.GetEvolutionCount(choice.creatureData.shortKey));
+        Assert.False(row.evolvePanel.activeSelf);
+        Assert.False(row.evolveButton.IsEnabled);
+        Assert.Empty(FrameLoop.Exceptions);
+    }
+
+    [Fact]
+    public void BelowTheTierLevelOrWhileLockedACrabCannotEvolve()
+    {
+        StartGame();
+        EvolutionTierData tier = Krill.NextEvolutionTierData;
+        LevelCrabsTo(tier.levelRequirement - 1);
+        PlayerCreatureUpgradeListItem row = RowOf(Krill);
+        Assert.False(row.evolveButton.IsEnabled);
+        row.evolveButton.GetUIItem().SimulateClick();
+        FrameLoop.RunFrames(30);
+        Assert.False(IsPanelShown(row));
+        Assert.False(PlayerCreatureSystem.Instance.Evolve(Krill, 0));
+        Assert.Equal(0, Krill.CurrentTier);
+
+        // The second crab has the level too, but is still locked by progress.
+        UpgradeSystem.UpdatePlayerCreatures(1);
+        PlayerCreatureSlot crab = (PlayerCreatureSlot)PlayerCreatureSystem.Instance.CreatureSlots[1];
+        Assert.True(crab.IsLocked && crab.IsNextEvolutionLevelRequirementMet);
+        Assert.False(PlayerCreatureSystem.Instance.Evolve(crab, 0));
+        Assert.Equal(0, crab.CurrentTier);
+    }
+}

@@ -1,0 +1,77 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>Job 24: the fairy passes now and then; a tap on it gives its bonus or asks for an ad.</summary>
+public class FairyTests : EconomyTest
+{
+    /// <summary>Plays at the given distance until the fairy comes (at most its longest interval).</summary>
+    static Fairy PlayUntilTheFairyComes(int progress)
+    {
+        StartGame();
+        PlayerSystem.Instance.IncreaseProgress(progress - 1);
+        Assert.True(FrameLoop.RunUntil(() => FairyManager.Instance.IsFairyFlying, 10 * 130, 0.1f));
+        return FairyManager.Instance.fairy;
+    }
+
+    /// <summary>Taps the fairy once it is halfway across, in the middle of the screen.</summary>
+    static void TapOn(Fairy fairy)
+    {
+        Assert.True(FrameLoop.RunUntil(() => fairy.FlightProgress >= 0.5f, 60 * 15));
+        FrameLoop.Tap(GameManager.Instance.gameCamera.WorldToScreenPoint(fairy.transform.position));
+        FrameLoop.RunFrames(2);
+    }
+
+    [Fact]
+    public void Fairy_TappingThePassingFairyGivesItsGold()
+    {
+        Fairy fairy = PlayUntilTheFairyComes(25);
+        Assert.Equal(Fairy.Kind.Bonus, fairy.CurrentKind);
+        BigNumber gold = PlayerSystem.Instance.Gold.ToBigNumber();
+        BigNumber bonus = FairyManager.Instance.GetBonusGold(Fairy.Bonus.SmallGold);
+
+        TapOn(fairy);
+        Assert.False(fairy.IsFlying);
+        Assert.Equal(1, FairyManager.Instance.FairiesCaught);
+        Assert.True(PlayerSystem.Instance.Gold.ToBigNumber() >= gold + bonus);
+    }
+
+    [Fact]
+    public void AnAdFairyGivesNothingWhenNoAdWasWatched()
+    {
+        Fairy fairy = PlayUntilTheFairyComes(300);
+        Assert.Equal(Fairy.Kind.AdBonus, fairy.CurrentKind);
+        int gems = PlayerSystem.Instance.Gems;
+
+        TapOn(fairy);
+        var popUp = (FairyAdPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.FAIRY_AD);
+        Assert.True(popUp.gameObject.activeSelf);
+        Click(popUp.yesButton);
+
+        Assert.False(popUp.collectRewardButton.gameObject.activeSelf);
+        Assert.False(FairyManager.Instance.IsBoostActive);
+        Assert.Equal(gems, (int)PlayerSystem.Instance.Gems);
+    }
+
+    [Fact]
+    public void AnUncaughtFairyLeavesAndAnotherComesLater()
+    {
+        Fairy fairy = PlayUntilTheFairyComes(25);
+        Assert.True(FrameLoop.RunUntil(() => !fairy.IsFlying, (int)(fairy.flyDuration * 60) + 5));
+        FrameLoop.RunFrame();
+        Assert.Equal(0, FairyManager.Instance.FairiesCaught);
+        Assert.InRange(FairyManager.Instance.NextFairyTime - Time.time, 59f, 120f);
+    }
+
+    [Fact]
+    public void ABoostBonusLastsItsTimeAndEnds()
+    {
+        StartGame();
+        int damage = GlobalStatSystem.Instance.AllCreatureDamageIncrease;
+        FairyManager.Instance.GiveBonus(Fairy.Bonus.DamageBoost);
+        Assert.Equal(damage + FairyManager.Instance.damageBoostPercent, GlobalStatSystem.Instance.AllCreatureDamageIncrease);
+
+        FrameLoop.RunSeconds(FairyManager.Instance.boostDuration + 0.1f);
+        Assert.False(FairyManager.Instance.IsBoostActive);
+        Assert.Equal(damage, GlobalStatSystem.Instance.AllCreatureDamageIncrease);
+    }
+}

@@ -1,0 +1,74 @@
+using UnityEngine;
+using Xunit;
+
+public class PrestigeTests : ProgressionTest
+{
+    static PowerUp Critical => PowerUpManager.Instance.GetPowerUp(PowerUpManager.PowerUpType.Critical);
+
+    /// <summary>A run at distance 400 with strong crabs, a running power-up, gold, gems and relics.</summary>
+    static void PlayARun()
+    {
+        StartGame();
+        PlayerSystem.Instance.IncreaseProgress(399);
+        PlayerCreatureSystem.Instance.UpgradeAllCreatures(199);
+        PlayerSystem.Instance.SetGold(new BigNumber(1e9));
+        PlayerSystem.Instance.SyncDisplayedGold();
+        UpgradeSystem.UpgradePowerUp(Critical, 5);
+        PowerUpManager.Instance.ActivatePowerUp(PowerUpManager.PowerUpType.Critical);
+        PlayerSystem.Instance.AddGems(30);
+        PlayerSystem.Instance.AddRelics(4);
+        PlayerSystem.Instance.AddDisplayedRelics(4);
+        Click(UIManager.Instance.buyArtifactButton);
+        Assert.Equal(1, ArtifactManager.Instance.ArtifactsCount);
+    }
+
+    /// <summary>The restart pop-up, closed: the game restarts.</summary>
+    static void Restart()
+    {
+        PopUp restart = PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.PRESTIGE);
+        Assert.IsType<RestartPopUp>(restart);
+        Click(restart.closeButton);
+        FrameLoop.RunFrame();
+    }
+
+    [Fact]
+    public void Prestige_RestartsFromTheStartKeepingRelicsArtifactsAndGems()
+    {
+        PlayARun();
+        Restart();
+
+        Assert.Equal(1, PlayerSystem.Instance.PrestigeCount);
+        Assert.Equal(1, (int)PlayerSystem.Instance.Progress);
+        Assert.Equal(new BigNumber(0), (BigNumber)PlayerSystem.Instance.Gold);
+        Assert.Equal(1, PlayerCreatureSystem.Instance.GetCrabUpgradeLevel());
+        Assert.Equal(0, Critical.level);
+        Assert.False(Critical.IsActive);
+        Assert.False(Critical.IsCoolingDown);
+        Assert.Equal(0, GlobalStatSystem.Instance.AllCreatureCriticalChanceIncrease);
+
+        Assert.Equal(30, (int)PlayerSystem.Instance.Gems);
+        Assert.Equal(new BigNumber(3), (BigNumber)PlayerSystem.Instance.Relics);
+        Assert.Equal(1, ArtifactManager.Instance.ArtifactsCount);
+        Assert.Equal(1d, StatisticsManager.Instance.GetStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedPrestiges));
+
+        // The prestige is saved at once.
+        Reopen(keepLocalData: true);
+        StartGame();
+        Assert.Equal(1, PlayerSystem.Instance.PrestigeCount);
+        Assert.Equal(1, (int)PlayerSystem.Instance.Progress);
+        Assert.Equal(1, ArtifactManager.Instance.ArtifactsCount);
+    }
+
+    [Fact]
+    public void AStartDistanceBonusRestartsFurtherOnWithTheGoldOfThatDistance()
+    {
+        PlayARun();
+        // 50 per mille of the distance reached, in whole tens: 400 gives 20.
+        GlobalStatSystem.Instance.AddStat(new Stat(Stat.Type.PrestigeStartProgress, 50));
+        Restart();
+
+        Assert.Equal(21, (int)PlayerSystem.Instance.Progress);
+        Assert.True((BigNumber)PlayerSystem.Instance.Gold > new BigNumber(0));
+        Assert.Equal((BigNumber)PlayerSystem.Instance.Gold, PlayerSystem.Instance.DisplayedGold);
+    }
+}
