@@ -122,6 +122,7 @@ public static class MainScene
         MenuPopUp menu = (MenuPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.MENU).popUp;
         menu.entries = new[] { typeof(AchievementsPopUp), typeof(StatisticsPopUp) }
             .Select(t => new MenuPopUp.Entry { button = Piece<SpriteButton>(menu, t.Name + "Button"), popUp = (PopUp)Add(t, t.Name, null, popUps.transform) }).ToArray();
+        menu.prestigeButton = Piece<PrestigeButton>(menu, "PrestigeButton");
         AchievementList achievementList = Piece<AchievementList>(menu.entries[0].popUp, "AchievementList");
         ((AchievementsPopUp)menu.entries[0].popUp).achievementList = achievementList;
         achievementList.listItemTemplate = Piece<AchievementListItem>(achievementList, "Row");

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 
@@ -46,6 +47,9 @@ public class GameManager : MonoSingleton<GameManager>
     public bool IsPowerSaveOn { get; private set; }
 
     private float nextAutoSaveTime;
+    private bool areButtonConditionsHooked;
+    /// <summary>Whether each side, event and offer button was last shown (true) or hidden (false).</summary>
+    private readonly Dictionary<string, bool> shownButtons = new Dictionary<string, bool>();
 
     protected override void init()
     {
@@ -82,7 +86,7 @@ public class GameManager : MonoSingleton<GameManager>
         SpecialCreatureSystem.Init();
         MonoSingleton<EvolutionManager>.Instance.Load();
         MonoSingleton<PowerUpManager>.Instance.Load();
-        // The mount starts ready before its save restores when its skill was last used.
+        // The mount is set up first, so its save (loaded next) restores when its skill was last used.
         MonoSingleton<KingMountManager>.Instance.Init();
         MonoSingleton<KingMountManager>.Instance.Load();
         onProgress(0.55f);
@@ -133,6 +137,12 @@ public class GameManager : MonoSingleton<GameManager>
         CheckValuePackOfferButton();
         CheckFirstGeneValuePackOfferButton();
         CheckFirstConchValuePackOfferButton();
+        RestoreTournamentDisconnectedMode();
+        HookButtonConditions();
+        CheckSideButtons();
+        CheckEventButtons();
+        CheckOfferButtons(false);
+        StartCoroutine(CheckOfferButtonsWhenPromotionsLoaded());
         OfflineGoldPopUp.CheckOfflineGold();
         SaveGame(true);
     }
@@ -192,12 +202,14 @@ public class GameManager : MonoSingleton<GameManager>
     }
 
     /// <summary>
-    /// Counts a prestige. With reset, the run starts again from the start distance: gold,
-    /// progress, crabs, power-ups and the field go back, while what prestige keeps (relics,
-    /// artifacts, gems, skills) stays.
+    /// Counts a prestige and gives the relics that the distance reached earns. With reset, the run
+    /// starts again from the start distance: gold, progress, crabs, power-ups and the field go back,
+    /// while what prestige keeps (relics, artifacts, gems, skills) stays.
     /// </summary>
     public void Prestige(bool reset)
     {
+        PlayerSystem.Instance.AddRelics(FormulaCalculations.CalculatePrestigeRelics(PlayerSystem.Instance.Progress));
+        PlayerSystem.Instance.SyncDisplayedRelics();
         PlayerSystem.Instance.IncreasePrestigeCount();
         if (reset)
         {
@@ -217,10 +229,89 @@ public class GameManager : MonoSingleton<GameManager>
         SaveGame(true);
     }
 
-    /// <summary>The charge offer: the colossal crab charges at once, with no cooldown.</summary>
+    /// <summary>
+    /// The charge offer: the colossal crab charges at once, with no cooldown. A charge during a
+    /// running tournament is counted in the progress sent to its room.
+    /// </summary>
     public void Charge()
     {
         MonoSingleton<PowerUpManager>.Instance.ActivatePowerUpSpecial(PowerUpManager.PowerUpType.Nuke);
+        TournamentManager tournament = MonoSingleton<TournamentManager>.Instance;
+        if (tournament.IsPlayerTournamentActive)
+        {
+            UploadTournamentProgress(tournament.ChargeCount + 1);
+        }
+    }
+
+    /// <summary>
+    /// While the player's tournament runs, sends their progress and counters to its room (the game
+    /// has no warps: none are counted). What cannot be sent now the manager keeps queued; a failed
+    /// upload puts play in the disconnected mode with the reconnect button, a later sent one ends it.
+    /// </summary>
+    public void UploadTournamentProgress(int chargeCount)
+    {
+        TournamentManager tournament = MonoSingleton<TournamentManager>.Instance;
+        if (!tournament.IsPlayerTournamentActive || (tournament.HasValueForTournamentPlayerEndTime && tournament.HasPlayerTournamentEnded))
+        {
+            return;
+        }
+        PlayerSystem player = PlayerSystem.Instance;
+        tournament.UpdateTournamentRoomPlayer(tournament.TournamentRoomId, (int)player.Progress, player.Name, player.PrestigeCount,
+            tournament.WarpCount, 0, 1f, chargeCount, tournament.SuperChargeCount, TournamentUploadHandler);
+    }
+
+    private void TournamentUploadHandler(TournamentManager.ServerResult result)
+    {
+        if (result == TournamentManager.ServerResult.SUCCESS)
+        {
+            if (CurrentGameMode == GameMode.Tournament_Disconnected)
+            {
+                SetGameMode(GameMode.Normal);
+                MonoSingleton<UIManager>.Instance.HideReconnectTournamentButton(true);
+            }
+        }
+        // An upload already running sends the queued progress after its own.
+        else if (result != TournamentManager.ServerResult.UPLOAD_IN_PROGRESS && CurrentGameMode == GameMode.Normal &&
+            MonoSingleton<TournamentManager>.Instance.IsPlayerTournamentActive)
+        {
+            SetGameMode(GameMode.Tournament_Disconnected);
+            MonoSingleton<UIManager>.Instance.ShowReconnectTournamentButton(true);
+        }
+    }
+
+    /// <summary>A game saved while disconnected from its running tournament starts so again.</summary>
+    private void RestoreTournamentDisconnectedMode()
+    {
+        if (PlayerSystem.Instance.SavedGameMode != GameMode.Tournament_Disconnected)
+        {
+            return;
+        }
+        if (MonoSingleton<TournamentManager>.Instance.IsPlayerTournamentActive)
+        {
+            CurrentGameMode = GameMode.Tournament_Disconnected;
+            MonoSingleton<UIManager>.Instance.ShowReconnectTournamentButton(true);
+        }
+        else
+        {
+            SetGameMode(GameMode.Normal);
+        }
+    }
+
+    /// <summary>
+    /// The player's time or the tournament is over: the side button shows it, and once an upload
+    /// still running has ended, nothing is left to reconnect for.
+    /// </summary>
+    private void TournamentEndedHandler()
+    {
+        CheckTournamentButtonStatus();
+        MonoSingleton<TournamentManager>.Instance.WaitForUploadInProgress(() =>
+        {
+            if (this != null && CurrentGameMode == GameMode.Tournament_Disconnected)
+            {
+                SetGameMode(GameMode.Normal);
+                MonoSingleton<UIManager>.Instance.HideReconnectTournamentButton(true);
+            }
+        });
     }
 
     public void TriggerTutorial()
@@ -275,6 +366,202 @@ public class GameManager : MonoSingleton<GameManager>
         else
         {
             MonoSingleton<UIManager>.Instance.HideFirstConchValuePackOfferButton(true);
+        }
+    }
+
+    /// <summary>
+    /// The right side buttons: the daily dungeon and coop once unlocked (by progress, or any
+    /// prestige), the monster gold boost from its unlock progress, and the tournament's.
+    /// </summary>
+    public void CheckSideButtons()
+    {
+        UIManager ui = MonoSingleton<UIManager>.Instance;
+        PlayerSystem player = PlayerSystem.Instance;
+        int progress = (int)player.Progress;
+        bool isCoopUnlocked = player.PrestigeCount > 0 || progress > FormulaSettings.Instance.gameVars.coopUnlockProgressRequirement;
+        bool isGoldBoostUnlocked = player.PrestigeCount > 0 || progress >= FormulaSettings.Instance.monsterGoldVars.monsterGoldBoostUnlockProgressRequirement;
+
+        SetButtonShown("Tournament", true, () => ui.ShowTournamentButton(true), () => ui.HideTournamentButton(true));
+        SetButtonShown("DailyDungeon", MonoSingleton<DailyDungeonManager>.Instance.IsUnlocked, () => ui.ShowDailyDungeonButton(true), () => ui.HideDailyDungeonButton(true));
+        SetButtonShown("Coop", isCoopUnlocked, () => ui.ShowCoopButton(true), () => ui.HideCoopButton(true));
+        SetButtonShown("MonsterGoldBoost", isGoldBoostUnlocked, () => ui.ShowMonsterGoldBoostButton(true), () => ui.HideMonsterGoldBoostButton(true));
+        CheckTournamentButtonStatus();
+    }
+
+    /// <summary>The tournament side button: joinable, in progress, over (to claim) or not open.</summary>
+    public void CheckTournamentButtonStatus()
+    {
+        TournamentManager tournament = MonoSingleton<TournamentManager>.Instance;
+        UIManager ui = MonoSingleton<UIManager>.Instance;
+        if (tournament.HasTournamentRoomId && tournament.CurrentPlayerStatus != TournamentManager.PlayerStatus.NotJoined)
+        {
+            if (tournament.CurrentTournamentStatus == TournamentManager.TournamentStatus.PlayerEnded || tournament.CurrentTournamentStatus == TournamentManager.TournamentStatus.TournamentEnded)
+            {
+                ui.SetTournamentSideButtonEnded();
+            }
+            else
+            {
+                ui.SetTournamentSideButtonInProgress();
+            }
+        }
+        else if (tournament.IsTournamentAvailableForJoin)
+        {
+            ui.SetTournamentSideButtonAvailable();
+        }
+        else
+        {
+            ui.SetTournamentSideButtonNotAvailable();
+        }
+    }
+
+    /// <summary>
+    /// The event buttons: the butterfly event's while the faction or butterfly event runs or is
+    /// announced, the jade's while a monthly event runs and the player has unlocked it.
+    /// </summary>
+    public void CheckEventButtons()
+    {
+        UIManager ui = MonoSingleton<UIManager>.Instance;
+        EventsManager events = MonoSingleton<EventsManager>.Instance;
+        PlayerSystem player = PlayerSystem.Instance;
+
+        bool isButterflyEventOn = events.CheckIsEventActive("TRADEWAR2019") || events.CheckIsEventActive("TRADEWAR2019_BFLY") || events.CheckIsEventFromTheFuture("TRADEWAR2019_BFLY");
+        SetButtonShown("ButterflyEvent", isButterflyEventOn, () => ui.ShowButterflyEventButton(true), () => ui.HideButterflyEventButton(true));
+
+        EventsManager.Event monthly = events.CheckIsEventActive("MONTHLY_GENE") ? events.GetEventByEventCode("MONTHLY_GENE")
+            : events.CheckIsEventActive("MONTHLY") ? events.GetEventByEventCode("MONTHLY") : null;
+        bool isJadeOn = monthly != null && (monthly.eventData != null
+            ? monthly.CheckIsUnlocked((int)player.Progress, player.PrestigeCount)
+            : player.PrestigeCount > 0 || (int)player.Progress >= FormulaSettings.Instance.gameVars.monthlyEventUnlockProgressRequirement);
+        SetButtonShown("Jade", isJadeOn, () => ui.ShowJadeButton(true), () => ui.HideJadeButton(true));
+    }
+
+    /// <summary>
+    /// The limited offers' buttons, each while its promotion runs; the VIP offer while the player
+    /// has no subscription; the crab offer while the player is offered it, dropping in when that
+    /// starts during play (dropIn).
+    /// </summary>
+    public void CheckOfferButtons(bool dropIn)
+    {
+        UIManager ui = MonoSingleton<UIManager>.Instance;
+        PromotionManager promotions = MonoSingleton<PromotionManager>.Instance;
+        ShopManager shop = MonoSingleton<ShopManager>.Instance;
+
+        SetButtonShown("PearlValuePack", promotions.IsPromotionActive("PEARLOFFERPACK"), () => ui.ShowPearlValuePackOfferButton(true), () => ui.HidePearlValuePackOfferButton(true));
+        SetButtonShown("GarnetGemsPack", IsOfferPromotionActive("com.evmevan.crabwar.bundle.garnetgemspack"), () => ui.ShowGarnetGemsPackOfferButton(true), () => ui.HideGarnetGemsPackOfferButton(true));
+        BundleShopItem gemsPack = LimitedOfferPopUp.FindBundle("gempack");
+        SetButtonShown("GemsPack", gemsPack != null && IsOfferPromotionActive(gemsPack.identifier), () => ui.ShowGemsPackOfferButton(true), () => ui.HideGemsPackOfferButton(true));
+        SetButtonShown("SuperBundle", IsOfferPromotionActive("com.evmevan.crabwar.super.bundle"), () => ui.ShowSuperBundleOfferButton(true), () => ui.HideSuperBundleOfferButton(true));
+        SetButtonShown("VipSubscription", shop.VipPackShopItem != null && !shop.VipPackShopItem.IsActive, () => ui.ShowVipSubscriptionOfferButton(true), () => ui.HideVipSubscriptionOfferButton(true));
+
+        PlayerSystem player = PlayerSystem.Instance;
+        bool isCrabOffered = player.IsEvmevanCrabOfferAvailable || (promotions.GetIsEvmevanPackPromoActive() &&
+            SpecialCreatureSystem.Instance.GetCreatureSlotByCreatureType(SpecialCreatureSystem.CreatureType.EvmevanCrab).IsLocked);
+        SetButtonShown("EvmevanCrab", isCrabOffered, () =>
+        {
+            if (dropIn && !ui.evmevanCrabOfferButton.gameObject.activeSelf)
+            {
+                ui.ShowEvmevanCrabOfferButtonDrop();
+            }
+            else
+            {
+                ui.ShowEvmevanCrabOfferButton(true);
+            }
+        }, () => ui.HideEvmevanCrabOfferButton(true));
+    }
+
+    /// <summary>A promotion of the shop item runs.</summary>
+    private bool IsOfferPromotionActive(string productId)
+    {
+        PromotionManager promotions = MonoSingleton<PromotionManager>.Instance;
+        PromotionManager.Promotion promotion = promotions.GetPromotionByProductId(productId);
+        return promotion != null && MonoSingleton<ShopManager>.Instance.FindItem(productId) != null && promotions.IsPromotionActive(promotion.id);
+    }
+
+    /// <summary>Shows or hides a button when its condition changed since the last check.</summary>
+    private void SetButtonShown(string button, bool isShown, Action show, Action hide)
+    {
+        bool wasShown;
+        if (shownButtons.TryGetValue(button, out wasShown) && wasShown == isShown)
+        {
+            return;
+        }
+        shownButtons[button] = isShown;
+        if (isShown)
+        {
+            show();
+        }
+        else
+        {
+            hide();
+        }
+    }
+
+    /// <summary>The promotions arrive from the server (or its cache) after the start.</summary>
+    private IEnumerator CheckOfferButtonsWhenPromotionsLoaded()
+    {
+        while (!MonoSingleton<PromotionManager>.Instance.IsPromotionLoaded)
+        {
+            yield return null;
+        }
+        CheckOfferButtons(false);
+    }
+
+    /// <summary>
+    /// The buttons follow what changes their conditions: progress and prestige, the events, the
+    /// tournament; progress while in a tournament is sent to it.
+    /// </summary>
+    private void HookButtonConditions()
+    {
+        if (areButtonConditionsHooked)
+        {
+            return;
+        }
+        areButtonConditionsHooked = true;
+        PlayerSystem.Instance.OnProgressUpdated += PlayerProgressUpdatedHandler;
+        PlayerSystem.Instance.OnPrestige += PlayerProgressUpdatedHandler;
+        EventsManager events = MonoSingleton<EventsManager>.Instance;
+        events.OnEventLoaded += CheckEventButtons;
+        events.OnEventUpdated += CheckEventButtons;
+        TournamentManager tournament = MonoSingleton<TournamentManager>.Instance;
+        tournament.OnTournamentTimeUpdated += CheckTournamentButtonStatus;
+        tournament.OnJoinTournament += CheckTournamentButtonStatus;
+        tournament.OnLeaveTournament += CheckTournamentButtonStatus;
+        tournament.OnPlayerTournamentEnded += TournamentEndedHandler;
+        tournament.OnTournamentEnded += TournamentEndedHandler;
+    }
+
+    private void PlayerProgressUpdatedHandler()
+    {
+        UploadTournamentProgress(MonoSingleton<TournamentManager>.Instance.ChargeCount);
+        CheckSideButtons();
+        CheckEventButtons();
+        CheckOfferButtons(true);
+    }
+
+    private void OnDestroy()
+    {
+        if (!areButtonConditionsHooked)
+        {
+            return;
+        }
+        if (PlayerSystem.IsInstanceReady)
+        {
+            PlayerSystem.Instance.OnProgressUpdated -= PlayerProgressUpdatedHandler;
+            PlayerSystem.Instance.OnPrestige -= PlayerProgressUpdatedHandler;
+        }
+        if (MonoSingleton<EventsManager>.isInstanceReady)
+        {
+            MonoSingleton<EventsManager>.Instance.OnEventLoaded -= CheckEventButtons;
+            MonoSingleton<EventsManager>.Instance.OnEventUpdated -= CheckEventButtons;
+        }
+        if (MonoSingleton<TournamentManager>.isInstanceReady)
+        {
+            TournamentManager tournament = MonoSingleton<TournamentManager>.Instance;
+            tournament.OnTournamentTimeUpdated -= CheckTournamentButtonStatus;
+            tournament.OnJoinTournament -= CheckTournamentButtonStatus;
+            tournament.OnLeaveTournament -= CheckTournamentButtonStatus;
+            tournament.OnPlayerTournamentEnded -= TournamentEndedHandler;
+            tournament.OnTournamentEnded -= TournamentEndedHandler;
         }
     }
 

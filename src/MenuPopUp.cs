@@ -18,6 +18,8 @@ public class MenuPopUp : PopUp
     public AlertIcon achievementButtonAlertIcon;
     public AlertIcon crystalButtonAlertIcon;
     public AlertIcon evolutionButtonAlertIcon;
+    /// <summary>Opens the prestige pop-up, once the player's level reaches the requirement.</summary>
+    public PrestigeButton prestigeButton;
 
     /// <summary>The menu's buttons and the pop-up each one opens.</summary>
     public Entry[] entries = new Entry[0];
@@ -37,9 +39,16 @@ public class MenuPopUp : PopUp
                     entry.button.OnClick += () => OpenEntry(entry);
                 }
             }
+            prestigeButton.OnClick += () => PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.PRESTIGE);
             return true;
         }
         return false;
+    }
+
+    protected override void PrepareBeforeShowPopUp()
+    {
+        base.PrepareBeforeShowPopUp();
+        prestigeButton.IsEnabled = FormulaCalculations.GetLevelFromProgress(PlayerSystem.Instance.Progress) >= FormulaSettings.Instance.gameVars.prestigeLevelRequirement;
     }
 
     /// <summary>Opens the pop-up of the entry at index, as its button does.</summary>

@@ -25,6 +25,8 @@ public class TournamentPopUp : PopUp
 
     /// <summary>A join is waiting for the server.</summary>
     private bool isJoining;
+    /// <summary>The cheat attempts sent with the waiting join; once it succeeds they are reported and dropped.</summary>
+    private List<string> reportedCheatAttempts;
     private TournamentManager.TournamentStatus shownStatus;
 
     protected TournamentManager Tournament { get { return MonoSingleton<TournamentManager>.Instance; } }
@@ -246,7 +248,8 @@ public class TournamentPopUp : PopUp
         Refresh();
         MonoSingleton<UIManager>.Instance.ShowProcessingOverlay();
         PlayerSystem player = PlayerSystem.Instance;
-        Tournament.JoinTournament(player.PrestigeCount, player.Name, (int)player.Progress, player.GetCheatAttempts(), JoinTournamentHandler);
+        reportedCheatAttempts = player.GetCheatAttempts();
+        Tournament.JoinTournament(player.PrestigeCount, player.Name, (int)player.Progress, reportedCheatAttempts, JoinTournamentHandler);
     }
 
     private void JoinTournamentHandler(TournamentManager.ServerResult result)
@@ -257,6 +260,7 @@ public class TournamentPopUp : PopUp
         if (result == TournamentManager.ServerResult.SUCCESS)
         {
             Tournament.SetJoinedTournament();
+            PlayerSystem.Instance.RemoveCheatAttempts(reportedCheatAttempts);
             Tournament.showAlert = false;
             MonoSingleton<UIManager>.Instance.SetTournamentSideButtonInProgress();
             AnalyticsManager.SendDesignEvent("Tournament:Join:Tier" + Tournament.PlayerTier);

@@ -14,7 +14,6 @@ public abstract class OnlineTest : EconomyTest
 
     protected OnlineTest()
     {
-        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         ParseServerStandIn.Clock = () => ServerNow;
         // No seed file: each test adds the events and other players it needs.
         ParseServerStandIn.LoadData("{}");

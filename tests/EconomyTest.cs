@@ -6,36 +6,22 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Base of the economy tests (shop, fairy, crystals, saves...). Beside GameTest's resets it starts
-/// each test, and each reopening of the app, without the game's plain (non-scene) singletons, which
-/// GameTest leaves over from the test before: PlayerSystem and the creature systems register their
-/// save entries only when made. The billing store and the native agent's lists start empty, and
-/// the app's files live in a folder of the test's own.
+/// Base of the economy tests (shop, fairy, crystals, saves...): the app's files live in a folder of
+/// the test's own.
 /// </summary>
-public abstract class EconomyTest : GameTest
+public abstract class EconomyTest : GameTest, IDisposable
 {
     protected EconomyTest()
     {
-        DropPlainSingletons();
-        IAPAgent.ResetStore();
-        PluginAgent.Instance.Dialogs.Clear();
-        PluginAgent.Instance.Notifications.Clear();
         Application.DataRoot = Path.Combine(Path.GetTempPath(), "economy-tests", Guid.NewGuid().ToString("N"));
     }
 
-    /// <summary>The app is closed and opened again (see GameTest.Reopen).</summary>
-    protected static new void Reopen(bool keepLocalData)
+    public void Dispose()
     {
-        GameTest.Reopen(keepLocalData);
-        DropPlainSingletons();
-    }
-
-    static void DropPlainSingletons()
-    {
-        PlayerCreatureSystem.DestroyInstance();
-        AutoCreatureSystem.DestroyInstance();
-        SpecialCreatureSystem.DestroyInstance();
-        PlayerSystem.DestroyInstance();
+        string folder = Application.DataRoot;
+        Application.DataRoot = null;
+        if (Directory.Exists(folder))
+            Directory.Delete(folder, true);
     }
 
     /// <summary>A player's tap on a button (nothing happens while it is disabled or hidden).</summary>

@@ -7,18 +7,34 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Base of the tests that run the game: each starts from an empty scene, empty prefs and an
-/// empty server.
+/// Base of the tests that run the game: each starts from an empty scene, empty prefs, an empty
+/// server and store, a reachable network, and without the game's plain (non-scene) singletons,
+/// which register their save entries only when made.
 /// </summary>
 public abstract class GameTest
 {
     protected GameTest()
     {
         FrameLoop.Reset();
-        SaveGameSystem.DestroyInstance();
+        DropPlainSingletons();
         ParseServerStandIn.Reset();
         GameAgent.SimulateSignOut();
+        IAPAgent.ResetStore();
+        PluginAgent.Instance.Dialogs.Clear();
+        PluginAgent.Instance.Notifications.Clear();
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Debug.MinimumLevel = LogType.Warning;
+    }
+
+    static void DropPlainSingletons()
+    {
+        // Creature systems first: dropping them unhooks them from the player, and the player
+        // registers with the save system when made.
+        PlayerCreatureSystem.DestroyInstance();
+        AutoCreatureSystem.DestroyInstance();
+        SpecialCreatureSystem.DestroyInstance();
+        PlayerSystem.DestroyInstance();
+        SaveGameSystem.DestroyInstance();
     }
 
     /// <summary>Runs the loading screen until it asks for the tap that starts the game.</summary>
@@ -42,7 +58,7 @@ public abstract class GameTest
     protected static void Reopen(bool keepLocalData)
     {
         FrameLoop.Reset(keepLocalData);
-        SaveGameSystem.DestroyInstance();
+        DropPlainSingletons();
     }
 
     protected static void Tap()

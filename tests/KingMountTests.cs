@@ -27,7 +27,6 @@ public class KingMountTests : EconomyTest
         }));
         StartGame();
         FrameLoop.RunFrames(60);
-        System.Console.WriteLine("ev " + string.Join(",", EventsManager.Instance.GetType().GetMethods().Length) + " active " + EventsManager.Instance.CheckIsEventActive("MONTHLY", false) + " " + EventsManager.Instance.CheckIsEventActive("MONTHLY", true) + " gene " + EventsManager.Instance.CheckIsEventActive("MONTHLY_GENE", true));
         BuyKingMountSkillPopup popUp = ScenePopUp<BuyKingMountSkillPopup>();
         popUp.ShowPopUp();
         FrameLoop.RunFrames(2);
@@ -37,14 +36,38 @@ public class KingMountTests : EconomyTest
     [Fact]
     public void KingMount_GemsSkipTheCooldownAndItsLasersHitTheMonster()
     {
-        BuyKingMountSkillPopup popUp = PlayWithTheMount(30);
+        BuyKingMountSkillPopup popUp = PlayWithTheMount(minutesAgo: 30);
         KingMountManager mount = KingMountManager.Instance;
-        System.Console.WriteLine("id " + EventsManager.Instance.GetEventByEventCode("MONTHLY")?.id + " exc " + FrameLoop.Exceptions.Count + " has " + mount.HasKingMount + " active " + mount.IsKingMountActive + " ready in " + mount.TimeWhenSkillReady + " cost " + popUp.costText.text + " monster " + MonsterSystem.Instance.ActiveMonster);
-        GiveGems(500);
+        Assert.True(mount.IsKingMountActive);
+        Assert.InRange(mount.TimeWhenSkillReady, 1790f, 1800f);
+        Assert.Equal("50", popUp.costText.text);
+
+        GiveGems(60);
         Click(popUp.yesButton);
         Click(popUp.confirmButton);
-        System.Console.WriteLine("gems " + (int)PlayerSystem.Instance.Gems + " attacking " + mount.IsAttacking);
-        FrameLoop.RunSeconds(3);
-        System.Console.WriteLine("dealt " + mount.kingMount.TotalDamageDealt + " active " + mount.IsKingMountActive);
+        Assert.Equal(10, (int)PlayerSystem.Instance.Gems);
+        Assert.True(mount.IsAttacking);
+
+        FrameLoop.RunSeconds(mount.SkillDuration + 0.5f);
+        Assert.False(mount.IsAttacking);
+        Assert.True(mount.kingMount.TotalDamageDealt > BigNumber.ZERO);
+        Assert.InRange(mount.TimeWhenSkillReady, mount.SkillCooldown - mount.SkillDuration - 1f, mount.SkillCooldown);
+    }
+
+    [Fact]
+    public void AReadySkillIsFreeAndAWaitingOneNeedsTheGems()
+    {
+        BuyKingMountSkillPopup popUp = PlayWithTheMount(minutesAgo: 59);
+        GiveGems(1);
+        Click(popUp.yesButton);
+        Click(popUp.confirmButton);
+        Assert.True(IsShown(PopUpManager.PopUpType.NOT_ENOUGH_GEM));
+        Assert.False(KingMountManager.Instance.IsAttacking);
+
+        FrameLoop.RunSeconds(61);
+        Assert.True(popUp.activateButton.gameObject.activeSelf);
+        Click(popUp.activateButton);
+        Assert.True(KingMountManager.Instance.IsAttacking);
+        Assert.Equal(1, (int)PlayerSystem.Instance.Gems);
     }
 }

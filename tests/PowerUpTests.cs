@@ -3,27 +3,10 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Base of the progression tests (power-ups, prestige, artifacts, skills, achievements, statistics): each test and each
-/// reopening starts without the game's plain (non-scene) singletons that GameTest leaves over from the test before.
+/// Base of the progression tests (power-ups, prestige, artifacts, skills, achievements, statistics).
 /// </summary>
 public abstract class ProgressionTest : GameTest
 {
-    protected ProgressionTest() => DropPlainSingletons();
-
-    protected static new void Reopen(bool keepLocalData)
-    {
-        GameTest.Reopen(keepLocalData);
-        DropPlainSingletons();
-    }
-
-    static void DropPlainSingletons()
-    {
-        PlayerCreatureSystem.DestroyInstance();
-        AutoCreatureSystem.DestroyInstance();
-        SpecialCreatureSystem.DestroyInstance();
-        PlayerSystem.DestroyInstance();
-    }
-
     /// <summary>A player's tap on a button, which must be on screen (a disabled one ignores it).</summary>
     protected static void Click(SpriteButton button) => Assert.True(button.GetUIItem().SimulateClick());
 }

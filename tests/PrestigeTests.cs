@@ -5,11 +5,12 @@ public class PrestigeTests : ProgressionTest
 {
     static PowerUp Critical => PowerUpManager.Instance.GetPowerUp(PowerUpManager.PowerUpType.Critical);
 
-    /// <summary>A run at distance 400 with strong crabs, a running power-up, gold, gems and relics.</summary>
+    /// <summary>A run at distance 600 (level 60, where prestige opens) with strong crabs, a running
+    /// power-up, gold, gems and relics.</summary>
     static void PlayARun()
     {
         StartGame();
-        PlayerSystem.Instance.IncreaseProgress(399);
+        PlayerSystem.Instance.IncreaseProgress(599);
         PlayerCreatureSystem.Instance.UpgradeAllCreatures(199);
         PlayerSystem.Instance.SetGold(new BigNumber(1e9));
         PlayerSystem.Instance.SyncDisplayedGold();
@@ -22,11 +23,13 @@ public class PrestigeTests : ProgressionTest
         Assert.Equal(1, ArtifactManager.Instance.ArtifactsCount);
     }
 
-    /// <summary>The restart pop-up, closed: the game restarts.</summary>
+    /// <summary>The menu's prestige button opens the restart pop-up, which restarts on closing.</summary>
     static void Restart()
     {
-        PopUp restart = PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.PRESTIGE);
-        Assert.IsType<RestartPopUp>(restart);
+        MenuPopUp menu = (MenuPopUp)PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.MENU);
+        Click(menu.prestigeButton);
+        PopUp restart = PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.PRESTIGE);
+        Assert.True(restart.gameObject.activeSelf);
         Click(restart.closeButton);
         FrameLoop.RunFrame();
     }
@@ -47,7 +50,8 @@ public class PrestigeTests : ProgressionTest
         Assert.Equal(0, GlobalStatSystem.Instance.AllCreatureCriticalChanceIncrease);
 
         Assert.Equal(30, (int)PlayerSystem.Instance.Gems);
-        Assert.Equal(new BigNumber(3), (BigNumber)PlayerSystem.Instance.Relics);
+        // 4 relics less 1 for the artifact, and 40 for a prestige at level 60.
+        Assert.Equal(new BigNumber(43), (BigNumber)PlayerSystem.Instance.Relics);
         Assert.Equal(1, ArtifactManager.Instance.ArtifactsCount);
         Assert.Equal(1d, StatisticsManager.Instance.GetStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedPrestiges));
 
@@ -63,12 +67,23 @@ public class PrestigeTests : ProgressionTest
     public void AStartDistanceBonusRestartsFurtherOnWithTheGoldOfThatDistance()
     {
         PlayARun();
-        // 50 per mille of the distance reached, in whole tens: 400 gives 20.
+        // 50 per mille of the distance reached, in whole tens: 600 gives 30.
         GlobalStatSystem.Instance.AddStat(new Stat(Stat.Type.PrestigeStartProgress, 50));
         Restart();
 
-        Assert.Equal(21, (int)PlayerSystem.Instance.Progress);
+        Assert.Equal(31, (int)PlayerSystem.Instance.Progress);
         Assert.True((BigNumber)PlayerSystem.Instance.Gold > new BigNumber(0));
         Assert.Equal((BigNumber)PlayerSystem.Instance.Gold, PlayerSystem.Instance.DisplayedGold);
+    }
+
+    [Fact]
+    public void BelowTheLevelRequirementThePrestigeButtonIsOff()
+    {
+        StartGame();
+        PlayerSystem.Instance.IncreaseProgress(589);
+        MenuPopUp menu = (MenuPopUp)PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.MENU);
+
+        Click(menu.prestigeButton);
+        Assert.False(PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.PRESTIGE).gameObject.activeSelf);
     }
 }

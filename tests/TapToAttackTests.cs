@@ -7,14 +7,6 @@ using Xunit;
 /// </summary>
 public abstract class CombatTest : GameTest
 {
-    protected CombatTest()
-    {
-        PlayerCreatureSystem.DestroyInstance();
-        AutoCreatureSystem.DestroyInstance();
-        SpecialCreatureSystem.DestroyInstance();
-        PlayerSystem.DestroyInstance();
-    }
-
     /// <summary>Starts the game and lets the crab of the tap that started it finish its attack.</summary>
     protected static void StartOnAnEmptyField()
     {
