@@ -60,7 +60,10 @@ public static class MainScene
         Transform p = powerUps.transform;
         powerUps.powerUps = new[]
         {
-            (PowerUp)Add(UnityJson.FindType("NukePowerUp") ?? typeof(PowerUp), "Nuke", """{"powerUpData":"Data/PowerUps/nuke","defaultDuration":10,"defaultCooldown":600}""", p),
+            Add<NukePowerUp>("Nuke", """
+                {"powerUpData":"Data/PowerUps/nuke","defaultDuration":10,"defaultCooldown":600,"damageMultiplierBase":5,"damageMultiplierIncreasePerLevel":1,
+                 "talentMotherCrablingCount":5,"talentCommanderSpeedIncrease":0.5,"talentCommanderDamageIncrease":0.5,"talentGuardianDamageMultiplier":5}
+                """, p),
             Add<PowerUp>("AutoSpawn", """{"powerUpData":"Data/PowerUps/autospawn","defaultDuration":30,"durationIncreasePerLevel":1,"defaultCooldown":600}""", p),
             Add<PowerUp>("Critical", """{"powerUpData":"Data/PowerUps/critical","defaultDuration":30,"durationIncreasePerLevel":1,"defaultCooldown":900,"statType":"AllCreatureCriticalChanceIncrease","statAmountBase":10,"statAmountPerLevel":1}""", p),
             Add<PowerUp>("ExtraAutoCreature", """{"powerUpData":"Data/PowerUps/extraauto","defaultDuration":30,"durationIncreasePerLevel":1,"defaultCooldown":1200,"statType":"AllAutoCreatureDamageIncrease","statAmountBase":50,"statAmountPerLevel":5}""", p),
@@ -68,6 +71,15 @@ public static class MainScene
             Add<GoldPowerUp>("Gold", """{"powerUpData":"Data/PowerUps/gold","defaultDuration":30,"durationIncreasePerLevel":1,"defaultCooldown":1800}""", p),
         };
         powerUps.skillButtons = Pieces<SkillButton>(powerUps, "SkillButton", powerUps.powerUps.Length);
+        // The colossal crab waits below the field, dives up through the monster, and its claws open for the crablings.
+        NukePowerUp nuke = (NukePowerUp)powerUps.powerUps[0];
+        nuke.transform.localPosition = new Vector3(0f, -Screen.height / 2f - 200f, 0f);
+        nuke.crabTransform = Piece<SpecialCreature>(nuke, "ColossalCrab").transform;
+        nuke.crabTransform.gameObject.AddComponent<tk2dSprite>();
+        nuke.crabTransform.gameObject.AddComponent<tk2dSpriteAnimator>();
+        nuke.crabClawTransform = Piece<tk2dSprite>(nuke.crabTransform, "Claws").transform;
+        nuke.crabClawTransform.gameObject.AddComponent<tk2dSpriteAnimator>();
+        nuke.crabTransform.gameObject.SetActive(false);
         powerUps.speedBoostPowerUp = Add<PowerUp>("SpeedBoost", """{"defaultDuration":60,"statType":"AllCreatureSpeedIncrease","statAmountBase":100}""", p);
         powerUps.goldenMonsterBoostPowerUp = Add<GoldenMonsterBoostPowerUp>("GoldenMonsterBoost", """{"defaultDuration":60}""", p);
         powerUps.massiveGoldSpecialPowerUp = Add<MassiveGoldSpecialPowerUp>("MassiveGold", null, p);
@@ -89,6 +101,8 @@ public static class MainScene
             pool.pooledObjectPrefab = Prefab(name, parts);
             pool.initialSize = 5;
             pool.autoReturnWhenDisabled = true;
+            // The crablings fly from the colossal crab, in its coordinates.
+            if (name == "NukePowerUp_Child") pool.poolContainer = nuke.transform;
         }
 
         // The pop-ups the game opens by type, hidden until shown.
@@ -102,6 +116,27 @@ public static class MainScene
         CoopMainPopUp coopMain = (CoopMainPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.COOP_MAIN).popUp;
         coopMain.chestPopUp = Piece<CoopChestPopUp>(coopMain, "ChestPopUp");
         coopMain.chestPopUp.chestCustomCreatureParts = Pieces<ChestCustomCreaturePartUI>(coopMain.chestPopUp, "Part", 3);
+        // The king crab's avatar and collection tabs, each with its cell prefab.
+        CustomCreatureDetailsPopUp kingCrab = (CustomCreatureDetailsPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.CUSTOM_CREATURE_DETAILS).popUp;
+        kingCrab.avatarTabUI = Piece<AvatarTabUI>(kingCrab, "AvatarTab");
+        kingCrab.avatarCointainer = kingCrab.avatarTabUI.gameObject;
+        kingCrab.avatarTabUI.slotButtons = Pieces<SpriteButton>(kingCrab.avatarTabUI, "SlotButton", 4);
+        kingCrab.avatarTabUI.partUiPrefab = Prefab("CustomCreaturePart", new[] { typeof(tk2dUIItem), typeof(CustomCreaturePartUI) }, active: true);
+        kingCrab.collectionTabUI = Piece<CollectionTabUI>(kingCrab, "CollectionTab");
+        kingCrab.collectionCointainer = kingCrab.collectionTabUI.gameObject;
+        kingCrab.collectionTabUI.customCreaturePartsUiPrefab = Prefab("CollectionItem", new[] { typeof(tk2dUIItem), typeof(SpriteButton), typeof(CollectionItemUI) }, active: true);
+        // The coop battle's start, fail and win pop-ups and the field a tap sends the king crab from.
+        CoopGameManager coopBattle = Add<CoopGameManager>();
+        coopBattle.battleStartPopUp = Add<CoopBattleStartPopUp>("CoopBattleStartPopUp", parent: popUps.transform);
+        coopBattle.battleStartPopUp.helperNameText = Pieces<UnityEngine.UI.Text>(coopBattle.battleStartPopUp, "HelperName", 3);
+        coopBattle.battleFailPopUp = Add<CoopBattleFailPopUp>("CoopBattleFailPopUp", parent: popUps.transform);
+        coopBattle.battleWinPopUp = Add<PopUp>("CoopBattleWinPopUp", parent: popUps.transform);
+        coopBattle.inputReceiver = Piece<CoopInputReceiver>(coopBattle, "CoopField");
+        BoxCollider2D coopField = coopBattle.inputReceiver.gameObject.AddComponent<BoxCollider2D>();
+        coopField.size = new Vector2(Screen.width, Screen.height);
+        coopBattle.inputReceiver.receiverCollider = coopField;
+        coopBattle.inputReceiver.inputCamera = gameCamera;
+        coopBattle.inputReceiver.gameObject.SetActive(false);
         // The faction pop-up's winning and losing backgrounds of each team and the player's team icons.
         FactionPopUp faction = (FactionPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.FACTION).popUp;
         faction.factionBG = Pieces<Transform>(faction, "Team1Background", 2).Select(t => t.gameObject).ToArray();
@@ -118,11 +153,24 @@ public static class MainScene
         idolQuest.subMissionTexts = Pieces<tk2dTextMesh>(idolQuest, "SubMission", 5);
         PowerUpDetailsPopUp powerUpDetails = (PowerUpDetailsPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.POWERUP_DETAILS).popUp;
         powerUpDetails.talentItemPrefab = Prefab("TalentItem", new[] { typeof(tk2dUIItem), typeof(PowerUpDetailsPopUpTalentItem) }, active: true);
-        // The menu's buttons and the pop-ups they open.
+        // The menu's buttons and the pop-ups they open (those no pop-up type names), and its options.
         MenuPopUp menu = (MenuPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.MENU).popUp;
-        menu.entries = new[] { typeof(AchievementsPopUp), typeof(StatisticsPopUp) }
+        menu.entries = new[] { typeof(AchievementsPopUp), typeof(StatisticsPopUp), typeof(ChangeNamePopUp), typeof(CommunityPopUp), typeof(FollowUsPopUp), typeof(RateAppPopUp) }
             .Select(t => new MenuPopUp.Entry { button = Piece<SpriteButton>(menu, t.Name + "Button"), popUp = (PopUp)Add(t, t.Name, null, popUps.transform) }).ToArray();
         menu.prestigeButton = Piece<PrestigeButton>(menu, "PrestigeButton");
+        menu.languageButtons = Pieces<SpriteButton>(menu, "LanguageButton", MultiLanguageSetting.Instance.supportedLanguages.Length);
+        // The community pages' buttons call the pop-ups' own handlers.
+        CommunityPopUp community = menu.entries.Select(e => e.popUp).OfType<CommunityPopUp>().First();
+        Piece<SpriteButton>(community, "FacebookGroupButton").OnClick += community.OpenFacebookGroupUrl;
+        Piece<SpriteButton>(community, "RedditButton").OnClick += community.OpenRedditUrl;
+        Piece<SpriteButton>(community, "DiscordButton").OnClick += community.OpenDiscordUrl;
+        FollowUsPopUp followUs = menu.entries.Select(e => e.popUp).OfType<FollowUsPopUp>().First();
+        Piece<SpriteButton>(followUs, "FacebookButton").OnClick += followUs.OpenFacebookUrl;
+        Piece<SpriteButton>(followUs, "TwitterButton").OnClick += followUs.OpenTwitterUrl;
+        Piece<SpriteButton>(followUs, "InstagramButton").OnClick += followUs.OpenInstagramUrl;
+        Piece<SpriteButton>(followUs, "YoutubeButton").OnClick += followUs.OpenYoutubeUrl;
+        // The king mount's skill pop-up, opened by a tap on the mount's king crab (below).
+        BuyKingMountSkillPopup buyMountSkill = (BuyKingMountSkillPopup)Add(typeof(BuyKingMountSkillPopup), "BuyKingMountSkillPopup", null, popUps.transform);
         AchievementList achievementList = Piece<AchievementList>(menu.entries[0].popUp, "AchievementList");
         ((AchievementsPopUp)menu.entries[0].popUp).achievementList = achievementList;
         achievementList.listItemTemplate = Piece<AchievementListItem>(achievementList, "Row");
@@ -220,15 +268,28 @@ public static class MainScene
              "finalSkillSettingsList":["Data/Monthly/Final"],"defaultSkillSetting":"Data/Monthly/Default","finalSkillSetting":"Data/Monthly/Final",
              "chestRewardDataSets":["Data/Monthly/Chests"]}
             """);
-        Add<CustomCreatureManager>(json: """
+        CustomCreatureManager customCreatures = Add<CustomCreatureManager>(json: """
             {"commonStartWeight":70,"rareStartWeight":25,"legendaryStartWeight":5,"dropSetMultiplier":1,
              "allCustomCreaturePartSettings":["Data/CustomCreatures/kc_1_body","Data/CustomCreatures/kc_2_body","Data/CustomCreatures/kc_1_clawleft",
                "Data/CustomCreatures/kc_2_clawleft","Data/CustomCreatures/kc_1_clawright","Data/CustomCreatures/kc_2_clawright",
-               "Data/CustomCreatures/kc_1_legs","Data/CustomCreatures/kc_2_legs"],
+               "Data/CustomCreatures/kc_1_legs","Data/CustomCreatures/kc_2_legs","Data/CustomCreatures/kc_3_body","Data/CustomCreatures/kc_3_clawleft",
+               "Data/CustomCreatures/kc_3_clawright","Data/CustomCreatures/kc_3_legs"],
              "defaultBodyPartSettings":"Data/CustomCreatures/kc_1_body","defaultLeftClawPartSettings":"Data/CustomCreatures/kc_1_clawleft",
              "defaultRightClawPartSettings":"Data/CustomCreatures/kc_1_clawright","defaultLegsPartSettings":"Data/CustomCreatures/kc_1_legs",
-             "setData":"Data/CustomCreatures/Sets"}
+             "setData":"Data/CustomCreatures/Sets","emeraldCustomCreaturePrefab":"Prefabs/CustomCreatures/EmeraldKingCrab",
+             "shadowCreaturePrefabObject":"Prefabs/CustomCreatures/FleaCrab"}
             """);
+        // The coop field's spawners of the shadow crabs and of the first helper (more helpers copy its area), off until a battle.
+        RectangleArea coopSpawnArea = Piece<RectangleArea>(customCreatures, "CoopSpawnArea", """{"width":600,"height":200}""");
+        coopSpawnArea.transform.localPosition = new Vector3(0f, -450f, 0f);
+        foreach (string spawnerField in new[] { "shadowAutoSpawn", "helpersAutoSpawnList" })
+        {
+            AutoSpawnCreature coopSpawner = Piece<AutoSpawnCreature>(customCreatures, spawnerField);
+            coopSpawner.autoSpawnArea = coopSpawnArea;
+            coopSpawner.enabled = false;
+            FieldInfo field = typeof(CustomCreatureManager).GetField(spawnerField, BindingFlags.Instance | BindingFlags.NonPublic);
+            field.SetValue(customCreatures, field.FieldType == typeof(AutoSpawnCreature) ? coopSpawner : new List<AutoSpawnCreature> { coopSpawner });
+        }
         Add<FairyManager>(json: """{"settings":"Settings/FairySettings","boostDuration":30,"damageBoostPercent":100,"goldBoostPercent":100,"goldCoinCount":10}""");
         foreach (Type t in new[] { typeof(KingMountManager), typeof(EffectsManager), typeof(CrystalManager), typeof(EvolutionManager), typeof(IdolQuestManager),
             typeof(TutorialManager), typeof(SpriteSettingManager), typeof(BackgroundManager) })
@@ -250,6 +311,9 @@ public static class MainScene
             FillArt(effect, new List<Type>());
             effects.effectObjects.Add(new EffectsManager.EffectObject { effect = evolve, effectObject = effect.gameObject });
         }
+        // A tap on the king mount's crab opens the pop-up that uses or buys its skill.
+        tk2dUIItem mountTap = root.GetComponentInChildren<KingMountManager>(true).kingMount.kingCrab.gameObject.AddComponent<tk2dUIItem>();
+        mountTap.OnClick += () => buyMountSkill.ShowPopUp();
         // The artifact row's item prefab, filled like the rest.
         ArtifactItem artifactItem = Prefab("ArtifactItem", new[] { typeof(ArtifactItem) }, active: true).GetComponent<ArtifactItem>();
         FillArt(artifactItem, new List<Type>());
@@ -267,7 +331,9 @@ public static class MainScene
             ("DisplayText", new[] { typeof(DisplayTextWithTimer) }), ("Gem", new[] { typeof(Gem) }),
             ("GemParticle", new[] { typeof(ExplosionParticle), typeof(GemParticle) }), ("CrystalParticle", new[] { typeof(ExplosionParticle), typeof(CrystalParticle) }),
             ("RelicEffect", new[] { typeof(ExplosionParticle), typeof(RelicParticle) }), ("SpinningGlowEffect", new[] { typeof(AttachedEffect) }),
-        }).ToArray();
+            ("NukePowerUp_Child", new[] { typeof(tk2dSprite), typeof(SpecialCreature) }),
+        }).Concat(new[] { "GeneticSplit_BubbleShield", "GeneticSplit_BubbleShield_Queen", "ColossalCrab_CommanderAura", "ColossalCrab_CommanderAura_Queen" }
+        .Select(n => (n, new[] { typeof(AttachedEffect) }))).ToArray();
 
     /// <summary>The pop-up each type opens (PopUpManager.PopUpType), as the game's callers cast them; every value pack has its own.</summary>
     static readonly Dictionary<PopUpManager.PopUpType, Type> PopUpTypes = new Dictionary<string, Type>
@@ -279,6 +345,7 @@ public static class MainScene
         { "AUTO_CREATURE_DETAILS", typeof(AutoCreatureDetailsPopUp) }, { "PLAYER_CREATURE_DETAILS", typeof(PlayerCreatureDetailsPopUp) },
         { "SPECIAL_CREATURE_DETAILS", typeof(SpecialCreatureDetailsPopUp) }, { "POWERUP_DETAILS", typeof(PowerUpDetailsPopUp) },
         { "BUY_SKIN", typeof(BuySkinPopUp) }, { "FAIRY_AD", typeof(FairyAdPopUp) }, { "COOP_MAIN", typeof(CoopMainPopUp) },
+        { "CUSTOM_CREATURE_DETAILS", typeof(CustomCreatureDetailsPopUp) },
         { "ANCIENT_SCARAB_POPUP", typeof(PremiumBurstSpawnPopup) }, { "FACTION", typeof(FactionPopUp) }, { "FACTION_SELECT", typeof(FactionSelectPopUp) },
         { "EVENTNOTICE", typeof(EventNoticePopup) }, { "EVENTINSTANTCHEST", typeof(EventInstantChestPopUp) }, { "DYNAMIC_REWARD", typeof(DynamicRewardPopUp) },
         { "UNLOCKAT", typeof(UnlockAtPopup) }, { "PEARL_VALUE_PACK_LIMITED_OFFER", typeof(PearlValuePackOfferPopUp) },
@@ -289,13 +356,14 @@ public static class MainScene
         { "TOURNAMENT", typeof(TournamentPopUp) }, { "TOURNAMENT_CLAIM_OLD", typeof(TournamentClaimOldPopUp) },
         { "MONSTER_GOLD_BOOST", typeof(MonsterGoldBoostPopUp) }, { "MONSTER_GOLD_ABYSS_BOOST", typeof(MonsterGoldBoostPopUp) },
         { "EVMEVAN_CRAB_LIMITED_OFFER", typeof(EvmevanCrabOfferPopUp) }, { "EVMEVAN_CRAB_LIMITED_OFFER_PROMO", typeof(EvmevanCrabOfferPopUp) },
-        { "GEMS_PACK_LIMITED_OFFER", typeof(GemsPackOfferPopUp) },
+        { "GEMS_PACK_LIMITED_OFFER", typeof(GemsPackOfferPopUp) }, { "FAIRY_OFFER", typeof(FairyOfferPopUp) },
+        { "FAIRY_BUNDLE_OFFER", typeof(FairyBundleOfferPopUp) },
     }.Concat(Enum.GetNames(typeof(PopUpManager.PopUpType)).Where(n => n.StartsWith("VALUEPACK_")).Select(n => new KeyValuePair<string, Type>(n, typeof(ValuePackPopUp))))
      .ToDictionary(e => Enum.Parse<PopUpManager.PopUpType>(e.Key), e => e.Value);
 
     /// <summary>
     /// Blank placeholders for the art and UI pieces a component still lacks, and theirs in turn. The game's managers
-    /// are left to resolve through their Instance, prefabs are assets rather than art, and a piece's reference back
+    /// are left to resolve through their Instance, prefabs are assets rather than art, pools are made by the game, and a piece's reference back
     /// to what holds it (a list item's list) stays empty, as the game sets it. Sprite names are blank ones named after
     /// their field. Pop-ups and effects start hidden.
     /// </summary>
@@ -330,7 +398,7 @@ public static class MainScene
     static bool IsArt(FieldInfo field, List<Type> holders)
     {
         Type type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType;
-        if (field.Name.EndsWith("Prefab") || holders.Any(h => type.IsAssignableFrom(h))) return false;
+        if (field.Name.EndsWith("Prefab") || type == typeof(ObjectPool) || holders.Any(h => type.IsAssignableFrom(h))) return false;
         for (Type t = type; t != null; t = t.BaseType)
         {
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(MonoSingleton<>)) return false;

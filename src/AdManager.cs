@@ -20,13 +20,6 @@ public class AdManager : MonoSingleton<AdManager>
     /// <summary>Real time of the last interstitial request; below zero while none was made.</summary>
     public float LastInterstitialTime { get; private set; } = -1f;
 
-    /// <summary>Placement of the last interstitial request, null while none was made.</summary>
-    public string LastInterstitialPlacement { get; private set; }
-
-    /// <summary>Interstitials requested, and of those, shown by the agent.</summary>
-    public int InterstitialRequestCount { get; private set; }
-    public int InterstitialShownCount { get; private set; }
-
     /// <summary>False while ads are off: the player has an active VIP subscription.</summary>
     public bool AreAdsEnabled
     {
@@ -72,14 +65,8 @@ public class AdManager : MonoSingleton<AdManager>
     public void ShowInterstitial(string placement)
     {
         LastInterstitialTime = Time.realtimeSinceStartup;
-        LastInterstitialPlacement = placement;
-        InterstitialRequestCount++;
         APCPAgent.Instance.showInterstitial(placement, shown =>
         {
-            if (shown)
-            {
-                InterstitialShownCount++;
-            }
             AnalyticsManager.SendDesignEvent("Ads:Interstitial:" + placement + (shown ? ":Shown" : ":NotShown"));
         });
     }

@@ -33,8 +33,6 @@ public class AlertIcon : MonoBehaviour
         }
     }
 
-    public int ChildCount { get { return children.Count; } }
-
     public void AddChild(AlertIcon child)
     {
         if (child == null || child == this || children.Contains(child))
@@ -44,15 +42,6 @@ public class AlertIcon : MonoBehaviour
         children.Add(child);
         child.parents.Add(this);
         Refresh();
-    }
-
-    public void RemoveChild(AlertIcon child)
-    {
-        if (children.Remove(child))
-        {
-            child.parents.Remove(this);
-            Refresh();
-        }
     }
 
     public void SetActive(bool value)

@@ -30,16 +30,6 @@ public class ArtifactManager : MonoSingleton<ArtifactManager>, ISaveGameDataHand
         SaveGameSystem.Instance.RegisterSaveGameData("Artifact", this);
     }
 
-    public List<ArtifactSet> AllArtifactSets
-    {
-        get { EnsureBuilt(); return allSets; }
-    }
-
-    public List<Artifact> AllArtifacts
-    {
-        get { EnsureBuilt(); return allArtifacts; }
-    }
-
     /// <summary>Sets with at least one owned artifact, in the order they were first owned.</summary>
     public List<ArtifactSet> OrderedOwnedArtifactSetsList
     {
@@ -58,12 +48,6 @@ public class ArtifactManager : MonoSingleton<ArtifactManager>, ISaveGameDataHand
             }
             return count;
         }
-    }
-
-    public Artifact FindArtifactById(int id)
-    {
-        EnsureBuilt();
-        return allArtifacts.Find(a => a.Id == id);
     }
 
     /// <summary>

@@ -46,9 +46,6 @@ public class AudioManager : MonoSingleton<AudioManager>
 
     public bool IsAudioManagerReady { get; private set; }
 
-    /// <summary>The track last asked for by ChangeBGM, or null before any.</summary>
-    public Music? CurrentBGM { get; private set; }
-
     public bool IsSoundOn
     {
         get { return isSoundOn; }
@@ -158,8 +155,6 @@ public class AudioManager : MonoSingleton<AudioManager>
         {
             return;
         }
-
-        CurrentBGM = music;
 
         if (musicCoroutine != null)
         {
@@ -301,12 +296,6 @@ public class AudioManager : MonoSingleton<AudioManager>
             return true;
         }
         return false;
-    }
-
-    public bool IsLoopSoundPlaying(LoopAudio loopAudio)
-    {
-        AudioSource source;
-        return loopSources.TryGetValue(loopAudio, out source) && source.isPlaying;
     }
 
     private IEnumerator FadeOutAndStop(LoopAudio loopAudio, AudioSource source, float duration)

@@ -21,10 +21,6 @@ public class AvatarTabUI : MonoBehaviour
     private readonly List<CustomCreaturePartUI> partUIs = new List<CustomCreaturePartUI>();
     private CustomCreaturePartSettings.Slot currentSlot = CustomCreaturePartSettings.Slot.Body;
 
-    public CustomCreaturePartSettings.Slot CurrentSlot { get { return currentSlot; } }
-
-    public IList<CustomCreaturePartUI> PartUIs { get { return partUIs; } }
-
     public void Init()
     {
         // Button i picks slot i (Body, ClawLeft, ClawRight, Legs).

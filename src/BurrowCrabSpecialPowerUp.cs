@@ -18,8 +18,6 @@ public class BurrowCrabSpecialPowerUp : PowerUp
     private int pendingLaunches;
     private bool isLaunching;
 
-    public int PendingLaunches { get { return pendingLaunches; } }
-
     public override void Activate()
     {
         Init();

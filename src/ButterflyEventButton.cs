@@ -15,8 +15,6 @@ public class ButterflyEventButton : SpriteButton
     public AlertIcon alertIcon;
     public tk2dTextMesh alertText;
 
-    public bool HasRequirementAlert { get; private set; }
-
     public void Init()
     {
         UpdateIcon();
@@ -44,7 +42,6 @@ public class ButterflyEventButton : SpriteButton
     /// <summary>Shows the badge with "!" until the next UpdateAlertText.</summary>
     public void EventRequirementFulfilledAlert()
     {
-        HasRequirementAlert = true;
         SetAlert(true, "!");
     }
 
@@ -54,7 +51,6 @@ public class ButterflyEventButton : SpriteButton
     /// </summary>
     public void UpdateAlertText()
     {
-        HasRequirementAlert = false;
         int rewardsLeft = 0;
         MissionManager.Mission mission = MissionManager.Instance.FairyEventMission;
         if (mission != null && mission.IsMissionComplete)

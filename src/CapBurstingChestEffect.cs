@@ -33,8 +33,6 @@ public class CapBurstingChestEffect : VisualEffect
     private int particlesInFlight;
     private bool hasBurst;
 
-    public int ParticlesInFlight { get { return particlesInFlight; } }
-
     public void SetCrystalDataList(List<CrystalData> crystalDataList)
     {
         this.crystalDataList = crystalDataList != null ? new List<CrystalData>(crystalDataList) : new List<CrystalData>();

@@ -18,8 +18,6 @@ public class ChestIAPItem : MonoBehaviour
 	protected ShopItem shopItem;
 	private bool isInit;
 
-	public ShopItem ShopItem { get { return shopItem; } }
-
 	/// <summary>The chest kind counted in the amount label.</summary>
 	protected virtual ShopItem.ItemType ChestItemType { get { return ShopItem.ItemType.Chest; } }
 

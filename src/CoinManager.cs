@@ -26,8 +26,6 @@ public class CoinManager : MonoSingleton<CoinManager>
     /// <summary>How far a single coin falls below where it appears.</summary>
     public float singleCoinFall = 150f;
 
-    public int CoinsCreated { get; private set; }
-
     public Vector3 GetGoldTargetPosition()
     {
         if (goldTarget != null)
@@ -101,7 +99,6 @@ public class CoinManager : MonoSingleton<CoinManager>
 
     Drop CreateCoin()
     {
-        CoinsCreated++;
         GameObject coinObject = null;
         if (MonoSingleton<ObjectPoolManager>.Instance.HasPool(COIN_POOL_NAME))
         {

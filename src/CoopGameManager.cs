@@ -50,11 +50,6 @@ public class CoopGameManager : MonoSingleton<CoopGameManager>
     private bool mainTapColliderWasEnabled;
     private List<CoopManager.CoopHelper> helpers = new List<CoopManager.CoopHelper>();
 
-    public event Action OnCoopModeEntered;
-    public event Action OnCoopModeLeft;
-    public event Action<CoopManager.BattleResult> OnBattleWon;
-    public event Action OnBattleFailed;
-
     public BattleState State { get; private set; }
     public bool IsInCoopMode { get { return State != BattleState.None; } }
     /// <summary>The battle's monster (null outside coop mode).</summary>
@@ -126,10 +121,6 @@ public class CoopGameManager : MonoSingleton<CoopGameManager>
         SpawnMonster();
         TimeRemaining = battleTimeLimit;
         attackTimer = 0f;
-        if (OnCoopModeEntered != null)
-        {
-            OnCoopModeEntered();
-        }
 
         if (battleStartPopUp != null)
         {
@@ -205,11 +196,6 @@ public class CoopGameManager : MonoSingleton<CoopGameManager>
         MonoSingleton<MonsterSystem>.Instance.StopSpawning();
         MonoSingleton<GameManager>.Instance.SetGameMode(GameManager.GameMode.Normal);
         MonoSingleton<MonsterSystem>.Instance.StartSpawning();
-
-        if (OnCoopModeLeft != null)
-        {
-            OnCoopModeLeft();
-        }
     }
 
     private void SetMainTapEnabled(bool isEnabled)
@@ -378,10 +364,6 @@ public class CoopGameManager : MonoSingleton<CoopGameManager>
         ToggleTimerUI(false);
         MonoSingleton<CustomCreatureManager>.Instance.DisableAllAutoSpawns();
         CoopManager.BattleResult result = BookResult(true);
-        if (OnBattleWon != null)
-        {
-            OnBattleWon(result);
-        }
 
         if (battleWinPopUp != null)
         {
@@ -410,10 +392,6 @@ public class CoopGameManager : MonoSingleton<CoopGameManager>
             ActiveMonster.Pause();
         }
         MonoSingleton<CustomCreatureManager>.Instance.DisableAllAutoSpawns();
-        if (OnBattleFailed != null)
-        {
-            OnBattleFailed();
-        }
         if (battleFailPopUp != null)
         {
             battleFailPopUp.ShowPopUp();

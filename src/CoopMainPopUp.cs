@@ -40,9 +40,6 @@ public class CoopMainPopUp : PopUp
     private bool isBoss;
     private bool isClaimingThanks;
 
-    public int SelectedLevel { get { return selectedLevel; } }
-    public bool IsBoss { get { return isBoss; } }
-
     private static CoopManager Coop { get { return MonoSingleton<CoopManager>.Instance; } }
 
     public override bool Init()

@@ -56,8 +56,6 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
         public bool isBoss;
         public bool isWin;
         public int exp;
-        public int chests;
-        public bool tierUp;
         /// <summary>Token that lets each of this battle's helpers be thanked once.</summary>
         public int thankToken;
         public List<CoopHelper> helpers = new List<CoopHelper>();
@@ -115,7 +113,6 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
     private readonly List<CoopHelper> recentThanksList = new List<CoopHelper>();
 
     public event Action OnChestsChanged;
-    public event Action<int> OnLevelUp;
     public event Action OnThanksClaimed;
 
     public int Exp { get { return exp; } }
@@ -125,14 +122,11 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
     public int SelectedTier { get { return usingPrevTier && prevCoopTier > 0 ? prevCoopTier : coopTier; } }
     /// <summary>The highest level open in the current tier (also the recommended one).</summary>
     public int UnlockedLevel { get { return unlockedLevel; } }
-    public int BattleCount { get { return battleCount; } }
-    public int WinCount { get { return winCount; } }
     public int UnopenedChests { get { return unopenedChests; } }
     public int UnopenedEventChests { get { return unopenedEventChests; } }
     public bool HasNewChests { get { return unopenedChests > 0 || unopenedEventChests > 0; } }
     /// <summary>Thanks from other players wait to be claimed.</summary>
     public bool HasNotification { get { return pendingThanks > 0; } }
-    public int PendingThanksAmount { get { return pendingThanks; } }
     public List<CoopHelper> CoopHelpersList { get { return coopHelpersList; } }
     public List<CoopHelper> RecentThanksList { get { return recentThanksList; } }
     public int LastRetrievedThanksTotalAmount { get; private set; }
@@ -210,10 +204,6 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
         int oldLevel = PlayerLevel;
         exp += amount;
         int newLevel = PlayerLevel;
-        if (newLevel > oldLevel && OnLevelUp != null)
-        {
-            OnLevelUp(newLevel);
-        }
     }
 
     public void AddChest(int amount)
@@ -338,7 +328,6 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
             winCount++;
             result.exp = FormulaCalculations.CalculateMonsterExp(level, isBoss ? Monster.Type.CoopBoss : Monster.Type.CoopNormal, Mathf.Max(0, tier - 1));
             AddExp(result.exp);
-            result.chests = chestsPerWin;
             AddChest(chestsPerWin);
             MonoSingleton<StatisticsManager>.Instance.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedChestsRewarded, chestsPerWin);
             MonoSingleton<MissionManager>.Instance.UpdateObjective(MissionManager.Objective.CoopBattlesWon, 1);
@@ -351,7 +340,6 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
                     {
                         coopTier++;
                         unlockedLevel = 1;
-                        result.tierUp = true;
                     }
                 }
                 else
@@ -396,12 +384,6 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
 
     #region Server: players and helpers
 
-    /// <summary>Creates or updates the signed-in player's coop row (name, level, tier, creature).</summary>
-    public void UploadPlayerData(Action<bool> done = null)
-    {
-        StartCoroutine(UploadPlayerCoroutine(done));
-    }
-
     private IEnumerator UploadPlayerCoroutine(Action<bool> done)
     {
         if (!IsLoggedIn)
@@ -438,15 +420,6 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
             name = ParseUser.CurrentUser.Username;
         }
         return name ?? string.Empty;
-    }
-
-    /// <summary>
-    /// Fills CoopHelpersList with up to maxHelpers other players, those of the nearest tier first
-    /// (random among equals). Offline or signed out, the battle has no helpers.
-    /// </summary>
-    public void FetchHelpers(Action done)
-    {
-        StartCoroutine(FetchHelpersCoroutine(done));
     }
 
     private IEnumerator FetchHelpersCoroutine(Action done)
@@ -538,11 +511,6 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
         }
         thanked.Add(key);
         StartCoroutine(SendThanksCoroutine(coopHelper, thankToken, key));
-    }
-
-    public bool HasThanked(CoopHelper coopHelper, int thankToken)
-    {
-        return coopHelper != null && thanked.Contains(thankToken + ":" + coopHelper.UserId);
     }
 
     private IEnumerator SendThanksCoroutine(CoopHelper coopHelper, int thankToken, string key)

@@ -54,11 +54,6 @@ public class Creature : MonoBehaviour
 
 	public CreatureSlot OriginCreatureSlot { get; set; }
 
-	public State CurrentState
-	{
-		get { return currentState; }
-	}
-
 	public Transform Transform
 	{
 		get { return thisTransform; }

@@ -90,11 +90,6 @@ public class CrystalManager : MonoSingleton<CrystalManager>, ISaveGameDataHandle
         }
     }
 
-    public CrystalType GetCrystalType(int crystalIndex)
-    {
-        return (CrystalType)(crystalIndex / Mathf.Max(1, crystalsPerType));
-    }
-
     public CrystalData GetCrystalDataByIndex(int crystalIndex)
     {
         return Catalogue[crystalIndex];

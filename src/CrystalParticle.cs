@@ -8,11 +8,8 @@ public class CrystalParticle : MonoBehaviour
     public ExplosionParticle explosionParticle;
     public tk2dBaseSprite sprite;
 
-    public CrystalData CrystalData { get; private set; }
-
     public void SetCrystal(CrystalData crystalData)
     {
-        CrystalData = crystalData;
         if (sprite != null && crystalData != null)
         {
             sprite.SetSprite(MonoSingleton<CrystalManager>.Instance.GetCrystalSprite(crystalData));

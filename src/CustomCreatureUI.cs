@@ -13,16 +13,10 @@ public class CustomCreatureUI : MonoBehaviour
     public tk2dBaseSprite leftLegSprite;
     public tk2dBaseSprite rightLegSprite;
 
-    private CustomCreatureData assembledData;
     private float alpha = 1f;
-
-    public CustomCreatureData AssembledData { get { return assembledData; } }
-
-    public float Alpha { get { return alpha; } }
 
     public void AssembleCustomCreatureUI(CustomCreatureData data)
     {
-        assembledData = data;
         bool hasData = data != null;
         foreach (tk2dBaseSprite part in Parts())
         {

@@ -42,10 +42,6 @@ public class DailyDungeonGameManager : MonoSingleton<DailyDungeonGameManager>
     private float nextBugTime;
     private float leaveTime = -1f;
 
-    public event Action OnDailyDungeonEntered;
-    public event Action OnDailyDungeonLeft;
-    public event Action OnBossDefeated;
-
     public BattleState State { get; private set; }
     public bool IsInDailyDungeon { get { return State != BattleState.None; } }
     public Monster Boss { get; private set; }
@@ -84,11 +80,6 @@ public class DailyDungeonGameManager : MonoSingleton<DailyDungeonGameManager>
         HookBugs(true);
         State = BattleState.Fighting;
         ToggleTimerUI(true);
-
-        if (OnDailyDungeonEntered != null)
-        {
-            OnDailyDungeonEntered();
-        }
         return true;
     }
 
@@ -123,11 +114,6 @@ public class DailyDungeonGameManager : MonoSingleton<DailyDungeonGameManager>
         MonoSingleton<GameManager>.Instance.SetGameMode(GameManager.GameMode.Normal);
         MonoSingleton<MonsterSystem>.Instance.StartSpawning();
         MonoSingleton<GameManager>.Instance.SaveGame(true);
-
-        if (OnDailyDungeonLeft != null)
-        {
-            OnDailyDungeonLeft();
-        }
         if (won && dungeon.UncollectedReward != null && MonoSingleton<UIManager>.isInstanceReady)
         {
             MonoSingleton<UIManager>.Instance.ShowDailyDungeonRewardsPopUp();
@@ -179,10 +165,6 @@ public class DailyDungeonGameManager : MonoSingleton<DailyDungeonGameManager>
         dungeon.RecordFight(BigNumber.ZERO);
         dungeon.Complete();
         MonoSingleton<GameManager>.Instance.SaveGame(true);
-        if (OnBossDefeated != null)
-        {
-            OnBossDefeated();
-        }
 
         if (battleWinPopUp != null)
         {

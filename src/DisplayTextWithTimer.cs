@@ -24,8 +24,6 @@ public class DisplayTextWithTimer : MonoBehaviour
     private float shownTime;
     private bool isHiding;
 
-    public bool IsShowing { get { return gameObject.activeSelf && !isHiding; } }
-
     /// <summary>Clears what a previous use of this pooled object left.</summary>
     public void Init()
     {

@@ -27,8 +27,6 @@ public class Drop : MonoBehaviour
     public State CurrentState { get; private set; }
     public bool IsPaused { get; private set; }
 
-    public event Action<Drop> OnCollected;
-
     float restTime;
     Tween moveTween;
 
@@ -108,10 +106,6 @@ public class Drop : MonoBehaviour
         if (MonoSingleton<UIManager>.isInstanceReady)
         {
             MonoSingleton<UIManager>.Instance.PlayGoldReceivedAnimation();
-        }
-        if (OnCollected != null)
-        {
-            OnCollected(this);
         }
         Finish();
     }

@@ -13,17 +13,7 @@ public class EffectsManager : MonoSingleton<EffectsManager>
 {
     public enum Effects
     {
-        SmokeScreen_Basic,
-        SmokeScreen_Poison,
-        SmokeScreen_Slow,
-        SmokeScreen_CriticalDamage,
-
         Creature_Hit,
-        Creature_Death,
-        Monster_Death_Explosion,
-
-        Fairy_Activate,
-        Prestige,
 
         Creature_Spawn_A,
         Creature_Spawn_B,
@@ -33,15 +23,12 @@ public class EffectsManager : MonoSingleton<EffectsManager>
 
         Creature_LevelUp,
         AutoCreature_LevelUp,
-        Creature_LearnSkill,
-        Artifact_LevelUp,
         Artifact_LevelUp2,
         GoldenLeech_Tap,
         GoldenLeech_Explode,
         Achievement_CollectStar,
         Achievement_CollectGem,
         SpecialPowerUp_AutoTap,
-        Monster_Roar,
 
         AutoCreature_Spawn_A,
         AutoCreature_Spawn_B,
@@ -49,17 +36,9 @@ public class EffectsManager : MonoSingleton<EffectsManager>
 
         Burrow,
 
-        QueenUnlock_A,
-        QueenUnlock_B,
-        QueenUnlock_C,
-
         Evolve_A,
         Evolve_B,
         Evolve_C,
-
-        Creature_BloodStain,
-        AutoCreature_BloodStain,
-        ArtifactSet_Complete,
 
         TapperCrab,
         BuyEvmevanCrab,
@@ -114,8 +93,6 @@ public class EffectsManager : MonoSingleton<EffectsManager>
     private readonly Dictionary<Effects, VisualEffect> sceneEffects = new Dictionary<Effects, VisualEffect>();
     private readonly List<QueuedEffect> queue = new List<QueuedEffect>();
     private bool isPlayingQueued;
-
-    public int QueuedCount { get { return queue.Count; } }
 
     /// <summary>Registers (or replaces) the scene object played for effect.</summary>
     public void AddSceneEffect(Effects effect, VisualEffect visualEffect)
@@ -202,14 +179,6 @@ public class EffectsManager : MonoSingleton<EffectsManager>
         else
         {
             StopObject(entry.effectObject);
-        }
-    }
-
-    public void StopAllEffects()
-    {
-        foreach (Effects effect in Enum.GetValues(typeof(Effects)))
-        {
-            StopEffect(effect);
         }
     }
 

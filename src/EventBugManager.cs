@@ -32,12 +32,8 @@ public class EventBugManager : MonoSingleton<EventBugManager>
 
     public event Action OnPremiumSpawnBegin;
     public event Action OnPremiumSpawnEnded;
-    /// <summary>A bug was caught, with the currency it gave.</summary>
-    public event Action<int> OnBugCollected;
 
     public bool IsPremiumSpawning { get; private set; }
-    public int ActiveBugCount { get { return activeBugs.Count; } }
-    public int BugsCollected { get; private set; }
 
     /// <summary>Starts a premium burst of bugs; does nothing while one is running.</summary>
     public void BurstSpawnBug()
@@ -116,13 +112,8 @@ public class EventBugManager : MonoSingleton<EventBugManager>
         {
             return;
         }
-        BugsCollected++;
         MonoSingleton<MissionManager>.Instance.UpdateObjective(MissionManager.Objective.EventCurrencyCollected, currencyPerBug);
         RemoveBug(nearest);
-        if (OnBugCollected != null)
-        {
-            OnBugCollected(currencyPerBug);
-        }
     }
 
     private void RemoveBug(GameObject bug)

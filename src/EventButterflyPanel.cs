@@ -17,12 +17,6 @@ public class EventButterflyPanel : MonoBehaviour
 
     private bool isInit;
 
-    public bool IsQuestionShown { get { return questionObject != null && questionObject.activeSelf; } }
-
-    public bool IsInfoShown { get { return infoObject != null && infoObject.activeSelf; } }
-
-    public bool IsPopUpOpen { get; private set; }
-
     public void Init()
     {
         if (isInit)
@@ -45,13 +39,11 @@ public class EventButterflyPanel : MonoBehaviour
 
     public void OnShowPopUp()
     {
-        IsPopUpOpen = true;
         UpdateProgressText();
     }
 
     public void OnHidePopUp()
     {
-        IsPopUpOpen = false;
         CloseAll();
     }
 

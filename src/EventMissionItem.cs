@@ -8,13 +8,6 @@ using UnityEngine;
 /// </summary>
 public class EventMissionItem : MonoBehaviour
 {
-    public enum ItemState
-    {
-        NotAvailable,
-        Available,
-        Claimed,
-    }
-
     [Header("Reward")]
     public tk2dBaseSprite rewardIconSprite;
     public tk2dTextMesh rewardAmountText;
@@ -39,12 +32,6 @@ public class EventMissionItem : MonoBehaviour
     private bool isClaimButtonWired;
 
     public int RewardIndex { get { return rewardIndex; } }
-
-    public int Target { get { return target; } }
-
-    public RewardItemData RewardItemData { get { return rewardItemData; } }
-
-    public ItemState State { get; private set; }
 
     public void Init(RewardItemData rewardItemData, int target, int rewardIndex)
     {
@@ -114,19 +101,16 @@ public class EventMissionItem : MonoBehaviour
 
     public virtual void SetStateNotAvailable()
     {
-        State = ItemState.NotAvailable;
         SetObjects(false, false, false, false, true);
     }
 
     public virtual void SetStateAvailable()
     {
-        State = ItemState.Available;
         SetObjects(true, false, true, false, false);
     }
 
     public virtual void SetStateClaimed()
     {
-        State = ItemState.Claimed;
         SetObjects(false, true, false, true, false);
     }
 

@@ -25,10 +25,6 @@ public class ExplosionParticle : MonoBehaviour
     private float elapsed;
     private float currentHomingSpeed;
 
-    public Transform Target { get { return target; } }
-
-    public Vector3 Velocity { get { return velocity; } }
-
     public void SetTarget(Transform target)
     {
         this.target = target;

@@ -18,12 +18,6 @@ public class FBSharePopUp : PopUp
     public string shareUrlFormat = "https://www.facebook.com/sharer/sharer.php?u={0}";
     public string shareLink = "http://evmevan.com/";
 
-    /// <summary>Times the player pressed share.</summary>
-    public int ShareCount { get; private set; }
-
-    /// <summary>Raised with true when the player shared, false when the preview was cancelled.</summary>
-    public event Action<bool> OnShareFinished;
-
     public override bool Init()
     {
         if (base.Init())
@@ -67,22 +61,13 @@ public class FBSharePopUp : PopUp
     {
         base.CancelPopUp();
         SetPreviewActive(false);
-        if (OnShareFinished != null)
-        {
-            OnShareFinished(false);
-        }
     }
 
     private void ShareButtonClickHandler()
     {
-        ShareCount++;
         Application.OpenURL(string.Format(shareUrlFormat, Uri.EscapeDataString(shareLink)));
         AnalyticsManager.SendDesignEvent("Share:Stats");
         HidePopUp();
-        if (OnShareFinished != null)
-        {
-            OnShareFinished(true);
-        }
     }
 
     private void SetPreviewActive(bool value)

@@ -5,7 +5,7 @@ using UnityEngine;
 /// The fairy that crosses the screen now and then, carrying a bonus (given on tap), an ad bonus
 /// (given after an ad) or a shop offer. It flies from startPosition to endPosition in a gentle
 /// wave; a tap within tapRadius of it catches it, otherwise it leaves at the far side.
-/// FairyManager chooses what it carries and reacts to OnTapped / OnFlownAway.
+/// FairyManager chooses what it carries and reacts to OnTapped.
 /// </summary>
 public class Fairy : MonoBehaviour
 {
@@ -39,7 +39,6 @@ public class Fairy : MonoBehaviour
     public float waveHeight = 80f;
     public float waveCount = 3f;
     public float tapRadius = 150f;
-    public tk2dBaseSprite iconSprite;
 
     public Kind CurrentKind { get; private set; }
     public Bonus CurrentBonus { get; private set; }
@@ -49,7 +48,6 @@ public class Fairy : MonoBehaviour
     public float FlightProgress { get; private set; }
 
     public event Action<Fairy> OnTapped;
-    public event Action<Fairy> OnFlownAway;
 
     bool isTapHooked;
 
@@ -81,10 +79,6 @@ public class Fairy : MonoBehaviour
         if (FlightProgress >= 1f)
         {
             Finish();
-            if (OnFlownAway != null)
-            {
-                OnFlownAway(this);
-            }
         }
     }
 

@@ -27,9 +27,6 @@ public class FairyManager : MonoSingleton<FairyManager>
     public float NextFairyTime { get; private set; }
     public Fairy.Bonus? LastBonus { get; private set; }
     public bool IsBoostActive { get { return activeBoost != null; } }
-    public float BoostTimeRemaining { get { return activeBoost != null ? Mathf.Max(0f, boostEndTime - Time.time) : 0f; } }
-
-    public event Action<Fairy.Bonus> OnBonusGiven;
 
     Stat activeBoost;
     float boostEndTime;
@@ -250,10 +247,6 @@ public class FairyManager : MonoSingleton<FairyManager>
 
         FairyBonusData data = FindBonusData(bonus);
         AnalyticsManager.SendDesignEvent("Fairy:" + (data != null && !string.IsNullOrEmpty(data.analyticsName) ? data.analyticsName : bonus.ToString()));
-        if (OnBonusGiven != null)
-        {
-            OnBonusGiven(bonus);
-        }
     }
 
     public BigNumber GetBonusGold(Fairy.Bonus bonus)
@@ -335,9 +328,26 @@ public class FairyManager : MonoSingleton<FairyManager>
         return string.Format(format, GetBonusValueString(bonus), Mathf.RoundToInt(boostDuration));
     }
 
+    /// <summary>
+    /// The offer's data. Its shop items may be named by their short key: they are turned into the store
+    /// id (the shop's prefix and the key, as LimitedOfferPopUp builds it) that the offer pop-ups look up.
+    /// </summary>
     public FairyOfferData GetFairyOfferData(Fairy.Offer offer)
     {
-        return Settings.GetOfferData(offer);
+        FairyOfferData data = Settings.GetOfferData(offer);
+        data.shopItemIdentifier = ToShopIdentifier(data.shopItemIdentifier);
+        data.relatedShopItemIdentifier = ToShopIdentifier(data.relatedShopItemIdentifier);
+        return data;
+    }
+
+    static string ToShopIdentifier(string id)
+    {
+        if (string.IsNullOrEmpty(id) || MonoSingleton<ShopManager>.Instance.FindItem(id) != null)
+        {
+            return id;
+        }
+        string identifier = LimitedOfferPopUp.ShopIdentifier(id);
+        return identifier != null && MonoSingleton<ShopManager>.Instance.FindItem(identifier) != null ? identifier : id;
     }
 
     public string GetFairyOfferTitle(Fairy.Offer offer)

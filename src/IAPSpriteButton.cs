@@ -11,8 +11,6 @@ public class IAPSpriteButton : SpriteButton
 
 	private ShopItem shopItem;
 
-	public ShopItem ShopItem { get { return shopItem; } }
-
 	public void AssignShopItem(ShopItem item)
 	{
 		if (shopItem != item)

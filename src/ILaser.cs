@@ -8,7 +8,4 @@ public interface ILaser
     void StartLaser();
     void EndLaser();
     void SetTarget(Vector3 targetPos);
-    void ResetLasers();
-    void PlayHitEffects();
-    void StopHitEffects();
 }

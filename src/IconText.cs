@@ -34,21 +34,10 @@ public class IconText : MonoBehaviour
         }
     }
 
-    public string GetText()
-    {
-        return text.text;
-    }
-
     public void SetTextColor(Color color)
     {
         text.color = color;
         text.Commit();
-    }
-
-    public void SetIcon(tk2dSpriteData sprite)
-    {
-        icon.SetSprite(sprite);
-        Refresh();
     }
 
     /// <summary>Places the icon left of the text; centred, the pair's middle is at x = 0.</summary>

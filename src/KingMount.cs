@@ -52,7 +52,6 @@ public class KingMount : MonoBehaviour
     public BigNumber TotalDamageDealt { get; private set; }
 
     public event Action OnAttackSkillActivated;
-    public event Action OnAttackSkillEnded;
 
     /// <summary>Real time (since start-up) of the last skill use.</summary>
     float lastActivatedTime;
@@ -203,10 +202,6 @@ public class KingMount : MonoBehaviour
             {
                 lasers[i].EndLaser();
             }
-        }
-        if (OnAttackSkillEnded != null)
-        {
-            OnAttackSkillEnded();
         }
     }
 

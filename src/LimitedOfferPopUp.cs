@@ -33,6 +33,13 @@ public abstract class LimitedOfferPopUp : PopUp
     /// </summary>
     public static BundleShopItem FindBundle(string key)
     {
+        string identifier = ShopIdentifier("bundle." + key);
+        return identifier != null ? MonoSingleton<ShopManager>.Instance.FindItem(identifier) as BundleShopItem : null;
+    }
+
+    /// <summary>The store id of the shop item with that key: the shop's prefix and the key (null before the shop has loaded).</summary>
+    public static string ShopIdentifier(string key)
+    {
         ShopManager shop = MonoSingleton<ShopManager>.Instance;
         if (shop.Items != null)
         {
@@ -40,8 +47,7 @@ public abstract class LimitedOfferPopUp : PopUp
             {
                 if (!string.IsNullOrEmpty(item.shortKey) && item.identifier != null && item.identifier.EndsWith(item.shortKey))
                 {
-                    string prefix = item.identifier.Substring(0, item.identifier.Length - item.shortKey.Length);
-                    return shop.FindItem(prefix + "bundle." + key) as BundleShopItem;
+                    return item.identifier.Substring(0, item.identifier.Length - item.shortKey.Length) + key;
                 }
             }
         }

@@ -11,16 +11,6 @@ public class LocalizedTextData
     public string key;
     public string sheet;
 
-    public LocalizedTextData()
-    {
-    }
-
-    public LocalizedTextData(string key, string sheet = null)
-    {
-        this.key = key;
-        this.sheet = sheet;
-    }
-
     public string GetText()
     {
         return string.IsNullOrEmpty(sheet) ? Language.Get(key) : Language.Get(key, sheet);

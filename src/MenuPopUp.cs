@@ -2,9 +2,11 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The game's menu pop-up: a list of buttons, each opening another pop-up (achievements, crystals,
-/// evolution, statistics, options...). The achievement, crystal and evolution buttons carry alert
-/// icons that the rows of those pop-ups join as children, so a claimable row lights its button.
+/// The game's menu pop-up, opened by the HUD's settings button: a list of buttons, each opening
+/// another pop-up (achievements, crystals, evolution, statistics, name, community, rate app...), and
+/// the options: power saving, notifications, sound, music and language. The achievement, crystal
+/// and evolution buttons carry alert icons that the rows of those pop-ups join as children, so a
+/// claimable row lights its button.
 /// </summary>
 public class MenuPopUp : PopUp
 {
@@ -24,6 +26,14 @@ public class MenuPopUp : PopUp
     /// <summary>The menu's buttons and the pop-up each one opens.</summary>
     public Entry[] entries = new Entry[0];
 
+    public PowerSavingUI powerSavingUI;
+    public NotificationUI notificationUI;
+    /// <summary>Switch the sound effects / the music on and off (AudioManager keeps the choice).</summary>
+    public SpriteButton soundButton;
+    public SpriteButton musicButton;
+    /// <summary>One button a language the game offers, in MultiLanguageSetting.supportedLanguages order.</summary>
+    public SpriteButton[] languageButtons = new SpriteButton[0];
+
     /// <summary>The pop-up last opened from the menu, null while none was.</summary>
     public PopUp LastOpenedPopUp { get; private set; }
 
@@ -40,6 +50,17 @@ public class MenuPopUp : PopUp
                 }
             }
             prestigeButton.OnClick += () => PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.PRESTIGE);
+            // The option switches start from the saved choices (a saved power saving is applied here).
+            powerSavingUI.Init();
+            notificationUI.Init();
+            soundButton.OnClick += () => AudioManager.Instance.IsSoundOn = !AudioManager.Instance.IsSoundOn;
+            musicButton.OnClick += () => AudioManager.Instance.IsMusicOn = !AudioManager.Instance.IsMusicOn;
+            string[] languages = MultiLanguageSetting.Instance.supportedLanguages;
+            for (int i = 0; i < languageButtons.Length && i < languages.Length; i++)
+            {
+                string language = languages[i];
+                languageButtons[i].OnClick += () => MultiLanguageSetting.Instance.SetLanguage(language);
+            }
             return true;
         }
         return false;
@@ -49,15 +70,6 @@ public class MenuPopUp : PopUp
     {
         base.PrepareBeforeShowPopUp();
         prestigeButton.IsEnabled = FormulaCalculations.GetLevelFromProgress(PlayerSystem.Instance.Progress) >= FormulaSettings.Instance.gameVars.prestigeLevelRequirement;
-    }
-
-    /// <summary>Opens the pop-up of the entry at index, as its button does.</summary>
-    public void OpenEntry(int index)
-    {
-        if (entries.HasIndex(index))
-        {
-            OpenEntry(entries[index]);
-        }
     }
 
     private void OpenEntry(Entry entry)

@@ -13,9 +13,6 @@ public class MenuTabButton : SpriteButton
     public Color selectedColor = Color.white;
     public Color unselectedColor = Color.gray;
 
-    /// <summary>A disabled tab is the selected one.</summary>
-    public bool IsSelected { get { return !IsEnabled; } }
-
     public override bool IsEnabled
     {
         get { return base.IsEnabled; }

@@ -296,11 +296,6 @@ public class MissionManager : MonoSingleton<MissionManager>, ISaveGameDataHandle
     public Mission FairyEventMission { get { return GetMission(ref fairyEventMission, fairyEventMissionData); } }
     public Mission FairyEventEndlessMission { get { return GetMission(ref fairyEventEndlessMission, fairyEventEndlessMissionData); } }
 
-    public List<Mission> RegisteredMissions
-    {
-        get { return registeredMissions; }
-    }
-
     /// <summary>Makes one of the standing missions on first use, with its saved state, and registers it.</summary>
     private Mission GetMission(ref Mission mission, MissionData data)
     {

@@ -37,7 +37,6 @@ public class Monster : MonoBehaviour
     public Type type;
     public bool isGolden;
     public bool isAbysswyrm;
-    public int level = 1;
 
     public MonsterAnimationController animationController;
     /// <summary>Centre of the body that crabs aim at; the monster's own transform when unset.</summary>
@@ -102,7 +101,6 @@ public class Monster : MonoBehaviour
     public void Init(Type monsterType, int monsterLevel, BigNumber health, BigNumber gold, bool golden = false, bool abysswyrm = false)
     {
         type = monsterType;
-        level = monsterLevel;
         isGolden = golden;
         isAbysswyrm = abysswyrm;
         MaxHealth = BigNumber.Max(health, BigNumber.ONE);

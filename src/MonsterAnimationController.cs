@@ -20,9 +20,6 @@ public class MonsterAnimationController : MonoBehaviour
     public float hitPunchScale = 0.05f;
     public float hitPunchDuration = 0.15f;
 
-    public string LastPlayedAnimation { get; private set; }
-    public int HitAnimationCount { get; private set; }
-
     void Awake()
     {
         if (centerVertexController == null)
@@ -42,7 +39,6 @@ public class MonsterAnimationController : MonoBehaviour
 
     public void PlayRandomHitAnimation()
     {
-        HitAnimationCount++;
         if (hitAnimationNames != null && hitAnimationNames.Length > 0)
         {
             Play(hitAnimationNames[Random.Range(0, hitAnimationNames.Length)]);
@@ -65,7 +61,6 @@ public class MonsterAnimationController : MonoBehaviour
         {
             return;
         }
-        LastPlayedAnimation = clipName;
         if (animator != null)
         {
             animator.Play(clipName);

@@ -21,8 +21,6 @@ public class MonsterRoarEffect : VisualEffect
     private float currentRadius;
     private bool isSpreading;
 
-    public float CurrentRadius { get { return currentRadius; } }
-
     protected virtual void Awake()
     {
         gameObject.tag = ROAR_TAG;

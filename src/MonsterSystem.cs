@@ -51,15 +51,10 @@ public class MonsterSystem : MonoSingleton<MonsterSystem>
         get { return Mathf.Max(0f, bossTimeLimit - BossTimeElapsed); }
     }
 
-    public event Action<Monster> OnMonsterSpawned;
     public event Action<Monster> OnMonsterDied;
     public event Action<Monster> OnMonsterSettled;
     /// <summary>A monster left the field without being killed (a left boss, a reset).</summary>
     public event Action<Monster> OnMonsterDeactivated;
-    public event Action<Monster, BigNumber> OnMonsterDamaged;
-    public event Action<Monster> OnBossFightStarted;
-    public event Action<Monster> OnBossDefeated;
-    public event Action OnBossTimeUp;
 
     float pendingSpawnTime = -1f;
     BigNumber damageThisSecond;
@@ -257,10 +252,6 @@ public class MonsterSystem : MonoSingleton<MonsterSystem>
             ui.ShowLeaveBossButton(true);
             ui.HideBossObstacle(bossObstacleTweenDuration);
         }
-        if (OnBossFightStarted != null)
-        {
-            OnBossFightStarted(boss);
-        }
     }
 
     /// <summary>
@@ -286,11 +277,6 @@ public class MonsterSystem : MonoSingleton<MonsterSystem>
             monster.Pause();
         }
         UpdateHealthUI(monster);
-
-        if (OnMonsterSpawned != null)
-        {
-            OnMonsterSpawned(monster);
-        }
         return monster;
     }
 
@@ -402,10 +388,6 @@ public class MonsterSystem : MonoSingleton<MonsterSystem>
     void BossTimeUp()
     {
         EndBossFight();
-        if (OnBossTimeUp != null)
-        {
-            OnBossTimeUp();
-        }
         MonoSingleton<GameManager>.Instance.LeaveBoss();
     }
 
@@ -413,10 +395,6 @@ public class MonsterSystem : MonoSingleton<MonsterSystem>
     {
         damageThisSecond = damageThisSecond + damage;
         UpdateHealthUI(monster);
-        if (OnMonsterDamaged != null)
-        {
-            OnMonsterDamaged(monster, damage);
-        }
     }
 
     void MonsterSettledHandler(Monster monster)
@@ -471,10 +449,6 @@ public class MonsterSystem : MonoSingleton<MonsterSystem>
             }
             AdvanceProgress(1);
             NextArea();
-            if (OnBossDefeated != null)
-            {
-                OnBossDefeated(monster);
-            }
         }
         else if (!IsBossLeft)
         {

@@ -15,8 +15,6 @@ public class MultiLanguageSetting : MonoSingleton<MultiLanguageSetting>
     /// <summary>Language codes the game offers, as named by its text tables.</summary>
     public string[] supportedLanguages = { "en", "zh-Hant", "zh-Hans", "ja", "ko", "th", "es", "pt", "de", "fr", "ru", "id" };
 
-    public event Action<string> OnLanguageChanged;
-
     public string CurrentLanguage { get; private set; }
 
     protected override void init()
@@ -61,14 +59,8 @@ public class MultiLanguageSetting : MonoSingleton<MultiLanguageSetting>
 
     private void Apply(string language)
     {
-        bool changed = language != CurrentLanguage;
         CurrentLanguage = language;
         Language.CurrentLanguage = language;
-
-        if (changed && OnLanguageChanged != null)
-        {
-            OnLanguageChanged(language);
-        }
     }
 
     /// <summary>

@@ -14,10 +14,7 @@ public class NewArtifactEffect : VisualEffect
     public tk2dUIItem skipButton;
     public float displayDuration = 2f;
 
-    private Artifact artifact;
     private Sequence sequence;
-
-    public Artifact AssignedArtifact { get { return artifact; } }
 
     private void Awake()
     {
@@ -29,7 +26,6 @@ public class NewArtifactEffect : VisualEffect
 
     public void AssignArtifact(Artifact artifact)
     {
-        this.artifact = artifact;
         if (artifact == null)
         {
             return;

@@ -18,8 +18,6 @@ public class NotEnoughGemPopUpListItem : MonoBehaviour
     private GemShopItem shopItem;
     private bool isButtonWired;
 
-    public GemShopItem ShopItem { get { return shopItem; } }
-
     private void Awake()
     {
         WireButton();

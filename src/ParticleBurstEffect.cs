@@ -19,8 +19,6 @@ public abstract class ParticleBurstEffect : VisualEffect
 
     private int particlesInFlight;
 
-    public int ParticlesInFlight { get { return particlesInFlight; } }
-
     protected abstract int ParticleCount { get; }
 
     protected abstract string GetPoolName(int index);

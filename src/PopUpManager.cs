@@ -68,6 +68,8 @@ public class PopUpManager : MonoSingleton<PopUpManager>
         VALUEPACK_GEM,
         VALUEPACK_BEGINNER,
         VALUEPACK_GOLDENRAY,
+        FAIRY_OFFER,
+        FAIRY_BUNDLE_OFFER,
     }
 
     [Serializable]

@@ -38,7 +38,6 @@ public class PowerUp : MonoBehaviour
     public event Action OnDataLoaded;
     public event Action OnActivated;
     public event Action OnDeactivated;
-    public event Action OnCooldownReset;
 
     protected State currentState = State.Idle;
     protected bool isPaused;
@@ -299,15 +298,6 @@ public class PowerUp : MonoBehaviour
     protected void ShowDurationDisplayText()
     {
         MonoSingleton<UIManager>.Instance.ShowDisplayText(Name, IconSprite, () => DurationRemaining, true);
-    }
-
-    public void ResetCooldown()
-    {
-        cooldownRemaining = 0f;
-        if (OnCooldownReset != null)
-        {
-            OnCooldownReset();
-        }
     }
     #endregion
 

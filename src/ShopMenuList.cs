@@ -28,8 +28,6 @@ public class ShopMenuList : MonoBehaviour
 
     public IList<ShopMenuListItem> ListItems { get { return listItems.AsReadOnly(); } }
 
-    public bool IsFactionEventShown { get { return factionEventLayout != null && factionEventLayout.gameObject.activeSelf; } }
-
     public void Init()
     {
         if (isInit) return;

@@ -14,9 +14,6 @@ public class ShopMenuListItem : MonoBehaviour
     public tk2dTextMesh descriptionText;
     public IAPSpriteButton buyButton;
 
-    /// <summary>Raised after the shop granted a purchase made from this row.</summary>
-    public event Action<ShopMenuListItem> OnItemPurchased;
-
     private ShopItem shopItem;
     private bool isButtonWired;
 
@@ -107,10 +104,6 @@ public class ShopMenuListItem : MonoBehaviour
         if (!item.isIAP)
         {
             MonoSingleton<GameManager>.Instance.SaveGame(true);
-        }
-        if (OnItemPurchased != null)
-        {
-            OnItemPurchased(this);
         }
     }
 }

@@ -14,8 +14,6 @@ public class ShrinkableButton : SpriteButton
     public float shrinkScale = 0.85f;
     public float duration = 0.15f;
 
-    public bool IsShrunk { get; private set; }
-
     private Transform Target { get { return scaleTransform != null ? scaleTransform : transform; } }
 
     protected override void UIItemClickHandler(tk2dUIItem item)
@@ -29,14 +27,12 @@ public class ShrinkableButton : SpriteButton
 
     public void Shrink()
     {
-        IsShrunk = true;
         Target.DOKill();
         Target.DOScale(new Vector3(shrinkScale, shrinkScale, 1f), duration);
     }
 
     public void GrowBack()
     {
-        IsShrunk = false;
         Target.DOKill();
         Target.DOScale(Vector3.one, duration);
     }

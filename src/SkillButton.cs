@@ -1,5 +1,4 @@
 using System;
-using DG.Tweening;
 using UnityEngine;
 
 /// <summary>
@@ -14,13 +13,9 @@ public class SkillButton : SpriteButton
     public tk2dTextMesh timerText;
     public GameObject activeIndicator;
     public GameObject lockedIndicator;
-    public float resetCooldownTweenDuration = 0.3f;
 
     private PowerUp powerUp;
-    private Tween resetTween;
     private int shownSeconds = -1;
-
-    public PowerUp PowerUp { get { return powerUp; } }
 
     protected override void Awake()
     {
@@ -37,7 +32,6 @@ public class SkillButton : SpriteButton
             powerUp.OnUnlocked += RefreshIcon;
             powerUp.OnTalentChanged += RefreshIcon;
             powerUp.OnDataLoaded += RefreshIcon;
-            powerUp.OnCooldownReset += CooldownResetHandler;
         }
         RefreshIcon();
         RefreshState();
@@ -60,7 +54,6 @@ public class SkillButton : SpriteButton
             powerUp.OnUnlocked -= RefreshIcon;
             powerUp.OnTalentChanged -= RefreshIcon;
             powerUp.OnDataLoaded -= RefreshIcon;
-            powerUp.OnCooldownReset -= CooldownResetHandler;
         }
     }
 
@@ -97,27 +90,8 @@ public class SkillButton : SpriteButton
 
     public void PrestigeReset()
     {
-        if (resetTween != null)
-        {
-            resetTween.Kill();
-            resetTween = null;
-        }
         shownSeconds = -1;
         RefreshIcon();
-        RefreshState();
-    }
-
-    private void CooldownResetHandler()
-    {
-        if (cooldownProgressBar != null)
-        {
-            if (resetTween != null)
-            {
-                resetTween.Kill();
-            }
-            resetTween = cooldownProgressBar.ResetCooldownTween(1f, resetCooldownTweenDuration)
-                .OnComplete(() => resetTween = null);
-        }
         RefreshState();
     }
 
@@ -166,7 +140,7 @@ public class SkillButton : SpriteButton
             seconds = powerUp.CooldownRemaining;
         }
 
-        if (cooldownProgressBar != null && resetTween == null)
+        if (cooldownProgressBar != null)
         {
             cooldownProgressBar.UpdateProgressBar(ratio);
         }

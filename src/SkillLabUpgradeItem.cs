@@ -18,8 +18,6 @@ public class SkillLabUpgradeItem : MonoBehaviour
 
     public SkillManager.UpgradeSkill CurrentUpgradeSkill { get { return currentUpgradeSkill; } }
 
-    public bool IsSelected { get; private set; }
-
     private void Awake()
     {
         uiItem.OnClick += UIItemClickHandler;
@@ -46,7 +44,6 @@ public class SkillLabUpgradeItem : MonoBehaviour
 
     public void ToggleSelect(bool isSelected)
     {
-        IsSelected = isSelected;
         if (selectedHighlight != null)
         {
             selectedHighlight.SetActiveWithCheck(isSelected);

@@ -18,8 +18,6 @@ public class SkillLabUpgradeUI : MonoBehaviour
 
     private bool isInit;
 
-    public SkillManager.UpgradeSkill CurrentUpgradeSkill { get; private set; }
-
     private void Awake()
     {
         Init();
@@ -38,7 +36,6 @@ public class SkillLabUpgradeUI : MonoBehaviour
     public void UpdateUI(SkillManager.UpgradeSkill upgradeSkill)
     {
         Init();
-        CurrentUpgradeSkill = upgradeSkill;
         if (upgradeSkill == null)
         {
             return;

@@ -55,18 +55,12 @@ public class SkillManager : MonoSingleton<SkillManager>, ISaveGameDataHandler
         {
             get { return Level > 0 && settings.stat != null ? new Stat(settings.stat.type, settings.stat.amount * Level) : null; }
         }
-
-        public Stat NextLevelStat
-        {
-            get { return settings.stat != null ? new Stat(settings.stat.type, settings.stat.amount * (Level + 1)) : null; }
-        }
     }
 
     /// <summary>A lab item bought with skill points that activates a special power-up.</summary>
     public class ShopSkill
     {
         public readonly ShopSkillSettings settings;
-        public int TimesActivated { get; private set; }
 
         public ShopSkill(ShopSkillSettings settings)
         {
@@ -109,7 +103,6 @@ public class SkillManager : MonoSingleton<SkillManager>, ISaveGameDataHandler
                 return;
             }
             powerUp.Activate();
-            TimesActivated++;
         }
     }
 
@@ -128,10 +121,6 @@ public class SkillManager : MonoSingleton<SkillManager>, ISaveGameDataHandler
     public ShopSkillSettings[] shopSkillSettingsList;
     /// <summary>Free resets a new player starts with.</summary>
     public int startingFreeResets = 1;
-
-    public event Action OnSkillPointsUpdated;
-    public event Action<Skill> OnSkillLearned;
-    public event Action OnSkillsReset;
 
     private ObscuredInt skillPoints = 0;
     private int freeResets;
@@ -188,15 +177,6 @@ public class SkillManager : MonoSingleton<SkillManager>, ISaveGameDataHandler
     public void AddSkillPoints(int amount)
     {
         skillPoints = Mathf.Max(0, skillPoints + amount);
-        if (OnSkillPointsUpdated != null)
-        {
-            OnSkillPointsUpdated();
-        }
-    }
-
-    public void AddFreeReset()
-    {
-        freeResets++;
     }
 
     public void RemoveFreeReset()
@@ -230,10 +210,6 @@ public class SkillManager : MonoSingleton<SkillManager>, ISaveGameDataHandler
         {
             MonoSingleton<GlobalStatSystem>.Instance.AddStat(skill.settings.stat);
         }
-        if (OnSkillLearned != null)
-        {
-            OnSkillLearned(skill);
-        }
         return true;
     }
 
@@ -253,10 +229,6 @@ public class SkillManager : MonoSingleton<SkillManager>, ISaveGameDataHandler
             }
         }
         AddSkillPoints(refund);
-        if (OnSkillsReset != null)
-        {
-            OnSkillsReset();
-        }
     }
 
     /// <summary>Raises a lab skill one level (the caller pays CostPerLevel) and updates its stat.</summary>
@@ -374,10 +346,6 @@ public class SkillManager : MonoSingleton<SkillManager>, ISaveGameDataHandler
         else
         {
             pendingSaveData = data;
-        }
-        if (OnSkillPointsUpdated != null)
-        {
-            OnSkillPointsUpdated();
         }
     }
 

@@ -15,8 +15,6 @@ public class SkillTreeTutorialPopUp : PopUp
     public GameObject skillTreePage;
     public GameObject skillPointPage;
 
-    public Page CurrentPage { get; private set; }
-
     public void ShowSkillTreeTutorialPopUp()
     {
         ShowPage(Page.SkillTree);
@@ -29,7 +27,6 @@ public class SkillTreeTutorialPopUp : PopUp
 
     private void ShowPage(Page page)
     {
-        CurrentPage = page;
         skillTreePage.SetActiveWithCheck(page == Page.SkillTree);
         skillPointPage.SetActiveWithCheck(page == Page.SkillPoint);
         ShowPopUp();

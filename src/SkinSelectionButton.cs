@@ -18,12 +18,6 @@ public class SkinSelectionButton : SpriteButton
 
     public CreatureSkinData CurrentSkinData { get { return currentSkinData; } }
 
-    public bool IsUnlocked { get; private set; }
-
-    public bool IsPriceShown { get; private set; }
-
-    public bool IsSelected { get; private set; }
-
     public void AssignSkinData(CreatureSkinData skinData)
     {
         currentSkinData = skinData;
@@ -43,7 +37,6 @@ public class SkinSelectionButton : SpriteButton
 
     public void ToggleUnlocked(bool isUnlocked)
     {
-        IsUnlocked = isUnlocked;
         if (lockedObject != null)
         {
             lockedObject.SetActiveWithCheck(!isUnlocked && currentSkinData != null);
@@ -56,7 +49,6 @@ public class SkinSelectionButton : SpriteButton
 
     public void TogglePrice(bool isShown)
     {
-        IsPriceShown = isShown;
         if (priceObject != null)
         {
             priceObject.SetActiveWithCheck(isShown);
@@ -65,7 +57,6 @@ public class SkinSelectionButton : SpriteButton
 
     public void ToggleSelectedHighlight(bool isSelected)
     {
-        IsSelected = isSelected;
         if (selectedHighlight != null)
         {
             selectedHighlight.SetActiveWithCheck(isSelected);

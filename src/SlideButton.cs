@@ -23,8 +23,6 @@ public class SlideButton : SpriteButton
     /// <summary>How far the knob is slid, 0 (rest) to 1 (slideDistance).</summary>
     public float SlideValue { get { return slideValue; } }
 
-    public bool IsDragging { get { return isDragging; } }
-
     protected override void Awake()
     {
         base.Awake();

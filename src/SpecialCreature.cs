@@ -13,12 +13,6 @@ public class SpecialCreature : MonoBehaviour
 
     private bool hasHit;
 
-    /// <summary>True once this dive has struck the monster.</summary>
-    public bool HasHit
-    {
-        get { return hasHit; }
-    }
-
     /// <summary>Readies a new dive: the next touch of the monster strikes again.</summary>
     public void Init()
     {

@@ -8,7 +8,6 @@ public static class Tk2dExtensions
 {
     public enum CameraFitMode
     {
-        None,
         StretchHorizontal,
         StretchVertical,
         StretchBoth,

@@ -19,8 +19,6 @@ public class Tongue : MonoBehaviour
 
     private Sequence attackSequence;
 
-    public bool IsAttacking { get; private set; }
-
     private void Awake()
     {
         if (tongueTransform == null)
@@ -46,7 +44,6 @@ public class Tongue : MonoBehaviour
             attackSequence.Kill();
         }
 
-        IsAttacking = true;
         SetScaleY(0f);
 
         if (tipAnimator != null && !string.IsNullOrEmpty(tipAttackClipName))
@@ -62,7 +59,6 @@ public class Tongue : MonoBehaviour
             .Append(tongueTransform.DOScale(new Vector3(scale.x, 0f, scale.z), retractDuration).SetEase(Ease.InQuad))
             .OnComplete(() =>
             {
-                IsAttacking = false;
                 attackSequence = null;
             });
     }

@@ -30,7 +30,6 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
         public bool VipRemoved;
     }
 
-    public IntroductionController introductionController;
     public FreeGoldenRayPopUp freeGoldenRayPopUp;
 
     public bool HasPlayedIntroduction { get; private set; }
@@ -44,16 +43,12 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
     /// <summary>True once the player subscribed: the hint is not shown again until a reset.</summary>
     public bool IsVipSubscriptionTutorialRemoved { get; private set; }
 
-    /// <summary>True while the introduction plays or a tutorial pop-up is open.</summary>
+    /// <summary>True while a tutorial pop-up is open.</summary>
     public bool IsTutorialRunning
     {
-        get { return isPlayingIntroduction || runningPopUp != null; }
+        get { return runningPopUp != null; }
     }
 
-    /// <summary>Raised with a step's name each time a tutorial step starts.</summary>
-    public event Action<string> OnTutorialStepStarted;
-
-    private bool isPlayingIntroduction;
     private PopUp runningPopUp;
     private SkillTreeManager hookedSkillTree;
     private PlayerSystem hookedPlayerSystem;
@@ -85,38 +80,6 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
             hookedPlayerSystem.OnProgressIncrease -= ProgressIncreaseHandler;
         }
     }
-
-    #region Introduction
-    /// <summary>
-    /// Plays the opening introduction the first time; onComplete runs when it ends, or at once when
-    /// it already played or the scene has none.
-    /// </summary>
-    public void PlayIntroduction(Action onComplete)
-    {
-        if (HasPlayedIntroduction || introductionController == null || isPlayingIntroduction)
-        {
-            if (!isPlayingIntroduction && onComplete != null)
-            {
-                onComplete();
-            }
-            return;
-        }
-
-        isPlayingIntroduction = true;
-        StepStarted("Introduction");
-        introductionController.Init();
-        introductionController.Play(() =>
-        {
-            isPlayingIntroduction = false;
-            HasPlayedIntroduction = true;
-            introductionController.gameObject.SetActive(false);
-            if (onComplete != null)
-            {
-                onComplete();
-            }
-        });
-    }
-    #endregion
 
     #region Skill tree and gene lab
     /// <summary>
@@ -312,10 +275,6 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
     private void StepStarted(string step)
     {
         AnalyticsManager.SendDesignEvent("Tutorial:" + step);
-        if (OnTutorialStepStarted != null)
-        {
-            OnTutorialStepStarted(step);
-        }
     }
 
     public string GetSaveGameData()

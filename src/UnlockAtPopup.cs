@@ -8,12 +8,8 @@ public class UnlockAtPopup : PopUp
 {
     public tk2dTextMesh messageText;
 
-    /// <summary>Localization id of the message shown, null until one is set.</summary>
-    public string MessageTextId { get; private set; }
-
     public void SetMessageTextId(string textId)
     {
-        MessageTextId = textId;
         if (messageText != null)
         {
             messageText.SetLanguageText(textId, "Game");

@@ -11,13 +11,8 @@ public class VisualEffect : MonoBehaviour
     /// <summary>Raised on every completion, after the handler of the current play.</summary>
     public event Action OnComplete;
 
-    /// <summary>Raised on every trigger, after the handler of the current play.</summary>
-    public event Action OnTrigger;
-
     private Action onCompleteHandler;
     private Action onTriggerHandler;
-
-    public bool IsPlaying { get; private set; }
 
     public void PlayEffect()
     {
@@ -28,16 +23,14 @@ public class VisualEffect : MonoBehaviour
     {
         this.onCompleteHandler = onCompleteHandler;
         this.onTriggerHandler = onTriggerHandler;
-        IsPlaying = true;
     }
 
     /// <summary>
-    /// Marks the effect stopped. It raises nothing: an effect that must report completion on stop
-    /// calls InvokeCompleteEvent itself.
+    /// Stops the effect; the base has nothing running to stop. It raises nothing: an effect that
+    /// must report completion on stop calls InvokeCompleteEvent itself.
     /// </summary>
     public virtual void StopEffect()
     {
-        IsPlaying = false;
     }
 
     protected void InvokeTriggerEvent()
@@ -48,15 +41,10 @@ public class VisualEffect : MonoBehaviour
         {
             handler();
         }
-        if (OnTrigger != null)
-        {
-            OnTrigger();
-        }
     }
 
     protected void InvokeCompleteEvent()
     {
-        IsPlaying = false;
         Action handler = onCompleteHandler;
         onCompleteHandler = null;
         if (handler != null)

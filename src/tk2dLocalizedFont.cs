@@ -20,9 +20,6 @@ public class tk2dLocalizedFont : MonoBehaviour
 
     public LanguageFont[] fonts = new LanguageFont[0];
 
-    /// <summary>Language whose font the mesh has now (null before the first LocalizeAsset).</summary>
-    public string LocalizedLanguage { get; private set; }
-
     private LanguageFont defaultFont;
 
     /// <summary>
@@ -48,7 +45,6 @@ public class tk2dLocalizedFont : MonoBehaviour
         textMesh.characterWidth = font.characterWidth;
         textMesh.lineHeight = font.lineHeight;
         textMesh.Commit();
-        LocalizedLanguage = language;
     }
 
     private LanguageFont FindFont(string language)

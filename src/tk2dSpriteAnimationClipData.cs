@@ -11,16 +11,6 @@ public class tk2dSpriteAnimationClipData
     [SerializeField] private tk2dSpriteAnimation library;
     [SerializeField] private string clipName;
 
-    public tk2dSpriteAnimationClipData()
-    {
-    }
-
-    public tk2dSpriteAnimationClipData(tk2dSpriteAnimation library, string clipName)
-    {
-        this.library = library;
-        this.clipName = clipName;
-    }
-
     public tk2dSpriteAnimation Library
     {
         get { return library; }

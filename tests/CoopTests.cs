@@ -7,8 +7,8 @@ using Xunit;
 
 /// <summary>
 /// Coop battles from the coop pop-up, beside other players of the game server. The game never shows
-/// the coop side button, so each test shows it first; the scene has no coop battle pop-ups (start,
-/// fail, win), so a test that needs the fail pop-up or a helper's thank row builds it.
+/// the coop side button, so each test shows it first; the scene has no helper thank rows, so the
+/// test that thanks a helper builds one.
 /// </summary>
 public class CoopTests : OnlineTest
 {
@@ -23,7 +23,6 @@ public class CoopTests : OnlineTest
 
     public CoopTests()
     {
-        ParseServerStandIn.LoadData(Players);
         GameAgent.SimulateSignIn("alice");
         StartGame();
     }
@@ -48,11 +47,33 @@ public class CoopTests : OnlineTest
         FrameLoop.RunFrames(5);
     }
 
-    static void KillTheMonster()
+    /// <summary>The battle is ready when its start pop-up shows; a tap on that pop-up starts the fight.</summary>
+    static void BeginFight()
     {
-        Monster monster = Battle.ActiveMonster;
-        monster.Hit(monster.CurrentHealth, false, monster.GetBodyPosition());
+        Assert.True(FrameLoop.RunUntil(() => Battle.battleStartPopUp.gameObject.activeSelf, 600));
+        Assert.True(Battle.battleStartPopUp.triggerUiItem.SimulateClick());
+        FrameLoop.RunFrames(2);
+        Assert.Equal(CoopGameManager.BattleState.Fighting, Battle.State);
     }
+
+    /// <summary>A tap on the field below the monster sends the player's king crab from there.</summary>
+    static void TapField()
+    {
+        FrameLoop.Tap(new Vector3(Screen.width / 2f, Screen.height / 4f, 0f));
+        FrameLoop.RunFrames(2);
+    }
+
+    /// <summary>Fights with the king crab until the win pop-up shows, and closes it.</summary>
+    static void WinBattle()
+    {
+        BeginFight();
+        TapField();
+        Assert.True(FrameLoop.RunUntil(() => Battle.battleWinPopUp.gameObject.activeSelf, 600));
+        Click(Battle.battleWinPopUp.closeButton);
+        FrameLoop.RunFrames(5);
+    }
+
+    static bool IsPlayers(CustomCreature crab) => crab.OriginCreatureSlot == CustomCreatureManager.Instance.PlayerCustomCreatureSlot;
 
     static List<ParseObject> Rows(string className, string key, object value)
     {
@@ -62,17 +83,25 @@ public class CoopTests : OnlineTest
     [Fact]
     public void CoopBattles_AWinBesideHelpersGivesExpAChestAndTheNextLevel()
     {
+        ParseServerStandIn.LoadData(Players);
         OpenCoop();
         StartSelectedBattle();
         Assert.False(IsShown(PopUpManager.PopUpType.COOP_MAIN));
-        Assert.Equal(CoopGameManager.BattleState.Fighting, Battle.State);
+        Assert.True(FrameLoop.RunUntil(() => Battle.battleStartPopUp.gameObject.activeSelf, 600));
         Assert.Equal(GameManager.GameMode.Special_Coop, GameManager.Instance.CurrentGameMode);
-        // Helpers come from the nearest tier first, at most three.
+        // Helpers come from the nearest tier first, at most three; the start pop-up names them.
         Assert.Equal(new[] { "Coral Knight", "Reef Guard", "Tide Runner" }, Battle.Helpers.Select(h => h.PlayerName).OrderBy(n => n));
+        Assert.Equal(Battle.Helpers.Select(h => h.PlayerName), Battle.battleStartPopUp.helperNameText.Select(t => t.text));
+        BeginFight();
 
-        KillTheMonster();
-        Assert.Equal(CoopGameManager.BattleState.Won, Battle.State);
-        FrameLoop.RunSeconds(3);
+        // The helpers' king crabs come on their own; a tap sends the player's beside them.
+        Assert.True(FrameLoop.RunUntil(() => CustomCreatureManager.Instance.ActiveCustomCreatures.Any(c => !IsPlayers(c)), 600));
+        TapField();
+        Assert.Contains(CustomCreatureManager.Instance.ActiveCustomCreatures, IsPlayers);
+        Assert.True(FrameLoop.RunUntil(() => Battle.State == CoopGameManager.BattleState.Won, 600));
+        Assert.True(Battle.battleWinPopUp.gameObject.activeSelf);
+        Click(Battle.battleWinPopUp.closeButton);
+        FrameLoop.RunFrames(5);
         Assert.False(Battle.IsInCoopMode);
         Assert.Equal(GameManager.GameMode.Normal, GameManager.Instance.CurrentGameMode);
 
@@ -96,18 +125,16 @@ public class CoopTests : OnlineTest
     [Fact]
     public void Fail_OutOfTimeTheFailPopUpRevivesForGemsOrLeavesWithNothing()
     {
-        var failObject = new GameObject("CoopBattleFailPopUp");
-        failObject.SetActive(false);
-        CoopBattleFailPopUp failPopUp = failObject.AddComponent<CoopBattleFailPopUp>();
-        SceneWiring.FillReferences(failPopUp);
-        Battle.battleFailPopUp = failPopUp;
+        CoopBattleFailPopUp failPopUp = Battle.battleFailPopUp;
         GiveGems(150);
 
+        // Alone and without a tap, the time runs out.
         OpenCoop();
         StartSelectedBattle();
+        BeginFight();
         FrameLoop.RunSeconds(Battle.battleTimeLimit + 1);
         Assert.Equal(CoopGameManager.BattleState.Failed, Battle.State);
-        Assert.True(failObject.activeSelf);
+        Assert.True(failPopUp.gameObject.activeSelf);
 
         Click(failPopUp.reviveButton);
         Click(failPopUp.confirmButton);
@@ -137,8 +164,7 @@ public class CoopTests : OnlineTest
         OpenCoop();
         Assert.False(MainPopUp.SelectLevel(2));
         StartSelectedBattle();
-        KillTheMonster();
-        FrameLoop.RunSeconds(3);
+        WinBattle();
 
         OpenCoop();
         Assert.True(MainPopUp.SelectLevel(2));
@@ -157,10 +183,10 @@ public class CoopTests : OnlineTest
     [Fact]
     public void Thanks_AHelperIsThankedOncePerBattleAndThanksReceivedGiveExp()
     {
+        ParseServerStandIn.LoadData(Players);
         OpenCoop();
         StartSelectedBattle();
-        KillTheMonster();
-        FrameLoop.RunSeconds(3);
+        WinBattle();
         CoopManager.BattleResult result = Coop.LastBattleResult;
         CoopManager.CoopHelper helper = result.helpers[0];
 

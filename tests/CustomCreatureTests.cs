@@ -1,7 +1,8 @@
 using System.Collections.Generic;
+using UnityEngine;
 using Xunit;
 
-/// <summary>Job 21: the custom crab's parts, collected from chests, and the sets they complete.</summary>
+/// <summary>Job 21: the custom crab's parts, collected from chests, the sets they complete, and the pop-up showing them.</summary>
 public class CustomCreatureTests : EconomyTest
 {
     static CustomCreaturePartData Acquire(string shortKey)
@@ -31,6 +32,16 @@ public class CustomCreatureTests : EconomyTest
         // A second copy of one part levels it but makes no second set.
         Assert.Equal(2, Acquire("kc_1_body").Level);
         Assert.Equal((1, 1, 1), (newSets, creatures.CurrentBonusSetDmg, creatures.TotalUniqueBodyPartsCollected));
+
+        // The crab tab's all-crabs row opens the king crab's pop-up, whose collection counts the set once.
+        Click(UIManager.Instance.uiMenuTabButtons[0]);
+        Assert.True(UIManager.Instance.uiPlayerCreatureList.GetComponentInChildren<AllPlayerCreatureUpgradeListItem>().listItem.SimulateClick());
+        FrameLoop.RunFrame();
+        Assert.True(IsShown(PopUpManager.PopUpType.CUSTOM_CREATURE_DETAILS));
+        var details = (CustomCreatureDetailsPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.CUSTOM_CREATURE_DETAILS);
+        Click(details.collectionButton);
+        Assert.True(details.collectionCointainer.activeSelf);
+        Assert.Single(details.collectionTabUI.GetComponentsInChildren<CollectionItemUI>(), cell => cell.setAmountText.text == "x1");
     }
 
     [Fact]

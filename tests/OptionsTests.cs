@@ -2,16 +2,37 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 28: the options (name, power saving, language and sound, community links, rate app).</summary>
+/// <summary>Job 28: the options (name, power saving, language and sound, community links, rate app), reached through the menu.</summary>
 public class OptionsTests : EconomyTest
 {
+    /// <summary>Opens the menu with the HUD's settings button.</summary>
+    static MenuPopUp OpenMenu()
+    {
+        Click(UIManager.Instance.settingsMenuButton);
+        return (MenuPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.MENU);
+    }
+
+    /// <summary>Opens the menu and the pop-up its button of type T opens.</summary>
+    static T OpenFromMenu<T>() where T : PopUp
+    {
+        MenuPopUp.Entry entry = OpenMenu().entries.Single(e => e.popUp is T);
+        Click(entry.button);
+        Assert.True(entry.popUp.gameObject.activeSelf);
+        return (T)entry.popUp;
+    }
+
+    /// <summary>The button the scene put on a pop-up under that name.</summary>
+    static SpriteButton Button(Component popUp, string name)
+    {
+        return popUp.transform.Find(name).GetComponent<SpriteButton>();
+    }
+
     [Fact]
     public void Options_ChangeName_AProfaneNameIsRefusedAndACleanOneIsTakenTrimmed()
     {
         StartGame();
         PlayerSystem.Instance.ChangeName("Crab");
-        ChangeNamePopUp popUp = ScenePopUp<ChangeNamePopUp>();
-        popUp.ShowPopUp();
+        ChangeNamePopUp popUp = OpenFromMenu<ChangeNamePopUp>();
         FrameLoop.RunSeconds(1);
         Assert.False(popUp.changeNameButton.IsEnabled);
 
@@ -32,9 +53,7 @@ public class OptionsTests : EconomyTest
     {
         PlayerPrefs.SetInt("PowerSaveMode", 1);
         StartGame();
-        PowerSavingUI powerSaving = new GameObject("PowerSavingUI").AddComponent<PowerSavingUI>();
-        SceneWiring.FillReferences(powerSaving);
-        powerSaving.Init();
+        PowerSavingUI powerSaving = OpenMenu().powerSavingUI;
         Assert.Equal(30, Application.targetFrameRate);
         Assert.False(CreatureSpawnManager.Instance.hasEffect);
 
@@ -49,8 +68,9 @@ public class OptionsTests : EconomyTest
     {
         StartGame();
         Assert.False(MultiLanguageSetting.Instance.SetLanguage("xx"));
-        Assert.True(MultiLanguageSetting.Instance.SetLanguage("ja"));
-        AudioManager.Instance.IsMusicOn = false;
+        MenuPopUp menu = OpenMenu();
+        Click(menu.languageButtons[System.Array.IndexOf(MultiLanguageSetting.Instance.supportedLanguages, "ja")]);
+        Click(menu.musicButton);
 
         Reopen(keepLocalData: true);
         LoadUntilTouch();
@@ -63,11 +83,10 @@ public class OptionsTests : EconomyTest
     public void CommunityLinks_OpenTheirPageAndAFollowIsRewardedOnce()
     {
         StartGame();
-        FollowUsPopUp followUs = ScenePopUp<FollowUsPopUp>();
-        followUs.ShowPopUp();
-        followUs.OpenFacebookUrl();
-        followUs.OpenFacebookUrl();
-        ScenePopUp<CommunityPopUp>().OpenDiscordUrl();
+        FollowUsPopUp followUs = OpenFromMenu<FollowUsPopUp>();
+        Click(Button(followUs, "FacebookButton"));
+        Click(Button(followUs, "FacebookButton"));
+        Click(Button(OpenFromMenu<CommunityPopUp>(), "DiscordButton"));
 
         Assert.Equal(RewardManager.Instance.FollowReward.GetRewardAmount(), (int)PlayerSystem.Instance.Gems);
         Assert.Equal(3, Application.OpenedUrls.Count);
@@ -78,8 +97,7 @@ public class OptionsTests : EconomyTest
     public void RateApp_YesOpensTheStoreAndRewardsOnceNoOnlyRecordsTheAsk()
     {
         StartGame();
-        RateAppPopUp rate = ScenePopUp<RateAppPopUp>();
-        rate.ShowPopUp();
+        RateAppPopUp rate = OpenFromMenu<RateAppPopUp>();
         Click(rate.yesButton);
         Click(rate.yesButton);
         Assert.Equal(RewardManager.Instance.RateAppReward.GetRewardAmount(), (int)PlayerSystem.Instance.Gems);
@@ -89,8 +107,7 @@ public class OptionsTests : EconomyTest
 
         Reopen(keepLocalData: false);
         StartGame();
-        rate = ScenePopUp<RateAppPopUp>();
-        rate.ShowPopUp();
+        rate = OpenFromMenu<RateAppPopUp>();
         Click(rate.noButton);
         Assert.Equal(0, (int)PlayerSystem.Instance.Gems);
         Assert.True(RewardManager.Instance.HasAskedForRating);

@@ -14,14 +14,18 @@ public class PrestigeTests : ProgressionTest
         PlayerCreatureSystem.Instance.UpgradeAllCreatures(199);
         PlayerSystem.Instance.SetGold(new BigNumber(1e9));
         PlayerSystem.Instance.SyncDisplayedGold();
-        UpgradeSystem.UpgradePowerUp(Critical, 5);
-        PowerUpManager.Instance.ActivatePowerUp(PowerUpManager.PowerUpType.Critical);
         PlayerSystem.Instance.AddGems(30);
         PlayerSystem.Instance.AddRelics(4);
         PlayerSystem.Instance.AddDisplayedRelics(4);
         Click(UIManager.Instance.buyArtifactButton);
         Assert.Equal(1, ArtifactManager.Instance.ArtifactsCount);
+        critWithoutPowerUp = GlobalStatSystem.Instance.AllCreatureCriticalChanceIncrease;
+        UpgradeSystem.UpgradePowerUp(Critical, 5);
+        PowerUpManager.Instance.ActivatePowerUp(PowerUpManager.PowerUpType.Critical);
     }
+
+    /// <summary>The critical chance that the artifact (picked at random) gives.</summary>
+    static int critWithoutPowerUp;
 
     /// <summary>The menu's prestige button opens the restart pop-up, which restarts on closing.</summary>
     static void Restart()
@@ -47,7 +51,7 @@ public class PrestigeTests : ProgressionTest
         Assert.Equal(0, Critical.level);
         Assert.False(Critical.IsActive);
         Assert.False(Critical.IsCoolingDown);
-        Assert.Equal(0, GlobalStatSystem.Instance.AllCreatureCriticalChanceIncrease);
+        Assert.Equal(critWithoutPowerUp, GlobalStatSystem.Instance.AllCreatureCriticalChanceIncrease);
 
         Assert.Equal(30, (int)PlayerSystem.Instance.Gems);
         // 4 relics less 1 for the artifact, and 40 for a prestige at level 60.

@@ -22,8 +22,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
 		public static implicit operator ObscuredDouble(double value) { return new ObscuredDouble(value); }
 		public static implicit operator double(ObscuredDouble value) { return value.GetDecrypted(); }
-		public static ObscuredDouble operator ++(ObscuredDouble value) { return new ObscuredDouble(value.GetDecrypted() + 1d); }
-		public static ObscuredDouble operator --(ObscuredDouble value) { return new ObscuredDouble(value.GetDecrypted() - 1d); }
 
 		public bool Equals(ObscuredDouble other) { return GetDecrypted().Equals(other.GetDecrypted()); }
 		public override bool Equals(object obj)
@@ -37,8 +35,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public int CompareTo(double other) { return GetDecrypted().CompareTo(other); }
 		public int CompareTo(object obj) { return obj is ObscuredDouble o ? CompareTo(o) : GetDecrypted().CompareTo(obj); }
 		public override string ToString() { return GetDecrypted().ToString(); }
-		public string ToString(string format) { return GetDecrypted().ToString(format); }
-		public string ToString(IFormatProvider provider) { return GetDecrypted().ToString(provider); }
 		public string ToString(string format, IFormatProvider provider) { return GetDecrypted().ToString(format, provider); }
 	}
 }

@@ -22,8 +22,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
 		public static implicit operator ObscuredFloat(float value) { return new ObscuredFloat(value); }
 		public static implicit operator float(ObscuredFloat value) { return value.GetDecrypted(); }
-		public static ObscuredFloat operator ++(ObscuredFloat value) { return new ObscuredFloat(value.GetDecrypted() + 1f); }
-		public static ObscuredFloat operator --(ObscuredFloat value) { return new ObscuredFloat(value.GetDecrypted() - 1f); }
 
 		public bool Equals(ObscuredFloat other) { return GetDecrypted().Equals(other.GetDecrypted()); }
 		public override bool Equals(object obj)
@@ -37,8 +35,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public int CompareTo(float other) { return GetDecrypted().CompareTo(other); }
 		public int CompareTo(object obj) { return obj is ObscuredFloat o ? CompareTo(o) : GetDecrypted().CompareTo(obj); }
 		public override string ToString() { return GetDecrypted().ToString(); }
-		public string ToString(string format) { return GetDecrypted().ToString(format); }
-		public string ToString(IFormatProvider provider) { return GetDecrypted().ToString(provider); }
 		public string ToString(string format, IFormatProvider provider) { return GetDecrypted().ToString(format, provider); }
 	}
 }

@@ -45,8 +45,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public int CompareTo(int other) { return GetDecrypted().CompareTo(other); }
 		public int CompareTo(object obj) { return obj is ObscuredInt o ? CompareTo(o) : GetDecrypted().CompareTo(obj); }
 		public override string ToString() { return GetDecrypted().ToString(); }
-		public string ToString(string format) { return GetDecrypted().ToString(format); }
-		public string ToString(IFormatProvider provider) { return GetDecrypted().ToString(provider); }
 		public string ToString(string format, IFormatProvider provider) { return GetDecrypted().ToString(format, provider); }
 	}
 }

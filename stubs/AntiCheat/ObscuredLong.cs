@@ -22,8 +22,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
 		public static implicit operator ObscuredLong(long value) { return new ObscuredLong(value); }
 		public static implicit operator long(ObscuredLong value) { return value.GetDecrypted(); }
-		public static ObscuredLong operator ++(ObscuredLong value) { return new ObscuredLong(value.GetDecrypted() + 1); }
-		public static ObscuredLong operator --(ObscuredLong value) { return new ObscuredLong(value.GetDecrypted() - 1); }
 
 		public bool Equals(ObscuredLong other) { return GetDecrypted() == other.GetDecrypted(); }
 		public override bool Equals(object obj)
@@ -37,8 +35,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public int CompareTo(long other) { return GetDecrypted().CompareTo(other); }
 		public int CompareTo(object obj) { return obj is ObscuredLong o ? CompareTo(o) : GetDecrypted().CompareTo(obj); }
 		public override string ToString() { return GetDecrypted().ToString(); }
-		public string ToString(string format) { return GetDecrypted().ToString(format); }
-		public string ToString(IFormatProvider provider) { return GetDecrypted().ToString(provider); }
 		public string ToString(string format, IFormatProvider provider) { return GetDecrypted().ToString(format, provider); }
 	}
 }

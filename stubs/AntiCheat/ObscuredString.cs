@@ -31,8 +31,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public static implicit operator ObscuredString(string value) { return value == null ? null : new ObscuredString(value); }
 		public static implicit operator string(ObscuredString value) { return value is null ? null : value.GetDecrypted(); }
 
-		public static bool operator ==(ObscuredString a, ObscuredString b) { return (string)a == (string)b; }
-		public static bool operator !=(ObscuredString a, ObscuredString b) { return !(a == b); }
 		public bool Equals(ObscuredString other) { return (object)other != null && GetDecrypted() == other.GetDecrypted(); }
 		public override bool Equals(object obj)
 		{
@@ -43,7 +41,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public override int GetHashCode() { return GetDecrypted().GetHashCode(); }
 		public int CompareTo(ObscuredString other) { return string.CompareOrdinal(GetDecrypted(), (string)other); }
 		public int CompareTo(object obj) { return string.CompareOrdinal(GetDecrypted(), obj is ObscuredString o ? (string)o : obj as string); }
-		public int Length { get { return hiddenValue.Length; } }
 		public override string ToString() { return GetDecrypted(); }
 	}
 }

@@ -72,17 +72,6 @@ namespace DG.Tweening
 			return n;
 		}
 
-		public static int KillAll(bool complete = false)
-		{
-			int n = 0;
-			foreach (var t in TweenManager.All())
-			{
-				if (complete) TweenManager.Complete(t, false);
-				if (t.active) { TweenManager.Kill(t); n++; }
-			}
-			return n;
-		}
-
 		/// <summary>Sends the tweens with the given id or target to their end. Infinite loops are left alone.</summary>
 		public static int Complete(object targetOrId, bool withCallbacks = false)
 		{
@@ -176,8 +165,6 @@ namespace DG.Tweening.Core
 		}
 
 		internal static void RemoveActive(Tween t) { active.Remove(t); }
-
-		internal static IEnumerable<Tween> All() { return active.ToArray(); }
 
 		internal static List<Tween> Matching(object targetOrId)
 		{

@@ -2,7 +2,6 @@
 namespace DG.Tweening
 {
 	public delegate void TweenCallback();
-	public delegate void TweenCallback<in T>(T value);
 
 	public enum Ease
 	{
@@ -28,8 +27,6 @@ namespace DG.Tweening
 	/// <summary>Fast: shortest way to the end rotation; FastBeyond360: the given angles as they are;
 	/// WorldAxisAdd/LocalAxisAdd: the given angles are added to the current rotation.</summary>
 	public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
-
-	public enum UpdateType { Normal, Late, Fixed, Manual }
 }
 
 namespace DG.Tweening.Core

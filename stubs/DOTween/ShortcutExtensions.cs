@@ -113,6 +113,5 @@ namespace DG.Tweening
 		public static int DOKill(this Component target, bool complete = false) { return DOTween.Kill(target, complete); }
 		public static int DOKill(this Material target, bool complete = false) { return DOTween.Kill(target, complete); }
 		public static int DOComplete(this Component target, bool withCallbacks = false) { return DOTween.Complete(target, withCallbacks); }
-		public static int DOComplete(this Material target, bool withCallbacks = false) { return DOTween.Complete(target, withCallbacks); }
 	}
 }

@@ -1,7 +1,6 @@
 // Stand-in for DOTween (DG.Tweening): Tween (timing, loops, callbacks), Tweener and TweenerCore.
 using System;
 using DG.Tweening.Core;
-using DG.Tweening.Core.Easing;
 using DG.Tweening.Core.Enums;
 using DG.Tweening.Plugins.Core;
 
@@ -29,7 +28,6 @@ namespace DG.Tweening
 		internal LoopType loopType = LoopType.Restart;
 		internal float delay, elapsedDelay;
 		internal bool isSpeedBased, isFrom, isRecyclable, isIndependentUpdate;
-		internal UpdateType updateType = UpdateType.Normal;
 		internal bool autoKill = true;
 
 		internal bool active = true, isPlaying, isComplete, startupDone, playedOnce;

@@ -43,11 +43,6 @@ namespace DG.Tweening
 			if (Ok(t)) { t.easeType = ease; t.customEase = null; t.easeOvershootOrAmplitude = overshoot; }
 			return t;
 		}
-		public static T SetEase<T>(this T t, Ease ease, float amplitude, float period) where T : Tween
-		{
-			if (Ok(t)) { t.easeType = ease; t.customEase = null; t.easeOvershootOrAmplitude = amplitude; t.easePeriod = period; }
-			return t;
-		}
 		public static T SetEase<T>(this T t, AnimationCurve animCurve) where T : Tween
 		{
 			if (Ok(t)) { t.easeType = Ease.Unset; t.customEase = animCurve; }
@@ -74,18 +69,6 @@ namespace DG.Tweening
 			return t;
 		}
 
-		/// <summary>True: the tween runs on real (unscaled) time.</summary>
-		public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
-		{
-			if (Ok(t)) t.isIndependentUpdate = isIndependentUpdate;
-			return t;
-		}
-		public static T SetUpdate<T>(this T t, UpdateType updateType, bool isIndependentUpdate = false) where T : Tween
-		{
-			if (Ok(t)) { t.updateType = updateType; t.isIndependentUpdate = isIndependentUpdate; }
-			return t;
-		}
-
 		/// <summary>Runs from the given value to the current one; the target jumps to the given value now.</summary>
 		public static T From<T>(this T t) where T : Tweener { return t.From(false); }
 		public static T From<T>(this T t, bool isRelative) where T : Tweener
@@ -96,12 +79,8 @@ namespace DG.Tweening
 			return t;
 		}
 
-		public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { if (Ok(t)) t.onStart = action; return t; }
-		public static T OnPlay<T>(this T t, TweenCallback action) where T : Tween { if (Ok(t)) t.onPlay = action; return t; }
 		public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { if (Ok(t)) t.onUpdate = action; return t; }
-		public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween { if (Ok(t)) t.onStepComplete = action; return t; }
 		public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { if (Ok(t)) t.onComplete = action; return t; }
-		public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { if (Ok(t)) t.onKill = action; return t; }
 
 		// ---- Sequence building ----
 		public static Sequence Append(this Sequence s, Tween t) { if (s != null) s.DoAppend(t); return s; }
@@ -134,8 +113,6 @@ namespace DG.Tweening
 			return true;
 		}
 
-		/// <summary>Sends the tween to its end (firing its OnComplete); withCallbacks also fires a sequence's inner callbacks.</summary>
-		public static void Complete(this Tween t) { t.Complete(false); }
 		public static void Complete(this Tween t, bool withCallbacks) { if (Controllable(t)) TweenManager.Complete(t, withCallbacks); }
 
 		/// <summary>Kills the tween, completing it first if asked.</summary>
@@ -176,9 +153,7 @@ namespace DG.Tweening
 			if (t.active) t.isPlaying = andPlay && !t.isComplete;
 		}
 
-		public static bool IsActive(this Tween t) { return t != null && t.active; }
 		public static bool IsPlaying(this Tween t) { return t != null && t.active && t.isPlaying; }
-		public static bool IsComplete(this Tween t) { return t != null && t.active && t.isComplete; }
 
 		/// <summary>Duration without the delay; infinite loops give infinity.</summary>
 		public static float Duration(this Tween t, bool includeLoops = true)
@@ -191,14 +166,6 @@ namespace DG.Tweening
 		{
 			if (t == null || !t.active) return 0f;
 			return includeLoops ? t.FullPosition : (t.isComplete ? t.duration : t.position);
-		}
-
-		public static float ElapsedPercentage(this Tween t, bool includeLoops = true)
-		{
-			if (t == null || !t.active) return 0f;
-			float d = t.Duration(includeLoops);
-			if (float.IsInfinity(d)) return t.duration <= 0f ? 1f : t.position / t.duration;
-			return d <= 0f ? 1f : t.Elapsed(includeLoops) / d;
 		}
 
 		/// <summary>For coroutines: waits until the tween completes or is killed.</summary>

@@ -59,11 +59,6 @@ namespace Evmevan.APCP
 			if (callback != null) callback(false);
 		}
 
-		public bool isRewardedVideoReady()
-		{
-			return false;
-		}
-
 		/// <summary>No rewarded video is ever loaded: the callback (if any) answers false (not rewarded).</summary>
 		public void showRewardedVideo(string placement, Action<bool> callback)
 		{

@@ -85,11 +85,6 @@ public class GameAgent
 		return accountId;
 	}
 
-	public string getDisplayName()
-	{
-		return displayName;
-	}
-
 	/// <summary>Would open the service's achievements screen; only logged here.</summary>
 	public void showAchievementUI()
 	{

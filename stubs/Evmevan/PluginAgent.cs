@@ -17,8 +17,6 @@ public class PluginAgent
 	{
 		public string Title, Message, OkButton, CancelButton;
 		public bool Cancelable;
-		/// <summary>Null while waiting; then true for OK, false for cancel.</summary>
-		public bool? Answer;
 		internal Action<bool> Callback;
 	}
 
@@ -58,19 +56,6 @@ public class PluginAgent
 	{
 		Dialogs.Add(new Dialog { Title = title, Message = message, OkButton = ok, CancelButton = cancel, Cancelable = cancelable, Callback = callback });
 		Debug.Log("PluginAgent: dialog '" + title + "': " + message);
-	}
-
-	/// <summary>
-	/// The player answers the oldest waiting dialog: true presses its OK button, false its cancel
-	/// button (or backs out of a cancelable one). Returns false when no dialog can take that answer.
-	/// </summary>
-	public bool AnswerDialog(bool ok)
-	{
-		Dialog dialog = Dialogs.Find(d => d.Answer == null);
-		if (dialog == null || (!ok && dialog.CancelButton == null && !dialog.Cancelable)) return false;
-		dialog.Answer = ok;
-		if (dialog.Callback != null) dialog.Callback(ok);
-		return true;
 	}
 
 	/// <summary>Asks for permission to post notifications.</summary>

@@ -14,7 +14,7 @@ namespace Parse
         internal readonly Dictionary<string, object> operations = new Dictionary<string, object>();
         internal bool dataAvailable = true;
 
-        internal sealed class DeleteOp { public static readonly DeleteOp Instance = new DeleteOp(); }
+        internal sealed class DeleteOp { }
         internal sealed class IncrementOp { public object Amount; }
 
         public ParseObject(string className)
@@ -28,8 +28,6 @@ namespace Parse
         public string ObjectId { get; set; }
         public DateTime? CreatedAt { get; internal set; }
         public DateTime? UpdatedAt { get; internal set; }
-        public bool IsDataAvailable => dataAvailable;
-        public bool IsDirty => ObjectId == null || operations.Count > 0;
 
         public static ParseObject Create(string className) => className == ParseUser.UserClassName ? new ParseUser() : new ParseObject(className);
 
@@ -91,39 +89,6 @@ namespace Parse
         {
             CheckData();
             return data.ContainsKey(key);
-        }
-
-        public ICollection<string> Keys
-        {
-            get
-            {
-                CheckData();
-                return data.Keys.ToList();
-            }
-        }
-
-        public void Remove(string key)
-        {
-            data.Remove(key);
-            operations[key] = DeleteOp.Instance;
-        }
-
-        public void Increment(string key) => Increment(key, 1L);
-        public void Increment(string key, long amount) => IncrementBy(key, amount);
-        public void Increment(string key, double amount) => IncrementBy(key, amount);
-
-        void IncrementBy(string key, object amount)
-        {
-            object current;
-            data.TryGetValue(key, out current);
-            data[key] = Add(current ?? 0L, amount);
-            object pending;
-            if (operations.TryGetValue(key, out pending) && pending is IncrementOp op)
-                op.Amount = Add(op.Amount, amount);
-            else if (operations.ContainsKey(key))
-                operations[key] = data[key];
-            else
-                operations[key] = new IncrementOp { Amount = amount };
         }
 
         internal static object Add(object a, object b)
@@ -203,13 +168,6 @@ namespace Parse
             Load(row, null, null);
             return this;
         }
-
-        public Task DeleteAsync() => ParseServerStandIn.Request(() =>
-        {
-            if (ObjectId != null && !ParseStore.Delete(ClassName, ObjectId))
-                throw new ParseException(ParseException.ErrorCode.ObjectNotFound, "Object not found.");
-            return true;
-        });
 
         /// <summary>Copies a server row into this object (only <paramref name="select"/> keys when given;
         /// pointers in <paramref name="include"/> come with their data).</summary>

@@ -1,6 +1,5 @@
 // Stand-in for the Parse client and the game's server (Parse): ParseQuery, run against the in-memory server's rows.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -54,9 +53,7 @@ namespace Parse
             return Where(row => !equal.Matches(row));
         }
 
-        public ParseQuery<T> WhereGreaterThan(string key, object value) => WhereCompare(key, value, c => c > 0);
         public ParseQuery<T> WhereGreaterThanOrEqualTo(string key, object value) => WhereCompare(key, value, c => c >= 0);
-        public ParseQuery<T> WhereLessThan(string key, object value) => WhereCompare(key, value, c => c < 0);
         public ParseQuery<T> WhereLessThanOrEqualTo(string key, object value) => WhereCompare(key, value, c => c <= 0);
 
         ParseQuery<T> WhereCompare(string key, object value, Func<int, bool> accept)
@@ -76,9 +73,6 @@ namespace Parse
             return Where(row => wire.Any(v => ParseCodec.AreEqual(row.GetField(key), v)));
         }
 
-        public ParseQuery<T> WhereExists(string key) => Where(row => row.HasField(key));
-        public ParseQuery<T> WhereDoesNotExist(string key) => Where(row => !row.HasField(key));
-
         /// <summary>Rows that match this query or any of <paramref name="others"/> (their order/limit are not used).</summary>
         public ParseQuery<T> Or(params ParseQuery<T>[] others)
         {
@@ -89,16 +83,9 @@ namespace Parse
             return result;
         }
 
-        public ParseQuery<T> OrderBy(string key) => Copy(q => { q.order.Clear(); q.order.Add(new KeyValuePair<string, bool>(key, false)); });
         public ParseQuery<T> OrderByDescending(string key) => Copy(q => { q.order.Clear(); q.order.Add(new KeyValuePair<string, bool>(key, true)); });
-        public ParseQuery<T> ThenBy(string key) => Copy(q => q.order.Add(new KeyValuePair<string, bool>(key, false)));
-        public ParseQuery<T> ThenByDescending(string key) => Copy(q => q.order.Add(new KeyValuePair<string, bool>(key, true)));
 
         public ParseQuery<T> Limit(int count) => Copy(q => q.limit = count);
-        public ParseQuery<T> Skip(int count) => Copy(q => q.skip = count);
-
-        /// <summary>Loads the object a pointer field refers to along with the results.</summary>
-        public ParseQuery<T> Include(string key) => Copy(q => q.include.Add(key));
 
         /// <summary>Limits the returned fields to the selected keys (calls add up).</summary>
         public ParseQuery<T> Select(string key) => Copy(q => (q.select ?? (q.select = new List<string>())).Add(key));

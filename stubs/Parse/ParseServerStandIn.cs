@@ -28,8 +28,6 @@ namespace Parse
             internal Dictionary<string, object> wireParams;
             internal ParseRow userRow;
             public string FunctionName { get; internal set; }
-            public IDictionary<string, object> Params => (IDictionary<string, object>)ParseCodec.ToClient(wireParams);
-            public ParseUser User => userRow == null ? null : (ParseUser)ParseObject.FromRow(userRow, null, null);
         }
 
         static readonly Dictionary<string, Func<CloudRequest, object>> functions = new Dictionary<string, Func<CloudRequest, object>>();

@@ -16,18 +16,10 @@ namespace Parse
         /// <summary>The signed-in user of this client, or null.</summary>
         public static ParseUser CurrentUser { get; private set; }
 
-        public static ParseQuery<ParseUser> Query => new ParseQuery<ParseUser>(UserClassName);
-
         public string Username
         {
             get { string value; return TryGetValue("username", out value) ? value : null; }
             set { this["username"] = value; }
-        }
-
-        public string Email
-        {
-            get { string value; return TryGetValue("email", out value) ? value : null; }
-            set { this["email"] = value; }
         }
 
         /// <summary>Sent on sign-up only; never stored in the object's fields.</summary>
@@ -37,8 +29,6 @@ namespace Parse
         }
 
         public string SessionToken { get; private set; }
-
-        public bool IsAuthenticated => SessionToken != null && HasSameId(CurrentUser);
 
         /// <summary>Creates the account (username and password required, username unique) and signs it in.</summary>
         public Task SignUpAsync() => ParseServerStandIn.Request(() =>

@@ -1,7 +1,6 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): the product catalog and product types; nothing is ever paid here.
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using UnityEngine;
 
 namespace UnityEngine.Purchasing
 {

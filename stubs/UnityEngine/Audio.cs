@@ -7,20 +7,7 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         [SerializeField] float m_Length = 1f;
-        [SerializeField] int m_Frequency = 44100;
-        [SerializeField] int m_Channels = 2;
         public float length => m_Length;
-        public int frequency => m_Frequency;
-        public int channels => m_Channels;
-        public int samples => (int)(m_Length * m_Frequency);
-        public bool loadInBackground => false;
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-            => new AudioClip { name = name, m_Length = frequency > 0 ? (float)lengthSamples / frequency : 0f, m_Channels = channels, m_Frequency = frequency };
-        /// <summary>Host/test helper: a clip of the given length in seconds.</summary>
-        public static AudioClip CreateSilent(string name, float seconds) => new AudioClip { name = name, m_Length = seconds };
-        public bool LoadAudioData() => true;
-        public bool SetData(float[] data, int offsetSamples) => true;
-        public bool GetData(float[] data, int offsetSamples) { Array.Clear(data, 0, data.Length); return true; }
     }
 
     public class AudioSource : Behaviour
@@ -34,11 +21,7 @@ namespace UnityEngine
         public bool loop { get; set; }
         public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public float panStereo { get; set; }
-        public float spatialBlend { get; set; }
-        public int priority { get; set; } = 128;
         public bool ignoreListenerPause { get; set; }
-        public bool ignoreListenerVolume { get; set; }
         /// <summary>One-shot clips started on this source (most recent last).</summary>
         public List<AudioClip> OneShots { get; } = new List<AudioClip>();
 
@@ -58,22 +41,15 @@ namespace UnityEngine
             set => m_startedAt = Time.s_unscaledTime - value / Math.Max(Math.Abs(pitch), 1e-6f);
         }
         public void Play() { if (clip == null) return; m_playing = true; m_paused = false; m_startedAt = Time.s_unscaledTime; }
-        public void Play(ulong delay) => Play();
-        public void PlayDelayed(float delay) { Play(); m_startedAt += delay; }
-        public void PlayScheduled(double time) => Play();
         public void Stop() { m_playing = false; m_paused = false; }
         public void Pause() { if (m_playing && !m_paused) { m_pausedAt = time; m_paused = true; } }
-        public void UnPause() { if (m_paused) { m_paused = false; time = m_pausedAt; } }
-        public void PlayOneShot(AudioClip c) => PlayOneShot(c, 1f);
         public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null) OneShots.Add(c); }
-        public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume = 1f) { }
         internal override void HookOnEnable() { if (playOnAwake && clip != null && !m_playing) Play(); }
         internal override void HookOnDisable() { if (m_playing) Pause(); }
     }
 
     public class AudioListener : Behaviour
     {
-        public static float volume { get; set; } = 1f;
         public static bool pause { get; set; }
     }
 }

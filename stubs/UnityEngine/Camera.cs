@@ -1,12 +1,9 @@
 // Stand-in for the Unity engine (UnityEngine): Camera with real orthographic/perspective screen-viewport-world conversions, LayerMask, GeometryUtility.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public class Camera : Behaviour
     {
         float? m_aspect;
@@ -17,23 +14,13 @@ namespace UnityEngine
         public float farClipPlane { get; set; } = 1000f;
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
-        public int eventMask { get; set; } = -1;
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-        public bool allowHDR { get; set; }
-        public bool allowMSAA { get; set; }
-        public bool useOcclusionCulling { get; set; }
-        public void ResetAspect() { m_aspect = null; }
-        public void Render() { }
 
         public Rect pixelRect
         {
             get { var r = rect; return new Rect(r.x * Screen.width, r.y * Screen.height, r.width * Screen.width, r.height * Screen.height); }
             set => rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height);
         }
-        public int pixelWidth => (int)pixelRect.width;
-        public int pixelHeight => (int)pixelRect.height;
         public float aspect
         {
             get => m_aspect ?? (pixelRect.height > 0 ? pixelRect.width / pixelRect.height : 1f);
@@ -42,9 +29,7 @@ namespace UnityEngine
 
         /// <summary>The first enabled active camera tagged "MainCamera".</summary>
         public static Camera main => allCameras.FirstOrDefault(c => c.CompareTag("MainCamera"));
-        public static Camera current => main;
         public static Camera[] allCameras => FindObjectsOfType<Camera>().Where(c => c.isActiveAndEnabled || (c.enabled && c.gameObject.activeInHierarchy)).ToArray();
-        public static int allCamerasCount => allCameras.Length;
 
         // camera space: x right, y up, z forward (distance)
         Vector3 ViewportToLocal(Vector3 v)
@@ -79,33 +64,10 @@ namespace UnityEngine
     [Serializable]
     public struct LayerMask
     {
-        static readonly List<string> s_names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
         int m_Mask;
         public int value { get => m_Mask; set => m_Mask = value; }
         public static implicit operator int(LayerMask m) => m.m_Mask;
         public static implicit operator LayerMask(int i) => new LayerMask { m_Mask = i };
-        /// <summary>Layers are named by the host (DefineLayer) or get the next free index on first use.</summary>
-        public static int NameToLayer(string name)
-        {
-            if (string.IsNullOrEmpty(name)) return -1;
-            int i = s_names.IndexOf(name);
-            if (i >= 0) return i;
-            if (s_names.Count >= 32) return -1;
-            s_names.Add(name);
-            return s_names.Count - 1;
-        }
-        public static string LayerToName(int layer) => layer >= 0 && layer < s_names.Count ? s_names[layer] : "";
-        public static int GetMask(params string[] names)
-        {
-            int m = 0;
-            foreach (var n in names) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-            return m;
-        }
-        public static void DefineLayer(int index, string name)
-        {
-            while (s_names.Count <= index) s_names.Add("");
-            s_names[index] = name;
-        }
     }
 
     public static class GeometryUtility

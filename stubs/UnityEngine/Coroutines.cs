@@ -13,7 +13,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     /// <summary>Unity runs these as nested routines: MoveNext returns keepWaiting.</summary>
     public abstract class CustomYieldInstruction : IEnumerator
@@ -40,7 +39,6 @@ namespace UnityEngine
     {
         double m_until = -1;
         public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
         public override bool keepWaiting
         {
             get
@@ -57,8 +55,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour m_owner;
-        internal readonly IEnumerator m_root;
-        internal readonly string m_methodName;
         readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         internal bool m_done;
         // wait state
@@ -68,9 +64,9 @@ namespace UnityEngine
         internal Coroutine m_waitCoroutine;
         internal AsyncOperation m_waitAsync;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator root, string methodName)
+        internal Coroutine(MonoBehaviour owner, IEnumerator root)
         {
-            m_owner = owner; m_root = root; m_methodName = methodName;
+            m_owner = owner;
             m_stack.Push(root);
         }
 
@@ -122,14 +118,7 @@ namespace UnityEngine
         internal float m_progress;
         bool m_allow = true;
         public bool isDone => m_isDone;
-        public float progress => m_progress;
-        public int priority { get; set; }
         public bool allowSceneActivation { get => m_allow; set => m_allow = value; }
-        public event Action<AsyncOperation> completed
-        {
-            add { if (m_isDone) value?.Invoke(this); else m_completed += value; }
-            remove { m_completed -= value; }
-        }
         Action<AsyncOperation> m_completed;
         internal void Finish()
         {

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Debug logging to the console (switchable off for tests), asserts, inert drawing.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -15,8 +14,6 @@ namespace UnityEngine
         /// <summary>Raised for every message (like Application.logMessageReceived).</summary>
         public static event Action<string, string, LogType> MessageLogged;
         public static int ErrorCount { get; private set; }
-        public static bool isDebugBuild => true;
-        public static bool developerConsoleVisible { get; set; }
 
         static void Write(LogType type, object message, Object context = null)
         {
@@ -32,31 +29,11 @@ namespace UnityEngine
         static int Rank(LogType t) => t switch { LogType.Log => 3, LogType.Warning => 2, _ => 1 };
 
         public static void Log(object message) => Write(LogType.Log, message);
-        public static void Log(object message, Object context) => Write(LogType.Log, message, context);
         public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
-        public static void LogFormat(Object context, string format, params object[] args) => Write(LogType.Log, string.Format(format, args), context);
         public static void LogWarning(object message) => Write(LogType.Warning, message);
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message, context);
         public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
-        public static void LogWarningFormat(Object context, string format, params object[] args) => Write(LogType.Warning, string.Format(format, args), context);
         public static void LogError(object message) => Write(LogType.Error, message);
-        public static void LogError(object message, Object context) => Write(LogType.Error, message, context);
         public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
-        public static void LogErrorFormat(Object context, string format, params object[] args) => Write(LogType.Error, string.Format(format, args), context);
         public static void LogException(Exception exception) => Write(LogType.Exception, exception);
-        public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception, context);
-        public static void LogAssertion(object message) => Write(LogType.Assert, message);
-
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
-        public static void Assert(bool condition, string message) { if (!condition) Write(LogType.Assert, message); }
-        public static void AssertFormat(bool condition, string format, params object[] args) { if (!condition) Write(LogType.Assert, string.Format(format, args)); }
-
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { }
-        public static void Break() { }
-        public static void ClearDeveloperConsole() { }
     }
 }

@@ -3,7 +3,6 @@ namespace UnityEngine.EventSystems
 {
     public abstract class UIBehaviour : MonoBehaviour
     {
-        public bool IsActive() => isActiveAndEnabled;
     }
 
     public class EventSystem : UIBehaviour
@@ -17,9 +16,6 @@ namespace UnityEngine.EventSystems
         }
         public GameObject currentSelectedGameObject { get; private set; }
         public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
-        /// <summary>No uGUI raycasting headless: the pointer is never over a uGUI element.</summary>
-        public bool IsPointerOverGameObject() => false;
-        public bool IsPointerOverGameObject(int pointerId) => false;
         void OnEnable() { s_current = this; }
     }
 }

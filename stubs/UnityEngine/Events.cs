@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
     [Serializable]
@@ -12,7 +11,6 @@ namespace UnityEngine.Events
     {
         /// <summary>Number of runtime listeners (host/test inspection).</summary>
         public abstract int ListenerCount { get; }
-        public int GetPersistentEventCount() => 0;
         public abstract void RemoveAllListeners();
         /// <summary>Instantiate copies only persistent (inspector) listeners, which don't exist headless: a fresh event.</summary>
         internal UnityEventBase CloneForInstantiate() => (UnityEventBase)Activator.CreateInstance(GetType());
@@ -23,7 +21,6 @@ namespace UnityEngine.Events
         readonly List<TDelegate> m_listeners = new List<TDelegate>();
         public override int ListenerCount => m_listeners.Count;
         public void AddListener(TDelegate call) { if (call != null) m_listeners.Add(call); }
-        public void RemoveListener(TDelegate call) { int i = m_listeners.LastIndexOf(call); if (i >= 0) m_listeners.RemoveAt(i); }
         public override void RemoveAllListeners() => m_listeners.Clear();
         /// <summary>Calls every listener; one that throws is logged and the rest still run (as Unity does).</summary>
         internal void Each(Action<TDelegate> a)
@@ -36,6 +33,5 @@ namespace UnityEngine.Events
         }
     }
 
-    [Serializable] public class UnityEvent : UnityEventBase<UnityAction> { public void Invoke() => Each(l => l()); }
     [Serializable] public class UnityEvent<T0> : UnityEventBase<UnityAction<T0>> { public void Invoke(T0 a) => Each(l => l(a)); }
 }

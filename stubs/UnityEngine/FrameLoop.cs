@@ -89,12 +89,9 @@ namespace UnityEngine
         public static void TouchMove(Vector3 screenPosition) => Input.MoveTouch(screenPosition);
         /// <summary>Releases the held touch: phase Ended / GetMouseButtonUp next frame.</summary>
         public static void TouchUp() => Input.QueueRelease();
-        /// <summary>A key press: GetKeyDown(key) is true next frame, GetKeyUp the frame after.</summary>
-        public static void PressKey(KeyCode key) => Input.QueueKey(key);
 
         /// <summary>Sends OnApplicationPause(paused) to every active behaviour, as the player does when the app is sent to the background.</summary>
         public static void SendApplicationPause(bool paused) => Broadcast(m => m.Msgs.OnApplicationPause, paused);
-        public static void SendApplicationFocus(bool focus) { Application.RaiseFocus(focus); Broadcast(m => m.Msgs.OnApplicationFocus, focus); }
         public static void SendApplicationQuit() => Broadcast(m => m.Msgs.OnApplicationQuit, null);
         static void Broadcast(Func<MonoBehaviour, System.Reflection.MethodInfo> pick, object arg)
         {
@@ -135,12 +132,6 @@ namespace UnityEngine
         internal static IEnumerable<Object> LiveAssets(Type t) => s_assets.Where(a => a && t.IsInstanceOfType(a)).ToArray();
         internal static void AddFrameStartAction(Action a) => s_frameStartActions.Add(a);
         internal static void RemoveFrameStartAction(Action a) => s_frameStartActions.Remove(a);
-        internal static int RootIndex(Transform t)
-        {
-            int i = 0;
-            foreach (var go in s_objects) { if (go.transform == t) return i; if (go && go.transform.parent == null) i++; }
-            return 0;
-        }
         static void Compact()
         {
             if (s_objectsDirty) { s_objects.RemoveAll(g => g.m_destroyed); s_objectsDirty = false; }
@@ -169,17 +160,17 @@ namespace UnityEngine
         }
 
         // ---- coroutines ----
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine(owner, routine, name);
+            var c = new Coroutine(owner, routine);
             s_coroutines.Add(c);
             c.Step();
             return c;
         }
-        internal static void StopCoroutinesOf(MonoBehaviour owner, Func<Coroutine, bool> match)
+        internal static void StopCoroutinesOf(MonoBehaviour owner)
         {
             foreach (var c in s_coroutines.ToArray())
-                if (c.m_owner == (object)owner && !c.m_done && (match == null || match(c))) c.Stop();
+                if (c.m_owner == (object)owner && !c.m_done) c.Stop();
         }
         static void RunCoroutines(bool endOfFrame)
         {
@@ -191,20 +182,16 @@ namespace UnityEngine
                 if (c.Ready(endOfFrame)) c.Step();
             }
         }
-        /// <summary>Number of coroutines still running (diagnostics for hosts/tests).</summary>
-        public static int RunningCoroutines => s_coroutines.Count(c => !c.m_done);
 
         // ---- invoke ----
         internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)
         {
             s_invokes.Add(new InvokeEntry { Owner = owner, Method = method, Time = Time.s_time + Math.Max(0f, delay), Repeat = repeat, Frame = Frame });
         }
-        internal static void CancelInvokes(MonoBehaviour owner, string method)
+        internal static void CancelInvokes(MonoBehaviour owner)
         {
-            foreach (var i in s_invokes) if (i.Owner == (object)owner && (method == null || i.Method == method)) i.Dead = true;
+            foreach (var i in s_invokes) if (i.Owner == (object)owner) i.Dead = true;
         }
-        internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-            s_invokes.Any(i => !i.Dead && i.Owner == (object)owner && (method == null || i.Method == method));
         static void RunInvokes()
         {
             foreach (var i in s_invokes.ToArray())

@@ -16,10 +16,6 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
         internal GameObject(string name, bool asAsset, Type transformType = null)
         {
             this.name = name;
@@ -34,9 +30,7 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public string tag { get => m_tag; set => m_tag = value ?? "Untagged"; }
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public bool CompareTag(string t) => m_tag == t;
-        public SceneManagement.Scene scene => SceneManagement.SceneManager.GetActiveScene();
 
         public bool activeSelf => m_activeSelf;
         public bool activeInHierarchy
@@ -48,7 +42,6 @@ namespace UnityEngine
                 return m_activeSelf && (p == null || p.gameObject.activeInHierarchy);
             }
         }
-        [Obsolete] public bool active { get => activeInHierarchy; set => SetActive(value); }
 
         public void SetActive(bool value)
         {
@@ -109,19 +102,11 @@ namespace UnityEngine
             foreach (var c in m_components) if (!c.m_destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public Component GetComponent(string typeName)
-        {
-            foreach (var c in m_components) if (!c.m_destroyed && c.GetType().Name == typeName) return c;
-            return null;
-        }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() => GetComponents(typeof(T)).Cast<T>().ToArray();
         public Component[] GetComponents(Type type) => m_components.Where(c => !c.m_destroyed && type.IsInstanceOfType(c)).ToArray();
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             if (!includeInactive && !activeInHierarchy && !m_isAsset) return null;
@@ -137,8 +122,6 @@ namespace UnityEngine
         }
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
         {
             var list = new List<Component>();
@@ -164,18 +147,8 @@ namespace UnityEngine
             }
             return null;
         }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (var t = m_transform; t != null; t = t.parent)
-                if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
-            return list.ToArray();
-        }
 
         // ---- messages ----
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool any = false;
@@ -184,37 +157,8 @@ namespace UnityEngine
             if (!any && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            for (var t = m_transform; t != null; t = t.parent) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-        }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-            foreach (var ch in m_transform.m_children.ToArray()) if (ch && ch.gameObject.activeInHierarchy) ch.gameObject.BroadcastMessage(methodName, value, options);
-        }
 
         // ---- finding ----
-        public static GameObject Find(string name)
-        {
-            if (string.IsNullOrEmpty(name)) return null;
-            if (name.Contains("/"))
-            {
-                bool rooted = name.StartsWith("/");
-                var parts = name.Trim('/').Split('/');
-                foreach (var go in FrameLoop.SceneObjects.ToArray())
-                {
-                    if (!go.activeInHierarchy || go.name != parts[0] || (rooted && go.transform.parent != null)) continue;
-                    var t = parts.Length == 1 ? go.transform : go.transform.Find(string.Join("/", parts, 1, parts.Length - 1));
-                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-                }
-                return null;
-            }
-            return FrameLoop.SceneObjects.ToArray().FirstOrDefault(g => g && g.activeInHierarchy && g.name == name);
-        }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) => FrameLoop.SceneObjects.ToArray().FirstOrDefault(g => g && g.activeInHierarchy && g.tag == tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => FrameLoop.SceneObjects.ToArray().Where(g => g && g.activeInHierarchy && g.tag == tag).ToArray();
 
         // ---- destruction ----
         internal override void DestroyNow()

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
-    public enum TouchType { Direct, Indirect, Stylus }
 
     public struct Touch
     {
@@ -15,7 +14,6 @@ namespace UnityEngine
         public float deltaTime { get; set; }
         public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
-        public TouchType type { get; set; }
         public float pressure { get; set; }
     }
 
@@ -43,35 +41,19 @@ namespace UnityEngine
         static int s_finger;
 
         public static Vector3 mousePosition => s_mousePos;
-        public static bool mousePresent => true;
-        public static bool touchSupported => true;
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool simulateMouseWithTouches { get; set; } = true;
-        public static Vector2 mouseScrollDelta => Vector2.zero;
-        public static bool anyKey => s_stage == Stage.Began || s_stage == Stage.Held || s_keyStage == Stage.Began;
-        public static bool anyKeyDown => s_stage == Stage.Began || s_keyStage == Stage.Began;
 
         public static bool GetMouseButtonDown(int button) => button == 0 && s_stage == Stage.Began;
-        public static bool GetMouseButtonUp(int button) => button == 0 && s_stage == Stage.Ended;
-        public static bool GetMouseButton(int button) => button == 0 && (s_stage == Stage.Began || s_stage == Stage.Held);
 
         public static int touchCount => s_touches.Length;
         public static Touch[] touches => (Touch[])s_touches.Clone();
         public static Touch GetTouch(int index) => s_touches[index];
 
         public static bool GetKeyDown(KeyCode key) => s_keyStage == Stage.Began && s_key == key;
-        public static bool GetKeyUp(KeyCode key) => s_keyStage == Stage.Ended && s_key == key;
-        public static bool GetKey(KeyCode key) => s_keyStage == Stage.Began && s_key == key;
-        public static bool GetButtonDown(string name) => name == "Cancel" ? GetKeyDown(KeyCode.Escape) : name == "Fire1" && GetMouseButtonDown(0);
-        public static bool GetButton(string name) => name == "Fire1" && GetMouseButton(0);
-        public static bool GetButtonUp(string name) => name == "Fire1" && GetMouseButtonUp(0);
-        public static float GetAxis(string name) => 0f;
 
         internal static void QueueTap(Vector3 p) => s_presses.Enqueue((p, true));
         internal static void QueuePress(Vector3 p) => s_presses.Enqueue((p, false));
         internal static void MoveTouch(Vector3 p) { s_mousePos = p; s_moved = true; }
         internal static void QueueRelease() => s_releaseRequested = true;
-        internal static void QueueKey(KeyCode k) => s_keys.Enqueue(k);
 
         /// <summary>Advances began -> held -> ended -> idle and starts the next queued press or key.</summary>
         internal static void BeginFrame()

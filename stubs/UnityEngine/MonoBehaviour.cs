@@ -11,8 +11,6 @@ namespace UnityEngine
         MessageCache.Messages m_msgs;
         internal MessageCache.Messages Msgs => m_msgs ??= MessageCache.For(GetType());
 
-        public bool useGUILayout { get; set; } = true;
-
         internal override void HookAwake() => MessageCache.Call(this, Msgs.Awake);
         internal override void HookOnEnable() => MessageCache.Call(this, Msgs.OnEnable);
         internal override void HookOnDisable() => MessageCache.Call(this, Msgs.OnDisable);
@@ -25,10 +23,8 @@ namespace UnityEngine
             var r = MessageCache.Call(this, Msgs.Start);
             if (r is IEnumerator e) StartCoroutine(e);
         }
-        internal override void HookDeactivated() => FrameLoop.StopCoroutinesOf(this, null);
-        internal override void HookDestroyed() { FrameLoop.StopCoroutinesOf(this, null); FrameLoop.CancelInvokes(this, null); }
-
-        public static void print(object message) => Debug.Log(message);
+        internal override void HookDeactivated() => FrameLoop.StopCoroutinesOf(this);
+        internal override void HookDestroyed() { FrameLoop.StopCoroutinesOf(this); FrameLoop.CancelInvokes(this); }
 
         // ---- coroutines ----
         public Coroutine StartCoroutine(IEnumerator routine) => StartCoroutineNamed(routine, null);
@@ -51,12 +47,10 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            return FrameLoop.StartCoroutine(this, routine, name);
+            return FrameLoop.StartCoroutine(this, routine);
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
-        public void StopCoroutine(IEnumerator routine) { if (routine != null) FrameLoop.StopCoroutinesOf(this, c => c.m_root == routine); }
-        public void StopCoroutine(string methodName) => FrameLoop.StopCoroutinesOf(this, c => c.m_methodName == methodName);
-        public void StopAllCoroutines() => FrameLoop.StopCoroutinesOf(this, null);
+        public void StopAllCoroutines() => FrameLoop.StopCoroutinesOf(this);
 
         // ---- Invoke ----
         public void Invoke(string methodName, float time) => FrameLoop.AddInvoke(this, methodName, time, -1f);
@@ -65,10 +59,6 @@ namespace UnityEngine
             if (repeatRate <= 0.00001f && repeatRate != 0f) throw new UnityException("Invoke repeat rate has to be larger than 0.00001F)");
             FrameLoop.AddInvoke(this, methodName, time, repeatRate);
         }
-        public void CancelInvoke() => FrameLoop.CancelInvokes(this, null);
-        public void CancelInvoke(string methodName) => FrameLoop.CancelInvokes(this, methodName);
-        public bool IsInvoking() => FrameLoop.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => FrameLoop.IsInvoking(this, methodName);
     }
 
     /// <summary>Finds Unity's message methods by name (any access level, most-derived first).</summary>
@@ -77,7 +67,7 @@ namespace UnityEngine
         internal sealed class Messages
         {
             public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy,
-                OnApplicationPause, OnApplicationFocus, OnApplicationQuit;
+                OnApplicationPause, OnApplicationQuit;
         }
         static readonly Dictionary<Type, Messages> s_cache = new Dictionary<Type, Messages>();
         static readonly Dictionary<(Type, string, int), MethodInfo> s_methods = new Dictionary<(Type, string, int), MethodInfo>();
@@ -92,7 +82,7 @@ namespace UnityEngine
                     Awake = FindMethod(t, "Awake", 0), OnEnable = FindMethod(t, "OnEnable", 0), Start = FindMethod(t, "Start", 0),
                     Update = FindMethod(t, "Update", 0), LateUpdate = FindMethod(t, "LateUpdate", 0), FixedUpdate = FindMethod(t, "FixedUpdate", 0),
                     OnDisable = FindMethod(t, "OnDisable", 0), OnDestroy = FindMethod(t, "OnDestroy", 0),
-                    OnApplicationPause = FindMethod(t, "OnApplicationPause", 1), OnApplicationFocus = FindMethod(t, "OnApplicationFocus", 1),
+                    OnApplicationPause = FindMethod(t, "OnApplicationPause", 1),
                     OnApplicationQuit = FindMethod(t, "OnApplicationQuit", 0),
                 };
                 s_cache[t] = m;

@@ -5,9 +5,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-    public enum ForceMode2D { Force, Impulse }
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
     public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
 
     // ---------------- 3D ----------------
@@ -16,22 +13,9 @@ namespace UnityEngine
         bool m_enabled = true;
         public bool enabled { get => m_enabled; set => m_enabled = value; }
         public bool isTrigger { get; set; }
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
         internal bool Live => m_enabled && gameObject != null && gameObject.activeInHierarchy;
         /// <summary>Shape box in local space.</summary>
         internal virtual Bounds LocalBox => new Bounds(Vector3.zero, Vector3.zero);
-        /// <summary>World axis-aligned bounds of the shape.</summary>
-        public Bounds bounds
-        {
-            get
-            {
-                var lb = LocalBox; var t = transform; var e = lb.extents;
-                var b = new Bounds(t.TransformPoint(lb.center), Vector3.zero);
-                for (int i = 0; i < 8; i++)
-                    b.Encapsulate(t.TransformPoint(lb.center + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z)));
-                return b;
-            }
-        }
         /// <summary>Ray against this collider's shape (box in its local space; spheres exactly).</summary>
         public virtual bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
@@ -51,34 +35,12 @@ namespace UnityEngine
             hitInfo = new RaycastHit { point = p, distance = dist, collider = this, normal = -ray.direction };
             return true;
         }
-        public Vector3 ClosestPoint(Vector3 p) => bounds.ClosestPoint(p);
-        public Vector3 ClosestPointOnBounds(Vector3 p) => bounds.ClosestPoint(p);
     }
     public class BoxCollider : Collider
     {
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
         internal override Bounds LocalBox => new Bounds(center, size);
-    }
-    public class Rigidbody : Component
-    {
-        public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
-        public float mass { get; set; } = 1f;
-        public float drag { get; set; }
-        public bool useGravity { get; set; } = true;
-        public bool isKinematic { get; set; }
-        public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-        public void MovePosition(Vector3 p) => transform.position = p;
-        public void MoveRotation(Quaternion r) => transform.rotation = r;
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            float dt = Time.fixedDeltaTime;
-            velocity += mode switch { ForceMode.Force => force * dt / mass, ForceMode.Acceleration => force * dt, ForceMode.Impulse => force / mass, _ => force };
-        }
-        public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
-        public void WakeUp() { }
     }
 
     public struct RaycastHit
@@ -87,16 +49,11 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
-        public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public static class Physics
     {
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
-        public const int IgnoreRaycastLayer = 4;
-        public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
         public static bool queriesHitTriggers { get; set; } = true;
 
         static IEnumerable<RaycastHit> Hits(Ray ray, float maxDistance, int mask, QueryTriggerInteraction q)
@@ -110,18 +67,13 @@ namespace UnityEngine
             }
             return list.OrderBy(h => h.distance);
         }
-        public static bool Raycast(Ray ray) => Raycast(ray, float.PositiveInfinity);
         public static bool Raycast(Ray ray, float maxDistance, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Hits(ray, maxDistance, layerMask, q).Any();
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, float.PositiveInfinity);
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
         {
             var h = Hits(ray, maxDistance, layerMask, q).ToList();
             hitInfo = h.Count > 0 ? h[0] : default;
             return h.Count > 0;
         }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(new Ray(origin, direction), maxDistance, layerMask);
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Hits(ray, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal).ToArray();
     }
 
     // ---------------- 2D ----------------
@@ -129,7 +81,6 @@ namespace UnityEngine
     {
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
-        public bool usedByEffector { get; set; }
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
         internal bool Live => enabled && gameObject != null && gameObject.activeInHierarchy && !m_destroyed;
         internal Vector2 WorldCenter => transform.TransformPoint(offset);
@@ -147,12 +98,10 @@ namespace UnityEngine
                 return b;
             }
         }
-        public bool IsTouching(Collider2D other) => other != null && Physics2D.Overlaps(this, other);
     }
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = Vector2.one;
-        public float edgeRadius { get; set; }
         internal override Bounds LocalBox => new Bounds(offset, size);
         public override bool OverlapPoint(Vector2 p)
         {
@@ -177,31 +126,12 @@ namespace UnityEngine
     }
     public class Rigidbody2D : Component
     {
-        public Vector2 velocity { get; set; }
-        public float angularVelocity { get; set; }
-        public float mass { get; set; } = 1f;
-        public float gravityScale { get; set; } = 1f;
-        public float drag { get; set; }
-        public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-        public RigidbodyType2D bodyType { get; set; }
-        public bool simulated { get; set; } = true;
-        public bool freezeRotation { get; set; }
-        public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
-        public float rotation { get => transform.eulerAngles.z; set => transform.eulerAngles = new Vector3(0, 0, value); }
-        public void MovePosition(Vector2 p) => position = p;
-        public void MoveRotation(float angle) => rotation = angle;
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) => velocity += mode == ForceMode2D.Impulse ? force / mass : force * Time.fixedDeltaTime / mass;
-        public void AddTorque(float torque) => angularVelocity += torque / mass;
-        public void Sleep() { velocity = Vector2.zero; angularVelocity = 0f; }
-        public void WakeUp() { }
     }
 
     /// <summary>2D queries over the colliders present; trigger enter/stay/exit messages between overlapping colliders (one needs a Rigidbody2D).</summary>
     public static class Physics2D
     {
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
-        public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
         public static bool queriesHitTriggers { get; set; } = true;
 
         static IEnumerable<Collider2D> Candidates(int mask, float minDepth, float maxDepth) =>
@@ -210,10 +140,6 @@ namespace UnityEngine
 
         public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity) =>
             Candidates(layerMask, minDepth, maxDepth).OrderBy(c => c.transform.position.z).FirstOrDefault(c => c.OverlapPoint(point));
-        public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity) =>
-            Candidates(layerMask, minDepth, maxDepth).Where(c => c.OverlapPoint(point)).ToArray();
-        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity) =>
-            Candidates(layerMask, minDepth, maxDepth).FirstOrDefault(c => c.OverlapCircle(point, radius));
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity) =>
             Candidates(layerMask, minDepth, maxDepth).Where(c => c.OverlapCircle(point, radius)).ToArray();
         public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
@@ -223,16 +149,6 @@ namespace UnityEngine
             {
                 if (n >= results.Length) break;
                 if (c.OverlapCircle(point, radius)) results[n++] = c;
-            }
-            return n;
-        }
-        public static int OverlapPointNonAlloc(Vector2 point, Collider2D[] results, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-        {
-            int n = 0;
-            foreach (var c in Candidates(layerMask, minDepth, maxDepth))
-            {
-                if (n >= results.Length) break;
-                if (c.OverlapPoint(point)) results[n++] = c;
             }
             return n;
         }

@@ -1,15 +1,12 @@
 // Stand-in for the Unity engine (UnityEngine): PlayerPrefs kept in memory, or persisted as JSON in a folder the host sets.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
-    public class PlayerPrefsException : Exception { public PlayerPrefsException(string m) : base(m) { } }
-
     public static class PlayerPrefs
     {
         const string FileName = "playerprefs.json";
@@ -72,18 +69,13 @@ namespace UnityEngine
         internal static void FlushIfDirty() { if (s_dirty && s_path != null) Save(); }
 
         public static void SetInt(string key, int value) { s_values[key] = value; Changed(); }
-        public static void SetFloat(string key, float value) { s_values[key] = value; Changed(); }
         public static void SetString(string key, string value) { s_values[key] = value ?? ""; Changed(); }
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => s_values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) => s_values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => s_values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => s_values.ContainsKey(key);
         public static void DeleteKey(string key) { if (s_values.Remove(key)) Changed(); }
         public static void DeleteAll() { s_values.Clear(); Changed(); }
-        /// <summary>All keys (host/test inspection).</summary>
-        public static IEnumerable<string> Keys => new List<string>(s_values.Keys);
     }
 }

@@ -6,10 +6,8 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random s_rng = new System.Random();
-        static int s_seed;
 
-        public static void InitState(int seed) { s_seed = seed; s_rng = new System.Random(seed); }
-        public static int seed { get => s_seed; set => InitState(value); }
+        public static void InitState(int seed) { s_rng = new System.Random(seed); }
 
         static double Next() => s_rng.NextDouble();
 
@@ -25,14 +23,6 @@ namespace UnityEngine
         public static Vector2 insideUnitCircle
         {
             get { double a = Next() * Math.PI * 2, r = Math.Sqrt(Next()); return new Vector2((float)(Math.Cos(a) * r), (float)(Math.Sin(a) * r)); }
-        }
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                double z = Next() * 2 - 1, a = Next() * Math.PI * 2, r = Math.Sqrt(1 - z * z);
-                return new Vector3((float)(r * Math.Cos(a)), (float)(r * Math.Sin(a)), (float)z);
-            }
         }
     }
 }

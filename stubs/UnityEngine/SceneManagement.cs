@@ -10,14 +10,7 @@ namespace UnityEngine.SceneManagement
     public struct Scene : IEquatable<Scene>
     {
         internal int m_handle;
-        internal string m_name;
-        public string name => m_name;
-        public string path => "Assets/Scenes/" + m_name + ".unity";
-        public int buildIndex => SceneManager.BuildIndex(m_name);
-        public bool isLoaded => m_handle != 0;
         public bool IsValid() => m_handle != 0;
-        public int handle => m_handle;
-        public GameObject[] GetRootGameObjects() => FrameLoop.SceneObjects.Where(g => g && g.transform.parent == null).ToArray();
         public static bool operator ==(Scene a, Scene b) => a.m_handle == b.m_handle;
         public static bool operator !=(Scene a, Scene b) => a.m_handle != b.m_handle;
         public bool Equals(Scene o) => m_handle == o.m_handle;
@@ -46,15 +39,7 @@ namespace UnityEngine.SceneManagement
             s_registry.Add((name, build));
         }
         public static bool IsRegistered(string name) => s_registry.Any(r => r.name == name);
-        internal static int BuildIndex(string name) => s_registry.FindIndex(r => r.name == name);
-        public static int sceneCount => s_active.IsValid() ? 1 : 0;
-        public static int sceneCountInBuildSettings => s_registry.Count;
 
-        public static Scene GetActiveScene() => s_active;
-        public static bool SetActiveScene(Scene s) { var old = s_active; s_active = s; activeSceneChanged?.Invoke(old, s); return true; }
-        public static Scene GetSceneByName(string name) => s_active.m_name == name ? s_active : default;
-
-        public static void LoadScene(int buildIndex) => LoadScene(s_registry[buildIndex].name);
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
@@ -63,11 +48,7 @@ namespace UnityEngine.SceneManagement
             pending = () => { FrameLoop.RemoveFrameStartAction(pending); DoLoad(sceneName, mode); };
             FrameLoop.AddFrameStartAction(pending);
         }
-        /// <summary>Loads a scene right now (host use before the first frame).</summary>
-        public static void LoadSceneNow(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { Check(sceneName); DoLoad(sceneName, mode); }
 
-        public static AsyncOperation LoadSceneAsync(int buildIndex) => LoadSceneAsync(s_registry[buildIndex].name);
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             Check(sceneName);
@@ -84,7 +65,6 @@ namespace UnityEngine.SceneManagement
             FrameLoop.AddFrameStartAction(step);
             return op;
         }
-        public static AsyncOperation UnloadSceneAsync(string sceneName) { var op = new AsyncOperation(); op.Finish(); return op; }
 
         static void Check(string name)
         {
@@ -101,9 +81,8 @@ namespace UnityEngine.SceneManagement
                     if (go && go.transform.parent == null && !go.m_dontDestroyOnLoad) go.DestroyNow();
                 if (old.IsValid()) sceneUnloaded?.Invoke(old);
             }
-            var scene = new Scene { m_handle = s_nextHandle++, m_name = name };
+            var scene = new Scene { m_handle = s_nextHandle++ };
             if (mode == LoadSceneMode.Single || !s_active.IsValid()) s_active = scene;
-            Time.s_levelLoadTime = Time.s_time;
             s_registry.First(r => r.name == name).build?.Invoke();
             sceneLoaded?.Invoke(scene, mode);
             if (old != s_active) activeSceneChanged?.Invoke(old, s_active);

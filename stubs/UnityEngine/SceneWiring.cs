@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): what a scene's saved wiring provides — blank placeholder objects for inspector references the host doesn't set itself.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -24,11 +23,6 @@ namespace UnityEngine
 
         /// <summary>Number of placeholders made since the last Reset (diagnostics).</summary>
         public static int PlaceholdersCreated { get; private set; }
-
-        public static void FillReferences(GameObject go, int depth = 2, Func<FieldInfo, bool> filter = null)
-        {
-            foreach (var c in go.GetComponents<Component>()) FillReferences(c, depth, filter);
-        }
 
         public static void FillReferences(Component c, int depth = 2, Func<FieldInfo, bool> filter = null)
         {

@@ -62,12 +62,7 @@ public class tk2dCameraAnchor : MonoBehaviour
 	[SerializeField] Vector2 offset = Vector2.zero;
 	[SerializeField] Camera anchorCamera;
 
-	public tk2dBaseSprite.Anchor AnchorPoint { get { return anchor; } set { anchor = value; ForceUpdateTransform(); } }
-
 	public Vector2 AnchorOffsetPixels { get { return offset; } set { offset = value; } }
-
-	/// <summary>Camera anchored to; Camera.main when unset.</summary>
-	public Camera AnchorCamera { get { return anchorCamera; } set { anchorCamera = value; ForceUpdateTransform(); } }
 
 	public void ForceUpdateTransform()
 	{

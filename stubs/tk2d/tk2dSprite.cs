@@ -29,12 +29,6 @@ public abstract class tk2dBaseSprite : MonoBehaviour
 		set { SetSprite(value, _spriteId); }
 	}
 
-	public int spriteId
-	{
-		get { return _spriteId; }
-		set { SetSprite(Collection, value); }
-	}
-
 	/// <summary>Definition of the current sprite (null if the id is not in the collection).</summary>
 	public tk2dSpriteDefinition CurrentSprite
 	{
@@ -61,9 +55,6 @@ public abstract class tk2dBaseSprite : MonoBehaviour
 		get { return _scale.y < 0f; }
 		set { scale = new Vector3(_scale.x, Mathf.Abs(_scale.y) * (value ? -1f : 1f), _scale.z); }
 	}
-
-	/// <summary>Switches to the sprite with this id in the current collection.</summary>
-	public void SetSprite(int newSpriteId) { SetSprite(Collection, newSpriteId); }
 
 	/// <summary>Switches to the named sprite of the current collection (registered there if missing).</summary>
 	public bool SetSprite(string spriteName) { return SetSprite(Collection, spriteName); }

@@ -1,6 +1,5 @@
 // Stand-in for 2D Toolkit (tk2d): sprite animations (clips of frames) and the animator that plays them frame by frame on the frame loop.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>One frame of a clip: a sprite of a collection.</summary>

@@ -10,13 +10,9 @@ using UnityEngine;
 public class tk2dUIItem : MonoBehaviour
 {
 	public event Action OnDown { add { tk2dHandlers.Add(this, "OnDown", value); } remove { tk2dHandlers.Remove(this, "OnDown", value); } }
-	public event Action OnUp { add { tk2dHandlers.Add(this, "OnUp", value); } remove { tk2dHandlers.Remove(this, "OnUp", value); } }
 	public event Action OnClick { add { tk2dHandlers.Add(this, "OnClick", value); } remove { tk2dHandlers.Remove(this, "OnClick", value); } }
 	public event Action OnRelease { add { tk2dHandlers.Add(this, "OnRelease", value); } remove { tk2dHandlers.Remove(this, "OnRelease", value); } }
-	public event Action<tk2dUIItem> OnDownUIItem { add { tk2dHandlers.Add(this, "OnDownUIItem", value); } remove { tk2dHandlers.Remove(this, "OnDownUIItem", value); } }
-	public event Action<tk2dUIItem> OnUpUIItem { add { tk2dHandlers.Add(this, "OnUpUIItem", value); } remove { tk2dHandlers.Remove(this, "OnUpUIItem", value); } }
 	public event Action<tk2dUIItem> OnClickUIItem { add { tk2dHandlers.Add(this, "OnClickUIItem", value); } remove { tk2dHandlers.Remove(this, "OnClickUIItem", value); } }
-	public event Action<tk2dUIItem> OnReleaseUIItem { add { tk2dHandlers.Add(this, "OnReleaseUIItem", value); } remove { tk2dHandlers.Remove(this, "OnReleaseUIItem", value); } }
 
 	[NonSerialized] bool isPressed;
 	[NonSerialized] bool touchActive;

@@ -45,14 +45,6 @@ public class tk2dUILayout : MonoBehaviour
 	/// <summary>World position of the upper-right corner.</summary>
 	public Vector3 GetMaxBounds() { return Vector3.Max(transform.TransformPoint(bMin), transform.TransformPoint(bMax)); }
 
-	/// <summary>Moves the edges to the given world corners.</summary>
-	public void SetBounds(Vector3 pMin, Vector3 pMax)
-	{
-		Vector3 dMin = transform.InverseTransformPoint(pMin) - bMin;
-		Vector3 dMax = transform.InverseTransformPoint(pMax) - bMax;
-		Reshape(dMin, dMax, true);
-	}
-
 	/// <summary>Moves the min edges by dMin and the max edges by dMax (local units).</summary>
 	public virtual void Reshape(Vector3 dMin, Vector3 dMax, bool updateChildren)
 	{
