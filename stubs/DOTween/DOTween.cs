@@ -205,7 +205,6 @@ namespace DG.Tweening.Core
 			t.isPlaying = false;
 			active.Remove(t);
 			if (t is Sequence s) s.KillChildren();
-			t.Fire(t.onKill);
 		}
 
 		internal static void KillNested(Tween t)
@@ -213,7 +212,6 @@ namespace DG.Tweening.Core
 			t.active = false;
 			t.isPlaying = false;
 			if (t is Sequence s) s.KillChildren();
-			t.Fire(t.onKill);
 		}
 
 		/// <summary>Goes to the end; infinite loops can't complete.</summary>
@@ -236,7 +234,6 @@ namespace DG.Tweening.Core
 		{
 			if (t == null || !t.active || t.sequenceParent != null || t.isPlaying || t.isComplete) return false;
 			t.isPlaying = true;
-			if (t.playedOnce) t.Fire(t.onPlay);
 			return true;
 		}
 	}

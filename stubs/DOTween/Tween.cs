@@ -21,7 +21,7 @@ namespace DG.Tweening
 		public float easePeriod;
 		public bool isRelative;
 
-		public TweenCallback onStart, onPlay, onUpdate, onStepComplete, onComplete, onKill;
+		public TweenCallback onUpdate, onStepComplete, onComplete;
 
 		internal float duration;
 		internal int loops = 1;
@@ -76,8 +76,6 @@ namespace DG.Tweening
 			if (!playedOnce)
 			{
 				playedOnce = true;
-				Fire(onStart);
-				if (isPlaying) Fire(onPlay);
 				if (!active) return false;
 			}
 			bool wasComplete = isComplete;

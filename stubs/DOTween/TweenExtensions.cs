@@ -133,7 +133,6 @@ namespace DG.Tweening
 			if (changeDelayTo >= 0f) t.delay = changeDelayTo;
 			t.DoRewind(includeDelay);
 			t.isPlaying = true;
-			if (t.playedOnce) t.Fire(t.onPlay);
 		}
 
 		/// <summary>Back to the start, paused.</summary>

@@ -6,9 +6,8 @@ using System.Text;
 using UnityEngine;
 
 /// <summary>
-/// Native services. A dialog is recorded and waits for the host (the player) to answer it with
-/// AnswerDialog, which calls its callback; meanwhile the game goes on. Local notifications are kept
-/// in a list instead of being handed to the OS.
+/// Native services. A dialog is recorded in Dialogs with its callback (no host answers it yet);
+/// meanwhile the game goes on. Local notifications are kept in a list instead of being handed to the OS.
 /// </summary>
 public class PluginAgent
 {

@@ -10,12 +10,9 @@ namespace Parse
     {
         // Local field values, as set by the caller or as last read from the server.
         internal readonly Dictionary<string, object> data = new Dictionary<string, object>();
-        // Changes not yet saved: key -> new value, Delete, or an Increment amount.
+        // Changes not yet saved: key -> new value.
         internal readonly Dictionary<string, object> operations = new Dictionary<string, object>();
         internal bool dataAvailable = true;
-
-        internal sealed class DeleteOp { }
-        internal sealed class IncrementOp { public object Amount; }
 
         public ParseObject(string className)
         {
@@ -91,14 +88,6 @@ namespace Parse
             return data.ContainsKey(key);
         }
 
-        internal static object Add(object a, object b)
-        {
-            a = ParseCodec.Encode(a);
-            b = ParseCodec.Encode(b);
-            if (a is long la && b is long lb) return la + lb;
-            return Convert.ToDouble(a) + Convert.ToDouble(b);
-        }
-
         public bool HasSameId(ParseObject other) =>
             other != null && ObjectId != null && ClassName == other.ClassName && ObjectId == other.ObjectId;
 
@@ -128,12 +117,7 @@ namespace Parse
             }
             foreach (var op in operations)
             {
-                if (op.Value is DeleteOp)
-                    row.Fields.Remove(op.Key);
-                else if (op.Value is IncrementOp inc)
-                    row.Fields[op.Key] = Add(row.GetField(op.Key) ?? 0L, inc.Amount);
-                else
-                    row.Fields[op.Key] = ParseCodec.Encode(op.Value);
+                row.Fields[op.Key] = ParseCodec.Encode(op.Value);
             }
             operations.Clear();
             Load(row, null, null);

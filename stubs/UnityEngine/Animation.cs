@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): AnimationCurve (real Hermite evaluation) and Animator state keeping.
+// Stand-in for the Unity engine (UnityEngine): AnimationCurve (real Hermite evaluation) and the Animator component.
 using System;
 using System.Collections.Generic;
 
@@ -55,7 +55,7 @@ namespace UnityEngine
 
     // ---------------- Animator ----------------
 
-    /// <summary>Keeps parameters, the current state (set by Play/CrossFade) and its time; no animation graph is evaluated.</summary>
+    /// <summary>The game only holds a reference to an animator; it calls none of its members.</summary>
     public class Animator : Behaviour
     {
     }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Application, Screen, SystemInfo, and QualitySettings with host-settable state.
+// Stand-in for the Unity engine (UnityEngine): Application, Screen and QualitySettings with host-settable state.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,7 +21,7 @@ namespace UnityEngine
         public static event Action<string, string, LogType> logMessageReceived;
         public static event Action quitting;
 
-        /// <summary>Folder under which persistentDataPath/temporaryCachePath live (host-settable; default a temp folder).</summary>
+        /// <summary>Folder under which temporaryCachePath lives (host-settable; default a temp folder).</summary>
         public static string DataRoot
         {
             get => s_dataRoot ?? Path.Combine(Path.GetTempPath(), "game-headless");

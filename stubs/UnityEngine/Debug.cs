@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Debug logging to the console (switchable off for tests), asserts, inert drawing.
+// Stand-in for the Unity engine (UnityEngine): Debug logging to the console (switchable off for tests).
 using System;
 
 namespace UnityEngine

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Events): UnityEvent and UnityAction with runtime listeners.
+// Stand-in for the Unity engine (UnityEngine.Events): UnityEvent<T0> and UnityAction<T0> with runtime listeners.
 using System;
 using System.Collections.Generic;
 

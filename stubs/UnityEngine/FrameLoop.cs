@@ -87,7 +87,7 @@ namespace UnityEngine
         public static void TouchDown(Vector3 screenPosition) => Input.QueuePress(screenPosition);
         /// <summary>Moves the held touch (phase Moved next frame).</summary>
         public static void TouchMove(Vector3 screenPosition) => Input.MoveTouch(screenPosition);
-        /// <summary>Releases the held touch: phase Ended / GetMouseButtonUp next frame.</summary>
+        /// <summary>Releases the held touch: phase Ended next frame.</summary>
         public static void TouchUp() => Input.QueueRelease();
 
         /// <summary>Sends OnApplicationPause(paused) to every active behaviour, as the player does when the app is sent to the background.</summary>

@@ -81,8 +81,7 @@ namespace UnityEngine
                 return m_transform; // a GameObject has exactly one transform
             }
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (t != null && GetComponent(t) == null && !t.IsAbstract) AddComponent(t);
+                if (rc.m_Type0 is Type t && GetComponent(t) == null && !t.IsAbstract) AddComponent(t);
             var comp = (Component)Activator.CreateInstance(type, true);
             comp.m_gameObject = this;
             m_components.Add(comp);

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Input state (mouse, touches, keys) fed by the host through FrameLoop.Tap/PressKey.
+// Stand-in for the Unity engine (UnityEngine): Input state (mouse, touches, keys) fed by the host through FrameLoop.Tap and the touch calls.
 using System.Collections.Generic;
 
 namespace UnityEngine

@@ -1,3 +1,4 @@
+// Stand-in for the Unity engine (UnityEngine): ParticleSystem with a simple timing model (playing, alive); nothing is drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -11,12 +12,12 @@ namespace UnityEngine
     public class ParticleSystem : Behaviour
     {
         float m_duration = 5f, m_lifetime = 5f, m_speed = 1f;
-        bool m_loop = true, m_playOnAwake = true, m_emission = true, m_unscaled;
-        bool m_playing, m_paused;
-        double m_playStart, m_stopTime = double.NegativeInfinity, m_lastDeath = double.NegativeInfinity, m_pausedAt;
+        bool m_loop = true, m_playOnAwake = true, m_emission = true;
+        bool m_playing;
+        double m_playStart, m_stopTime = double.NegativeInfinity, m_lastDeath = double.NegativeInfinity;
 
-        double Now => m_unscaled ? Time.s_unscaledTime : Time.s_time;
-        double Elapsed => ((m_paused ? m_pausedAt : Now) - m_playStart) * m_speed;
+        double Now => Time.s_time;
+        double Elapsed => (Now - m_playStart) * m_speed;
         bool BurstLeft => Now < m_lastDeath;
         // particles emitted continuously die at most startLifetime after emission stopped
         bool Alive => BurstLeft
@@ -26,8 +27,7 @@ namespace UnityEngine
         public void Play() => Play(true);
         public void Play(bool withChildren)
         {
-            if (m_paused) { m_playStart += Now - m_pausedAt; m_paused = false; }
-            else if (!m_playing || !(m_loop || Elapsed < m_duration)) { m_playing = true; m_playStart = Now; }
+            if (!m_playing || !(m_loop || Elapsed < m_duration)) { m_playing = true; m_playStart = Now; }
             if (withChildren) foreach (var c in Children()) c.Play(false);
         }
         public void Stop() => Stop(true, ParticleSystemStopBehavior.StopEmitting);
@@ -35,7 +35,7 @@ namespace UnityEngine
         public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
         {
             if (m_playing) m_stopTime = m_loop || Elapsed < m_duration ? Now : m_playStart + m_duration / m_speed;
-            m_playing = false; m_paused = false;
+            m_playing = false;
             if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) ClearNow();
             if (withChildren) foreach (var c in Children()) c.Stop(false, stopBehavior);
         }
@@ -55,6 +55,6 @@ namespace UnityEngine
             foreach (var c in GetComponentsInChildren<ParticleSystem>(true)) if (c != this) yield return c;
         }
         internal override void HookOnEnable() { if (m_playOnAwake) Play(false); }
-        internal override void HookOnDisable() { m_playing = false; m_paused = false; ClearNow(); }
+        internal override void HookOnDisable() { m_playing = false; ClearNow(); }
     }
 }

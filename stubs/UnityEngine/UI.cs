@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine, UnityEngine.UI): Canvas, CanvasGroup and the uGUI widgets the game uses (Text, InputField), keeping their state.
+// Stand-in for the Unity engine (UnityEngine, UnityEngine.UI): Canvas and the uGUI widgets the game uses (Text, InputField), keeping their state.
 using System;
 using UnityEngine.Events;
 
