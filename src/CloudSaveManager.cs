@@ -219,13 +219,13 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
         {
             string name = GAME_SERVICE_PREFIX + account;
             string password = ServicePassword(account);
-            yield return Await(ParseUser.LogInAsync(name, password), e => error = e);
+            yield return TimeoutHelper.AwaitTask(ParseUser.LogInAsync(name, password), REQUEST_TIMEOUT, e => error = e);
             if (IsNotFound(error))
             {
                 // First sign-in of this service account: it gets its own game-server account.
                 error = null;
                 ParseUser user = new ParseUser { Username = name, Password = password };
-                yield return Await(user.SignUpAsync(), e => error = e);
+                yield return TimeoutHelper.AwaitTask(user.SignUpAsync(), REQUEST_TIMEOUT, e => error = e);
             }
             if (error != null)
             {
@@ -282,7 +282,7 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
                 ForgetAccountState();
                 if (previousSession != null)
                 {
-                    yield return Await(ParseUser.BecomeAsync(previousSession), e => error = e);
+                    yield return TimeoutHelper.AwaitTask(ParseUser.BecomeAsync(previousSession), REQUEST_TIMEOUT, e => error = e);
                 }
                 done(CloudResult.CANCELED);
             }
@@ -305,7 +305,7 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
         string password = PlayerPrefs.GetString(PREFS_ANONYMOUS_PASS);
         if (!string.IsNullOrEmpty(name))
         {
-            yield return Await(ParseUser.LogInAsync(name, password), e => error = e);
+            yield return TimeoutHelper.AwaitTask(ParseUser.LogInAsync(name, password), REQUEST_TIMEOUT, e => error = e);
             if (!IsNotFound(error))
             {
                 done(error == null ? CloudResult.SUCCESS : Failure(error));
@@ -317,7 +317,7 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
         name = ANONYMOUS_PREFIX + Guid.NewGuid().ToString("N");
         password = Guid.NewGuid().ToString("N");
         error = null;
-        yield return Await(new ParseUser { Username = name, Password = password }.SignUpAsync(), e => error = e);
+        yield return TimeoutHelper.AwaitTask(new ParseUser { Username = name, Password = password }.SignUpAsync(), REQUEST_TIMEOUT, e => error = e);
         if (error != null)
         {
             done(Failure(error));
@@ -334,7 +334,7 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
     {
         IsCloudSaveEnabled = false;
         Exception error = null;
-        yield return Await(ParseUser.LogOutAsync(), e => error = e);
+        yield return TimeoutHelper.AwaitTask(ParseUser.LogOutAsync(), REQUEST_TIMEOUT, e => error = e);
         ForgetAccountState();
         done(error == null ? CloudResult.SUCCESS : CloudResult.CONNECTION_FAILED);
     }
@@ -449,7 +449,7 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
             .OrderByDescending("updatedAt")
             .FirstOrDefaultAsync();
         Exception error = null;
-        yield return Await(task, e => error = e);
+        yield return TimeoutHelper.AwaitTask(task, REQUEST_TIMEOUT, e => error = e);
         if (error != null)
         {
             failed(error);
@@ -477,7 +477,7 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
         row["saveVersion"] = SaveGameSystem.Instance.CurrentGameDataVersion;
 
         Exception error = null;
-        yield return Await(row.SaveAsync(), e => error = e);
+        yield return TimeoutHelper.AwaitTask(row.SaveAsync(), REQUEST_TIMEOUT, e => error = e);
         if (error == null && user == ParseUser.CurrentUser)
         {
             cloudRow = row;
@@ -523,32 +523,6 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager>
         PluginAgent.Instance.callDialogBox(Evmevan.Language.Get("ui_dialog_restart_title", "Game"),
             Evmevan.Language.Get("ui_dialog_restart_message", "Game"), Evmevan.Language.Get("ui_text_ok", "Game"),
             Application.Quit, false);
-    }
-
-    private static IEnumerator Await(Task task, Action<Exception> done)
-    {
-        Timeout timeout = TimeoutHelper.CreateTimeout(REQUEST_TIMEOUT);
-        while (!task.IsCompleted && !timeout.HasReached)
-        {
-            yield return null;
-        }
-
-        if (!task.IsCompleted)
-        {
-            done(new TimeoutException("The game server did not answer."));
-        }
-        else if (task.IsFaulted)
-        {
-            done(task.Exception.InnerException ?? task.Exception);
-        }
-        else if (task.IsCanceled)
-        {
-            done(new OperationCanceledException());
-        }
-        else
-        {
-            done(null);
-        }
     }
 
     private static CloudResult Failure(Exception error)

@@ -371,7 +371,7 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
         row["token"] = result.thankToken;
         row["helpers"] = result.helpers.Select(h => h.UserId).ToList();
         Exception error = null;
-        yield return Await(row.SaveAsync(), e => error = e);
+        yield return TimeoutHelper.AwaitTask(row.SaveAsync(), REQUEST_TIMEOUT, e => error = e);
         if (error != null)
         {
             Debug.LogWarning("CoopManager: battle not recorded. " + error.Message);
@@ -394,7 +394,7 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
         ParseUser user = ParseUser.CurrentUser;
         Task<ParseObject> find = new ParseQuery<ParseObject>(PLAYER_CLASS).WhereEqualTo("user", user).FirstOrDefaultAsync();
         Exception error = null;
-        yield return Await(find, e => error = e);
+        yield return TimeoutHelper.AwaitTask(find, REQUEST_TIMEOUT, e => error = e);
         if (error == null)
         {
             ParseObject row = find.Result ?? new ParseObject(PLAYER_CLASS);
@@ -403,7 +403,7 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
             row["playerLevel"] = PlayerLevel;
             row["coopTier"] = coopTier;
             row["helperData"] = MonoSingleton<CustomCreatureManager>.Instance.GetPlayerCustomCreatureHelperData();
-            yield return Await(row.SaveAsync(), e => error = e);
+            yield return TimeoutHelper.AwaitTask(row.SaveAsync(), REQUEST_TIMEOUT, e => error = e);
         }
         if (error != null)
         {
@@ -430,7 +430,7 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
         if (IsLoggedIn)
         {
             task = new ParseQuery<ParseObject>(PLAYER_CLASS).WhereNotEqualTo("user", ParseUser.CurrentUser).Limit(100).FindAsync();
-            yield return Await(task, e => error = e);
+            yield return TimeoutHelper.AwaitTask(task, REQUEST_TIMEOUT, e => error = e);
         }
         if (task != null && error == null)
         {
@@ -524,7 +524,7 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
             row["to"] = ParseObject.CreateWithoutData("_User", coopHelper.UserId);
             row["token"] = thankToken;
             row["claimed"] = false;
-            yield return Await(row.SaveAsync(), e => error = e);
+            yield return TimeoutHelper.AwaitTask(row.SaveAsync(), REQUEST_TIMEOUT, e => error = e);
         }
         else
         {
@@ -551,7 +551,7 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
         {
             Task<int> task = UnclaimedThanksQuery().CountAsync();
             Exception error = null;
-            yield return Await(task, e => error = e);
+            yield return TimeoutHelper.AwaitTask(task, REQUEST_TIMEOUT, e => error = e);
             if (error == null)
             {
                 pendingThanks = task.Result;
@@ -585,7 +585,7 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
         }
         Exception error = null;
         Task<IEnumerable<ParseObject>> unclaimed = UnclaimedThanksQuery().Limit(1000).FindAsync();
-        yield return Await(unclaimed, e => error = e);
+        yield return TimeoutHelper.AwaitTask(unclaimed, REQUEST_TIMEOUT, e => error = e);
         if (error != null)
         {
             if (done != null) done(false);
@@ -597,7 +597,7 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
         {
             row["claimed"] = true;
             Exception saveError = null;
-            yield return Await(row.SaveAsync(), e => saveError = e);
+            yield return TimeoutHelper.AwaitTask(row.SaveAsync(), REQUEST_TIMEOUT, e => saveError = e);
             if (saveError == null)
             {
                 claimed++;
@@ -609,7 +609,7 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
         AddExp(FormulaCalculations.CalculateExpForThanks(claimed));
 
         Task<int> total = new ParseQuery<ParseObject>(THANKS_CLASS).WhereEqualTo("to", ParseUser.CurrentUser).CountAsync();
-        yield return Await(total, e => error = e);
+        yield return TimeoutHelper.AwaitTask(total, REQUEST_TIMEOUT, e => error = e);
         LastRetrievedThanksTotalAmount = error == null ? total.Result : thanksClaimed;
 
         yield return StartCoroutine(LoadRecentThanksCoroutine());
@@ -628,7 +628,7 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
         Exception error = null;
         Task<IEnumerable<ParseObject>> recent = new ParseQuery<ParseObject>(THANKS_CLASS)
             .WhereEqualTo("to", ParseUser.CurrentUser).OrderByDescending("createdAt").Limit(200).FindAsync();
-        yield return Await(recent, e => error = e);
+        yield return TimeoutHelper.AwaitTask(recent, REQUEST_TIMEOUT, e => error = e);
         if (error != null)
         {
             yield break;
@@ -648,7 +648,7 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
         }
 
         Task<IEnumerable<ParseObject>> players = new ParseQuery<ParseObject>(PLAYER_CLASS).WhereContainedIn("user", senders).FindAsync();
-        yield return Await(players, e => error = e);
+        yield return TimeoutHelper.AwaitTask(players, REQUEST_TIMEOUT, e => error = e);
         if (error != null)
         {
             yield break;
@@ -667,27 +667,6 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
     }
 
     #endregion
-
-    private static IEnumerator Await(Task task, Action<Exception> done)
-    {
-        Timeout timeout = TimeoutHelper.CreateTimeout(REQUEST_TIMEOUT);
-        while (!task.IsCompleted && !timeout.HasReached)
-        {
-            yield return null;
-        }
-        if (!task.IsCompleted)
-        {
-            done(new TimeoutException("The game server did not answer."));
-        }
-        else if (task.IsFaulted)
-        {
-            done(task.Exception.InnerException ?? task.Exception);
-        }
-        else if (task.IsCanceled)
-        {
-            done(new OperationCanceledException());
-        }
-    }
 
     #region Save
 

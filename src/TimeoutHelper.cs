@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using UnityEngine;
 
 /// <summary>
@@ -22,6 +24,36 @@ public class TimeoutHelper : MonoSingleton<TimeoutHelper>
     public static Timeout CreateTimeout(float seconds)
     {
         return new Timeout(seconds, true);
+    }
+
+    /// <summary>
+    /// Waits, a frame at a time, for a server task, giving up after the given seconds: done gets
+    /// null once it succeeded, else its error (a TimeoutException when the server did not answer).
+    /// </summary>
+    public static IEnumerator AwaitTask(Task task, float seconds, Action<Exception> done)
+    {
+        Timeout timeout = CreateTimeout(seconds);
+        while (!task.IsCompleted && !timeout.HasReached)
+        {
+            yield return null;
+        }
+
+        if (!task.IsCompleted)
+        {
+            done(new TimeoutException("The game server did not answer."));
+        }
+        else if (task.IsFaulted)
+        {
+            done(task.Exception.InnerException ?? task.Exception);
+        }
+        else if (task.IsCanceled)
+        {
+            done(new OperationCanceledException());
+        }
+        else
+        {
+            done(null);
+        }
     }
 
     /// <summary>
