@@ -142,6 +142,18 @@ public static class MainScene
         faction.factionBG = Pieces<Transform>(faction, "Team1Background", 2).Select(t => t.gameObject).ToArray();
         faction.faction2BG = Pieces<Transform>(faction, "Team2Background", 2).Select(t => t.gameObject).ToArray();
         faction.playerIcons = Pieces<Transform>(faction, "PlayerTeamIcon", 2).Select(t => t.gameObject).ToArray();
+        // The butterfly milestones: a row a milestone (or the endless row) from their prefabs in the scrolled content, the rows' reward
+        // bubbles, the butterfly panel, and the side button (with its icon) that turns to the endless row.
+        ButterflyMilestoneEventPopUp milestones = (ButterflyMilestoneEventPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.MILESTONEEVENT).popUp;
+        milestones.missionItemPrefab = Prefab("EventMissionItem", new[] { typeof(EventMissionItem) }, active: true);
+        milestones.missionItemEndlessPrefab = Prefab("EventMissionEndlessItem", new[] { typeof(EventMissionEndlessItem) }, active: true);
+        milestones.rewardsScrollableArea = Piece<tk2dUIScrollableArea>(milestones, "RewardsScrollableArea", """{"visibleAreaLength":1200}""");
+        milestones.scrollableContentParent = Piece<Transform>(milestones.rewardsScrollableArea, "Content");
+        milestones.rewardsScrollableArea.contentContainer = milestones.scrollableContentParent.gameObject;
+        milestones.miniPopupController = Piece<BasicMiniPopupController>(milestones, "MiniPopupController");
+        milestones.eventButterflyPanel = Piece<EventButterflyPanel>(milestones, "ButterflyPanel");
+        milestones.endlessSideButton = Piece<MinipopupBasicButton>(milestones, "EndlessSideButton");
+        Piece<tk2dSprite>(milestones.endlessSideButton, "Icon");
         foreach (TournamentPopUp tournament in popUps.popUps.Select(e => e.popUp).OfType<TournamentPopUp>())
         {
             tournament.leaderboardItems = Pieces<TournamentLeaderboardItem>(tournament, "Rank", 5);
@@ -301,6 +313,8 @@ public static class MainScene
         {
             FillArt(c, new List<Type>());
         }
+        // The reward bubbles' arrows, whose height places a bubble above what it points at.
+        foreach (MiniPopup bubble in root.GetComponentsInChildren<MiniPopup>(true)) bubble.arrow.SetSprite("ui_minipopup_arrow");
         // The offline gold's collect effect, played by name.
         root.GetComponentInChildren<EffectsManager>(true).effectObjects.Add(new EffectsManager.EffectObject { effect = EffectsManager.Effects.Offline_Gold, effectObject = ui.offlineGoldEffect.gameObject });
         // The three families' evolve effects, played by name.
@@ -358,6 +372,7 @@ public static class MainScene
         { "EVMEVAN_CRAB_LIMITED_OFFER", typeof(EvmevanCrabOfferPopUp) }, { "EVMEVAN_CRAB_LIMITED_OFFER_PROMO", typeof(EvmevanCrabOfferPopUp) },
         { "GEMS_PACK_LIMITED_OFFER", typeof(GemsPackOfferPopUp) }, { "FAIRY_OFFER", typeof(FairyOfferPopUp) },
         { "FAIRY_BUNDLE_OFFER", typeof(FairyBundleOfferPopUp) },
+        { "MILESTONEEVENT", typeof(ButterflyMilestoneEventPopUp) },
     }.Concat(Enum.GetNames(typeof(PopUpManager.PopUpType)).Where(n => n.StartsWith("VALUEPACK_")).Select(n => new KeyValuePair<string, Type>(n, typeof(ValuePackPopUp))))
      .ToDictionary(e => Enum.Parse<PopUpManager.PopUpType>(e.Key), e => e.Value);
 

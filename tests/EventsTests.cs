@@ -60,6 +60,38 @@ public class EventsTests : OnlineTest
     }
 
     [Fact]
+    public void ButterflyMilestones_TheFactionsMilestonesListTheTargetsAndTheSecondTeamsOwnRewards()
+    {
+        FactionEventRuns();
+        ParseServerStandIn.AddEvent("TRADEWAR2019_BFLY", ServerNow.AddHours(-1), ServerNow.AddDays(2));
+        StartGame();
+        Click(UIManager.Instance.butterflyEventButton);
+        FrameLoop.RunSeconds(1);
+        var select = (FactionSelectPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.FACTION_SELECT);
+        Click(select.selectButton2);
+        Click(select.confirmButton2);
+        FrameLoop.RunFrames(5);
+        Assert.True(PlayerSystem.Instance.IsSecondFaction);
+
+        Click(UIManager.Instance.butterflyEventButton);
+        FrameLoop.RunSeconds(1);
+        Click(((FactionPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.FACTION)).milestoneButton);
+        FrameLoop.RunSeconds(1);
+        var milestones = (ButterflyMilestoneEventPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.MILESTONEEVENT);
+        Assert.True(milestones.gameObject.activeSelf);
+        // Locked below the unlock distance; a row a target, none reached; milestones 7 and 15 give the second team's rewards.
+        Assert.True(milestones.lockedObject.activeSelf);
+        MissionData data = MissionManager.Instance.FairyEventMission.Data;
+        EventMissionItem[] items = milestones.scrollableContentParent.GetComponentsInChildren<EventMissionItem>();
+        Assert.Equal(data.targets.Select(target => ((int)target).ToString()), items.Select(item => item.targetAmountText.text));
+        Assert.All(items, item => Assert.False(item.claimButtonObject.activeSelf));
+        Assert.Equal(data.rewards[5].Title, items[5].rewardInfoButton.popupTitle);
+        Assert.Equal(data.alternativeRewards[0].Title, items[6].rewardInfoButton.popupTitle);
+        Assert.Equal(data.alternativeRewards[1].Title, items[14].rewardInfoButton.popupTitle);
+        Assert.Empty(FrameLoop.Exceptions);
+    }
+
+    [Fact]
     public void Offline_TheLastEventListIsKeptButReadsOfflineUntilTheServerAnswersAgain()
     {
         ParseServerStandIn.AddEvent("TRADEWAR2019_BFLY", ServerNow.AddHours(-1), ServerNow.AddDays(1));
