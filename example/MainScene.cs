@@ -169,6 +169,37 @@ public static class MainScene
         MenuPopUp menu = (MenuPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.MENU).popUp;
         menu.entries = new[] { typeof(AchievementsPopUp), typeof(StatisticsPopUp), typeof(ChangeNamePopUp), typeof(CommunityPopUp), typeof(FollowUsPopUp), typeof(RateAppPopUp) }
             .Select(t => new MenuPopUp.Entry { button = Piece<SpriteButton>(menu, t.Name + "Button"), popUp = (PopUp)Add(t, t.Name, null, popUps.transform) }).ToArray();
+        // The collections and the help the menu opens too; the collections' alerts light their buttons.
+        menu.entries = menu.entries.Concat(new[] { typeof(EvolutionPopUp), typeof(CrystalsPopUp), typeof(HelpPopUp) }
+            .Select(t => new MenuPopUp.Entry { button = Piece<SpriteButton>(menu, t.Name + "Button"), popUp = (PopUp)Add(t, t.Name, null, popUps.transform) })).ToArray();
+        menu.evolutionButtonAlertIcon = Piece<AlertIcon>(menu.entries.First(e => e.popUp is EvolutionPopUp).button, "AlertIcon");
+        menu.crystalButtonAlertIcon = Piece<AlertIcon>(menu.entries.First(e => e.popUp is CrystalsPopUp).button, "AlertIcon");
+        // The evolution collection: a tab a family, each with a tile per creature of its family (its base and its evolutions).
+        EvolutionPopUp evolutions = menu.entries.Select(e => e.popUp).OfType<EvolutionPopUp>().First();
+        evolutions.tabButtons = Pieces<MenuTabButton>(evolutions, "TabButton", 3);
+        evolutions.tabs = Pieces<Transform>(evolutions, "Tab", 3);
+        evolutions.scrollableAreas = evolutions.tabs.Select(tab => Piece<tk2dUIScrollableArea>(tab, "ScrollableArea")).ToArray();
+        evolutions.familyCountText = Pieces<tk2dTextMesh>(evolutions, "FamilyCount", 3);
+        evolutions.familyBonusDamageText = Pieces<tk2dTextMesh>(evolutions, "FamilyBonusDamage", 3);
+        EvolutionPopUpItem[][] families = CreatureSettings.Instance.PlayerCreatures.Select((crab, i) =>
+            new[] { crab.creatureData }.Concat(crab.evolutions.tiers.SelectMany(tier => tier.evolutionChoices.Select(evolution => evolution.creatureData)))
+            .Select(creature => Piece<EvolutionPopUpItem>(evolutions.scrollableAreas[i], creature.shortKey, "{\"shortKey\":\"" + creature.shortKey + "\"}")).ToArray()).ToArray();
+        (evolutions.amethystItems, evolutions.emeraldItems, evolutions.garnetItems) = (families[0], families[1], families[2]);
+        foreach (EvolutionPopUpItem item in families.SelectMany(f => f)) item.gameObject.AddComponent<tk2dUIItem>();
+        // The crystal collection: a cell a crystal of each set.
+        CrystalsPopUp crystalCollection = menu.entries.Select(e => e.popUp).OfType<CrystalsPopUp>().First();
+        crystalCollection.set1Items = Pieces<CrystalsPopUpItem>(crystalCollection, "Amethyst", 6);
+        crystalCollection.set2Items = Pieces<CrystalsPopUpItem>(crystalCollection, "Emerald", 6);
+        crystalCollection.set3Items = Pieces<CrystalsPopUpItem>(crystalCollection, "Garnet", 6);
+        // The help page: its text and icon prefabs, a blank icon a row, and its banner asset.
+        HelpPopUp help = menu.entries.Select(e => e.popUp).OfType<HelpPopUp>().First();
+        help.bannerPrefabPath = "Prefabs/Help/Banner";
+        help.helpHeaderTextMeshPrefab = Prefab("HelpHeaderText", new[] { typeof(tk2dTextMesh) }, active: true).GetComponent<tk2dTextMesh>();
+        help.helpBodyTextMeshPrefab = Prefab("HelpBodyText", new[] { typeof(tk2dTextMesh) }, active: true).GetComponent<tk2dTextMesh>();
+        help.helpSpritePrefab = Prefab("HelpSprite", new[] { typeof(tk2dSprite) }, active: true).GetComponent<tk2dSprite>();
+        help.helpCrabEvolutionDetailsPrefab = Prefab("HelpCrabEvolutionDetails", new Type[0], active: true);
+        foreach (FieldInfo icons in typeof(HelpPopUp).GetFields().Where(f => f.FieldType == typeof(tk2dSpriteData[])))
+            icons.SetValue(help, new[] { new tk2dSpriteData(null, icons.Name) });
         menu.prestigeButton = Piece<PrestigeButton>(menu, "PrestigeButton");
         menu.languageButtons = Pieces<SpriteButton>(menu, "LanguageButton", MultiLanguageSetting.Instance.supportedLanguages.Length);
         // The community pages' buttons call the pop-ups' own handlers.

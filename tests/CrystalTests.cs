@@ -1,8 +1,9 @@
+using Parse;
 using UnityEngine;
 using Xunit;
 
 /// <summary>Job 20: crystals won from rewards and chests, their sets and the damage they give.</summary>
-public class CrystalTests : EconomyTest
+public class CrystalTests : OnlineTest
 {
     static RewardItemData Reward(RewardItemData.RewardType type, int amount)
     {
@@ -13,29 +14,41 @@ public class CrystalTests : EconomyTest
     }
 
     [Fact]
-    public void CrystalsAndChests_AChosenCrystalSetIsGrantedAndRaisesItsFamilysDamage()
+    public void CrystalsAndChests_TheCrystalSetChosenAtAButterflyMilestoneIsGrantedAndCollected()
     {
-        StartGame();
-        var choice = ScriptableObject.CreateInstance<SelectableRewardItemData>();
-        choice.rewardChoices = new[] { Reward(RewardItemData.RewardType.Gem, 10), Reward(RewardItemData.RewardType.EmeraldCrystalSet, 1) };
-        int completed = -1;
-        UIManager.Instance.ShowDynamicRewardPopup(choice, i => completed = i, 3);
-        FrameLoop.RunFrames(2);
+        // The butterfly event runs; the first milestone (one fairy caught) offers a crystal set of choice.
+        ParseServerStandIn.AddEvent("TRADEWAR2019_BFLY", ServerNow.AddHours(-1), ServerNow.AddDays(1));
+        FairyTests.TapOn(FairyTests.PlayUntilTheFairyComes(151));
+        Click(UIManager.Instance.butterflyEventButton);
+        FrameLoop.RunSeconds(1);
+        var milestones = (ButterflyMilestoneEventPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.MILESTONEEVENT);
+        Assert.True(milestones.gameObject.activeSelf);
+        Click(milestones.scrollableContentParent.GetComponentInChildren<EventMissionItem>().claimButton);
         var popUp = (DynamicRewardPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.DYNAMIC_REWARD);
+        Assert.True(popUp.gameObject.activeSelf);
         Assert.False(popUp.claimButton.IsEnabled);
 
         popUp.rewardPopUpItems[1].uiItem.SimulateClick();
         Click(popUp.claimButton);
 
         CrystalManager crystals = CrystalManager.Instance;
-        Assert.Equal(3, completed);
+        Assert.True(MissionManager.Instance.FairyEventMission.RewardsClaimed[0]);
         Assert.False(popUp.gameObject.activeSelf);
-        Assert.Equal(0, (int)PlayerSystem.Instance.Gems);
         Assert.Equal(1, crystals.GetCrystalSetCount(CrystalManager.CrystalType.Emerald));
         Assert.Equal(0, crystals.GetCrystalSetCount(CrystalManager.CrystalType.Amethyst));
         // Each crystal of the set adds its percent, doubled by the complete set.
         Assert.Equal(crystals.crystalsPerType * crystals.damagePerCrystal * 2, GlobalStatSystem.Instance.AllCrabDamageIncrease);
         Assert.Equal(0, GlobalStatSystem.Instance.AllKrillDamageIncrease);
+
+        // The menu's crystal collection counts them, its button alerting until it is seen.
+        CrystalsPopUp collection = AchievementTests.OpenFromMenu<CrystalsPopUp>();
+        Assert.All(collection.set2Items, item => Assert.Equal("1", item.amountText.text));
+        Assert.All(collection.set1Items, item => Assert.Equal("0", item.amountText.text));
+        MenuPopUp menu = (MenuPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.MENU);
+        Assert.True(menu.crystalButtonAlertIcon.IsAlerting);
+        Click(collection.closeButton);
+        Assert.False(menu.crystalButtonAlertIcon.IsAlerting);
+        Assert.Empty(FrameLoop.Exceptions);
     }
 
     [Fact]

@@ -5,7 +5,7 @@ using Xunit;
 public class FairyTests : EconomyTest
 {
     /// <summary>Plays at the given distance until the fairy comes (at most its longest interval).</summary>
-    static Fairy PlayUntilTheFairyComes(int progress)
+    internal static Fairy PlayUntilTheFairyComes(int progress)
     {
         StartGame();
         PlayerSystem.Instance.IncreaseProgress(progress - 1);
@@ -14,7 +14,7 @@ public class FairyTests : EconomyTest
     }
 
     /// <summary>Taps the fairy once it is halfway across, in the middle of the screen.</summary>
-    static void TapOn(Fairy fairy)
+    internal static void TapOn(Fairy fairy)
     {
         Assert.True(FrameLoop.RunUntil(() => fairy.FlightProgress >= 0.5f, 60 * 15));
         FrameLoop.Tap(GameManager.Instance.gameCamera.WorldToScreenPoint(fairy.transform.position));
