@@ -125,6 +125,12 @@ public static class MainScene
         kingCrab.collectionTabUI = Piece<CollectionTabUI>(kingCrab, "CollectionTab");
         kingCrab.collectionCointainer = kingCrab.collectionTabUI.gameObject;
         kingCrab.collectionTabUI.customCreaturePartsUiPrefab = Prefab("CollectionItem", new[] { typeof(tk2dUIItem), typeof(SpriteButton), typeof(CollectionItemUI) }, active: true);
+        // A crab's details: a stage a tier of its evolutions. The golden crabs' details: a row of skin cells, each bought or worn with a tap.
+        PlayerCreatureDetailsPopUp crabDetails = (PlayerCreatureDetailsPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.PLAYER_CREATURE_DETAILS).popUp;
+        crabDetails.evolutionItems = Pieces<PlayerCreatureDetailsPopUpEvolutionItem>(crabDetails, "EvolutionStage", CreatureSettings.Instance.PlayerCreatures.Max(crab => crab.evolutions.tiers.Length));
+        SpecialCreatureDetailsPopUp specialDetails = (SpecialCreatureDetailsPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.SPECIAL_CREATURE_DETAILS).popUp;
+        specialDetails.rows = 1;
+        specialDetails.buttonPrefab = Prefab("SkinSelectionButton", new[] { typeof(tk2dUIItem), typeof(SkinSelectionButton) }, active: true).GetComponent<SkinSelectionButton>();
         // The coop battle's start, fail and win pop-ups and the field a tap sends the king crab from.
         CoopGameManager coopBattle = Add<CoopGameManager>();
         coopBattle.battleStartPopUp = Add<CoopBattleStartPopUp>("CoopBattleStartPopUp", parent: popUps.transform);
@@ -259,7 +265,17 @@ public static class MainScene
         queenList.scrollableArea.ContentLayoutContainer = queenList.layoutContainerSizer;
         queenList.listItemTemplate = Template<AutoCreatureUpgradeListItem>(queenList, "QueenRowTemplate");
         ui.uiPowerUpList = Piece<PowerUpUpgradeList>(ui, "PowerUpList").gameObject;
-        ui.uiArtifactList = Piece<ArtifactUpgradeList>(ui, "ArtifactList").gameObject;
+        // The artifact sets' rows go in the scroll area's content, below its two leading rows: the families' artifact damage and the info shown before any artifact.
+        ArtifactUpgradeList artifactList = Piece<ArtifactUpgradeList>(ui, "ArtifactList");
+        ui.uiArtifactList = artifactList.gameObject;
+        artifactList.scrollableArea = Piece<tk2dUIScrollableArea>(artifactList, "ScrollableArea");
+        artifactList.layoutContainerSizer = Piece<tk2dUILayoutContainerSizer>(artifactList.scrollableArea, "Content");
+        artifactList.scrollableArea.ContentLayoutContainer = artifactList.layoutContainerSizer;
+        artifactList.listItemTemplate = Template<ArtifactUpgradeListItem>(artifactList, "ArtifactRowTemplate");
+        tk2dUILayout artifactDamageRow = Piece<ArtifactDamageListItem>(artifactList, "ArtifactDamageRow").gameObject.AddComponent<tk2dUILayout>();
+        artifactList.infoMessageObject = Piece<tk2dUILayout>(artifactList, "InfoRow").gameObject;
+        foreach (tk2dUILayout row in new[] { artifactDamageRow, artifactList.infoMessageObject.GetComponent<tk2dUILayout>() })
+            artifactList.layoutContainerSizer.AddLayout(row, tk2dUILayoutItem.FixedSizeLayoutItem());
         ShopMenuList shop = Piece<ShopMenuList>(ui, "Shop");
         ui.uiShop = shop.gameObject;
         shop.dividerTemplate = Piece<ShopMenuDivider>(shop, "Divider");
@@ -356,6 +372,8 @@ public static class MainScene
             FillArt(effect, new List<Type>());
             effects.effectObjects.Add(new EffectsManager.EffectObject { effect = evolve, effectObject = effect.gameObject });
         }
+        // The burst where a skin or golden crab is bought.
+        effects.effectObjects.Add(new EffectsManager.EffectObject { effect = EffectsManager.Effects.BuyEvmevanCrab, effectObject = Piece<VisualEffect>(effects, "BuyEvmevanCrab").gameObject });
         // A tap on the king mount's crab opens the pop-up that uses or buys its skill.
         tk2dUIItem mountTap = root.GetComponentInChildren<KingMountManager>(true).kingMount.kingCrab.gameObject.AddComponent<tk2dUIItem>();
         mountTap.OnClick += () => buyMountSkill.ShowPopUp();

@@ -40,6 +40,12 @@ public class ArtifactTests : ProgressionTest
         // The pearl: 10% more gold at level 1, 5% a level; level 2 costs 1.5 * 2 relics.
         int gold = GlobalStatSystem.Instance.GoldDropped;
         ArtifactItem pearl = OpenItem(0);
+        // The list leads with the families' artifact damage, then a row a set owned; the info for no artifact is hidden.
+        ArtifactUpgradeList list = UIManager.Instance.uiArtifactList.GetComponent<ArtifactUpgradeList>();
+        GameObject[] rows = list.layoutContainerSizer.layoutItems.Select(row => row.gameObj).Where(row => row.activeSelf).ToArray();
+        Assert.Contains("+0%", rows[0].GetComponent<ArtifactDamageListItem>().artifactDamageText2.text);
+        Assert.Equal(2, rows.Skip(1).Count(row => row.GetComponent<ArtifactUpgradeListItem>() != null));
+        Assert.Equal(3, rows.Length);
         Click(pearl.upgradeButton);
         Assert.Equal(2, pearl.AssignedArtifact.Level);
         Assert.Equal(new BigNumber(0), Relics);

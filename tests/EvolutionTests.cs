@@ -58,6 +58,22 @@ public class EvolutionTests : CombatTest
         Assert.Equal(1, EvolutionManager.Instance.GetEvolutionCount(choice.creatureData.shortKey));
         Assert.False(row.evolvePanel.activeSelf);
         Assert.False(row.evolveButton.IsEnabled);
+
+        // The crab's details show the stage reached, and a tap on it that evolution.
+        Assert.True(row.listItem.SimulateClick());
+        FrameLoop.RunFrame();
+        var details = (PlayerCreatureDetailsPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.PLAYER_CREATURE_DETAILS);
+        Assert.Equal("2/3", details.evolutionStageCountText.text);
+        Assert.True(details.evolutionItems[0].uiItem.SimulateClick());
+        Assert.Equal(choice.CreatureName, details.evolutionDetailsNameText.text);
+        // The menu's evolution collection counts it, its button alerting until the collection is closed.
+        EvolutionPopUp collection = AchievementTests.OpenFromMenu<EvolutionPopUp>();
+        Assert.Equal("1", collection.amethystItems.Single(tile => tile.shortKey == choice.creatureData.shortKey).countText.text);
+        Assert.Equal("???", collection.amethystItems.Single(tile => tile.shortKey == tier.evolutionChoices[0].creatureData.shortKey).nameText.text);
+        MenuPopUp menu = (MenuPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.MENU);
+        Assert.True(menu.evolutionButtonAlertIcon.IsAlerting);
+        Assert.True(collection.closeButton.GetUIItem().SimulateClick());
+        Assert.False(menu.evolutionButtonAlertIcon.IsAlerting);
         Assert.Empty(FrameLoop.Exceptions);
     }
 

@@ -53,8 +53,24 @@ public class SpecialCreatureTests : CombatTest
         OpenMenuTab(0);
         Assert.True(row.listItem.SimulateClick());
         FrameLoop.RunFrame();
-        Assert.True(PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.SPECIAL_CREATURE_DETAILS).gameObject.activeSelf);
+        var details = (SpecialCreatureDetailsPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.SPECIAL_CREATURE_DETAILS);
+        Assert.True(details.gameObject.activeSelf);
         Assert.False(row.alertIcon.IsAlerting);
+
+        // A locked skin's cell offers it for its gems; bought, both crabs wear it, and a tap on an owned one puts that on.
+        PlayerSystem.Instance.AddGems(300);
+        PlayerSystem.Instance.SyncDisplayedGems();
+        SkinSelectionButton locked = details.skinSelectionButtons[1];
+        Assert.True(locked.priceObject.activeSelf);
+        Assert.True(locked.GetUIItem().SimulateClick());
+        var buy = (BuySkinPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.BUY_SKIN);
+        Assert.True(buy.gameObject.activeSelf);
+        Assert.True(buy.yesButton.GetUIItem().SimulateClick());
+        Assert.Equal(0, (int)PlayerSystem.Instance.Gems);
+        Assert.All(SpecialCreatureSystem.Instance.CreatureSlots, s => Assert.Equal(locked.CurrentSkinData.name, s.SelectedSkin));
+        Assert.False(locked.priceObject.activeSelf);
+        Assert.True(details.skinSelectionButtons[0].GetUIItem().SimulateClick());
+        Assert.Equal(skin, GoldenCrab.SelectedSkin);
 
         // A skin the crabs do not own cannot be worn.
         GoldenCrab.SelectSkin("NOT_OWNED");
