@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -52,6 +53,21 @@ public class CrabUpgradeTests : CombatTest
         Assert.Equal(new BigNumber(3), (BigNumber)PlayerSystem.Instance.Gold);
         Assert.Equal(new BigNumber(3), PlayerSystem.Instance.DisplayedGold);
         Assert.True(FirstCrab.FinalDamage > damage);
+    }
+
+    [Fact]
+    public void TheCrabRowsReadEnglishWithTheirNumbers_AlsoInALanguageThatHasNoTexts()
+    {
+        StartGame();
+        Assert.True(MultiLanguageSetting.Instance.SetLanguage("ja"));
+        GiveGold(CostOfLevels(1));
+        ClickUpgrade();
+
+        string white = Regex.Escape(Color.white.ToTk2dTextColorCode());
+        Assert.Matches(@"^Level \^C\w{8}2" + white + "$", AllCrabsRow.levelText.text);
+        PlayerCreatureUpgradeListItem krill = UIManager.Instance.uiPlayerCreatureList.GetComponentInChildren<PlayerCreatureUpgradeListItem>();
+        Assert.Matches(@"^\^C\w{8}Krill" + white + @".* : Krill" + white + "$", krill.nameText.text);
+        Assert.Matches(@"^Damage \^C\w{8}" + Regex.Escape(FirstCrab.FinalDamage.ToGameDisplayString(true)) + white + "$", krill.damageText.text);
     }
 
     [Fact]
