@@ -142,6 +142,13 @@ public static class MainScene
         faction.factionBG = Pieces<Transform>(faction, "Team1Background", 2).Select(t => t.gameObject).ToArray();
         faction.faction2BG = Pieces<Transform>(faction, "Team2Background", 2).Select(t => t.gameObject).ToArray();
         faction.playerIcons = Pieces<Transform>(faction, "PlayerTeamIcon", 2).Select(t => t.gameObject).ToArray();
+        // The faction event's results show the same, and the entry gift its three days.
+        FactionEndPopUp factionEnd = (FactionEndPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.FACTION_END).popUp;
+        factionEnd.factionBG = Pieces<Transform>(factionEnd, "Team1Background", 2).Select(t => t.gameObject).ToArray();
+        factionEnd.faction2BG = Pieces<Transform>(factionEnd, "Team2Background", 2).Select(t => t.gameObject).ToArray();
+        factionEnd.playerIcons = Pieces<Transform>(factionEnd, "PlayerTeamIcon", 2).Select(t => t.gameObject).ToArray();
+        EntryGiftPopUp entryGift = (EntryGiftPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.ENTRY_GIFT).popUp;
+        entryGift.items = Pieces<EntryGiftPopUpItem>(entryGift, "Day", 3);
         foreach (TournamentPopUp tournament in popUps.popUps.Select(e => e.popUp).OfType<TournamentPopUp>())
         {
             tournament.leaderboardItems = Pieces<TournamentLeaderboardItem>(tournament, "Rank", 5);
@@ -155,7 +162,7 @@ public static class MainScene
         powerUpDetails.talentItemPrefab = Prefab("TalentItem", new[] { typeof(tk2dUIItem), typeof(PowerUpDetailsPopUpTalentItem) }, active: true);
         // The menu's buttons and the pop-ups they open (those no pop-up type names), and its options.
         MenuPopUp menu = (MenuPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.MENU).popUp;
-        menu.entries = new[] { typeof(AchievementsPopUp), typeof(StatisticsPopUp), typeof(ChangeNamePopUp), typeof(CommunityPopUp), typeof(FollowUsPopUp), typeof(RateAppPopUp) }
+        menu.entries = new[] { typeof(AchievementsPopUp), typeof(StatisticsPopUp), typeof(ChangeNamePopUp), typeof(CommunityPopUp), typeof(FollowUsPopUp) }
             .Select(t => new MenuPopUp.Entry { button = Piece<SpriteButton>(menu, t.Name + "Button"), popUp = (PopUp)Add(t, t.Name, null, popUps.transform) }).ToArray();
         menu.prestigeButton = Piece<PrestigeButton>(menu, "PrestigeButton");
         menu.languageButtons = Pieces<SpriteButton>(menu, "LanguageButton", MultiLanguageSetting.Instance.supportedLanguages.Length);
@@ -296,6 +303,16 @@ public static class MainScene
         {
             Add(t, t.Name, null, root);
         }
+        // The first start's introduction (TutorialManager plays it) with its own camera, its captions over the UI, the monster's
+        // tongue and the crabs it scatters and evolves; hidden until it plays.
+        IntroductionController intro = Add<IntroductionController>();
+        intro.cameraTransform = Piece<Camera>(intro, "IntroductionCamera").transform;
+        intro.cinematicText = Piece<CinematicText>(intro, "CinematicText");
+        intro.cinematicText.uiCamera = uiCamera;
+        intro.creatures = Pieces<tk2dSprite>(intro, "Crab", 6).Select(c => c.transform).ToArray();
+        intro.evolvedCreatures = Pieces<Creature>(intro, "EvolvedCrab", 3).Select(c => c.transform).ToArray();
+        intro.gameObject.SetActive(false);
+        root.GetComponentInChildren<TutorialManager>(true).introductionController = intro;
 
         foreach (MonoBehaviour c in root.GetComponentsInChildren<MonoBehaviour>(true).ToArray())
         {
@@ -311,6 +328,11 @@ public static class MainScene
             FillArt(effect, new List<Type>());
             effects.effectObjects.Add(new EffectsManager.EffectObject { effect = evolve, effectObject = effect.gameObject });
         }
+        // The faction event's reward chest, bursting with what the results pop-up gives.
+        CapBurstingChestEffect gemBox = Piece<CapBurstingChestEffect>(effects, "GemBox");
+        FillArt(gemBox, new List<Type>());
+        gemBox.gameObject.SetActive(false);
+        effects.effectObjects.Add(new EffectsManager.EffectObject { effect = EffectsManager.Effects.GemBox, effectObject = gemBox.gameObject });
         // A tap on the king mount's crab opens the pop-up that uses or buys its skill.
         tk2dUIItem mountTap = root.GetComponentInChildren<KingMountManager>(true).kingMount.kingCrab.gameObject.AddComponent<tk2dUIItem>();
         mountTap.OnClick += () => buyMountSkill.ShowPopUp();
@@ -346,6 +368,8 @@ public static class MainScene
         { "SPECIAL_CREATURE_DETAILS", typeof(SpecialCreatureDetailsPopUp) }, { "POWERUP_DETAILS", typeof(PowerUpDetailsPopUp) },
         { "BUY_SKIN", typeof(BuySkinPopUp) }, { "FAIRY_AD", typeof(FairyAdPopUp) }, { "COOP_MAIN", typeof(CoopMainPopUp) },
         { "CUSTOM_CREATURE_DETAILS", typeof(CustomCreatureDetailsPopUp) },
+        { "WELCOME", typeof(WelcomeMessagePopUp) }, { "COMPENSATION", typeof(CompensationPopUp) }, { "GIFT", typeof(GiftPopUp) }, { "ENTRY_GIFT", typeof(EntryGiftPopUp) },
+        { "RATE_APP", typeof(RateAppPopUp) }, { "FACTION_END", typeof(FactionEndPopUp) }, { "CUSTOM_CREATURE_UNLOCKED", typeof(CustomCreatureUnlockedPopUp) },
         { "ANCIENT_SCARAB_POPUP", typeof(PremiumBurstSpawnPopup) }, { "FACTION", typeof(FactionPopUp) }, { "FACTION_SELECT", typeof(FactionSelectPopUp) },
         { "EVENTNOTICE", typeof(EventNoticePopup) }, { "EVENTINSTANTCHEST", typeof(EventInstantChestPopUp) }, { "DYNAMIC_REWARD", typeof(DynamicRewardPopUp) },
         { "UNLOCKAT", typeof(UnlockAtPopup) }, { "PEARL_VALUE_PACK_LIMITED_OFFER", typeof(PearlValuePackOfferPopUp) },

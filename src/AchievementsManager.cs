@@ -69,6 +69,11 @@ public class AchievementsManager : MonoSingleton<AchievementsManager>, ISaveGame
         TournamentsJoined++;
         EnsureBuilt();
         RefreshProgress(AchievementProgressType.TournamentsJoined, null);
+        // A join that fills the entry gift's day opens it to claim the day's reward.
+        if (TournamentsJoinedAchievement.IsTargetReached)
+        {
+            PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.ENTRY_GIFT);
+        }
     }
 
     private void StatisticUpdatedHandler(StatisticsManager.AllTimeStatisticsType type, double amount, double value)

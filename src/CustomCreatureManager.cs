@@ -612,6 +612,8 @@ public class CustomCreatureManager : MonoSingleton<CustomCreatureManager>, ISave
                 {
                     OnNewSetAcquired();
                 }
+                // The king crab with its completed set is revealed.
+                PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.CUSTOM_CREATURE_UNLOCKED);
             }
 
             return partData;

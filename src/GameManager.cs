@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using DG.Tweening;
+using Parse;
 using UnityEngine;
 
 /// <summary>
@@ -144,7 +146,143 @@ public class GameManager : MonoSingleton<GameManager>
         CheckOfferButtons(false);
         StartCoroutine(CheckOfferButtonsWhenPromotionsLoaded());
         OfflineGoldPopUp.CheckOfflineGold();
+        MonoSingleton<CustomCreatureManager>.Instance.StartGame();
+        MonoSingleton<TutorialManager>.Instance.PlayIntroduction(ShowStartPopUps);
         SaveGame(true);
+    }
+
+    /// <summary>
+    /// What opens once the first start's introduction is over, each above the one before: the
+    /// welcome asking a player without a name for one, the compensation for a player flagged by an
+    /// old save, the event pop-ups due, and the gifts the server has for the player.
+    /// </summary>
+    private void ShowStartPopUps()
+    {
+        PlayerSystem player = PlayerSystem.Instance;
+        if (string.IsNullOrEmpty(player.Name))
+        {
+            PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.WELCOME);
+        }
+        if (player.IsPlayerLostCoopFragments && !player.HasPlayerReceivedCompensation)
+        {
+            PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.COMPENSATION);
+        }
+        CheckEventPopUps();
+        StartCoroutine(CheckServerGifts());
+    }
+
+    /// <summary>
+    /// The event pop-ups that open by themselves (after the introduction), as the events load or
+    /// change: the faction event's results for a player of a team who has not claimed them once
+    /// the event has ended, and once, as NoticeManager decides, the butterfly event's notice (the
+    /// pop-up its event button opens).
+    /// </summary>
+    private void CheckEventPopUps()
+    {
+        if (!MonoSingleton<TutorialManager>.Instance.HasPlayedIntroduction)
+        {
+            return;
+        }
+        EventsManager events = MonoSingleton<EventsManager>.Instance;
+        PlayerSystem player = PlayerSystem.Instance;
+        PopUp factionEnd = PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.FACTION_END);
+        if ((player.IsFirstFaction || player.IsSecondFaction) && !player.HasClaimedFactionReward && events.IsEventLoadedFromServer &&
+            events.CheckEventStatus("TRADEWAR2019") == EventsManager.EventStatus.Ended && !factionEnd.gameObject.activeSelf)
+        {
+            PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.FACTION_END, false, true);
+        }
+
+        NoticeManager notices = MonoSingleton<NoticeManager>.Instance;
+        notices.AddNotice("TRADEWAR2019_BFLY");
+        if (notices.ShouldEventNoticeBeShowned("TRADEWAR2019_BFLY"))
+        {
+            notices.SetNoticeShowned("TRADEWAR2019_BFLY");
+            MonoSingleton<UIManager>.Instance.EventButtonClickHandler();
+        }
+    }
+
+    /// <summary>What a gift of each type gives: an amount of a shop item type, or copies of a shop product.</summary>
+    private static readonly Dictionary<GiftData.GiftType, ShopItem.ItemType> GiftItemTypes = new Dictionary<GiftData.GiftType, ShopItem.ItemType>
+    {
+        { GiftData.GiftType.Pearl, ShopItem.ItemType.Gems }, { GiftData.GiftType.Gem, ShopItem.ItemType.Crystals },
+        { GiftData.GiftType.GenePoint, ShopItem.ItemType.SkillPoint }, { GiftData.GiftType.GarnetGemFullSet, ShopItem.ItemType.GarnetGemFullSet },
+        { GiftData.GiftType.Chest, ShopItem.ItemType.Chest }, { GiftData.GiftType.EventChest, ShopItem.ItemType.EventChest },
+    };
+    private static readonly Dictionary<GiftData.GiftType, string> GiftProducts = new Dictionary<GiftData.GiftType, string>
+    {
+        { GiftData.GiftType.EvmevanPack, "com.evmevan.crabwar.bundle.evmevancrab" }, { GiftData.GiftType.PearlsValuePack, "com.evmevan.crabwar.bundle.pearlvaluepack" },
+        { GiftData.GiftType.GarnetGemsPack, "com.evmevan.crabwar.bundle.garnetgemspack" }, { GiftData.GiftType.VipPack, "com.evmevan.crabwar.subscription.vip" },
+        { GiftData.GiftType.AmethystGemSet, "com.evmevan.crabwar.amethystgemset" }, { GiftData.GiftType.EmeraldGemSet, "com.evmevan.crabwar.emeraldgemset" },
+        { GiftData.GiftType.GarnetGemSet, "com.evmevan.crabwar.garnetgemset" }, { GiftData.GiftType.EventChestPack, "com.evmevan.crabwar.eventchest" },
+    };
+
+    /// <summary>
+    /// Asks the game server for the signed-in player's gifts (rows of its "Gift" class: player,
+    /// type, amount) sent since the last check and keeps them pending; then gives every pending gift
+    /// by its type (monthly event points as monthly exp), shows them in the gift pop-up and clears them.
+    /// </summary>
+    private IEnumerator CheckServerGifts()
+    {
+        PlayerSystem player = PlayerSystem.Instance;
+        if (ParseUser.CurrentUser != null && NetworkUtils.IsConnectionReachable())
+        {
+            Task<IEnumerable<ParseObject>> task = ParseObject.GetQuery("Gift").WhereEqualTo("player", ParseUser.CurrentUser)
+                .WhereGreaterThan("createdAt", player.LastGiftCheckDate).FindAsync();
+            yield return StartCoroutine(TimeoutHelper.AwaitTask(task, 15f, error =>
+            {
+                if (error == null)
+                {
+                    foreach (ParseObject row in task.Result)
+                    {
+                        player.AddPendingGiftData(new GiftData { type = row.Get<GiftData.GiftType>("type"), amount = row.Get<int>("amount") });
+                        player.SetLastGiftCheckDate(row.CreatedAt.Value);
+                    }
+                }
+            }));
+        }
+        if (player.PendingGiftData.Count == 0)
+        {
+            yield break;
+        }
+
+        ShopManager shop = MonoSingleton<ShopManager>.Instance;
+        var shown = new Dictionary<GiftData.GiftType, int> { { GiftData.GiftType.Pearl, 0 }, { GiftData.GiftType.Gem, 0 }, { GiftData.GiftType.GenePoint, 0 }, { GiftData.GiftType.Chest, 0 } };
+        string others = string.Empty;
+        foreach (GiftData gift in player.PendingGiftData)
+        {
+            ShopItem.ItemType itemType;
+            string product;
+            if (GiftItemTypes.TryGetValue(gift.type, out itemType))
+            {
+                shop.GiveItem(new ShopItem.ItemData { itemType = itemType, quantity = gift.amount });
+            }
+            else if (GiftProducts.TryGetValue(gift.type, out product))
+            {
+                for (int i = 0; i < gift.amount; i++)
+                {
+                    shop.GiveItem(shop.FindItem(product));
+                }
+            }
+            else if (gift.type == GiftData.GiftType.MonthlyEventPoint)
+            {
+                MonoSingleton<MonthlyLevelManager>.Instance.AddExp(gift.amount);
+            }
+
+            if (shown.ContainsKey(gift.type))
+            {
+                shown[gift.type] += gift.amount;
+            }
+            else
+            {
+                others += "\n" + string.Format(Evmevan.Language.Get("ui_textformat_gift_" + gift.type.ToString().ToLowerInvariant(), "Game"), gift.amount);
+            }
+        }
+        player.ClearPendingGiftData();
+        SaveGame(true);
+
+        GiftPopUp popUp = (GiftPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.GIFT);
+        popUp.SetGift(shown[GiftData.GiftType.Pearl], shown[GiftData.GiftType.Gem], shown[GiftData.GiftType.GenePoint], shown[GiftData.GiftType.Chest], 1, others);
+        PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.GIFT);
     }
 
     public void SetGameMode(GameMode gameMode)
@@ -522,6 +660,8 @@ public class GameManager : MonoSingleton<GameManager>
         EventsManager events = MonoSingleton<EventsManager>.Instance;
         events.OnEventLoaded += CheckEventButtons;
         events.OnEventUpdated += CheckEventButtons;
+        events.OnEventLoaded += CheckEventPopUps;
+        events.OnEventUpdated += CheckEventPopUps;
         TournamentManager tournament = MonoSingleton<TournamentManager>.Instance;
         tournament.OnTournamentTimeUpdated += CheckTournamentButtonStatus;
         tournament.OnJoinTournament += CheckTournamentButtonStatus;
@@ -553,6 +693,8 @@ public class GameManager : MonoSingleton<GameManager>
         {
             MonoSingleton<EventsManager>.Instance.OnEventLoaded -= CheckEventButtons;
             MonoSingleton<EventsManager>.Instance.OnEventUpdated -= CheckEventButtons;
+            MonoSingleton<EventsManager>.Instance.OnEventLoaded -= CheckEventPopUps;
+            MonoSingleton<EventsManager>.Instance.OnEventUpdated -= CheckEventPopUps;
         }
         if (MonoSingleton<TournamentManager>.isInstanceReady)
         {

@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// Runs the game's tutorial steps once each and remembers which ran: the opening introduction,
 /// the skill tree pages (with the free skill points), the gene lab unlock message, the free
-/// massive gold gift once progress gets far enough, and the VIP subscription hint.
+/// massive gold gift once progress gets far enough (then the rating prompt), and the VIP
+/// subscription hint.
 /// </summary>
 public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHandler
 {
@@ -31,6 +32,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
     }
 
     public FreeGoldenRayPopUp freeGoldenRayPopUp;
+    public IntroductionController introductionController;
 
     public bool HasPlayedIntroduction { get; private set; }
     public bool HasEnteredSkillTree { get; private set; }
@@ -80,6 +82,30 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
             hookedPlayerSystem.OnProgressIncrease -= ProgressIncreaseHandler;
         }
     }
+
+    #region Introduction
+    /// <summary>
+    /// The first start plays the introduction, remembered once it has ended; onDone runs then (at
+    /// once when it was played before).
+    /// </summary>
+    public void PlayIntroduction(Action onDone)
+    {
+        if (HasPlayedIntroduction)
+        {
+            onDone();
+            return;
+        }
+        StepStarted("Intro");
+        introductionController.Init();
+        introductionController.Play(() =>
+        {
+            HasPlayedIntroduction = true;
+            introductionController.gameObject.SetActive(false);
+            MonoSingleton<GameManager>.Instance.SaveGame(true);
+            onDone();
+        });
+    }
+    #endregion
 
     #region Skill tree and gene lab
     /// <summary>
@@ -199,6 +225,12 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
     private void ProgressIncreaseHandler(int progress)
     {
         TriggerTutorial();
+        // Progress after the massive gold gift (and its pop-up) asks once for a rating.
+        PopUp rateApp = PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.RATE_APP);
+        if (!IsTutorialRunning && MonoSingleton<RewardManager>.Instance.ShouldAskForRating && !rateApp.gameObject.activeSelf)
+        {
+            PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.RATE_APP);
+        }
     }
     #endregion
 

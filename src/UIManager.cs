@@ -1404,7 +1404,7 @@ public class UIManager : MonoSingleton<UIManager>
     }
 
     // Events
-    private void EventButtonClickHandler()
+    public void EventButtonClickHandler()
     {
         butterflyEventButton.UpdateAlertText();
         if (MonoSingleton<EventsManager>.Instance.CheckIsEventActive("TRADEWAR2019", true))

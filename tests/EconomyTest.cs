@@ -53,6 +53,26 @@ public abstract class EconomyTest : GameTest, IDisposable
         return popUp;
     }
 
+    /// <summary>The device keeps the save of a player who has played before: the player's entry (of the
+    /// current version unless given) and the tutorial's, with the introduction seen.</summary>
+    protected static void SavedBefore(object player, int version = 59, string tutorial = "{\"Intro\":true}")
+    {
+        SaveGameSystem.Instance.SetSaveData(JsonConvert.SerializeObject(new Dictionary<string, string>
+        {
+            { "Player", JsonConvert.SerializeObject(player) }, { "Tutorial", tutorial }, { SaveGameSystem.SAVEKEY_VERSION, version.ToString() },
+        }));
+    }
+
+    /// <summary>The game server keeps a gift for the signed-in player.</summary>
+    protected static void SendGift(GiftData.GiftType type, int amount)
+    {
+        var gift = new Parse.ParseObject("Gift");
+        gift["player"] = Parse.ParseUser.CurrentUser;
+        gift["type"] = (int)type;
+        gift["amount"] = amount;
+        gift.SaveAsync().Wait();
+    }
+
     /// <summary>Gives the player gems (real and displayed), as a reward would.</summary>
     protected static void GiveGems(int gems)
     {

@@ -53,6 +53,7 @@ namespace Parse
             return Where(row => !equal.Matches(row));
         }
 
+        public ParseQuery<T> WhereGreaterThan(string key, object value) => WhereCompare(key, value, c => c > 0);
         public ParseQuery<T> WhereGreaterThanOrEqualTo(string key, object value) => WhereCompare(key, value, c => c >= 0);
         public ParseQuery<T> WhereLessThanOrEqualTo(string key, object value) => WhereCompare(key, value, c => c <= 0);
 
