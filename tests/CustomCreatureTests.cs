@@ -45,6 +45,35 @@ public class CustomCreatureTests : EconomyTest
     }
 
     [Fact]
+    public void CompletedSet_ChestsOpenedUntilASetIsCompleteRevealTheKingCrab()
+    {
+        GameAgent.SimulateSignIn("alice");
+        SavedBefore(new PlayerSystemSaveData { Name = "Pinchy" });
+        LoadUntilTouch();
+        SendGift(GiftData.GiftType.Chest, 15);
+        Tap();
+        FrameLoop.RunFrames(5);
+        Click(PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.GIFT).closeButton);
+        UIManager.Instance.ShowCoopButton();
+        Click(UIManager.Instance.coopButton);
+        FrameLoop.RunSeconds(1);
+        Click(UIManager.Instance.coopButton);
+        CoopChestPopUp chests = ((CoopMainPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.COOP_MAIN)).chestPopUp;
+        Click(((CoopMainPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.COOP_MAIN)).chestButton);
+
+        Random.InitState(7);
+        while (CustomCreatureManager.Instance.CurrentBonusSetDmg == 0 && CoopManager.Instance.UnopenedChests > 0)
+        {
+            Assert.False(IsShown(PopUpManager.PopUpType.CUSTOM_CREATURE_UNLOCKED));
+            Click(chests.chestButton);
+            Assert.True(FrameLoop.RunUntil(() => chests.nextUiItem.enabled, 600));
+            chests.nextUiItem.SimulateClick();
+            FrameLoop.RunSeconds(1);
+        }
+        Assert.True(IsShown(PopUpManager.PopUpType.CUSTOM_CREATURE_UNLOCKED));
+    }
+
+    [Fact]
     public void ARareSetCountsThreeTimesACommonOne()
     {
         StartGame();

@@ -60,6 +60,36 @@ public class EventsTests : OnlineTest
     }
 
     [Fact]
+    public void FactionEnd_AtTheEventsEndTheResultsOpenForTheTeamsPlayerToClaimOnce()
+    {
+        FactionEventRuns();
+        SavedBefore(new PlayerSystemSaveData { Name = "Alice" });
+        StartGame();
+        Click(UIManager.Instance.butterflyEventButton);
+        FrameLoop.RunSeconds(1);
+        var select = (FactionSelectPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.FACTION_SELECT);
+        Click(select.selectButton);
+        Click(select.confirmButton);
+        FrameLoop.RunFrames(5);
+        Assert.False(IsShown(PopUpManager.PopUpType.FACTION_END));
+
+        // No team scored: a tie, which gives the winners' reward.
+        PassTime(TimeSpan.FromDays(2.1));
+        var results = (FactionEndPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.FACTION_END);
+        Assert.True(results.gameObject.activeSelf);
+        FrameLoop.RunSeconds(1);
+        Click(results.claimButton);
+        FrameLoop.RunSeconds(5);
+        Assert.Equal((500, 5), ((int)PlayerSystem.Instance.Gems, CoopManager.Instance.UnopenedChests));
+        Assert.True(PlayerSystem.Instance.HasClaimedFactionReward);
+        GameManager.Instance.SaveGame(true);
+
+        Reopen(keepLocalData: true);
+        StartGame();
+        Assert.False(IsShown(PopUpManager.PopUpType.FACTION_END));
+    }
+
+    [Fact]
     public void Offline_TheLastEventListIsKeptButReadsOfflineUntilTheServerAnswersAgain()
     {
         ParseServerStandIn.AddEvent("TRADEWAR2019_BFLY", ServerNow.AddHours(-1), ServerNow.AddDays(1));

@@ -93,24 +93,36 @@ public class OptionsTests : EconomyTest
         Assert.Equal(2, Application.OpenedUrls.Distinct().Count());
     }
 
-    [Fact]
-    public void RateApp_YesOpensTheStoreAndRewardsOnceNoOnlyRecordsTheAsk()
+    /// <summary>Taps the field until the player's progress has grown by one.</summary>
+    static void PlayToTheNextProgress()
     {
+        int progress = (int)PlayerSystem.Instance.Progress, frame = 0;
+        Assert.True(FrameLoop.RunUntil(() =>
+        {
+            if (frame++ % 10 == 0) Tap();
+            return (int)PlayerSystem.Instance.Progress > progress;
+        }, 60 * 30));
+    }
+
+    [Fact]
+    public void RateApp_ProgressPastTheMassiveGoldGiftAsksOnceAndYesRewardsOnce()
+    {
+        SavedBefore(new PlayerSystemSaveData { Name = "Pinchy", Progress = 3 }, tutorial: "{\"Intro\":true,\"MassiveGold\":true}");
         StartGame();
-        RateAppPopUp rate = OpenFromMenu<RateAppPopUp>();
+        Assert.False(IsShown(PopUpManager.PopUpType.RATE_APP));
+        Assert.DoesNotContain(OpenMenu().entries, e => e.popUp is RateAppPopUp);
+        PlayToTheNextProgress();
+        var rate = (RateAppPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.RATE_APP);
+        Assert.True(rate.gameObject.activeSelf);
+
         Click(rate.yesButton);
         Click(rate.yesButton);
         Assert.Equal(RewardManager.Instance.RateAppReward.GetRewardAmount(), (int)PlayerSystem.Instance.Gems);
         Assert.Single(Application.OpenedUrls);
-        Assert.True(RewardManager.Instance.HasAskedForRating);
         Assert.True(rate.collectButton.gameObject.activeSelf);
-
-        Reopen(keepLocalData: false);
-        StartGame();
-        rate = OpenFromMenu<RateAppPopUp>();
-        Click(rate.noButton);
-        Assert.Equal(0, (int)PlayerSystem.Instance.Gems);
-        Assert.True(RewardManager.Instance.HasAskedForRating);
+        Click(rate.collectButton);
+        PlayToTheNextProgress();
         Assert.False(rate.gameObject.activeSelf);
+        Assert.Equal(RewardManager.Instance.RateAppReward.GetRewardAmount(), (int)PlayerSystem.Instance.Gems);
     }
 }

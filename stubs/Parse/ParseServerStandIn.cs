@@ -17,8 +17,9 @@ namespace Parse
     /// <see cref="SetCipher"/>, <see cref="Define"/>, <see cref="LoadData"/>, <see cref="AddEvent"/>.
     /// Classes the game's cloud features keep here through ParseObject/ParseQuery: a cloud save is a row per user
     /// (e.g. "CloudSaves": user pointer, data text, saveVersion); coop players are "CoopPlayers" rows (user pointer,
-    /// playerName, playerLevel, coopTier, helperData text), seeded with a few other players from server_data.json,
-    /// and battle results or thanks are rows the client saves (e.g. "CoopBattles", "CoopThanks").
+    /// playerName, playerLevel, coopTier, helperData text), seeded with a few other players from server_data.json;
+    /// battle results or thanks are rows the client saves (e.g. "CoopBattles", "CoopThanks"); the gifts sent to a
+    /// player are "Gift" rows (player pointer, type, amount) that the game queries by player and creation date.
     /// </summary>
     public static partial class ParseServerStandIn
     {
