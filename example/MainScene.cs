@@ -190,10 +190,30 @@ public static class MainScene
         skillTree.skillLabShopItems = Pieces<SkillShopItem>(skillTree, "LabShop", 2);
         skillTree.skillTreeObject = Piece<Transform>(skillTree, "SkillTree").gameObject;
         skillTree.skillTreeObject.SetActive(false);
+        // The monthly screen, the skill tree's twin: its runes, made from the rune prefab, and the final rune share one details
+        // bubble (not sized from its blank art), its attributes show the runes' stats, and it opens from a button of the scarab's
+        // pop-up, where the scarab button leads.
+        MonthlyTreeManager monthlyTree = Add<MonthlyTreeManager>();
+        MiniPopupController runeDetails = Piece<MiniPopupController>(monthlyTree, "RuneDetails");
+        runeDetails.defaultMiniPopup = Piece<MiniPopup>(runeDetails, "Bubble", """{"isAutoAdjust":false}""");
+        monthlyTree.bingoItemPrefab = Prefab("BingoItem", new[] { typeof(BingoItemUI) }, active: true).GetComponent<BingoItemUI>();
+        monthlyTree.upgradeBingoItem = Piece<UpgradeBingoItemUI>(monthlyTree, "FinalRune");
+        foreach (BingoItemUI rune in new[] { monthlyTree.bingoItemPrefab, monthlyTree.upgradeBingoItem })
+        {
+            rune.miniPopupButton = Piece<MiniPopupButton>(rune, "DetailsButton");
+            rune.miniPopupButton.miniPopupController = runeDetails;
+        }
+        monthlyTree.attributesUI = Piece<AttributesUI>(monthlyTree, "Attributes");
+        monthlyTree.attributesUI.items = new[] { "AllCreatureDamageIncrease", "GoldDropped", "AllCreatureCriticalChanceIncrease", "AllPlayerCreatureDamageIncrease", "AllAutoCreatureDamageIncrease" }
+            .Select(stat => Piece<AttributeItemUi>(monthlyTree.attributesUI, stat, "{\"stat\":{\"type\":\"" + stat + "\"}}")).ToArray();
+        monthlyTree.monthlyTreeObject = Piece<Transform>(monthlyTree, "MonthlyTree").gameObject;
+        monthlyTree.monthlyTreeObject.SetActive(false);
+        Piece<SpriteButton>(popUps.popUps.First(e => e.type == PopUpManager.PopUpType.ANCIENT_SCARAB_POPUP).popUp, "MonthlyTreeButton").OnClick += monthlyTree.Show;
 
         UIManager ui = Add<UIManager>(json: """{"menuHeight":400,"playerGemTextShowDuration":3,"showFloatingText":true}""");
         ui.uiCamera = uiCamera;
         ui.skillTreeManager = skillTree;
+        ui.monthlyTreeManager = monthlyTree;
         ui.uiMenuTabButtons = Pieces<MenuTabButton>(ui, "MenuTab", 5);
         ui.menuTabButtonAlertIcons = Pieces<AlertIcon>(ui, "MenuTabAlert", 5);
         PlayerCreatureUpgradeList crabList = Piece<PlayerCreatureUpgradeList>(ui, "PlayerCreatureList");

@@ -7,7 +7,8 @@ using UnityEngine;
 /// The event's bugs. A premium burst (bought with gems in PremiumBurstSpawnPopup) releases
 /// burstSpawnCount bugs over burstSpawnDuration seconds; each crosses the field from the bottom
 /// towards the top in bugFlyTime seconds and is caught by a tap near it, which collects event
-/// currency (the EventCurrencyCollected mission objective). The burst ends once every bug of it has
+/// currency (the EventCurrencyCollected mission objective) and, while the monthly event runs, jade
+/// exp of the monthly level (MonthlyLevelManager). The burst ends once every bug of it has
 /// been caught or has flown off; OnPremiumSpawnBegin and OnPremiumSpawnEnded frame it.
 /// </summary>
 public class EventBugManager : MonoSingleton<EventBugManager>
@@ -16,6 +17,7 @@ public class EventBugManager : MonoSingleton<EventBugManager>
     public float burstSpawnDuration = 10f;
     public float bugFlyTime = 4f;
     public int currencyPerBug = 1;
+    public int jadeExpPerBug = 10;
     /// <summary>A tap this close to a bug catches it.</summary>
     public float bugTapRadius = 80f;
     /// <summary>The bug's look; a bare object when unset.</summary>
@@ -113,6 +115,10 @@ public class EventBugManager : MonoSingleton<EventBugManager>
             return;
         }
         MonoSingleton<MissionManager>.Instance.UpdateObjective(MissionManager.Objective.EventCurrencyCollected, currencyPerBug);
+        if (MonoSingleton<EventsManager>.Instance.CheckIsEventActive("MONTHLY"))
+        {
+            MonoSingleton<MonthlyLevelManager>.Instance.AddExp(jadeExpPerBug);
+        }
         RemoveBug(nearest);
     }
 

@@ -75,6 +75,7 @@ public class UIManager : MonoSingleton<UIManager>
 
     public SpriteButton skillTreeButton;
     public SkillTreeManager skillTreeManager;
+    public MonthlyTreeManager monthlyTreeManager;
 
     // Side Buttons
     [Header("Side Buttons")]
@@ -230,6 +231,8 @@ public class UIManager : MonoSingleton<UIManager>
 
         skillTreeManager.OnShown += SkillTreeManagerShownHandler;
         skillTreeManager.OnHidden += SkillTreeManagerHiddenHandler;
+        monthlyTreeManager.OnShown += MonthlyTreeManagerShowHandler;
+        monthlyTreeManager.OnHidden += MonthlyTreeManagerHiddenHandler;
         // The right side icons slide out while a premium spawn runs and come back when it ends.
         MonoSingleton<EventBugManager>.Instance.OnPremiumSpawnBegin += () => { MinimizeRightSideIcons(true); };
         MonoSingleton<EventBugManager>.Instance.OnPremiumSpawnEnded += () => { MaximizeRightSideIcons(true); };
