@@ -1,73 +1,84 @@
-using System;
-using System.Collections.Generic;
-using Newtonsoft.Json;
-using Parse;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 22: the king mount, its laser skill and the gems that skip its cooldown.</summary>
-public class KingMountTests : EconomyTest
+/// <summary>
+/// Job 22: the king mount awakens on the monthly screen for a player who has collected rune points;
+/// a tap on its king crab opens the pop-up that fires its laser skill, free when ready, else for gems.
+/// </summary>
+public class KingMountTests : MonthlyEventTest
 {
-    static readonly DateTime Now = new DateTime(2031, 5, 1, 12, 0, 0, DateTimeKind.Utc);
+    static KingMountManager Mount => KingMountManager.Instance;
 
-    /// <summary>Plays on a save whose player owns the king mount, its skill last used minutesAgo.</summary>
-    static BuyKingMountSkillPopup PlayWithTheMount(double minutesAgo)
+    /// <summary>Opens and closes the monthly screen (the awakening) and the scarab's pop-up it was opened from.</summary>
+    static void VisitTheMonthlyScreen()
     {
-        ParseServerStandIn.Clock = () => Now;
-        ParseServerStandIn.LoadData("""
-            {"events": [{"objectId": "monthly", "eventCode": "MONTHLY", "recurrence": "monthly",
-              "eventData": {"Id": "1", "BingoSkillIdList": [1, 2, 3, 4, 5], "FinalId": 100}}]}
-            """);
-        string month = "monthly_20310501"; // this month's monthly event on the game server
-        string mount = JsonConvert.SerializeObject(new KingMountManagerSaveData { EventId = month, LastActivateSkill = Now.AddMinutes(-minutesAgo), KingMount = true });
-        string runes = JsonConvert.SerializeObject(new { EventId = month, Points = 1, Memory = new int[0], PreviousMemory = new int[0] });
-        SaveGameSystem.Instance.SetSaveData(JsonConvert.SerializeObject(new Dictionary<string, string>
-        {
-            { "KingMount", mount }, { "MonthlySkill", runes }, { SaveGameSystem.SAVEKEY_VERSION, "59" },
-        }));
-        StartGame();
-        FrameLoop.RunFrames(60);
-        BuyKingMountSkillPopup popUp = ScenePopUp<BuyKingMountSkillPopup>();
-        popUp.ShowPopUp();
+        Click(OpenTheMonthlyScreen().closeButton);
+        Click(OpenTheScarabOffer().noButton);
+    }
+
+    static BuyKingMountSkillPopup TapTheKingCrab()
+    {
+        Mount.kingMount.kingCrab.GetComponent<tk2dUIItem>().SimulateClick();
         FrameLoop.RunFrames(2);
+        BuyKingMountSkillPopup popUp = Object.FindObjectOfType<BuyKingMountSkillPopup>();
+        Assert.NotNull(popUp);
         return popUp;
     }
 
     [Fact]
-    public void KingMount_GemsSkipTheCooldownAndItsLasersHitTheMonster()
+    public void KingMount_TheAwakeningBringsTheMountWhoseLasersHitTheMonster()
     {
-        BuyKingMountSkillPopup popUp = PlayWithTheMount(minutesAgo: 30);
-        KingMountManager mount = KingMountManager.Instance;
-        Assert.True(mount.IsKingMountActive);
-        Assert.InRange(mount.TimeWhenSkillReady, 1790f, 1800f);
-        Assert.Equal("50", popUp.costText.text);
+        StartPastTheUnlock();
+        CatchABurstOfBugs();
+        Assert.False(Mount.HasKingMount);
+        Assert.False(Mount.IsKingMountActive);
 
-        GiveGems(60);
-        Click(popUp.yesButton);
-        Click(popUp.confirmButton);
-        Assert.Equal(10, (int)PlayerSystem.Instance.Gems);
-        Assert.True(mount.IsAttacking);
+        VisitTheMonthlyScreen();
+        Assert.True(Mount.HasKingMount);
+        Assert.True(Mount.IsKingMountActive);
 
-        FrameLoop.RunSeconds(mount.SkillDuration + 0.5f);
-        Assert.False(mount.IsAttacking);
-        Assert.True(mount.kingMount.TotalDamageDealt > BigNumber.ZERO);
-        Assert.InRange(mount.TimeWhenSkillReady, mount.SkillCooldown - mount.SkillDuration - 1f, mount.SkillCooldown);
+        // This month's skill is ready, so the crab's pop-up fires it free.
+        BuyKingMountSkillPopup popUp = TapTheKingCrab();
+        Assert.True(popUp.activateButton.gameObject.activeSelf);
+        Click(popUp.activateButton);
+        Assert.True(Mount.IsAttacking);
+        FrameLoop.RunSeconds(Mount.SkillDuration + 0.5f);
+        Assert.False(Mount.IsAttacking);
+        Assert.True(Mount.kingMount.TotalDamageDealt > BigNumber.ZERO);
+        Assert.Equal(0, (int)PlayerSystem.Instance.Gems);
     }
 
     [Fact]
-    public void AReadySkillIsFreeAndAWaitingOneNeedsTheGems()
+    public void AWaitingSkillCostsGemsByTheMinuteAndIsRefusedWithoutThem()
     {
-        BuyKingMountSkillPopup popUp = PlayWithTheMount(minutesAgo: 59);
-        GiveGems(1);
+        StartPastTheUnlock(runePoints: 1);
+        VisitTheMonthlyScreen();
+        Click(TapTheKingCrab().activateButton);
+        FrameLoop.RunSeconds(Mount.SkillDuration + 0.5f);
+
+        // About 3590 s of the hour's cooldown left: 1.6667 gems a minute.
+        BuyKingMountSkillPopup popUp = TapTheKingCrab();
+        Assert.Equal("100", popUp.costText.text);
+        GiveGems(99);
         Click(popUp.yesButton);
         Click(popUp.confirmButton);
         Assert.True(IsShown(PopUpManager.PopUpType.NOT_ENOUGH_GEM));
-        Assert.False(KingMountManager.Instance.IsAttacking);
+        Assert.False(Mount.IsAttacking);
 
-        FrameLoop.RunSeconds(61);
-        Assert.True(popUp.activateButton.gameObject.activeSelf);
-        Click(popUp.activateButton);
-        Assert.True(KingMountManager.Instance.IsAttacking);
-        Assert.Equal(1, (int)PlayerSystem.Instance.Gems);
+        GiveGems(1);
+        Click(popUp.confirmButton);
+        Assert.Equal(0, (int)PlayerSystem.Instance.Gems);
+        Assert.True(Mount.IsAttacking);
+        // The bought use starts the cooldown again.
+        Assert.InRange(Mount.TimeWhenSkillReady, Mount.SkillCooldown - 1f, Mount.SkillCooldown);
+    }
+
+    [Fact]
+    public void NoMountAwakensBeforeARunePointIsCollected()
+    {
+        StartPastTheUnlock();
+        VisitTheMonthlyScreen();
+        Assert.False(Mount.HasKingMount);
+        Assert.False(Mount.IsKingMountActive);
     }
 }

@@ -1,73 +1,65 @@
 using System;
 using System.Linq;
-using Parse;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The monthly event's rune card. Nothing in the game gives jade exp or activates a rune yet (the
-/// card's pop-up is missing), so the tests do it as that pop-up and the jade bar would, through
-/// MonthlyLevelManager.AddExp and MonthlySkillManager.ActivateNextSkill.
+/// Job 19: the monthly event's rune card on the monthly screen. Jade levels give rune points; the
+/// screen's activate button spends one on the next rune (the seeded event's card: rune 1, damage
+/// +10%, on its first cell). The rule tests start from a save holding the points.
 /// </summary>
-public class MonthlySkillTests : OnlineTest
+public class MonthlySkillTests : MonthlyEventTest
 {
-    public MonthlySkillTests()
-    {
-        // The monthly event runs each calendar month: rune 1 on the card's first cell (damage +10%).
-        ParseServerStandIn.LoadData("""
-            {"events": [{"objectId": "monthly", "eventCode": "MONTHLY", "recurrence": "monthly",
-              "eventData": {"Id": "1", "BingoSkillIdList": [1, 2, 3, 4, 5], "FinalId": 100}}]}
-            """);
-        StartGame();
-    }
-
     static MonthlySkillManager Monthly => MonthlySkillManager.Instance;
     static BingoCard<MonthlySkillManager.MonthlySkill> Card => Monthly.MonthlyBingoCard;
 
-    static void GainLevels(int levels)
+    static void SpendRunePoints(MonthlyTreeManager screen, int points)
     {
-        for (int i = 0; i < levels; i++)
+        for (int i = 0; i < points; i++)
         {
-            Assert.True(MonthlyLevelManager.Instance.AddExp(MonthlyLevelManager.Instance.RequiredExpForNextLevel));
+            Click(screen.activateButton);
         }
     }
 
-    static int CompletedLines()
-    {
-        return Card.GetAllBingoLines().Count(l => l.IsCompleted);
-    }
-
     [Fact]
-    public void MonthlySkills_AJadeLevelGivesARuneThatLightsItsCellAndItsStat()
+    public void MonthlySkills_ARunePointFromCaughtBugsLightsTheNextRuneAndItsStat()
     {
-        Assert.NotNull(Card);
+        StartPastTheUnlock();
+        CatchABurstOfBugs();
         int damage = GlobalStatSystem.Instance.AllCreatureDamageIncrease;
-        GainLevels(1);
-        Assert.Equal(1, Monthly.SkillPoints);
+        MonthlyTreeManager screen = OpenTheMonthlyScreen();
+        Assert.Equal("2", screen.skillPointsText.text);
 
-        MonthlySkillManager.MonthlySkill rune = Monthly.ActivateNextSkill();
-        Assert.Equal(0, rune.ItemIndex);
+        Click(screen.activateButton);
         Assert.True(Card.GetItem(0).IsCompleted);
-        Assert.Equal(0, Monthly.SkillPoints);
-        Assert.Equal(1, Monthly.ActivatedSkillsCount);
+        Assert.True(screen.bingoItemsContainer.GetChild(0).GetComponent<BingoItemUI>().activeIcon.gameObject.activeSelf);
+        Assert.False(screen.bingoItemsContainer.GetChild(1).GetComponent<BingoItemUI>().activeIcon.gameObject.activeSelf);
         Assert.Equal(damage + 10, GlobalStatSystem.Instance.AllCreatureDamageIncrease);
-        Assert.Null(Monthly.ActivateNextSkill());
+        Assert.Equal("+10%", screen.attributesUI.items[0].number.text);
+        Assert.Equal("1", UIManager.Instance.ancientScarabButton.alertText.text);
+
+        // Without points the button lights nothing.
+        SpendRunePoints(screen, 2);
+        Assert.Equal(2, Monthly.ActivatedSkillsCount);
+        Assert.Equal("0", screen.skillPointsText.text);
     }
 
     [Fact]
-    public void BingoLines_WithinFiftyRunesALineIsDoneAndEachDoneLineGivesAChest()
+    public void BingoLines_WithinFiftyRunesALineIsDoneAndTheLootboxOpensAChestOfEach()
     {
-        GainLevels(50);
-        for (int i = 0; i < 50; i++)
-        {
-            Monthly.ActivateNextSkill();
-        }
-        int lines = CompletedLines();
+        StartPastTheUnlock(runePoints: 50);
+        MonthlyTreeManager screen = OpenTheMonthlyScreen();
+        SpendRunePoints(screen, 50);
+        int lines = Card.GetAllBingoLines().Count(l => l.IsCompleted);
         Assert.True(lines >= 1);
         Assert.Equal(lines, (int)Monthly.ChestsAvailable);
+        Assert.Equal(lines.ToString(), screen.jadeLootbox.alertText.text);
 
-        Assert.NotNull(Monthly.OpenChest());
+        // The seeded chests hold 10 gems or a skill point.
+        int rewards = (int)PlayerSystem.Instance.Gems + (int)SkillManager.Instance.SkillPoints * 10;
+        Click(screen.jadeLootbox.button);
         Assert.Equal(lines - 1, (int)Monthly.ChestsAvailable);
+        Assert.Equal(rewards + 10, (int)PlayerSystem.Instance.Gems + (int)SkillManager.Instance.SkillPoints * 10);
 
         // The card and its chests come back the same after a reopen.
         bool[] lit = Card.Items.Select(s => s.IsCompleted).ToArray();
@@ -81,28 +73,28 @@ public class MonthlySkillTests : OnlineTest
     [Fact]
     public void FinalRune_AfterTheWholeCardRunesUpgradeTheFinalRune()
     {
-        GainLevels(Card.ItemCount + 2);
-        for (int i = 0; i < Card.ItemCount; i++)
-        {
-            Monthly.ActivateNextSkill();
-        }
+        StartPastTheUnlock(runePoints: MonthlySkillManager.BINGO_WIDTH * MonthlySkillManager.BINGO_HEIGHT + 2);
+        MonthlyTreeManager screen = OpenTheMonthlyScreen();
+        SpendRunePoints(screen, Card.ItemCount);
         Assert.All(Card.Items, s => Assert.True(s.IsCompleted));
         Assert.Equal(Card.GetAllBingoLines().Length, (int)Monthly.ChestsAvailable);
         int damage = GlobalStatSystem.Instance.AllCreatureDamageIncrease;
 
-        Assert.Same(Monthly.FinalSkill, Monthly.ActivateNextSkill());
+        SpendRunePoints(screen, 1);
         Assert.Equal(1, Monthly.FinalSkill.UpgradeLevel);
-        Monthly.ActivateNextSkill();
+        SpendRunePoints(screen, 1);
         Assert.Equal(2, Monthly.FinalSkill.UpgradeLevel);
+        Assert.Equal("2", screen.upgradeBingoItem.levelText.text);
         Assert.Equal(damage + 50, GlobalStatSystem.Instance.AllCreatureDamageIncrease);
     }
 
     [Fact]
     public void NewMonth_TheCardItsStatsAndTheJadeLevelStartAgain()
     {
+        StartPastTheUnlock();
+        CatchABurstOfBugs();
         int damage = GlobalStatSystem.Instance.AllCreatureDamageIncrease;
-        GainLevels(3);
-        Monthly.ActivateNextSkill();
+        SpendRunePoints(OpenTheMonthlyScreen(), 1);
         GameManager.Instance.SaveGame(true);
 
         Reopen(keepLocalData: true);
