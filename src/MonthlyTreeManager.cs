@@ -35,8 +35,6 @@ public class MonthlyTreeManager : MonoSingleton<MonthlyTreeManager>
 
     readonly List<BingoItemUI> bingoItems = new List<BingoItemUI>();
 
-    public bool IsMonthlyTreeActive => monthlyTreeObject.activeSelf;
-
     void Start()
     {
         closeButton.OnClick += Hide;

@@ -61,7 +61,7 @@ public abstract class MonthlyEventTest : EconomyTest
     protected static MonthlyTreeManager OpenTheMonthlyScreen()
     {
         Click(OpenTheScarabOffer().transform.Find("MonthlyTreeButton").GetComponent<SpriteButton>());
-        Assert.True(MonthlyTreeManager.Instance.IsMonthlyTreeActive);
+        Assert.True(MonthlyTreeManager.Instance.monthlyTreeObject.activeSelf);
         Assert.Equal(GameManager.GameState.Paused, GameManager.Instance.CurrentGameState);
         return MonthlyTreeManager.Instance;
     }
