@@ -116,6 +116,15 @@ public static class MainScene
         CoopMainPopUp coopMain = (CoopMainPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.COOP_MAIN).popUp;
         coopMain.chestPopUp = Piece<CoopChestPopUp>(coopMain, "ChestPopUp");
         coopMain.chestPopUp.chestCustomCreatureParts = Pieces<ChestCustomCreaturePartUI>(coopMain.chestPopUp, "Part", 3);
+        // A selector per level of a tier and a button per tier (CoopManager's levelCount 6 and maxTier 5), and the allies pop-up's thanks row.
+        coopMain.levelSelectors = Pieces<CoopLevelSelector>(coopMain, "LevelSelector", 6);
+        coopMain.tierButtonGroup = Piece<TierButtonGroup>(coopMain, "TierButtons");
+        coopMain.tierButtonGroup.tierButtons = Pieces<TierButton>(coopMain.tierButtonGroup, "TierButton", 5);
+        coopMain.alliesPopUp = Piece<CoopAlliesPopUp>(coopMain, "AlliesPopUp");
+        coopMain.alliesPopUp.listItemTemplate = Template<CoopThanksListItem>(coopMain.alliesPopUp, "ThanksRowTemplate");
+        coopMain.alliesPopUp.scrollableArea = Piece<tk2dUIScrollableArea>(coopMain.alliesPopUp, "ScrollableArea");
+        coopMain.alliesPopUp.layoutContainerSizer = Piece<tk2dUILayoutContainerSizer>(coopMain.alliesPopUp.scrollableArea, "Content");
+        coopMain.alliesPopUp.scrollableArea.ContentLayoutContainer = coopMain.alliesPopUp.layoutContainerSizer;
         // The king crab's avatar and collection tabs, each with its cell prefab.
         CustomCreatureDetailsPopUp kingCrab = (CustomCreatureDetailsPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.CUSTOM_CREATURE_DETAILS).popUp;
         kingCrab.avatarTabUI = Piece<AvatarTabUI>(kingCrab, "AvatarTab");
@@ -130,7 +139,10 @@ public static class MainScene
         coopBattle.battleStartPopUp = Add<CoopBattleStartPopUp>("CoopBattleStartPopUp", parent: popUps.transform);
         coopBattle.battleStartPopUp.helperNameText = Pieces<UnityEngine.UI.Text>(coopBattle.battleStartPopUp, "HelperName", 3);
         coopBattle.battleFailPopUp = Add<CoopBattleFailPopUp>("CoopBattleFailPopUp", parent: popUps.transform);
-        coopBattle.battleWinPopUp = Add<PopUp>("CoopBattleWinPopUp", parent: popUps.transform);
+        // The win pop-up has a thank row per helper (CoopManager's maxHelpers 3).
+        CoopBattleWinPopUp coopWin = Add<CoopBattleWinPopUp>(parent: popUps.transform);
+        coopWin.helperListItems = Pieces<CoopHelperListItem>(coopWin, "Helper", 3);
+        coopBattle.battleWinPopUp = coopWin;
         coopBattle.inputReceiver = Piece<CoopInputReceiver>(coopBattle, "CoopField");
         BoxCollider2D coopField = coopBattle.inputReceiver.gameObject.AddComponent<BoxCollider2D>();
         coopField.size = new Vector2(Screen.width, Screen.height);
@@ -149,6 +161,12 @@ public static class MainScene
         }
         DailyDungeonPopUp dailyDungeon = (DailyDungeonPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.DAILY_DUNGEON).popUp;
         dailyDungeon.dayItems = Pieces<DailyDungeonPopUpDayItem>(dailyDungeon, "Day", 7);
+        // The daily dungeon's battle, its win pop-up, and its lightning (idle: the scene has no lightning bugs, so no start points).
+        DailyDungeonGameManager dungeonBattle = Add<DailyDungeonGameManager>();
+        dungeonBattle.battleWinPopUp = Add<DailyDungeonBattleWinPopUp>(parent: popUps.transform);
+        dungeonBattle.lightningController = Piece<LightningController>(dungeonBattle, "Lightning");
+        dungeonBattle.lightningController.m_startPosList = new List<Vector2>();
+        dungeonBattle.lightningController.m_spotPrefab = Prefab("LightningSpot", new[] { typeof(tk2dSprite) });
         IdolQuestPopUp idolQuest = (IdolQuestPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.IDOLQUEST).popUp;
         idolQuest.subMissionTexts = Pieces<tk2dTextMesh>(idolQuest, "SubMission", 5);
         PowerUpDetailsPopUp powerUpDetails = (PowerUpDetailsPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.POWERUP_DETAILS).popUp;
@@ -230,6 +248,8 @@ public static class MainScene
         ui.progressRuler = Piece<ProgressRuler>(ui, "ProgressRuler", """
             {"numberOfMetrics":5,"normalColor":{"r":1,"g":1,"b":1,"a":1},"miniBossColor":{"r":1,"g":0.8,"b":0.2,"a":1},"bossColor":{"r":1,"g":0.2,"b":0.2,"a":1}}
             """);
+        // The daily dungeon side button shows whether the day's battle is open or won.
+        ui.dailyDungeonButton = Piece<DailyDungeonSideButton>(ui, "DailyDungeonButton");
         ui.idolQuestButton = Piece<SpriteButton>(ui, "IdolQuestButton");
         ui.idolQuestButton.gameObject.AddComponent<IdolQuestSpriteButton>();
         // The offer buttons that spin their particles (the game reaches those through the button's object).

@@ -425,6 +425,13 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
     private IEnumerator FetchHelpersCoroutine(Action done)
     {
         coopHelpersList.Clear();
+        if (!IsLoggedIn)
+        {
+            // A player not signed in joins the game server anonymously first, as the tournament does.
+            bool isSigningIn = true;
+            MonoSingleton<CloudSaveManager>.Instance.SignInAsAnonymous(result => isSigningIn = false);
+            yield return new WaitWhile(() => isSigningIn);
+        }
         Task<IEnumerable<ParseObject>> task = null;
         Exception error = null;
         if (IsLoggedIn)

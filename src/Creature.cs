@@ -246,6 +246,7 @@ public class Creature : MonoBehaviour
 			if (Random.Range(0f, 100f) < slot.FinalCriticalChance)
 			{
 				isCritical = true;
+				MonoSingleton<StatisticsManager>.Instance.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedCriticals, 1);
 				damage *= Mathf.Max(1f, slot.FinalCriticalDamageMultiplier);
 				CriticalShakeCamera();
 			}

@@ -106,6 +106,8 @@ public class GameManager : MonoSingleton<GameManager>
         yield return StartCoroutine(MonoSingleton<UIManager>.Instance.LoadAsyncCoroutine());
         // The HUD shows the loaded game: progress ruler, gold, gems, relics, name and rank.
         MonoSingleton<UIManager>.Instance.RefreshAllUI();
+        // The menu's options start from the saved choices, so a saved power saving is in force from the start.
+        MonoSingleton<PopUpManager>.Instance.GetPopUp(PopUpManager.PopUpType.MENU).Init();
         MonoSingleton<NotificationManager>.Instance.Load();
         onProgress(0.95f);
     }

@@ -50,7 +50,7 @@ public class MenuPopUp : PopUp
                 }
             }
             prestigeButton.OnClick += () => PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.PRESTIGE);
-            // The option switches start from the saved choices (a saved power saving is applied here).
+            // The option switches start from the saved choices (GameManager inits the menu at load).
             powerSavingUI.Init();
             notificationUI.Init();
             soundButton.OnClick += () => AudioManager.Instance.IsSoundOn = !AudioManager.Instance.IsSoundOn;

@@ -265,6 +265,10 @@ public class SkillManager : MonoSingleton<SkillManager>, ISaveGameDataHandler
         {
             skills[baseSkillId] = new Skill(baseSkillId, null) { learned = true };
         }
+        if (skills[baseSkillId].settings != null)
+        {
+            MonoSingleton<GlobalStatSystem>.Instance.AddStat(skills[baseSkillId].settings.stat);
+        }
         if (upgradeSkillSettingsList != null)
         {
             foreach (UpgradeSkillSettings settings in upgradeSkillSettingsList)

@@ -75,33 +75,35 @@ public class CloudSaveAndAccountChangeTests : GameTest
         Assert.Equal(aliceSave, CloudSave(aliceId));
     }
 
+    /// <summary>The device's game service is signed out (the game server's session stays); the player
+    /// signs in again as bob with the achievements pop-up's game-service button.</summary>
+    static void SignInAsBobFromTheAchievementsPopUp()
+    {
+        GameAgent.SimulateSignOut();
+        GameAgent.SignInOnNextConnect("bob");
+        Assert.True(AchievementTests.OpenFromMenu<AchievementsPopUp>().gameCenterButton.GetUIItem().SimulateClick());
+        FrameLoop.RunFrames(3);
+    }
+
     [Fact]
     public void AccountChange_InPlayThePopUpKeepsTheLocalProgressOrTakesTheOtherAccounts()
     {
         string bobSave = PlayOnNewDevice("bob", 1);
         string aliceSave = PlayOnNewDevice("alice", 2);
         string aliceId = CloudSaveManager.Instance.UserId;
+        var changeAccount = (ChangeAccountPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.CHANGE_ACCOUNT);
 
-        GameObject popUpObject = new GameObject("ChangeAccountPopUp");
-        popUpObject.SetActive(false);
-        ChangeAccountPopUp popUp = popUpObject.AddComponent<ChangeAccountPopUp>();
-        SceneWiring.FillReferences(popUp);
-        PopUpManager.Instance.RegisterPopUp(PopUpManager.PopUpType.CHANGE_ACCOUNT, popUp);
-
-        GameAgent.SimulateSignIn("bob");
-        GameAgent.Instance.connect(CloudSaveManager.Instance.GameAgentLoginHandler);
-        FrameLoop.RunFrames(3);
-        Assert.True(popUpObject.activeSelf);
-        popUp.noButton.TriggerClick();
+        SignInAsBobFromTheAchievementsPopUp();
+        Assert.True(changeAccount.gameObject.activeSelf);
+        Assert.True(changeAccount.noButton.GetUIItem().SimulateClick());
         FrameLoop.RunFrames(3);
 
         Assert.Equal(aliceId, CloudSaveManager.Instance.UserId);
         Assert.True(CloudSaveManager.Instance.IsCloudSaveEnabled);
         Assert.Equal(aliceSave, SaveGameSystem.Instance.GetSaveData());
 
-        GameAgent.Instance.connect(CloudSaveManager.Instance.GameAgentLoginHandler);
-        FrameLoop.RunFrames(3);
-        popUp.yesButton.TriggerClick();
+        SignInAsBobFromTheAchievementsPopUp();
+        Assert.True(changeAccount.yesButton.GetUIItem().SimulateClick());
         FrameLoop.RunFrames(3);
 
         Assert.NotEqual(aliceId, CloudSaveManager.Instance.UserId);

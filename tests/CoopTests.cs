@@ -6,9 +6,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Coop battles from the coop pop-up, beside other players of the game server. The game never shows
-/// the coop side button, so each test shows it first; the scene has no helper thank rows, so the
-/// test that thanks a helper builds one.
+/// Coop battles from the coop pop-up, beside other players of the game server. The player never
+/// signed in to the game service: the first battle signs in to the game server anonymously. The
+/// game never shows the coop side button, so each test shows it first.
 /// </summary>
 public class CoopTests : OnlineTest
 {
@@ -23,7 +23,6 @@ public class CoopTests : OnlineTest
 
     public CoopTests()
     {
-        GameAgent.SimulateSignIn("alice");
         StartGame();
     }
 
@@ -159,15 +158,24 @@ public class CoopTests : OnlineTest
     }
 
     [Fact]
-    public void Entry_LockedLevelsAreRefusedAndAfterTheFreeEntryABattleCostsGems()
+    public void Entry_ALockedLevelIsRefusedTheNextIsChosenAfterAWinAndAfterTheFreeEntryABattleCostsGems()
     {
         OpenCoop();
-        Assert.False(MainPopUp.SelectLevel(2));
+        CoopLevelSelector level1 = MainPopUp.levelSelectors[0], level2 = MainPopUp.levelSelectors[1];
+        Assert.Equal(6, MainPopUp.levelSelectors.Length);
+        Assert.True(level2.lockSprite.gameObject.activeSelf);
+        Click(level2);
+        // The chosen level shows its selection frame.
+        Assert.True(level1.selectionFrameObject.activeSelf);
+        Assert.False(level2.selectionFrameObject.activeSelf);
         StartSelectedBattle();
         WinBattle();
 
         OpenCoop();
-        Assert.True(MainPopUp.SelectLevel(2));
+        Assert.False(level2.lockSprite.gameObject.activeSelf);
+        Click(level2);
+        Assert.True(level2.selectionFrameObject.activeSelf);
+        Assert.False(level1.selectionFrameObject.activeSelf);
         Assert.False(Coop.IsFreeEntryAvailable);
         StartSelectedBattle();
         Assert.False(Battle.IsInCoopMode);
@@ -181,28 +189,28 @@ public class CoopTests : OnlineTest
     }
 
     [Fact]
-    public void Thanks_AHelperIsThankedOncePerBattleAndThanksReceivedGiveExp()
+    public void Thanks_AHelperIsThankedFromTheWinPopUpOnceAndThanksReceivedShowInTheAlliesPopUpWithTheirExp()
     {
         ParseServerStandIn.LoadData(Players);
         OpenCoop();
         StartSelectedBattle();
-        WinBattle();
-        CoopManager.BattleResult result = Coop.LastBattleResult;
-        CoopManager.CoopHelper helper = result.helpers[0];
-
-        var rowObject = new GameObject("CoopHelperListItem");
-        CoopHelperListItem row = rowObject.AddComponent<CoopHelperListItem>();
-        SceneWiring.FillReferences(row);
+        BeginFight();
+        TapField();
+        Assert.True(FrameLoop.RunUntil(() => Battle.battleWinPopUp.gameObject.activeSelf, 600));
+        CoopHelperListItem row = ((CoopBattleWinPopUp)Battle.battleWinPopUp).helperListItems[0];
+        Assert.True(row.gameObject.activeSelf);
+        string helperName = row.nameText.text;
         FrameLoop.RunFrame();
-        row.Init(helper, result.thankToken);
         Click(row.thankButton);
-        Coop.SendThanks(helper, result.thankToken);
+        Click(row.thankButton);
         FrameLoop.RunFrames(3);
-        List<ParseObject> sent = Rows(CoopManager.THANKS_CLASS, "to", ParseObject.CreateWithoutData("_User", helper.UserId));
-        Assert.Single(sent);
-        Assert.Equal(ParseUser.CurrentUser.ObjectId, sent[0].Get<ParseObject>("from").ObjectId);
+        Assert.False(row.thankButton.IsEnabled);
+        ParseObject helperRow = Rows(CoopManager.PLAYER_CLASS, "playerName", helperName).Single();
+        ParseObject sent = Rows(CoopManager.THANKS_CLASS, "to", helperRow.Get<ParseObject>("user")).Single();
+        Assert.Equal(ParseUser.CurrentUser.ObjectId, sent.Get<ParseObject>("from").ObjectId);
+        Click(Battle.battleWinPopUp.closeButton);
 
-        // Two other players thank this one.
+        // Two other players thank this one; the game sees it when next opened.
         foreach (string from in new[] { "helper1", "helper2" })
         {
             var thanks = new ParseObject(CoopManager.THANKS_CLASS);
@@ -211,22 +219,18 @@ public class CoopTests : OnlineTest
             thanks["claimed"] = false;
             thanks.SaveAsync().Wait();
         }
-        Coop.CheckThanks();
+        Reopen(keepLocalData: true);
+        StartGame();
         FrameLoop.RunFrames(3);
-        Assert.True(Coop.HasNotification);
-
         int exp = Coop.Exp;
         OpenCoop();
+        Assert.True(MainPopUp.alliesAlertIcon.gameObject.activeSelf);
         Click(MainPopUp.alliesButton);
         FrameLoop.RunFrames(10);
-        Assert.True(MainPopUp.alliesPopUp.gameObject.activeSelf);
-        Assert.Equal(2, Coop.NewThanksAmount);
+        CoopAlliesPopUp allies = MainPopUp.alliesPopUp;
+        Assert.True(allies.gameObject.activeSelf);
         Assert.Equal(exp + FormulaCalculations.CalculateExpForThanks(2), Coop.Exp);
-        Assert.Equal(new[] { "Coral Knight", "Tide Runner" }, Coop.RecentThanksList.Select(h => h.PlayerName).OrderBy(n => n));
-        Assert.False(Coop.HasNotification);
-
-        Coop.ClaimThanks();
-        FrameLoop.RunFrames(10);
-        Assert.Equal(0, Coop.NewThanksAmount);
+        Assert.Equal(new[] { "Coral Knight", "Tide Runner" }, allies.GetComponentsInChildren<CoopThanksListItem>().Select(r => r.nameText.text).OrderBy(n => n));
+        Assert.False(MainPopUp.alliesAlertIcon.gameObject.activeSelf);
     }
 }

@@ -29,8 +29,8 @@ public abstract class OnlineTest : EconomyTest
 }
 
 /// <summary>
-/// The daily dungeon: its pop-up's fight button enters the battle (DailyDungeonGameManager), which the
-/// rule tests enter directly.
+/// The daily dungeon: its side button opens its pop-up, whose fight button enters the battle
+/// (DailyDungeonGameManager), which the rule tests enter directly.
 /// </summary>
 public class DailyDungeonTests : OnlineTest
 {
@@ -49,24 +49,30 @@ public class DailyDungeonTests : OnlineTest
     static DailyDungeonManager Dungeon => DailyDungeonManager.Instance;
     static DailyDungeonGameManager Battle => DailyDungeonGameManager.Instance;
 
-    /// <summary>Enters the dungeon and kills its boss.</summary>
+    /// <summary>Enters the dungeon, kills its boss and taps the win pop-up away.</summary>
     static void WinToday()
     {
         Unlock();
         Assert.True(Battle.EnterDailyDungeon());
         Battle.Boss.Hit(Battle.Boss.CurrentHealth, false, Battle.Boss.GetBodyPosition());
-        FrameLoop.RunSeconds(3);
+        FrameLoop.RunSeconds(1);
+        Assert.True(Battle.battleWinPopUp.uiItem.SimulateClick());
+        FrameLoop.RunFrames(2);
     }
 
     [Fact]
-    public void DailyDungeon_ThePopUpsFightWinsTheDaysRewardCollectedOnce()
+    public void DailyDungeon_TheSideButtonsFightIsWonByTapsTheWinPopUpLeavesAndTheRewardIsCollectedOnce()
     {
         Unlock();
-        // The game never shows the side button itself; its first tap slides the side buttons out.
-        UIManager.Instance.ShowDailyDungeonButton();
-        Click(UIManager.Instance.dailyDungeonButton);
+        PlayerCreatureSystem.Instance.UpgradeAllCreatures(100);
+        var side = (DailyDungeonSideButton)UIManager.Instance.dailyDungeonButton;
+        FrameLoop.RunSeconds(1.5f);
+        Assert.True(side.availableEffectObject.activeSelf);
+        Assert.False(side.completedObject.activeSelf);
+        // The first tap slides the side buttons out.
+        Click(side);
         FrameLoop.RunSeconds(1);
-        Click(UIManager.Instance.dailyDungeonButton);
+        Click(side);
         var popUp = (DailyDungeonPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.DAILY_DUNGEON);
         Assert.True(popUp.gameObject.activeSelf);
         Click(popUp.fightButton);
@@ -74,13 +80,21 @@ public class DailyDungeonTests : OnlineTest
         Assert.Equal(GameManager.GameMode.Special_DailyDungeon, GameManager.Instance.CurrentGameMode);
         Assert.Equal(Monster.Type.DailyBoss, Battle.Boss.type);
 
-        Battle.Boss.Hit(Battle.Boss.CurrentHealth, false, Battle.Boss.GetBodyPosition());
-        Assert.Equal(DailyDungeonGameManager.BattleState.Won, Battle.State);
+        int frame = 0;
+        Assert.True(FrameLoop.RunUntil(() => { if (frame++ % 5 == 0) Tap(); return Battle.State == DailyDungeonGameManager.BattleState.Won; }, 60 * 30));
+        DailyDungeonBattleWinPopUp win = Battle.battleWinPopUp;
+        Assert.True(win.gameObject.activeSelf);
         FrameLoop.RunSeconds(3);
+        Assert.True(Battle.IsInDailyDungeon);
+        Assert.True(win.uiItem.SimulateClick());
+        FrameLoop.RunFrames(2);
+        Assert.False(win.gameObject.activeSelf);
         Assert.False(Battle.IsInDailyDungeon);
         Assert.Equal(GameManager.GameMode.Normal, GameManager.Instance.CurrentGameMode);
         Assert.Equal(1, Dungeon.ConsecutiveDays);
-        Assert.True(Dungeon.IsBossDefeated);
+        FrameLoop.RunSeconds(1.5f);
+        Assert.True(side.completedObject.activeSelf);
+        Assert.False(side.incompleteObject.activeSelf);
 
         var reward = (DailyDungeonRewardPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.DAILY_DUNGEON_REWARD);
         Assert.True(reward.gameObject.activeSelf);

@@ -49,15 +49,15 @@ public class OptionsTests : EconomyTest
     }
 
     [Fact]
-    public void PowerSaving_ASavedChoiceIsRestoredAndTheToggleTurnsItOff()
+    public void PowerSaving_ASavedChoiceIsInForceFromTheStartAndTheToggleTurnsItOff()
     {
         PlayerPrefs.SetInt("PowerSaveMode", 1);
         StartGame();
-        PowerSavingUI powerSaving = OpenMenu().powerSavingUI;
         Assert.Equal(30, Application.targetFrameRate);
         Assert.False(CreatureSpawnManager.Instance.hasEffect);
+        Assert.True(GameManager.Instance.IsPowerSaveOn);
 
-        Click(powerSaving.button);
+        Click(OpenMenu().powerSavingUI.button);
         Assert.Equal(60, Application.targetFrameRate);
         Assert.True(CreatureSpawnManager.Instance.hasEffect);
         Assert.Equal(0, PlayerPrefs.GetInt("PowerSaveMode"));

@@ -28,7 +28,7 @@ public class PrestigeTests : ProgressionTest
     static int critWithoutPowerUp;
 
     /// <summary>The menu's prestige button opens the restart pop-up, which restarts on closing.</summary>
-    static void Restart()
+    internal static void Restart()
     {
         MenuPopUp menu = (MenuPopUp)PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.MENU);
         Click(menu.prestigeButton);

@@ -89,4 +89,17 @@ public class SkillTreeTests : ProgressionTest
         Assert.Equal(2, Points);
         Assert.Equal(0, (int)PlayerSystem.Instance.Gems);
     }
+
+    [Fact]
+    public void TheBaseSkillsDamageAppliesThroughAPrestigeAndAReopenOnce()
+    {
+        StartGame();
+        PlayerSystem.Instance.IncreaseProgress(599);
+        PrestigeTests.Restart();
+        Assert.Equal("10%", AchievementTests.OpenFromMenu<StatisticsPopUp>().allDamageIncreaseText.text);
+
+        Reopen(keepLocalData: true);
+        StartGame();
+        Assert.Equal("10%", AchievementTests.OpenFromMenu<StatisticsPopUp>().allDamageIncreaseText.text);
+    }
 }

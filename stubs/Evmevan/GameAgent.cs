@@ -1,4 +1,4 @@
-// Stand-in for the maker's SDK (Evmevan): GameAgent, the game-service sign-in; signed out unless a test signs it in.
+// Stand-in for the maker's SDK (Evmevan): GameAgent, the game-service sign-in; signed out unless a test (or a host hook) signs it in.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -14,7 +14,8 @@ public enum GSCode
 /// <summary>
 /// The game-service (sign-in and achievements) agent. No service is reachable here: the player is
 /// signed out, setupClient answers the login callbacks with SIGN_IN_REQUIRED and an interactive
-/// connect is cancelled. Only a test's SimulateSignIn signs a player in.
+/// connect is cancelled unless a host hook (SignInOnNextConnect) names the account it signs in as.
+/// Otherwise only a test's SimulateSignIn signs a player in.
 /// </summary>
 public class GameAgent
 {
@@ -22,6 +23,7 @@ public class GameAgent
 	private readonly List<Action<GSCode>> extraLoginCallbacks = new List<Action<GSCode>>();
 	private string accountId = string.Empty;
 	private string displayName = string.Empty;
+	private static string nextConnectAccount;
 
 	public static GameAgent Instance { get { return createInstanceIfNeed(); } }
 
@@ -39,10 +41,17 @@ public class GameAgent
 		agent.NotifyLogin(agent.isLogined() ? GSCode.SUCCESS : GSCode.SIGN_IN_REQUIRED);
 	}
 
-	/// <summary>Test hook: the player is signed out.</summary>
+	/// <summary>Host hook: the player's next interactive sign-in (connect) succeeds as this account.</summary>
+	public static void SignInOnNextConnect(string accountId)
+	{
+		nextConnectAccount = accountId;
+	}
+
+	/// <summary>Test hook: the player is signed out (and no sign-in waits for the next connect).</summary>
 	public static void SimulateSignOut()
 	{
 		GameAgent agent = createInstanceIfNeed();
+		nextConnectAccount = null;
 		agent.accountId = string.Empty;
 		agent.displayName = string.Empty;
 	}
@@ -65,9 +74,14 @@ public class GameAgent
 		NotifyLogin(code);
 	}
 
-	/// <summary>Interactive sign-in: already signed in answers SUCCESS; otherwise the sign-in is cancelled.</summary>
+	/// <summary>Interactive sign-in: already signed in answers SUCCESS; otherwise the sign-in is cancelled unless the host hook gave an account.</summary>
 	public void connect(Action<GSCode> callback)
 	{
+		if (!isLogined() && nextConnectAccount != null)
+		{
+			accountId = nextConnectAccount;
+			nextConnectAccount = null;
+		}
 		GSCode code = isLogined() ? GSCode.SUCCESS : GSCode.CANCELED;
 		Debug.Log("GameAgent: sign-in " + code);
 		if (callback != null) callback(code);

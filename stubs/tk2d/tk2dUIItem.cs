@@ -74,13 +74,17 @@ public class tk2dUIItem : MonoBehaviour
 		Release();
 	}
 
-	/// <summary>Raises an event and then its UIItem twin.</summary>
+	/// <summary>Raises an event and then its UIItem twin; a handler's exception is logged (FrameLoop.Exceptions) as the engine logs any message's.</summary>
 	void Raise(string name)
 	{
-		var plain = tk2dHandlers.Get<Action>(this, name);
-		if (plain != null) { plain(); }
-		var withItem = tk2dHandlers.Get<Action<tk2dUIItem>>(this, name + "UIItem");
-		if (withItem != null) { withItem(this); }
+		try
+		{
+			var plain = tk2dHandlers.Get<Action>(this, name);
+			if (plain != null) { plain(); }
+			var withItem = tk2dHandlers.Get<Action<tk2dUIItem>>(this, name + "UIItem");
+			if (withItem != null) { withItem(this); }
+		}
+		catch (Exception e) { FrameLoop.ReportException(e); }
 	}
 }
 
