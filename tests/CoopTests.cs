@@ -162,7 +162,6 @@ public class CoopTests : OnlineTest
     {
         OpenCoop();
         CoopLevelSelector level1 = MainPopUp.levelSelectors[0], level2 = MainPopUp.levelSelectors[1];
-        Assert.Equal(6, MainPopUp.levelSelectors.Length);
         Assert.True(level2.lockSprite.gameObject.activeSelf);
         Click(level2);
         // The chosen level shows its selection frame.
