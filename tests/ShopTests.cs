@@ -1,20 +1,9 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using Xunit;
 
 public class ShopTests : EconomyTest
 {
-    /// <summary>The store sells these products (a catalog in the app's cache, where the billing agent reads it).</summary>
-    static void StoreSells(params (string id, ProductType type)[] products)
-    {
-        var catalog = new ProductCatalog();
-        foreach (var (id, type) in products)
-            catalog.Add(new ProductCatalogItem { id = id, type = type, price = 4.99m });
-        File.WriteAllText(Path.Combine(Application.temporaryCachePath, "IAPProductCatalog.json"), ProductCatalog.Serialize(catalog));
-    }
-
     /// <summary>Starts the game and opens the shop tab; returns the row selling the item.</summary>
     static ShopMenuListItem OpenShopAt(string shortKey)
     {
@@ -29,7 +18,6 @@ public class ShopTests : EconomyTest
     {
         ShopMenuListItem row = OpenShopAt("gems1");
         string productId = row.ShopItem.identifier;
-        StoreSells((productId, ProductType.Consumable));
 
         Click(row.buyButton);
         Assert.Equal(0, (int)PlayerSystem.Instance.Gems);
@@ -68,7 +56,6 @@ public class ShopTests : EconomyTest
     {
         string gemsId = OpenShopAt("gems1").ShopItem.identifier;
         ShopItem pack = ShopManager.Instance.FindItem(gemsId.Replace("gems1", "bundle.evmevancrab"));
-        StoreSells((pack.identifier, ProductType.NonConsumable));
         IAPAgent.MarkNextPurchasePaid(pack.identifier);
         ShopManager.Instance.RequestItemPurchase(pack, CloudSaveManager.Instance.UserId, null);
         Assert.False(SpecialCreatureSystem.Instance.GetCreatureSlotByCreatureType(SpecialCreatureSystem.CreatureType.EvmevanCrab).IsLocked);
