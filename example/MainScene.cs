@@ -116,6 +116,15 @@ public static class MainScene
         CoopMainPopUp coopMain = (CoopMainPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.COOP_MAIN).popUp;
         coopMain.chestPopUp = Piece<CoopChestPopUp>(coopMain, "ChestPopUp");
         coopMain.chestPopUp.chestCustomCreatureParts = Pieces<ChestCustomCreaturePartUI>(coopMain.chestPopUp, "Part", 3);
+        // Each chest's open effect reveals the parts its pop-up gave; the coop chest pop-up sells the shop's three chest packs.
+        coopMain.chestPopUp.openChestEffect = OpenChestEffect(coopMain.chestPopUp, coopMain.chestPopUp.chestCustomCreatureParts);
+        coopMain.chestPopUp.chestIAPItemList = Pieces<ChestIAPItem>(coopMain.chestPopUp, "ChestPack", 3);
+        EventInstantChestPopUp eventChest = (EventInstantChestPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.EVENTINSTANTCHEST).popUp;
+        eventChest.chestCustomCreatureParts = Pieces<ChestCustomCreaturePartUI>(eventChest, "Part", 3);
+        eventChest.openChestEffect = OpenChestEffect(eventChest, eventChest.chestCustomCreatureParts);
+        // The VIP claim pop-up has a slot for each of the subscription's 15 days.
+        VipSubscriptionClaimPopUp vipClaim = (VipSubscriptionClaimPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.VIP_PACK_CLAIM).popUp;
+        vipClaim.dayItems = Pieces<VipSubscriptionClaimPopUpDayItem>(vipClaim, "Day", 15);
         // The king crab's avatar and collection tabs, each with its cell prefab.
         CustomCreatureDetailsPopUp kingCrab = (CustomCreatureDetailsPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.CUSTOM_CREATURE_DETAILS).popUp;
         kingCrab.avatarTabUI = Piece<AvatarTabUI>(kingCrab, "AvatarTab");
@@ -311,6 +320,13 @@ public static class MainScene
             FillArt(effect, new List<Type>());
             effects.effectObjects.Add(new EffectsManager.EffectObject { effect = evolve, effectObject = effect.gameObject });
         }
+        // The pearl crabs that fly up with a VIP day's pearls, played by name.
+        PearlCrabEffect pearlCrab = Piece<PearlCrabEffect>(effects, "PearlCrab");
+        pearlCrab.crabTransforms = Pieces<Transform>(pearlCrab, "Crab", 3);
+        pearlCrab.pearlExplodeParticleSystems = Pieces<ParticleSystem>(pearlCrab, "PearlExplode", 3);
+        FillArt(pearlCrab, new List<Type>());
+        pearlCrab.gameObject.SetActive(false);
+        effects.effectObjects.Add(new EffectsManager.EffectObject { effect = EffectsManager.Effects.PearlCrab, effectObject = pearlCrab.gameObject });
         // A tap on the king mount's crab opens the pop-up that uses or buys its skill.
         tk2dUIItem mountTap = root.GetComponentInChildren<KingMountManager>(true).kingMount.kingCrab.gameObject.AddComponent<tk2dUIItem>();
         mountTap.OnClick += () => buyMountSkill.ShowPopUp();
@@ -436,6 +452,20 @@ public static class MainScene
         row.GetType().GetField("uiLayout").SetValue(row, row.gameObject.AddComponent<tk2dUILayout>());
         row.GetType().GetField("parentList")?.SetValue(row, list);
         return row;
+    }
+
+    /// <summary>A chest pop-up's open effect: the pop-up's parts, each with its stat texts, fly out to their places.</summary>
+    static OpenChestEffect OpenChestEffect(PopUp popUp, ChestCustomCreaturePartUI[] parts)
+    {
+        OpenChestEffect effect = Piece<OpenChestEffect>(popUp, "OpenChestEffect");
+        effect.parts = parts;
+        effect.partPositions = Pieces<Transform>(effect, "PartPosition", parts.Length);
+        for (int i = 0; i < parts.Length; i++)
+        {
+            effect.partPositions[i].localPosition = new Vector3(200f * (i - 1), 0f, 0f);
+            parts[i].statTexts = Pieces<tk2dTextMesh>(parts[i], "StatText", 2);
+        }
+        return effect;
     }
 
     static T[] Pieces<T>(Component owner, string name, int count) where T : Component

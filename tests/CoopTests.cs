@@ -123,6 +123,36 @@ public class CoopTests : OnlineTest
     }
 
     [Fact]
+    public void Chests_APaidChestPackGivesChestsAndAnOpenedChestShowsThePartsItGave()
+    {
+        OpenCoop();
+        Click(MainPopUp.chestButton);
+        CoopChestPopUp chests = MainPopUp.chestPopUp;
+        ChestIAPItem pack = chests.chestIAPItemList[0];
+        Click(pack.buyButton);
+        Assert.Equal(0, Coop.UnopenedChests);
+        IAPAgent.MarkNextPurchasePaid(ShopManager.Instance.ChestItems[0].identifier);
+        Click(pack.buyButton);
+        Assert.Equal(2, Coop.UnopenedChests);
+
+        // The bought chests fly in; a tap opens one, and its effect reveals the three parts it gave.
+        Assert.True(FrameLoop.RunUntil(() => chests.chestButton.IsEnabled, 600));
+        Click(chests.chestButton);
+        Assert.Equal(1, Coop.UnopenedChests);
+        FrameLoop.RunSeconds(6);
+        string[] owned = CustomCreatureManager.Instance.GetAllPartsDictionary().Values.Select(p => p.PartSettings.statBonus[0].GetDescription(true)).ToArray();
+        for (int i = 0; i < 3; i++)
+        {
+            ChestCustomCreaturePartUI part = chests.chestCustomCreatureParts[i];
+            Assert.True(part.gameObject.activeInHierarchy);
+            Assert.Equal(chests.openChestEffect.partPositions[i].localPosition, part.transform.localPosition);
+            Assert.Equal(Vector3.one, part.itemContainerTransform.localScale);
+            Assert.Contains(part.statTexts[0].text, owned);
+            Assert.Equal(1f, part.statTexts[0].color.a);
+        }
+    }
+
+    [Fact]
     public void Fail_OutOfTimeTheFailPopUpRevivesForGemsOrLeavesWithNothing()
     {
         CoopBattleFailPopUp failPopUp = Battle.battleFailPopUp;

@@ -73,4 +73,32 @@ public class ShopTests : EconomyTest
         Assert.False(SpecialCreatureSystem.Instance.GetCreatureSlotByCreatureType(SpecialCreatureSystem.CreatureType.EvmevanCrab).IsLocked);
         Assert.Equal(180, (int)PlayerSystem.Instance.Gems);
     }
+
+    [Fact]
+    public void Vip_APaidSubscriptionsFirstDayIsClaimedWithItsPearlsAndThePearlCrabs()
+    {
+        StartGame();
+        FrameLoop.RunFrames(20);
+        // The first tap on the offer column slides it out; the next opens the offer.
+        Click(UIManager.Instance.vipSubscriptionOfferButton);
+        FrameLoop.RunSeconds(1);
+        Click(UIManager.Instance.vipSubscriptionOfferButton);
+        var offer = (VipSubscriptionOfferPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.VIP_PACK_OFFER);
+        Assert.True(offer.gameObject.activeSelf);
+        SubscriptionShopItem vip = ShopManager.Instance.VipPackShopItem;
+        Click(offer.buyButton);
+        Assert.False(vip.IsActive);
+
+        IAPAgent.MarkNextPurchasePaid(vip.identifier);
+        Click(offer.buyButton);
+        var claim = (VipSubscriptionClaimPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.VIP_PACK_CLAIM);
+        Assert.True(claim.gameObject.activeSelf);
+        Click(claim.claimButton);
+        Assert.Equal(250, (int)PlayerSystem.Instance.Gems);
+        Assert.Equal(1, (int)vip.collectedDays);
+        FrameLoop.RunSeconds(1.5f);
+        Assert.False(claim.gameObject.activeSelf);
+        Assert.True(EffectsManager.Instance.GetSceneEffect(EffectsManager.Effects.PearlCrab).gameObject.activeSelf);
+        Assert.Empty(FrameLoop.Exceptions);
+    }
 }
