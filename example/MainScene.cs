@@ -68,7 +68,10 @@ public static class MainScene
             Add<PowerUp>("Critical", """{"powerUpData":"Data/PowerUps/critical","defaultDuration":30,"durationIncreasePerLevel":1,"defaultCooldown":900,"statType":"AllCreatureCriticalChanceIncrease","statAmountBase":10,"statAmountPerLevel":1}""", p),
             Add<PowerUp>("ExtraAutoCreature", """{"powerUpData":"Data/PowerUps/extraauto","defaultDuration":30,"durationIncreasePerLevel":1,"defaultCooldown":1200,"statType":"AllAutoCreatureDamageIncrease","statAmountBase":50,"statAmountPerLevel":5}""", p),
             Add<PowerUp>("ExtraPlayerCreature", """{"powerUpData":"Data/PowerUps/extraplayer","defaultDuration":30,"durationIncreasePerLevel":1,"defaultCooldown":1200,"statType":"AllPlayerCreatureDamageIncrease","statAmountBase":50,"statAmountPerLevel":5}""", p),
-            Add<GoldPowerUp>("Gold", """{"powerUpData":"Data/PowerUps/gold","defaultDuration":30,"durationIncreasePerLevel":1,"defaultCooldown":1800}""", p),
+            Add<GoldPowerUp>("Gold", """
+                {"powerUpData":"Data/PowerUps/gold","defaultDuration":30,"durationIncreasePerLevel":1,"defaultCooldown":1800,"goldMultiplierBase":0.5,"goldMultiplierIncreasePerLevel":0.1,
+                 "tapCooldown":0.1,"talentIncreasedGoldMultiplier":0.5,"talentGoldOnMonsterDieMultiplier":2,"talentDamageByGoldMultiplier":1,"activateSpecialMinimumMultiplier":1}
+                """, p),
         };
         powerUps.skillButtons = Pieces<SkillButton>(powerUps, "SkillButton", powerUps.powerUps.Length);
         // The colossal crab waits below the field, dives up through the monster, and its claws open for the crablings.

@@ -63,6 +63,32 @@ public class PowerUpTests : ProgressionTest
     }
 
     [Fact]
+    public void GoldPowerUp_EachTapWhileActivePaysHalfAMonstersGoldWhenItEnds()
+    {
+        StartGame();
+        PlayerSystem.Instance.IncreaseProgress(50);
+        Have(500000, 400);
+        PowerUp leech = Manager.GetPowerUp(PowerUpManager.PowerUpType.Gold);
+        Click(OpenRow(leech).upgradeButton);
+        FrameLoop.RunFrame();
+        Click(Manager.skillButtons[(int)PowerUpManager.PowerUpType.Gold]);
+        Assert.True(leech.IsActive);
+        BigNumber perTap = PlayerSystem.Instance.GetCurrentLevelMonsterGold() * 0.5f;
+        Assert.True(perTap > BigNumber.ONE);
+
+        // Ten taps further apart than its tap cooldown; the crabs they send are done long before it ends.
+        for (int i = 0; i < 10; i++)
+        {
+            Tap();
+            FrameLoop.RunFrames(12);
+        }
+        FrameLoop.RunSeconds(25f);
+        BigNumber gold = PlayerSystem.Instance.Gold;
+        Assert.True(FrameLoop.RunUntil(() => !leech.IsActive, 600));
+        Assert.Equal(perTap * 10, (BigNumber)PlayerSystem.Instance.Gold - gold);
+    }
+
+    [Fact]
     public void AnUpgradeIsRefusedShortOfGoldOrBelowTheCrabLevel()
     {
         StartGame();
