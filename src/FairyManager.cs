@@ -203,6 +203,7 @@ public class FairyManager : MonoSingleton<FairyManager>
             {
                 return;
             }
+            MonoSingleton<MissionManager>.Instance.UpdateObjective(MissionManager.Objective.WatchAd, 1);
             if (MonoSingleton<UIManager>.isInstanceReady)
             {
                 MonoSingleton<UIManager>.Instance.ShowFairyCollectPopUp(() =>

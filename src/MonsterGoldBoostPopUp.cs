@@ -84,6 +84,7 @@ public class MonsterGoldBoostPopUp : PopUp
     private void GiveBoost()
     {
         PlayerSystem.Instance.RecordGoldBoostAdWatched();
+        MonoSingleton<MissionManager>.Instance.UpdateObjective(MissionManager.Objective.WatchAd, 1);
         MonsterGoldBoostSpecialPowerUp boost = Boost;
         boost.Activate();
 

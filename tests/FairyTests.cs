@@ -53,6 +53,26 @@ public class FairyTests : EconomyTest
     }
 
     [Fact]
+    public void AWatchedAdFairyGivesItsBonusAndAdvancesTheAdAchievement()
+    {
+        Fairy fairy = PlayUntilTheFairyComes(300);
+        Assert.Equal(Fairy.Kind.AdBonus, fairy.CurrentKind);
+        TapOn(fairy);
+        var popUp = (FairyAdPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.FAIRY_AD);
+        Evmevan.APCP.APCPAgent.MarkNextAdWatched(FairyManager.AD_PLACEMENT);
+        Click(popUp.yesButton);
+        Assert.True(popUp.collectRewardButton.gameObject.activeSelf);
+        Assert.True(MissionManager.Instance.WatchAdMission.IsTargetComplete);
+
+        // The ad achievement row is full and its claim pays.
+        AdsAchievementListItem adRow = AchievementTests.OpenFromMenu<AchievementsPopUp>().adsAchievementListItem;
+        Assert.Equal(1f, adRow.progressBar.Value);
+        int gems = PlayerSystem.Instance.Gems;
+        Click(adRow.claimButton);
+        Assert.Equal(gems + 10, (int)PlayerSystem.Instance.Gems);
+    }
+
+    [Fact]
     public void AnUncaughtFairyLeavesAndAnotherComesLater()
     {
         Fairy fairy = PlayUntilTheFairyComes(25);

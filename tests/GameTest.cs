@@ -20,6 +20,7 @@ public abstract class GameTest
         ParseServerStandIn.Reset();
         GameAgent.SimulateSignOut();
         IAPAgent.ResetStore();
+        Evmevan.APCP.APCPAgent.ResetAds();
         PluginAgent.Instance.Dialogs.Clear();
         PluginAgent.Instance.Notifications.Clear();
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;

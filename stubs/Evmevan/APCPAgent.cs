@@ -1,17 +1,32 @@
-// Stand-in for the maker's SDK (Evmevan.APCP): the ads-and-consent agent; no ad is ever shown or rewarded.
+// Stand-in for the maker's SDK (Evmevan.APCP): the ads-and-consent agent; no ad is ever shown or rewarded unless a test marks one watched.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Evmevan.APCP
 {
 	/// <summary>
 	/// Ads and privacy consent. There is no ad network here: nothing ever loads, so every show request
-	/// answers "not shown" / "not rewarded". Consent is kept in PlayerPrefs and reported back as given.
+	/// answers "not shown" / "not rewarded", unless a test called MarkNextAdWatched for that placement.
+	/// Consent is kept in PlayerPrefs and reported back as given.
 	/// </summary>
 	public class APCPAgent
 	{
 		private const string ConsentPrefKey = "APCPAgent.Consent";
 		private static APCPAgent instance;
+		private static readonly HashSet<string> watchedNext = new HashSet<string>();
+
+		/// <summary>Test hook: the next rewarded video at this placement is watched to the end.</summary>
+		public static void MarkNextAdWatched(string placement)
+		{
+			watchedNext.Add(placement);
+		}
+
+		/// <summary>Test hook: no rewarded video is marked watched.</summary>
+		public static void ResetAds()
+		{
+			watchedNext.Clear();
+		}
 
 		public static APCPAgent Instance { get { return instance ?? (instance = new APCPAgent()); } }
 
@@ -59,11 +74,12 @@ namespace Evmevan.APCP
 			if (callback != null) callback(false);
 		}
 
-		/// <summary>No rewarded video is ever loaded: the callback (if any) answers false (not rewarded).</summary>
+		/// <summary>No rewarded video is loaded: the callback (if any) answers false (not rewarded), or true for a test's marked one.</summary>
 		public void showRewardedVideo(string placement, Action<bool> callback)
 		{
-			Debug.Log("APCPAgent: rewarded video '" + placement + "' not shown (no ad loaded)");
-			if (callback != null) callback(false);
+			bool watched = watchedNext.Remove(placement);
+			Debug.Log("APCPAgent: rewarded video '" + placement + "' " + (watched ? "watched (marked by a test)" : "not shown (no ad loaded)"));
+			if (callback != null) callback(watched);
 		}
 	}
 }
