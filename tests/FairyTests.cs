@@ -73,6 +73,28 @@ public class FairyTests : EconomyTest
     }
 
     [Fact]
+    public void ABundleFairyOpensTheBundleOfferWhosePaidBundleGivesGemsAndCrystals()
+    {
+        StartGame();
+        PlayerSystem.Instance.IncreaseProgress(499);
+        // A fixed draw, so the offer fairies come in the same order each run.
+        Random.InitState(4);
+        Fairy fairy = null;
+        Assert.True(FrameLoop.RunUntil(() => (fairy = FairyManager.Instance.fairy) != null && fairy.IsFlying
+            && fairy.CurrentKind == Fairy.Kind.Offer && fairy.CurrentOffer == Fairy.Offer.GemCrystalBundle, 30000, 2f));
+        TapOn(fairy);
+        var popUp = (FairyBundleOfferPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.FAIRY_BUNDLE_OFFER);
+        Assert.True(popUp.gameObject.activeSelf);
+
+        IAPAgent.MarkNextPurchasePaid(FairyManager.Instance.GetFairyOfferData(Fairy.Offer.GemCrystalBundle).shopItemIdentifier);
+        Click(popUp.yesButton);
+        Click(popUp.confirmButton);
+        Assert.False(popUp.gameObject.activeSelf);
+        Assert.Equal(300, (int)PlayerSystem.Instance.Gems);
+        Assert.Equal(2, CrystalManager.Instance.TotalCrystalCount);
+    }
+
+    [Fact]
     public void AnUncaughtFairyLeavesAndAnotherComesLater()
     {
         Fairy fairy = PlayUntilTheFairyComes(25);
