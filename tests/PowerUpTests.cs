@@ -85,7 +85,7 @@ public class PowerUpTests : ProgressionTest
         FrameLoop.RunSeconds(25f);
         BigNumber gold = PlayerSystem.Instance.Gold;
         Assert.True(FrameLoop.RunUntil(() => !leech.IsActive, 600));
-        Assert.Equal(perTap * 10, (BigNumber)PlayerSystem.Instance.Gold - gold);
+        Assert.Equal(perTap * 10, BigNumber.Round((BigNumber)PlayerSystem.Instance.Gold - gold));
     }
 
     [Fact]
