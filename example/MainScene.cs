@@ -301,15 +301,25 @@ public static class MainScene
         {
             FillArt(c, new List<Type>());
         }
-        // The offline gold's collect effect, played by name.
-        root.GetComponentInChildren<EffectsManager>(true).effectObjects.Add(new EffectsManager.EffectObject { effect = EffectsManager.Effects.Offline_Gold, effectObject = ui.offlineGoldEffect.gameObject });
-        // The three families' evolve effects, played by name.
+        // The effects manager's effect objects, inactive until played: the offline gold's collect effect; pieces of their kind for
+        // its fields that need more than a blank object, and for the scene effects it has no field for (an idol quest's view
+        // shows the idol over its glow, a boost's start a banner).
         EffectsManager effects = root.GetComponentInChildren<EffectsManager>(true);
-        foreach (EffectsManager.Effects evolve in new[] { EffectsManager.Effects.Evolve_A, EffectsManager.Effects.Evolve_B, EffectsManager.Effects.Evolve_C })
+        effects.offlineGoldEffect = ui.offlineGoldEffect.gameObject;
+        foreach ((Type type, string names) in new[] { (typeof(EvolveEffect), "evolveEffectA evolveEffectB evolveEffectC"),
+            (typeof(BurrowCrabBuyEffect), "evmevanCrabBuyEffect"), (typeof(VisualEffect), "tapperCrabEffect"),
+            (typeof(FairyEventTriggerEffect), "IdolQuestObtain_GoldenRay IdolQuestObtain_BurrowerCrab IdolQuestObtain_MiniCrab IdolQuestComplete_GoldenRay IdolQuestComplete_BurrowerCrab IdolQuestComplete_MiniCrab"),
+            (typeof(QueenUnlockEffect), "QueenUnlockMini_A QueenUnlockMini_B QueenUnlockMini_C"), (typeof(GemSetCompleteEffect), "DamageBoostStartBolt AbyssRushEffect"),
+            (typeof(CapBurstingChestEffect), "GemBox"), (typeof(EasterEventRewardEffect), "EasterEventReward") })
         {
-            EvolveEffect effect = Piece<EvolveEffect>(effects, evolve.ToString());
-            FillArt(effect, new List<Type>());
-            effects.effectObjects.Add(new EffectsManager.EffectObject { effect = evolve, effectObject = effect.gameObject });
+            foreach (string name in names.Split(' '))
+            {
+                Component effect = Add(type, name, null, effects.transform);
+                FillArt(effect, new List<Type>());
+                effect.gameObject.SetActive(false);
+                if (Enum.TryParse(name, out EffectsManager.Effects sceneEffect)) effects.AddSceneEffect(sceneEffect, (VisualEffect)effect);
+                else typeof(EffectsManager).GetField(name).SetValue(effects, effect.gameObject);
+            }
         }
         // A tap on the king mount's crab opens the pop-up that uses or buys its skill.
         tk2dUIItem mountTap = root.GetComponentInChildren<KingMountManager>(true).kingMount.kingCrab.gameObject.AddComponent<tk2dUIItem>();

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System;
 using UnityEngine;
 
-public class EffectsManager_Old : MonoSingleton<EffectsManager_Old>
+public partial class EffectsManager : MonoSingleton<EffectsManager>
 {
 
     public enum Effects
@@ -55,6 +55,33 @@ public class EffectsManager_Old : MonoSingleton<EffectsManager_Old>
         AutoCreature_BloodStain,
         ArtifactSet_Complete,
         
+        QueenUnlockMini_A,
+        QueenUnlockMini_B,
+        QueenUnlockMini_C,
+
+        SkillTree_LearnSmall,
+        SkillTree_LearnMedium,
+        SkillTree_LearnBig,
+        SkillTree_LearnUpgrade,
+
+        FreezeObstacle_Break,
+        DamageBoostStart,
+        DamageBoostStartBolt,
+        AbyssRushEffect,
+        Compensation,
+        PearlCrab,
+        GemBox,
+        EasterRabbitEffect,
+        EasterEventReward,
+        BabyCrabUnlocked,
+
+        IdolQuestObtain_GoldenRay,
+        IdolQuestObtain_BurrowerCrab,
+        IdolQuestObtain_MiniCrab,
+        IdolQuestComplete_GoldenRay,
+        IdolQuestComplete_BurrowerCrab,
+        IdolQuestComplete_MiniCrab,
+
         TapperCrab,
         BuyEvmevanCrab
     }
@@ -243,6 +270,12 @@ public class EffectsManager_Old : MonoSingleton<EffectsManager_Old>
     /// </summary>
     GameObject GetEffectsObject(Effects effect)
     {
+        // An effect registered with AddSceneEffect plays its registered object.
+        GameObject sceneEffect = SceneEffectObject(effect);
+        if (sceneEffect != null)
+        {
+            return sceneEffect;
+        }
         GameObject go = null;
 		switch (effect)
 		{

@@ -52,6 +52,7 @@ public class CrabUpgradeTests : CombatTest
         Assert.Equal(new BigNumber(3), (BigNumber)PlayerSystem.Instance.Gold);
         Assert.Equal(new BigNumber(3), PlayerSystem.Instance.DisplayedGold);
         Assert.True(FirstCrab.FinalDamage > damage);
+        Assert.Contains(UIManager.Instance.uiPlayerCreatureList.GetComponentsInChildren<Transform>(), t => t.name == "creatureLevelUpEffect");
     }
 
     [Fact]

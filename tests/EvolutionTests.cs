@@ -58,6 +58,9 @@ public class EvolutionTests : CombatTest
         Assert.Equal(1, EvolutionManager.Instance.GetEvolutionCount(choice.creatureData.shortKey));
         Assert.False(row.evolvePanel.activeSelf);
         Assert.False(row.evolveButton.IsEnabled);
+        // The evolve effect plays, and as it ends the row shows the new crab.
+        FrameLoop.RunSeconds(2);
+        Assert.Equal(Krill.CreatureThumbnailSprite.SpriteName, row.creatureThumbnailSprite.GetCurrentSpriteData().SpriteName);
         Assert.Empty(FrameLoop.Exceptions);
     }
 

@@ -18,13 +18,13 @@ public class IdolQuestTests : OnlineTest
     static IdolQuestManager Quests => IdolQuestManager.Instance;
     static MissionManager Missions => MissionManager.Instance;
 
-    /// <summary>The player's crabs kill the monster on the field (it has to arrive first).</summary>
+    /// <summary>The player's crabs kill the monster on the field (it has to arrive first); an idol it gives shows its view.</summary>
     static void KillAMonster()
     {
         Assert.True(FrameLoop.RunUntil(() => MonsterSystem.Instance.ActiveMonster != null && MonsterSystem.Instance.ActiveMonster.IsAlive, 600));
         Monster monster = MonsterSystem.Instance.ActiveMonster;
         monster.Hit(monster.CurrentHealth, false, monster.GetBodyPosition());
-        FrameLoop.RunFrames(5);
+        FrameLoop.RunSeconds(2);
     }
 
     /// <summary>What the five missions count happens in play.</summary>

@@ -112,6 +112,9 @@ public class SaveLoadJobTests : EconomyTest
         Click(popUp.collectButton);
         Assert.Equal(gold + away, PlayerSystem.Instance.Gold.ToBigNumber());
         Assert.Equal(BigNumber.ZERO, PlayerSystem.Instance.UncollectedOfflineGold.ToBigNumber());
+        // The collect effect's coins bring the gold shown up to the gold had.
+        FrameLoop.RunSeconds(5);
+        Assert.Equal(gold + away, PlayerSystem.Instance.DisplayedGold);
         Assert.Equal(closed.AddHours(2), (DateTime)Saved("Player")["LastLogin"], TimeSpan.FromSeconds(30));
     }
 }
