@@ -14,11 +14,6 @@ public class AchievementList : MonoBehaviour
     private readonly List<AchievementListItem> listItems = new List<AchievementListItem>();
     private bool isInit;
 
-    public List<AchievementListItem> ListItems
-    {
-        get { return listItems; }
-    }
-
     /// <summary>Makes the items once; later calls do nothing.</summary>
     public void Init()
     {

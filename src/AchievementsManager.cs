@@ -54,16 +54,6 @@ public class AchievementsManager : MonoSingleton<AchievementsManager>, ISaveGame
         get { HookTournament(); EnsureBuilt(); return tournamentsJoinedAchievement; }
     }
 
-    public Achievement GetAchievement(string shortKey)
-    {
-        EnsureBuilt();
-        if (tournamentsJoinedAchievement != null && tournamentsJoinedAchievement.ShortKey == shortKey)
-        {
-            return tournamentsJoinedAchievement;
-        }
-        return achievements.Find(a => a.ShortKey == shortKey);
-    }
-
     public void AddTournamentJoined()
     {
         TournamentsJoined++;

@@ -26,7 +26,6 @@ public class AutoCreatureUpgradeListItem : MonoBehaviour
     private AutoCreatureSlot ownerSlot;
     private bool isRequireUpdate;
 
-    public AutoCreatureSlot OwnerSlot { get { return ownerSlot; } }
 
     private void Awake()
     {

@@ -58,7 +58,6 @@ public class CoopGameManager : MonoSingleton<CoopGameManager>
     public int Tier { get; private set; }
     public bool IsBoss { get; private set; }
     public float TimeRemaining { get; private set; }
-    public List<CoopManager.CoopHelper> Helpers { get { return helpers; } }
 
     /// <summary>Half the visible field in world units (x: to the right edge, y: to the top).</summary>
     public Vector2 ScreenSize

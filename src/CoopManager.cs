@@ -168,7 +168,7 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
         if (IsLoggedIn && !isCheckingThanks && Time.realtimeSinceStartup >= nextThanksCheck)
         {
             nextThanksCheck = Time.realtimeSinceStartup + thanksCheckInterval;
-            StartCoroutine(CheckThanksCoroutine(null));
+            StartCoroutine(CheckThanksCoroutine());
         }
     }
 
@@ -539,12 +539,7 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
     }
 
     /// <summary>Counts the thanks waiting to be claimed (HasNotification).</summary>
-    public void CheckThanks(Action done = null)
-    {
-        StartCoroutine(CheckThanksCoroutine(done));
-    }
-
-    private IEnumerator CheckThanksCoroutine(Action done)
+    private IEnumerator CheckThanksCoroutine()
     {
         isCheckingThanks = true;
         if (IsLoggedIn)
@@ -558,7 +553,6 @@ public class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHandler
             }
         }
         isCheckingThanks = false;
-        if (done != null) done();
     }
 
     private static ParseQuery<ParseObject> UnclaimedThanksQuery()

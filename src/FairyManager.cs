@@ -26,7 +26,6 @@ public class FairyManager : MonoSingleton<FairyManager>
     public int FairiesCaught { get; private set; }
     public float NextFairyTime { get; private set; }
     public Fairy.Bonus? LastBonus { get; private set; }
-    public bool IsBoostActive { get { return activeBoost != null; } }
 
     Stat activeBoost;
     float boostEndTime;

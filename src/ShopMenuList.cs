@@ -26,8 +26,6 @@ public class ShopMenuList : MonoBehaviour
     private readonly List<ShopMenuListItem> listItems = new List<ShopMenuListItem>();
     private bool isInit;
 
-    public IList<ShopMenuListItem> ListItems { get { return listItems.AsReadOnly(); } }
-
     public void Init()
     {
         if (isInit) return;

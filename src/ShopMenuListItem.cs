@@ -17,8 +17,6 @@ public class ShopMenuListItem : MonoBehaviour
     private ShopItem shopItem;
     private bool isButtonWired;
 
-    public ShopItem ShopItem { get { return shopItem; } }
-
     public bool IsAvailable
     {
         get { return shopItem != null && (shopItem.enabledDelegate == null || shopItem.enabledDelegate()); }

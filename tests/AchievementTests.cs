@@ -26,8 +26,11 @@ public class AchievementTests : ProgressionTest
         return popUp;
     }
 
-    /// <summary>The rows of the achievements pop-up, in data order: clicker, hunter, boss hunter, rich.</summary>
-    static AchievementListItem Row(AchievementsPopUp popUp, int index) => popUp.achievementList.ListItems[index];
+    /// <summary>The pop-up's row showing an achievement's name, in data order: clicker, hunter, boss hunter, rich.</summary>
+    static AchievementListItem Row(AchievementsPopUp popUp, int index) =>
+        Object.FindObjectsOfType<AchievementListItem>().Single(r => r.nameText.text == AchievementsManager.Instance.Achievements[index].Name);
+
+    static int StarsLit(AchievementListItem row) => row.starSprites.Count(s => s.IsEnabled);
 
     static int Gems => PlayerSystem.Instance.Gems;
 
@@ -42,7 +45,7 @@ public class AchievementTests : ProgressionTest
 
         Click(clicker.claimButton);
         Assert.Equal(gems + 5, Gems);
-        Assert.Equal(1, AchievementsManager.Instance.GetAchievement("clicker").CurrentLevel);
+        Assert.Equal(1, StarsLit(clicker));
         Assert.False(clicker.claimButton.IsEnabled);
         Click(clicker.claimButton);
         Assert.Equal(gems + 5, Gems);
@@ -62,9 +65,8 @@ public class AchievementTests : ProgressionTest
         Reopen(keepLocalData: true);
         StartGame();
         Assert.Equal(5, Gems);
-        Achievement clicker = AchievementsManager.Instance.GetAchievement("clicker");
-        Assert.Equal(1, clicker.CurrentLevel);
-        Assert.False(clicker.IsTargetReached);
-        Assert.False(Row(OpenFromMenu<AchievementsPopUp>(), 0).claimButton.IsEnabled);
+        AchievementListItem clicker = Row(OpenFromMenu<AchievementsPopUp>(), 0);
+        Assert.Equal(1, StarsLit(clicker));
+        Assert.False(clicker.claimButton.IsEnabled);
     }
 }

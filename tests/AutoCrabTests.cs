@@ -12,7 +12,7 @@ public class AutoCrabTests : CombatTest
 
     static AutoCreatureUpgradeListItem RowOf(AutoCreatureSlot queen)
     {
-        return UIManager.Instance.uiAutoCreatureList.GetComponentsInChildren<AutoCreatureUpgradeListItem>().Single(r => r.OwnerSlot == queen);
+        return UIManager.Instance.uiAutoCreatureList.GetComponentsInChildren<AutoCreatureUpgradeListItem>().Single(r => r.nameText.text == queen.CreatureName);
     }
 
     static void GiveGold(BigNumber gold)
@@ -58,7 +58,7 @@ public class AutoCrabTests : CombatTest
         AutoCreatureSlot second = (AutoCreatureSlot)AutoCreatureSystem.Instance.CreatureSlots[1];
         BigNumber price = FormulaCalculations.CalculateAutoCreatureUpgradeCost(FirstQueen, 0, false);
         GiveGold(price - 1);
-        Assert.DoesNotContain(UIManager.Instance.uiAutoCreatureList.GetComponentsInChildren<AutoCreatureUpgradeListItem>(), r => r.OwnerSlot == second);
+        Assert.DoesNotContain(UIManager.Instance.uiAutoCreatureList.GetComponentsInChildren<AutoCreatureUpgradeListItem>(), r => r.nameText.text == second.CreatureName);
         GiveGold(BigNumber.ONE);
         Assert.NotNull(RowOf(second));
         Assert.True(second.IsLocked);

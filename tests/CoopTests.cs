@@ -90,8 +90,7 @@ public class CoopTests : OnlineTest
         Assert.True(FrameLoop.RunUntil(() => Battle.battleStartPopUp.gameObject.activeSelf, 600));
         Assert.Equal(GameManager.GameMode.Special_Coop, GameManager.Instance.CurrentGameMode);
         // Helpers come from the nearest tier first, at most three; the start pop-up names them.
-        Assert.Equal(new[] { "Coral Knight", "Reef Guard", "Tide Runner" }, Battle.Helpers.Select(h => h.PlayerName).OrderBy(n => n));
-        Assert.Equal(Battle.Helpers.Select(h => h.PlayerName), Battle.battleStartPopUp.helperNameText.Select(t => t.text));
+        Assert.Equal(new[] { "Coral Knight", "Reef Guard", "Tide Runner" }, Battle.battleStartPopUp.helperNameText.Select(t => t.text).OrderBy(n => n));
         BeginFight();
 
         // The helpers' king crabs come on their own; a tap sends the player's beside them.
@@ -211,7 +210,8 @@ public class CoopTests : OnlineTest
             thanks["claimed"] = false;
             thanks.SaveAsync().Wait();
         }
-        Coop.CheckThanks();
+        // The game counts them at its next check, a few minutes on.
+        FrameLoop.RunFrame(Coop.thanksCheckInterval);
         FrameLoop.RunFrames(3);
         Assert.True(Coop.HasNotification);
 

@@ -41,6 +41,7 @@ public class FairyTests : EconomyTest
         Fairy fairy = PlayUntilTheFairyComes(300);
         Assert.Equal(Fairy.Kind.AdBonus, fairy.CurrentKind);
         int gems = PlayerSystem.Instance.Gems;
+        int damage = GlobalStatSystem.Instance.AllCreatureDamageIncrease;
 
         TapOn(fairy);
         var popUp = (FairyAdPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.FAIRY_AD);
@@ -48,7 +49,7 @@ public class FairyTests : EconomyTest
         Click(popUp.yesButton);
 
         Assert.False(popUp.collectRewardButton.gameObject.activeSelf);
-        Assert.False(FairyManager.Instance.IsBoostActive);
+        Assert.Equal(damage, GlobalStatSystem.Instance.AllCreatureDamageIncrease);
         Assert.Equal(gems, (int)PlayerSystem.Instance.Gems);
     }
 
@@ -71,7 +72,6 @@ public class FairyTests : EconomyTest
         Assert.Equal(damage + FairyManager.Instance.damageBoostPercent, GlobalStatSystem.Instance.AllCreatureDamageIncrease);
 
         FrameLoop.RunSeconds(FairyManager.Instance.boostDuration + 0.1f);
-        Assert.False(FairyManager.Instance.IsBoostActive);
         Assert.Equal(damage, GlobalStatSystem.Instance.AllCreatureDamageIncrease);
     }
 }

@@ -15,20 +15,21 @@ public class ShopTests : EconomyTest
         File.WriteAllText(Path.Combine(Application.temporaryCachePath, "IAPProductCatalog.json"), ProductCatalog.Serialize(catalog));
     }
 
-    /// <summary>Starts the game and opens the shop tab; returns the row selling the item.</summary>
-    static ShopMenuListItem OpenShopAt(string shortKey)
+    /// <summary>Starts the game and opens the shop tab; returns the row showing the item's name, and its product.</summary>
+    static ShopMenuListItem OpenShopAt(string shortKey, out string productId)
     {
         StartGame();
         FrameLoop.RunFrames(20);
         Click(UIManager.Instance.uiMenuTabButtons[4]);
-        return UIManager.Instance.uiShop.GetComponent<ShopMenuList>().ListItems.First(i => i.ShopItem.shortKey == shortKey);
+        ShopItem item = ShopManager.Instance.Items.First(i => i.shortKey == shortKey);
+        productId = item.identifier;
+        return Object.FindObjectsOfType<ShopMenuListItem>().Single(r => r.nameText.text == item.Name);
     }
 
     [Fact]
     public void Shop_AGemPackIsGrantedOnlyWhenPaidAndOnlyOnce()
     {
-        ShopMenuListItem row = OpenShopAt("gems1");
-        string productId = row.ShopItem.identifier;
+        ShopMenuListItem row = OpenShopAt("gems1", out string productId);
         StoreSells((productId, ProductType.Consumable));
 
         Click(row.buyButton);
@@ -46,7 +47,7 @@ public class ShopTests : EconomyTest
     [Fact]
     public void AGemPerkIsRefusedWhenShortAndTakesItsPriceOtherwise()
     {
-        ShopMenuListItem row = OpenShopAt("dmgmultiply");
+        ShopMenuListItem row = OpenShopAt("dmgmultiply", out _);
         PlayerSystem.Instance.IncreaseProgress(30);
         GiveGems(99);
         Assert.True(row.buyButton.IsEnabled);
@@ -66,7 +67,7 @@ public class ShopTests : EconomyTest
     [Fact]
     public void RestoreGivesBackAnOwnedCrabPackOnANewDeviceButNeverTwice()
     {
-        string gemsId = OpenShopAt("gems1").ShopItem.identifier;
+        OpenShopAt("gems1", out string gemsId);
         ShopItem pack = ShopManager.Instance.FindItem(gemsId.Replace("gems1", "bundle.evmevancrab"));
         StoreSells((pack.identifier, ProductType.NonConsumable));
         IAPAgent.MarkNextPurchasePaid(pack.identifier);
@@ -75,7 +76,7 @@ public class ShopTests : EconomyTest
         Assert.Equal(180, (int)PlayerSystem.Instance.Gems);
 
         Reopen(keepLocalData: false);
-        OpenShopAt("gems1");
+        OpenShopAt("gems1", out _);
         ShopMenuList shop = UIManager.Instance.uiShop.GetComponent<ShopMenuList>();
         Assert.True(SpecialCreatureSystem.Instance.GetCreatureSlotByCreatureType(SpecialCreatureSystem.CreatureType.EvmevanCrab).IsLocked);
         for (int i = 0; i < 2; i++)
