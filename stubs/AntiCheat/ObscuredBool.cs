@@ -6,7 +6,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 {
 	/// <summary>A bool stored as a random-keyed int: the low bit of hiddenValue ^ key is the value.</summary>
 	[Serializable, JsonConverter(typeof(ObscuredJsonConverter))]
-	public struct ObscuredBool : IEquatable<ObscuredBool>, IComparable<ObscuredBool>, IComparable<bool>, IComparable
+	public struct ObscuredBool : IEquatable<ObscuredBool>
 	{
 		private int currentCryptoKey;
 		private int hiddenValue;
@@ -31,9 +31,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			return false;
 		}
 		public override int GetHashCode() { return GetDecrypted().GetHashCode(); }
-		public int CompareTo(ObscuredBool other) { return GetDecrypted().CompareTo(other.GetDecrypted()); }
-		public int CompareTo(bool other) { return GetDecrypted().CompareTo(other); }
-		public int CompareTo(object obj) { return obj is ObscuredBool o ? CompareTo(o) : GetDecrypted().CompareTo(obj); }
 		public override string ToString() { return GetDecrypted().ToString(); }
 	}
 }

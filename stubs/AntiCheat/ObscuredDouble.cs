@@ -6,7 +6,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 {
 	/// <summary>A double stored as its bit pattern XORed with a per-instance random key.</summary>
 	[Serializable, JsonConverter(typeof(ObscuredJsonConverter))]
-	public struct ObscuredDouble : IEquatable<ObscuredDouble>, IComparable<ObscuredDouble>, IComparable<double>, IComparable, IFormattable
+	public struct ObscuredDouble : IEquatable<ObscuredDouble>
 	{
 		private long currentCryptoKey;
 		private long hiddenValue;
@@ -31,10 +31,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			return false;
 		}
 		public override int GetHashCode() { return GetDecrypted().GetHashCode(); }
-		public int CompareTo(ObscuredDouble other) { return GetDecrypted().CompareTo(other.GetDecrypted()); }
-		public int CompareTo(double other) { return GetDecrypted().CompareTo(other); }
-		public int CompareTo(object obj) { return obj is ObscuredDouble o ? CompareTo(o) : GetDecrypted().CompareTo(obj); }
 		public override string ToString() { return GetDecrypted().ToString(); }
-		public string ToString(string format, IFormatProvider provider) { return GetDecrypted().ToString(format, provider); }
 	}
 }

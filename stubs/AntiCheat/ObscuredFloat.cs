@@ -6,7 +6,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 {
 	/// <summary>A float stored as its bit pattern XORed with a per-instance random key.</summary>
 	[Serializable, JsonConverter(typeof(ObscuredJsonConverter))]
-	public struct ObscuredFloat : IEquatable<ObscuredFloat>, IComparable<ObscuredFloat>, IComparable<float>, IComparable, IFormattable
+	public struct ObscuredFloat : IEquatable<ObscuredFloat>
 	{
 		private int currentCryptoKey;
 		private int hiddenValue;
@@ -31,10 +31,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			return false;
 		}
 		public override int GetHashCode() { return GetDecrypted().GetHashCode(); }
-		public int CompareTo(ObscuredFloat other) { return GetDecrypted().CompareTo(other.GetDecrypted()); }
-		public int CompareTo(float other) { return GetDecrypted().CompareTo(other); }
-		public int CompareTo(object obj) { return obj is ObscuredFloat o ? CompareTo(o) : GetDecrypted().CompareTo(obj); }
 		public override string ToString() { return GetDecrypted().ToString(); }
-		public string ToString(string format, IFormatProvider provider) { return GetDecrypted().ToString(format, provider); }
 	}
 }

@@ -6,7 +6,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 {
 	/// <summary>An int whose plain value never sits in memory: it is stored XORed with a per-instance random key.</summary>
 	[Serializable, JsonConverter(typeof(ObscuredJsonConverter))]
-	public struct ObscuredInt : IEquatable<ObscuredInt>, IComparable<ObscuredInt>, IComparable<int>, IComparable, IFormattable
+	public struct ObscuredInt : IEquatable<ObscuredInt>
 	{
 		private int currentCryptoKey;
 		private int hiddenValue;
@@ -41,10 +41,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			return false;
 		}
 		public override int GetHashCode() { return GetDecrypted().GetHashCode(); }
-		public int CompareTo(ObscuredInt other) { return GetDecrypted().CompareTo(other.GetDecrypted()); }
-		public int CompareTo(int other) { return GetDecrypted().CompareTo(other); }
-		public int CompareTo(object obj) { return obj is ObscuredInt o ? CompareTo(o) : GetDecrypted().CompareTo(obj); }
 		public override string ToString() { return GetDecrypted().ToString(); }
-		public string ToString(string format, IFormatProvider provider) { return GetDecrypted().ToString(format, provider); }
 	}
 }

@@ -6,7 +6,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 {
 	/// <summary>A long stored XORed with a per-instance random key.</summary>
 	[Serializable, JsonConverter(typeof(ObscuredJsonConverter))]
-	public struct ObscuredLong : IEquatable<ObscuredLong>, IComparable<ObscuredLong>, IComparable<long>, IComparable, IFormattable
+	public struct ObscuredLong : IEquatable<ObscuredLong>
 	{
 		private long currentCryptoKey;
 		private long hiddenValue;
@@ -31,10 +31,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			return false;
 		}
 		public override int GetHashCode() { return GetDecrypted().GetHashCode(); }
-		public int CompareTo(ObscuredLong other) { return GetDecrypted().CompareTo(other.GetDecrypted()); }
-		public int CompareTo(long other) { return GetDecrypted().CompareTo(other); }
-		public int CompareTo(object obj) { return obj is ObscuredLong o ? CompareTo(o) : GetDecrypted().CompareTo(obj); }
 		public override string ToString() { return GetDecrypted().ToString(); }
-		public string ToString(string format, IFormatProvider provider) { return GetDecrypted().ToString(format, provider); }
 	}
 }

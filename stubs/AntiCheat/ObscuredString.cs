@@ -6,7 +6,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 {
 	/// <summary>A string whose characters are stored XORed with a per-instance random key; null stays null.</summary>
 	[Serializable, JsonConverter(typeof(ObscuredJsonConverter))]
-	public sealed class ObscuredString : IEquatable<ObscuredString>, IComparable<ObscuredString>, IComparable
+	public sealed class ObscuredString : IEquatable<ObscuredString>
 	{
 		private readonly char[] currentCryptoKey;
 		private readonly char[] hiddenValue;
@@ -39,8 +39,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			return false;
 		}
 		public override int GetHashCode() { return GetDecrypted().GetHashCode(); }
-		public int CompareTo(ObscuredString other) { return string.CompareOrdinal(GetDecrypted(), (string)other); }
-		public int CompareTo(object obj) { return string.CompareOrdinal(GetDecrypted(), obj is ObscuredString o ? (string)o : obj as string); }
 		public override string ToString() { return GetDecrypted(); }
 	}
 }

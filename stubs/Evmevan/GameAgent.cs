@@ -21,7 +21,6 @@ public class GameAgent
 	private static GameAgent instance;
 	private readonly List<Action<GSCode>> extraLoginCallbacks = new List<Action<GSCode>>();
 	private string accountId = string.Empty;
-	private string displayName = string.Empty;
 
 	public static GameAgent Instance { get { return createInstanceIfNeed(); } }
 
@@ -31,11 +30,10 @@ public class GameAgent
 	}
 
 	/// <summary>Test hook: the player is signed in with this account, and waiting login callbacks get SUCCESS.</summary>
-	public static void SimulateSignIn(string accountId, string displayName = "Player")
+	public static void SimulateSignIn(string accountId)
 	{
 		GameAgent agent = createInstanceIfNeed();
 		agent.accountId = accountId ?? string.Empty;
-		agent.displayName = displayName ?? string.Empty;
 		agent.NotifyLogin(agent.isLogined() ? GSCode.SUCCESS : GSCode.SIGN_IN_REQUIRED);
 	}
 
@@ -44,7 +42,6 @@ public class GameAgent
 	{
 		GameAgent agent = createInstanceIfNeed();
 		agent.accountId = string.Empty;
-		agent.displayName = string.Empty;
 	}
 
 	public void addExtraLoginCallback(Action<GSCode> callback)

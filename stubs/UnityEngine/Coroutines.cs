@@ -34,24 +34,6 @@ namespace UnityEngine
         public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
         public override bool keepWaiting => m_Predicate();
     }
-    /// <summary>Waits in unscaled time (Time.realtimeSinceStartup, which the frame loop advances).</summary>
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        double m_until = -1;
-        public float waitTime { get; set; }
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (m_until < 0) m_until = Time.s_realtime + waitTime - 1e-6;
-                bool wait = Time.s_realtime < m_until;
-                if (!wait) m_until = -1;
-                return wait;
-            }
-        }
-        public override void Reset() { m_until = -1; }
-    }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour m_owner;

@@ -9,9 +9,6 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        /// <summary>Number of runtime listeners (host/test inspection).</summary>
-        public abstract int ListenerCount { get; }
-        public abstract void RemoveAllListeners();
         /// <summary>Instantiate copies only persistent (inspector) listeners, which don't exist headless: a fresh event.</summary>
         internal UnityEventBase CloneForInstantiate() => (UnityEventBase)Activator.CreateInstance(GetType());
     }
@@ -19,9 +16,7 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase<TDelegate> : UnityEventBase where TDelegate : Delegate
     {
         readonly List<TDelegate> m_listeners = new List<TDelegate>();
-        public override int ListenerCount => m_listeners.Count;
         public void AddListener(TDelegate call) { if (call != null) m_listeners.Add(call); }
-        public override void RemoveAllListeners() => m_listeners.Clear();
         /// <summary>Calls every listener; one that throws is logged and the rest still run (as Unity does).</summary>
         internal void Each(Action<TDelegate> a)
         {
