@@ -163,7 +163,7 @@ public class ArtifactManager : MonoSingleton<ArtifactManager>, ISaveGameDataHand
             ArtifactSaveData saved;
             if (data.TryGetValue(artifact.Id, out saved) && saved != null)
             {
-                SetArtifactLevel(artifact, saved.Lvl, saved.Relics != null ? saved.Relics : new BigNumber(0));
+                SetArtifactLevel(artifact, saved.Lvl, saved.Relics);
             }
             else if (artifact.IsOwned)
             {
