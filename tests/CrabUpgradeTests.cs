@@ -39,20 +39,35 @@ public class CrabUpgradeTests : CombatTest
     }
 
     [Fact]
-    public void CrabUpgrade_TheUpgradeButtonLevelsEveryCrabForTheLevelsPrice()
+    public void CrabUpgrade_TheUpgradeButtonLevelsEveryCrabForTheLevelsPriceWhichRisesWithTheLevel()
     {
         StartGame();
         BigNumber price = CostOfLevels(1);
-        GiveGold(price + 3);
+        GiveGold(CostOfLevels(10) + 3);
+        BigNumber gold = PlayerSystem.Instance.Gold;
         BigNumber damage = FirstCrab.FinalDamage;
 
         ClickUpgrade();
 
         Assert.All(PlayerCreatureSystem.Instance.CreatureSlots, crab => Assert.Equal(2, (int)crab.Level));
-        Assert.Equal(new BigNumber(3), (BigNumber)PlayerSystem.Instance.Gold);
-        Assert.Equal(new BigNumber(3), PlayerSystem.Instance.DisplayedGold);
+        Assert.Equal(price, BigNumber.Round(gold - PlayerSystem.Instance.Gold));
         Assert.True(FirstCrab.FinalDamage > damage);
         Assert.Contains(UIManager.Instance.uiPlayerCreatureList.GetComponentsInChildren<Transform>(), t => t.name == "creatureLevelUpEffect");
+
+        // Nine more levels: each costs at least the one before, and the ten cost their sum.
+        BigNumber last = price;
+        for (int i = 0; i < 9; i++)
+        {
+            gold = PlayerSystem.Instance.Gold;
+            ClickUpgrade();
+            BigNumber spent = BigNumber.Round(gold - PlayerSystem.Instance.Gold);
+            Assert.True(spent >= last);
+            last = spent;
+        }
+        Assert.Equal(11, (int)FirstCrab.Level);
+        Assert.True(last > price);
+        Assert.Equal(new BigNumber(3), (BigNumber)PlayerSystem.Instance.Gold);
+        Assert.Equal(new BigNumber(3), PlayerSystem.Instance.DisplayedGold);
     }
 
     [Fact]
@@ -71,25 +86,6 @@ public class CrabUpgradeTests : CombatTest
         ClickUpgrade();
         Assert.Equal(1, (int)FirstCrab.Level);
         Assert.False(AllCrabsRow.upgradeButton.IsEnabled);
-    }
-
-    [Fact]
-    public void ALevelCostsMoreTheHigherTheCrabsAre()
-    {
-        StartGame();
-        GiveGold(new BigNumber(1000));
-        BigNumber gold = PlayerSystem.Instance.Gold;
-        BigNumber[] spent = new BigNumber[10];
-        for (int i = 0; i < spent.Length; i++)
-        {
-            ClickUpgrade();
-            spent[i] = BigNumber.Round(gold - PlayerSystem.Instance.Gold);
-            gold = PlayerSystem.Instance.Gold;
-        }
-        Assert.Equal(11, (int)FirstCrab.Level);
-        for (int i = 1; i < spent.Length; i++)
-            Assert.True(spent[i] >= spent[i - 1]);
-        Assert.True(spent[9] > spent[0]);
     }
 
     [Fact]

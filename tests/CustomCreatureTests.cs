@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -33,7 +34,13 @@ public class CustomCreatureTests : EconomyTest
         Assert.Equal(2, Acquire("kc_1_body").Level);
         Assert.Equal((1, 1, 1), (newSets, creatures.CurrentBonusSetDmg, creatures.TotalUniqueBodyPartsCollected));
 
-        // The crab tab's all-crabs row opens the king crab's pop-up, whose collection counts the set once.
+        // A rare set counts three times a common one.
+        foreach (string part in new[] { "kc_2_body", "kc_2_clawleft", "kc_2_clawright" })
+            Acquire(part);
+        Assert.Equal((2, 4), (newSets, creatures.CurrentBonusSetDmg));
+        Assert.True(creatures.GetCreatureSetNoDict()["kc_2_set"].isNew);
+
+        // The crab tab's all-crabs row opens the king crab's pop-up, whose collection counts each set once.
         Click(UIManager.Instance.uiMenuTabButtons[0]);
         Assert.True(UIManager.Instance.uiPlayerCreatureList.GetComponentInChildren<AllPlayerCreatureUpgradeListItem>().listItem.SimulateClick());
         FrameLoop.RunFrame();
@@ -41,16 +48,6 @@ public class CustomCreatureTests : EconomyTest
         var details = (CustomCreatureDetailsPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.CUSTOM_CREATURE_DETAILS);
         Click(details.collectionButton);
         Assert.True(details.collectionCointainer.activeSelf);
-        Assert.Single(details.collectionTabUI.GetComponentsInChildren<CollectionItemUI>(), cell => cell.setAmountText.text == "x1");
-    }
-
-    [Fact]
-    public void ARareSetCountsThreeTimesACommonOne()
-    {
-        StartGame();
-        foreach (string part in new[] { "body", "clawleft", "clawright", "legs" })
-            Acquire("kc_2_" + part);
-        Assert.Equal(3, CustomCreatureManager.Instance.CurrentBonusSetDmg);
-        Assert.True(CustomCreatureManager.Instance.GetCreatureSetNoDict()["kc_2_set"].isNew);
+        Assert.Equal(2, details.collectionTabUI.GetComponentsInChildren<CollectionItemUI>().Count(cell => cell.setAmountText.text == "x1"));
     }
 }

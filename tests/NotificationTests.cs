@@ -15,7 +15,12 @@ public class NotificationTests : EconomyTest
     /// <summary>A prestiged player in play, the tournament's end time fetched.</summary>
     static void PlayAsPrestigedPlayer()
     {
-        ParseServerStandIn.Define("getTournamentEndTimeForNotification", r => (TournamentEnd - DateTime.Now).TotalSeconds);
+        // Weekly tournaments, joinable for three days from Monday 00:00 UTC: the server's clock stands in the week
+        // of Monday 2 January 2090 as far before the join's end as TournamentEnd is ahead of the device.
+        ParseServerStandIn.TournamentPeriod = TimeSpan.FromDays(7);
+        ParseServerStandIn.TournamentJoinWindow = TimeSpan.FromDays(3);
+        DateTime joinEnd = new DateTime(2090, 1, 5, 0, 0, 0, DateTimeKind.Utc);
+        ParseServerStandIn.Clock = () => joinEnd - (TournamentEnd - DateTime.Now);
         StartGame();
         PlayerSystem.Instance.IncreasePrestigeCount();
         FrameLoop.RunFrames(10);
