@@ -17,7 +17,7 @@ public partial class EffectsManager
         sceneEffects[effect] = visualEffect;
     }
 
-    /// <summary>The effect's scene object (the registered one, else the wired one), or null.</summary>
+    /// <summary>The effect's scene object (the registered one, else the wired one: for a pooled effect its next copy), or null.</summary>
     public VisualEffect GetSceneEffect(Effects effect)
     {
         GameObject effectsObject = GetEffectsObject(effect);
