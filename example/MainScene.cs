@@ -431,30 +431,33 @@ public static class MainScene
         }
         // The reward bubbles' arrows, whose height places a bubble above what it points at.
         foreach (MiniPopup bubble in root.GetComponentsInChildren<MiniPopup>(true)) bubble.arrow.SetSprite("ui_minipopup_arrow");
-        // The offline gold's collect effect, played by name.
-        root.GetComponentInChildren<EffectsManager>(true).effectObjects.Add(new EffectsManager.EffectObject { effect = EffectsManager.Effects.Offline_Gold, effectObject = ui.offlineGoldEffect.gameObject });
-        // The three families' evolve effects, played by name.
+        // The effects manager's effect objects, inactive until played: the offline gold's collect effect; pieces of their kind for
+        // its fields that need more than a blank object, and for the scene effects it has no field for (an idol quest's view
+        // shows the idol over its glow, a boost's start a banner).
         EffectsManager effects = root.GetComponentInChildren<EffectsManager>(true);
-        foreach (EffectsManager.Effects evolve in new[] { EffectsManager.Effects.Evolve_A, EffectsManager.Effects.Evolve_B, EffectsManager.Effects.Evolve_C })
+        effects.offlineGoldEffect = ui.offlineGoldEffect.gameObject;
+        foreach ((Type type, string names) in new[] { (typeof(EvolveEffect), "evolveEffectA evolveEffectB evolveEffectC"),
+            (typeof(BurrowCrabBuyEffect), "evmevanCrabBuyEffect"), (typeof(VisualEffect), "tapperCrabEffect"),
+            (typeof(FairyEventTriggerEffect), "IdolQuestObtain_GoldenRay IdolQuestObtain_BurrowerCrab IdolQuestObtain_MiniCrab IdolQuestComplete_GoldenRay IdolQuestComplete_BurrowerCrab IdolQuestComplete_MiniCrab"),
+            (typeof(QueenUnlockEffect), "QueenUnlockMini_A QueenUnlockMini_B QueenUnlockMini_C"), (typeof(GemSetCompleteEffect), "DamageBoostStartBolt AbyssRushEffect"),
+            (typeof(CapBurstingChestEffect), "GemBox"), (typeof(EasterEventRewardEffect), "EasterEventReward") })
         {
-            EvolveEffect effect = Piece<EvolveEffect>(effects, evolve.ToString());
-            FillArt(effect, new List<Type>());
-            effects.effectObjects.Add(new EffectsManager.EffectObject { effect = evolve, effectObject = effect.gameObject });
+            foreach (string name in names.Split(' '))
+            {
+                Component effect = Add(type, name, null, effects.transform);
+                FillArt(effect, new List<Type>());
+                effect.gameObject.SetActive(false);
+                if (Enum.TryParse(name, out EffectsManager.Effects sceneEffect)) effects.AddSceneEffect(sceneEffect, (VisualEffect)effect);
+                else typeof(EffectsManager).GetField(name).SetValue(effects, effect.gameObject);
+            }
         }
-        // The burst where a skin or golden crab is bought.
-        effects.effectObjects.Add(new EffectsManager.EffectObject { effect = EffectsManager.Effects.BuyEvmevanCrab, effectObject = Piece<VisualEffect>(effects, "BuyEvmevanCrab").gameObject });
-        // The faction event's reward chest, bursting with what the results pop-up gives.
-        CapBurstingChestEffect gemBox = Piece<CapBurstingChestEffect>(effects, "GemBox");
-        FillArt(gemBox, new List<Type>());
-        gemBox.gameObject.SetActive(false);
-        effects.effectObjects.Add(new EffectsManager.EffectObject { effect = EffectsManager.Effects.GemBox, effectObject = gemBox.gameObject });
         // The pearl crabs that fly up with a VIP day's pearls, played by name.
         PearlCrabEffect pearlCrab = Piece<PearlCrabEffect>(effects, "PearlCrab");
         pearlCrab.crabTransforms = Pieces<Transform>(pearlCrab, "Crab", 3);
         pearlCrab.pearlExplodeParticleSystems = Pieces<ParticleSystem>(pearlCrab, "PearlExplode", 3);
         FillArt(pearlCrab, new List<Type>());
         pearlCrab.gameObject.SetActive(false);
-        effects.effectObjects.Add(new EffectsManager.EffectObject { effect = EffectsManager.Effects.PearlCrab, effectObject = pearlCrab.gameObject });
+        effects.AddSceneEffect(EffectsManager.Effects.PearlCrab, pearlCrab);
         // A tap on the king mount's crab opens the pop-up that uses or buys its skill.
         tk2dUIItem mountTap = root.GetComponentInChildren<KingMountManager>(true).kingMount.kingCrab.gameObject.AddComponent<tk2dUIItem>();
         mountTap.OnClick += () => buyMountSkill.ShowPopUp();

@@ -32,7 +32,7 @@ public class StatisticsTests : ProgressionTest
 
         // The rich achievement counts the gold earned.
         popUp.HidePopUp();
-        AchievementListItem rich = AchievementTests.OpenFromMenu<AchievementsPopUp>().achievementList.ListItems[3];
+        AchievementListItem rich = AchievementTests.Row(AchievementTests.OpenFromMenu<AchievementsPopUp>(), 3);
         Assert.Equal(gold + " / 10K", rich.progressBarText.text);
     }
 
