@@ -16,6 +16,8 @@ public abstract class GameTest
     protected GameTest()
     {
         FrameLoop.Reset();
+        // Every test draws the same random numbers, whatever ran before it.
+        UnityEngine.Random.InitState(1);
         DropPlainSingletons();
         ParseServerStandIn.Reset();
         GameAgent.SimulateSignOut();

@@ -251,7 +251,7 @@ namespace Parse
         }
 
         /// <summary>
-        /// Adds seed data: {"events": [...], "objects": {"ClassName": [{fields in Parse's JSON encoding}]}}.
+        /// Adds seed data (called before the first request, in place of the seed file): {"events": [...], "objects": {"ClassName": [{fields in Parse's JSON encoding}]}}.
         /// An event has "eventCode", "eventData" (text or object), optional "minVersionCode", and either
         /// "startDate"/"endDate" (ISO, UTC), "startInHours"/"endInHours" (from now), or "recurrence"
         /// ("daily", "weekly", "monthly") with optional "durationHours". A "_User" row's "password" becomes its password.
