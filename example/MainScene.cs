@@ -458,8 +458,10 @@ public static class MainScene
         FillArt(pearlCrab, new List<Type>());
         pearlCrab.gameObject.SetActive(false);
         effects.AddSceneEffect(EffectsManager.Effects.PearlCrab, pearlCrab);
-        // A tap on the king mount's crab opens the pop-up that uses or buys its skill.
-        tk2dUIItem mountTap = root.GetComponentInChildren<KingMountManager>(true).kingMount.kingCrab.gameObject.AddComponent<tk2dUIItem>();
+        // The king mount stays hidden until the game shows an owned one. A tap on its crab opens the pop-up that uses or buys its skill.
+        KingMount kingMount = root.GetComponentInChildren<KingMountManager>(true).kingMount;
+        kingMount.gameObject.SetActive(false);
+        tk2dUIItem mountTap = kingMount.kingCrab.gameObject.AddComponent<tk2dUIItem>();
         mountTap.OnClick += () => buyMountSkill.ShowPopUp();
         // The artifact row's item prefab, filled like the rest.
         ArtifactItem artifactItem = Prefab("ArtifactItem", new[] { typeof(ArtifactItem) }, active: true).GetComponent<ArtifactItem>();

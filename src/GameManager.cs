@@ -149,6 +149,7 @@ public class GameManager : MonoSingleton<GameManager>
         StartCoroutine(CheckOfferButtonsWhenPromotionsLoaded());
         OfflineGoldPopUp.CheckOfflineGold();
         MonoSingleton<CustomCreatureManager>.Instance.StartGame();
+        MonoSingleton<KingMountManager>.Instance.ShowMount(MonoSingleton<KingMountManager>.Instance.HasKingMount);
         MonoSingleton<TutorialManager>.Instance.PlayIntroduction(ShowStartPopUps);
         SaveGame(true);
     }

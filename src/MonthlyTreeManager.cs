@@ -47,6 +47,11 @@ public class MonthlyTreeManager : MonoSingleton<MonthlyTreeManager>
     public void Show()
     {
         BingoCard<MonthlySkillManager.MonthlySkill> card = MonoSingleton<MonthlySkillManager>.Instance.MonthlyBingoCard;
+        // Before the month's card is dealt (the MONTHLY_GENE preparation) there is nothing to show.
+        if (card == null)
+        {
+            return;
+        }
         // Each month brings a new card, so the cells take its runes on every showing.
         for (int i = 0; i < card.ItemCount; i++)
         {

@@ -46,6 +46,13 @@ public class KingMountTests : MonthlyEventTest
         Assert.False(Mount.IsAttacking);
         Assert.True(Mount.kingMount.TotalDamageDealt > BigNumber.ZERO);
         Assert.Equal(0, (int)PlayerSystem.Instance.Gems);
+
+        // The owned mount comes with the next start.
+        GameManager.Instance.SaveGame(true);
+        Reopen(keepLocalData: true);
+        StartGame();
+        FrameLoop.RunFrames(60);
+        Assert.True(Mount.IsKingMountActive);
     }
 
     [Fact]
