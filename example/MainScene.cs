@@ -210,11 +210,10 @@ public static class MainScene
         powerUpDetails.talentItemPrefab = Prefab("TalentItem", new[] { typeof(tk2dUIItem), typeof(PowerUpDetailsPopUpTalentItem) }, active: true);
         // The menu's buttons and the pop-ups they open (those no pop-up type names), and its options.
         MenuPopUp menu = (MenuPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.MENU).popUp;
-        menu.entries = new[] { typeof(AchievementsPopUp), typeof(StatisticsPopUp), typeof(ChangeNamePopUp), typeof(CommunityPopUp), typeof(FollowUsPopUp) }
+        menu.entries = new[] { typeof(AchievementsPopUp), typeof(StatisticsPopUp), typeof(ChangeNamePopUp), typeof(CommunityPopUp), typeof(FollowUsPopUp),
+            typeof(EvolutionPopUp), typeof(CrystalsPopUp), typeof(HelpPopUp) }
             .Select(t => new MenuPopUp.Entry { button = Piece<SpriteButton>(menu, t.Name + "Button"), popUp = (PopUp)Add(t, t.Name, null, popUps.transform) }).ToArray();
-        // The collections and the help the menu opens too; the collections' alerts light their buttons.
-        menu.entries = menu.entries.Concat(new[] { typeof(EvolutionPopUp), typeof(CrystalsPopUp), typeof(HelpPopUp) }
-            .Select(t => new MenuPopUp.Entry { button = Piece<SpriteButton>(menu, t.Name + "Button"), popUp = (PopUp)Add(t, t.Name, null, popUps.transform) })).ToArray();
+        // The collections' alerts light their buttons.
         menu.evolutionButtonAlertIcon = Piece<AlertIcon>(menu.entries.First(e => e.popUp is EvolutionPopUp).button, "AlertIcon");
         menu.crystalButtonAlertIcon = Piece<AlertIcon>(menu.entries.First(e => e.popUp is CrystalsPopUp).button, "AlertIcon");
         // The evolution collection: a tab a family, each with a tile per creature of its family (its base and its evolutions).
@@ -259,7 +258,7 @@ public static class MainScene
         BuyKingMountSkillPopup buyMountSkill = (BuyKingMountSkillPopup)Add(typeof(BuyKingMountSkillPopup), "BuyKingMountSkillPopup", null, popUps.transform);
         AchievementList achievementList = Piece<AchievementList>(menu.entries[0].popUp, "AchievementList");
         ((AchievementsPopUp)menu.entries[0].popUp).achievementList = achievementList;
-        achievementList.listItemTemplate = Piece<AchievementListItem>(achievementList, "Row");
+        achievementList.listItemTemplate = Template<AchievementListItem>(achievementList, "Row");
         achievementList.listItemTemplate.starSprites = Pieces<ToggleSprite>(achievementList.listItemTemplate, "Star", 3);
 
         // The HUD and menus, with the pieces the game reaches by type.
@@ -335,6 +334,7 @@ public static class MainScene
             artifactList.layoutContainerSizer.AddLayout(row, tk2dUILayoutItem.FixedSizeLayoutItem());
         ShopMenuList shop = Piece<ShopMenuList>(ui, "Shop");
         ui.uiShop = shop.gameObject;
+        shop.listItemTemplate = Template<ShopMenuListItem>(shop, "Row");
         shop.dividerTemplate = Piece<ShopMenuDivider>(shop, "Divider");
         shop.dividerTemplate.gameObject.AddComponent<tk2dUILayout>();
         ui.goldIcon = Piece<tk2dSprite>(ui, "GoldIcon");
