@@ -125,9 +125,7 @@ public static class MainScene
         coopMain.tierButtonGroup.tierButtons = Pieces<TierButton>(coopMain.tierButtonGroup, "TierButton", 5);
         coopMain.alliesPopUp = Piece<CoopAlliesPopUp>(coopMain, "AlliesPopUp");
         coopMain.alliesPopUp.listItemTemplate = Template<CoopThanksListItem>(coopMain.alliesPopUp, "ThanksRowTemplate");
-        coopMain.alliesPopUp.scrollableArea = Piece<tk2dUIScrollableArea>(coopMain.alliesPopUp, "ScrollableArea");
-        coopMain.alliesPopUp.layoutContainerSizer = Piece<tk2dUILayoutContainerSizer>(coopMain.alliesPopUp.scrollableArea, "Content");
-        coopMain.alliesPopUp.scrollableArea.ContentLayoutContainer = coopMain.alliesPopUp.layoutContainerSizer;
+        (coopMain.alliesPopUp.scrollableArea, coopMain.alliesPopUp.layoutContainerSizer) = ScrolledContent(coopMain.alliesPopUp);
         // Each chest's open effect reveals the parts its pop-up gave; the coop chest pop-up sells the shop's three chest packs.
         coopMain.chestPopUp.openChestEffect = OpenChestEffect(coopMain.chestPopUp, coopMain.chestPopUp.chestCustomCreatureParts);
         coopMain.chestPopUp.chestIAPItemList = Pieces<ChestIAPItem>(coopMain.chestPopUp, "ChestPack", 3);
@@ -316,17 +314,13 @@ public static class MainScene
         AutoCreatureUpgradeList queenList = Piece<AutoCreatureUpgradeList>(ui, "AutoCreatureList");
         ui.uiAutoCreatureList = queenList.gameObject;
         // The queens' rows go in the scroll area's content container.
-        queenList.scrollableArea = Piece<tk2dUIScrollableArea>(queenList, "ScrollableArea");
-        queenList.layoutContainerSizer = Piece<tk2dUILayoutContainerSizer>(queenList.scrollableArea, "Content");
-        queenList.scrollableArea.ContentLayoutContainer = queenList.layoutContainerSizer;
+        (queenList.scrollableArea, queenList.layoutContainerSizer) = ScrolledContent(queenList);
         queenList.listItemTemplate = Template<AutoCreatureUpgradeListItem>(queenList, "QueenRowTemplate");
         ui.uiPowerUpList = Piece<PowerUpUpgradeList>(ui, "PowerUpList").gameObject;
         // The artifact sets' rows go in the scroll area's content, below its two leading rows: the families' artifact damage and the info shown before any artifact.
         ArtifactUpgradeList artifactList = Piece<ArtifactUpgradeList>(ui, "ArtifactList");
         ui.uiArtifactList = artifactList.gameObject;
-        artifactList.scrollableArea = Piece<tk2dUIScrollableArea>(artifactList, "ScrollableArea");
-        artifactList.layoutContainerSizer = Piece<tk2dUILayoutContainerSizer>(artifactList.scrollableArea, "Content");
-        artifactList.scrollableArea.ContentLayoutContainer = artifactList.layoutContainerSizer;
+        (artifactList.scrollableArea, artifactList.layoutContainerSizer) = ScrolledContent(artifactList);
         artifactList.listItemTemplate = Template<ArtifactUpgradeListItem>(artifactList, "ArtifactRowTemplate");
         tk2dUILayout artifactDamageRow = Piece<ArtifactDamageListItem>(artifactList, "ArtifactDamageRow").gameObject.AddComponent<tk2dUILayout>();
         artifactList.infoMessageObject = Piece<tk2dUILayout>(artifactList, "InfoRow").gameObject;
@@ -602,6 +596,15 @@ public static class MainScene
             parts[i].statTexts = Pieces<tk2dTextMesh>(parts[i], "StatText", 2);
         }
         return effect;
+    }
+
+    /// <summary>A list's scroll area and the content container in it, where the list's rows go.</summary>
+    static (tk2dUIScrollableArea, tk2dUILayoutContainerSizer) ScrolledContent(Component list)
+    {
+        tk2dUIScrollableArea area = Piece<tk2dUIScrollableArea>(list, "ScrollableArea");
+        tk2dUILayoutContainerSizer content = Piece<tk2dUILayoutContainerSizer>(area, "Content");
+        area.ContentLayoutContainer = content;
+        return (area, content);
     }
 
     static T[] Pieces<T>(Component owner, string name, int count) where T : Component

@@ -28,6 +28,17 @@ public class EventsTests : OnlineTest
         return new ParseQuery<ParseObject>("EventFaction").WhereEqualTo("factionName", name).FirstOrDefaultAsync().Result;
     }
 
+    /// <summary>The event button opens the team choice; the first or second team is picked and confirmed.</summary>
+    static void ChooseTeam(bool second)
+    {
+        Click(UIManager.Instance.butterflyEventButton);
+        FrameLoop.RunSeconds(1);
+        var select = (FactionSelectPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.FACTION_SELECT);
+        Click(second ? select.selectButton2 : select.selectButton);
+        Click(second ? select.confirmButton2 : select.confirmButton);
+        FrameLoop.RunFrames(5);
+    }
+
     [Fact]
     public void Events_PickATeamAndTheFairiesTappedRaiseItsScore()
     {
@@ -65,12 +76,7 @@ public class EventsTests : OnlineTest
         FactionEventRuns();
         ParseServerStandIn.AddEvent("TRADEWAR2019_BFLY", ServerNow.AddHours(-1), ServerNow.AddDays(2));
         StartGame();
-        Click(UIManager.Instance.butterflyEventButton);
-        FrameLoop.RunSeconds(1);
-        var select = (FactionSelectPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.FACTION_SELECT);
-        Click(select.selectButton2);
-        Click(select.confirmButton2);
-        FrameLoop.RunFrames(5);
+        ChooseTeam(second: true);
         Assert.True(PlayerSystem.Instance.IsSecondFaction);
 
         Click(UIManager.Instance.butterflyEventButton);
@@ -97,12 +103,7 @@ public class EventsTests : OnlineTest
         FactionEventRuns();
         SavedBefore(new PlayerSystemSaveData { Name = "Alice" });
         StartGame();
-        Click(UIManager.Instance.butterflyEventButton);
-        FrameLoop.RunSeconds(1);
-        var select = (FactionSelectPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.FACTION_SELECT);
-        Click(select.selectButton);
-        Click(select.confirmButton);
-        FrameLoop.RunFrames(5);
+        ChooseTeam(second: false);
         Assert.False(IsShown(PopUpManager.PopUpType.FACTION_END));
 
         // No team scored: a tie, which gives the winners' reward.
