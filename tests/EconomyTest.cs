@@ -43,16 +43,6 @@ public abstract class EconomyTest : GameTest, IDisposable
         return JObject.Parse(entries[key]);
     }
 
-    /// <summary>A pop-up of the scene that no pop-up type names (opened by a button of its own), with blank art.</summary>
-    protected static T ScenePopUp<T>() where T : PopUp
-    {
-        GameObject popUpObject = new GameObject(typeof(T).Name);
-        popUpObject.SetActive(false);
-        T popUp = popUpObject.AddComponent<T>();
-        SceneWiring.FillReferences(popUp);
-        return popUp;
-    }
-
     /// <summary>The device keeps the save of a player who has played before: the player's entry (of the
     /// current version unless given) and the tutorial's, with the introduction seen.</summary>
     protected static void SavedBefore(object player, int version = 59, string tutorial = "{\"Intro\":true}")
