@@ -26,7 +26,6 @@ public class AutoCreatureUpgradeListItem : MonoBehaviour
     private AutoCreatureSlot ownerSlot;
     private bool isRequireUpdate;
 
-
     private void Awake()
     {
         listItem.OnClickUIItem += ListItemClickHandler;

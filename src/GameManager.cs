@@ -52,6 +52,27 @@ public class GameManager : MonoSingleton<GameManager>
     private bool areButtonConditionsHooked;
     /// <summary>Whether each side, event and offer button was last shown (true) or hidden (false).</summary>
     private readonly Dictionary<string, bool> shownButtons = new Dictionary<string, bool>();
+    /// <summary>What a gift of each type gives: an amount of a shop item type, or copies of a shop product.</summary>
+    private static readonly Dictionary<GiftData.GiftType, ShopItem.ItemType> GiftItemTypes = new Dictionary<GiftData.GiftType, ShopItem.ItemType>
+    {
+        { GiftData.GiftType.Pearl, ShopItem.ItemType.Gems },
+        { GiftData.GiftType.Gem, ShopItem.ItemType.Crystals },
+        { GiftData.GiftType.GenePoint, ShopItem.ItemType.SkillPoint },
+        { GiftData.GiftType.GarnetGemFullSet, ShopItem.ItemType.GarnetGemFullSet },
+        { GiftData.GiftType.Chest, ShopItem.ItemType.Chest },
+        { GiftData.GiftType.EventChest, ShopItem.ItemType.EventChest },
+    };
+    private static readonly Dictionary<GiftData.GiftType, string> GiftProducts = new Dictionary<GiftData.GiftType, string>
+    {
+        { GiftData.GiftType.EvmevanPack, "com.evmevan.crabwar.bundle.evmevancrab" },
+        { GiftData.GiftType.PearlsValuePack, "com.evmevan.crabwar.bundle.pearlvaluepack" },
+        { GiftData.GiftType.GarnetGemsPack, "com.evmevan.crabwar.bundle.garnetgemspack" },
+        { GiftData.GiftType.VipPack, "com.evmevan.crabwar.subscription.vip" },
+        { GiftData.GiftType.AmethystGemSet, "com.evmevan.crabwar.amethystgemset" },
+        { GiftData.GiftType.EmeraldGemSet, "com.evmevan.crabwar.emeraldgemset" },
+        { GiftData.GiftType.GarnetGemSet, "com.evmevan.crabwar.garnetgemset" },
+        { GiftData.GiftType.EventChestPack, "com.evmevan.crabwar.eventchest" },
+    };
 
     protected override void init()
     {
@@ -149,7 +170,7 @@ public class GameManager : MonoSingleton<GameManager>
         StartCoroutine(CheckOfferButtonsWhenPromotionsLoaded());
         OfflineGoldPopUp.CheckOfflineGold();
         MonoSingleton<CustomCreatureManager>.Instance.StartGame();
-        MonoSingleton<KingMountManager>.Instance.ShowMount(MonoSingleton<KingMountManager>.Instance.HasKingMount);
+        MonoSingleton<KingMountManager>.Instance.ShowMount(MonoSingleton<KingMountManager>.Instance.HasKingMount && MonoSingleton<KingMountManager>.Instance.CheckMount());
         MonoSingleton<TutorialManager>.Instance.PlayIntroduction(ShowStartPopUps);
         SaveGame(true);
     }
@@ -204,21 +225,6 @@ public class GameManager : MonoSingleton<GameManager>
         }
     }
 
-    /// <summary>What a gift of each type gives: an amount of a shop item type, or copies of a shop product.</summary>
-    private static readonly Dictionary<GiftData.GiftType, ShopItem.ItemType> GiftItemTypes = new Dictionary<GiftData.GiftType, ShopItem.ItemType>
-    {
-        { GiftData.GiftType.Pearl, ShopItem.ItemType.Gems }, { GiftData.GiftType.Gem, ShopItem.ItemType.Crystals },
-        { GiftData.GiftType.GenePoint, ShopItem.ItemType.SkillPoint }, { GiftData.GiftType.GarnetGemFullSet, ShopItem.ItemType.GarnetGemFullSet },
-        { GiftData.GiftType.Chest, ShopItem.ItemType.Chest }, { GiftData.GiftType.EventChest, ShopItem.ItemType.EventChest },
-    };
-    private static readonly Dictionary<GiftData.GiftType, string> GiftProducts = new Dictionary<GiftData.GiftType, string>
-    {
-        { GiftData.GiftType.EvmevanPack, "com.evmevan.crabwar.bundle.evmevancrab" }, { GiftData.GiftType.PearlsValuePack, "com.evmevan.crabwar.bundle.pearlvaluepack" },
-        { GiftData.GiftType.GarnetGemsPack, "com.evmevan.crabwar.bundle.garnetgemspack" }, { GiftData.GiftType.VipPack, "com.evmevan.crabwar.subscription.vip" },
-        { GiftData.GiftType.AmethystGemSet, "com.evmevan.crabwar.amethystgemset" }, { GiftData.GiftType.EmeraldGemSet, "com.evmevan.crabwar.emeraldgemset" },
-        { GiftData.GiftType.GarnetGemSet, "com.evmevan.crabwar.garnetgemset" }, { GiftData.GiftType.EventChestPack, "com.evmevan.crabwar.eventchest" },
-    };
-
     /// <summary>
     /// Asks the game server for the signed-in player's gifts (rows of its "Gift" class: player,
     /// type, amount) sent since the last check and keeps them pending; then gives every pending gift
@@ -249,7 +255,13 @@ public class GameManager : MonoSingleton<GameManager>
         }
 
         ShopManager shop = MonoSingleton<ShopManager>.Instance;
-        var shown = new Dictionary<GiftData.GiftType, int> { { GiftData.GiftType.Pearl, 0 }, { GiftData.GiftType.Gem, 0 }, { GiftData.GiftType.GenePoint, 0 }, { GiftData.GiftType.Chest, 0 } };
+        Dictionary<GiftData.GiftType, int> shown = new Dictionary<GiftData.GiftType, int>
+        {
+            { GiftData.GiftType.Pearl, 0 },
+            { GiftData.GiftType.Gem, 0 },
+            { GiftData.GiftType.GenePoint, 0 },
+            { GiftData.GiftType.Chest, 0 },
+        };
         string others = string.Empty;
         foreach (GiftData gift in player.PendingGiftData)
         {

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The game's menu pop-up, opened by the HUD's settings button: a list of buttons, each opening
-/// another pop-up (achievements, crystals, evolution, statistics, name, community, rate app...), and
+/// another pop-up (achievements, statistics, name, community, follow us, evolution, crystals, help), and
 /// the options: power saving, notifications, sound, music and language. The achievement, crystal
 /// and evolution buttons carry alert icons that the rows of those pop-ups join as children, so a
 /// claimable row lights its button.

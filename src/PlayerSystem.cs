@@ -250,7 +250,10 @@ public class PlayerSystem : ISaveGameDataHandler
     public void AddGold(BigNumber amount)
     {
         Gold = BigNumber.Round((BigNumber)Gold + amount);
-        if (amount > BigNumber.ZERO) MonoSingleton<StatisticsManager>.Instance.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedGold, amount.ToDouble());
+        if (amount > BigNumber.ZERO)
+        {
+            MonoSingleton<StatisticsManager>.Instance.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedGold, amount.ToDouble());
+        }
 
         if (OnGoldUpdated != null)
         {

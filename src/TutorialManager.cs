@@ -225,7 +225,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
     private void ProgressIncreaseHandler(int progress)
     {
         TriggerTutorial();
-        // Progress after the massive gold gift (and its pop-up) asks once for a rating.
+        // Progress after the massive gold gift (and its pop-up) asks for a rating until it is answered yes or no.
         PopUp rateApp = PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.RATE_APP);
         if (!IsTutorialRunning && MonoSingleton<RewardManager>.Instance.ShouldAskForRating && !rateApp.gameObject.activeSelf)
         {

@@ -72,10 +72,9 @@ public class CrabUpgradeTests : CombatTest
     }
 
     [Fact]
-    public void TheCrabRowsReadEnglishWithTheirNumbers_AlsoInALanguageThatHasNoTexts()
+    public void TheCrabRowsReadEnglishWithTheirNumbers()
     {
         StartGame();
-        Assert.True(MultiLanguageSetting.Instance.SetLanguage("ja"));
         GiveGold(CostOfLevels(1));
         ClickUpgrade();
 

@@ -65,12 +65,15 @@ public class FairyTests : EconomyTest
         Assert.True(popUp.collectRewardButton.gameObject.activeSelf);
         Assert.True(MissionManager.Instance.WatchAdMission.IsTargetComplete);
 
-        // The ad achievement row is full and its claim pays.
+        // The ad achievement row is full and its claim pays a crystal, once: the next round starts from zero.
         AdsAchievementListItem adRow = AchievementTests.OpenFromMenu<AchievementsPopUp>().adsAchievementListItem;
         Assert.Equal(1f, adRow.progressBar.Value);
-        int gems = PlayerSystem.Instance.Gems;
         Click(adRow.claimButton);
-        Assert.Equal(gems + 10, (int)PlayerSystem.Instance.Gems);
+        Assert.Equal(1, CrystalManager.Instance.TotalCrystalCount);
+        Assert.Contains(Object.FindObjectsOfType<CrystalParticle>(), c => c.gameObject.activeInHierarchy);
+        Assert.Equal(0f, adRow.progressBar.Value);
+        Click(adRow.claimButton);
+        Assert.Equal(1, CrystalManager.Instance.TotalCrystalCount);
     }
 
     [Fact]

@@ -88,7 +88,6 @@ public class GiftTests : OnlineTest
     {
         GameAgent.SimulateSignIn("alice");
         StartGame();
-        UIManager.Instance.ShowTournamentButton();
         Click(UIManager.Instance.joinTournamentButton);
         FrameLoop.RunSeconds(1);
         Click(UIManager.Instance.joinTournamentButton);

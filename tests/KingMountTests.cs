@@ -47,12 +47,19 @@ public class KingMountTests : MonthlyEventTest
         Assert.True(Mount.kingMount.TotalDamageDealt > BigNumber.ZERO);
         Assert.Equal(0, (int)PlayerSystem.Instance.Gems);
 
-        // The owned mount comes with the next start.
+        // The owned mount comes with the next start, and stays away at a start a month later, before a rune point of that month.
         GameManager.Instance.SaveGame(true);
         Reopen(keepLocalData: true);
         StartGame();
         FrameLoop.RunFrames(60);
         Assert.True(Mount.IsKingMountActive);
+        GameManager.Instance.SaveGame(true);
+        ServerNow = ServerNow.AddMonths(1);
+        Reopen(keepLocalData: true);
+        StartGame();
+        FrameLoop.RunFrames(60);
+        Assert.True(Mount.HasKingMount);
+        Assert.False(Mount.IsKingMountActive);
     }
 
     [Fact]

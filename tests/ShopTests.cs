@@ -100,6 +100,9 @@ public class ShopTests : EconomyTest
         FrameLoop.RunSeconds(1.5f);
         Assert.False(claim.gameObject.activeSelf);
         Assert.True(EffectsManager.Instance.GetSceneEffect(EffectsManager.Effects.PearlCrab).gameObject.activeSelf);
+        // The pearl crabs fly once: the gem counter ends at the gems held.
+        FrameLoop.RunSeconds(8);
+        Assert.Equal("250", UIManager.Instance.playerGemText.text.text);
         Assert.Empty(FrameLoop.Exceptions);
     }
 }

@@ -69,8 +69,7 @@ public class TournamentTests : OnlineTest
     public void Tournament_JoinRankAndClaimThePrizeOfTheRankReached()
     {
         StartGame();
-        // The game never shows the side button itself; its first tap slides the side buttons out.
-        UIManager.Instance.ShowTournamentButton();
+        // The game shows the side button; its first tap slides the side buttons out.
         Click(UIManager.Instance.joinTournamentButton);
         FrameLoop.RunSeconds(1);
         Click(UIManager.Instance.joinTournamentButton);

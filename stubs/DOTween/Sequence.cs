@@ -102,7 +102,7 @@ namespace DG.Tweening
 				lastPos = -1f;
 				return;
 			}
-			// Float sums can leave a child a hair short of the end: near the end everything is finished.
+			// Float sums can leave a child a hair short of the end: near the end everything is finished, and stays so.
 			bool atEnd = p >= duration - 1e-5f;
 			if (p >= lastPos)
 			{
@@ -133,7 +133,7 @@ namespace DG.Tweening
 					item.tween.Goto(local, false, fireInternalCallbacks);
 				}
 			}
-			lastPos = p;
+			lastPos = atEnd ? duration : p;
 		}
 	}
 }
