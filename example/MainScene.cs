@@ -132,9 +132,17 @@ public static class MainScene
         EventInstantChestPopUp eventChest = (EventInstantChestPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.EVENTINSTANTCHEST).popUp;
         eventChest.chestCustomCreatureParts = Pieces<ChestCustomCreaturePartUI>(eventChest, "Part", 3);
         eventChest.openChestEffect = OpenChestEffect(eventChest, eventChest.chestCustomCreatureParts);
-        // The VIP claim pop-up has a slot for each of the subscription's 15 days.
+        // The VIP claim pop-up has a slot for each of the subscription's 15 days: a claimable day lit gold, days to come greyed.
         VipSubscriptionClaimPopUp vipClaim = (VipSubscriptionClaimPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.VIP_PACK_CLAIM).popUp;
-        vipClaim.dayItems = Pieces<VipSubscriptionClaimPopUpDayItem>(vipClaim, "Day", 15);
+        vipClaim.dayItems = Enumerable.Range(0, 15).Select(i => Piece<VipSubscriptionClaimPopUpDayItem>(vipClaim, "Day" + i, """
+            {"backgroundColor":{"r":1,"g":1,"b":1,"a":1},"highlightColor":{"r":1,"g":0.8,"b":0.2,"a":1},"notAvailableColor":{"r":0.5,"g":0.5,"b":0.5,"a":1}}
+            """)).ToArray();
+        // Each value pack's pop-up sells its pack, the one UIManager.ValuePackOfferButtonClickHandler opens it for (genepack1 VALUEPACK_GENE1...).
+        foreach (string pack in "genepack1 genepack2 genepack3 conchpack1 conchpack2 conchpack3 legendarypack burrowpack gempack beginnerpack goldenraypack".Split(' '))
+        {
+            PopUpManager.PopUpType type = Enum.Parse<PopUpManager.PopUpType>("VALUEPACK_" + pack.Replace("pack", "").ToUpperInvariant());
+            UnityJson.Populate("{\"productId\":\"com.evmevan.crabwar.bundle." + pack + "\"}", popUps.popUps.First(e => e.type == type).popUp);
+        }
         // The king crab's avatar and collection tabs, each with its cell prefab.
         CustomCreatureDetailsPopUp kingCrab = (CustomCreatureDetailsPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.CUSTOM_CREATURE_DETAILS).popUp;
         kingCrab.avatarTabUI = Piece<AvatarTabUI>(kingCrab, "AvatarTab");
@@ -452,6 +460,18 @@ public static class MainScene
         FillArt(pearlCrab, new List<Type>());
         pearlCrab.gameObject.SetActive(false);
         effects.AddSceneEffect(EffectsManager.Effects.PearlCrab, pearlCrab);
+        // The rabbit crabs that fly up on their rainbows, ears flapping, with the super bundle's rewards, played by name.
+        EasterRabbitEffect easterRabbit = Piece<EasterRabbitEffect>(effects, "EasterRabbitEffect");
+        easterRabbit.crabTransforms = Pieces<Transform>(easterRabbit, "Crab", 3);
+        easterRabbit.pearlExplodeParticleSystems = Pieces<ParticleSystem>(easterRabbit, "PearlExplode", 3);
+        easterRabbit.snowParticleSystems = Pieces<ParticleSystem>(easterRabbit, "Snow", 3);
+        easterRabbit.rainbowSprites = Pieces<tk2dSlicedSprite>(easterRabbit, "Rainbow", 3);
+        easterRabbit.rainbowAddSprites = Pieces<tk2dSlicedSprite>(easterRabbit, "RainbowAdd", 3);
+        easterRabbit.leftEarTransforms = easterRabbit.crabTransforms.Select(crab => Piece<Transform>(crab, "LeftEar")).ToArray();
+        easterRabbit.rightEarTransforms = easterRabbit.crabTransforms.Select(crab => Piece<Transform>(crab, "RightEar")).ToArray();
+        FillArt(easterRabbit, new List<Type>());
+        easterRabbit.gameObject.SetActive(false);
+        effects.AddSceneEffect(EffectsManager.Effects.EasterRabbitEffect, easterRabbit);
         // The king mount stays hidden until the game shows an owned one. A tap on its crab opens the pop-up that uses or buys its skill.
         KingMount kingMount = root.GetComponentInChildren<KingMountManager>(true).kingMount;
         kingMount.gameObject.SetActive(false);

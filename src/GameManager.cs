@@ -157,7 +157,8 @@ public class GameManager : MonoSingleton<GameManager>
     /// <summary>
     /// What opens once the first start's introduction is over, each above the one before: the
     /// welcome asking a player without a name for one, the compensation for a player flagged by an
-    /// old save, the event pop-ups due, and the gifts the server has for the player.
+    /// old save, the VIP claim while an active subscription has a day due, the event pop-ups due,
+    /// and the gifts the server has for the player.
     /// </summary>
     private void ShowStartPopUps()
     {
@@ -169,6 +170,11 @@ public class GameManager : MonoSingleton<GameManager>
         if (player.IsPlayerLostCoopFragments && !player.HasPlayerReceivedCompensation)
         {
             PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.COMPENSATION);
+        }
+        SubscriptionShopItem vip = MonoSingleton<ShopManager>.Instance.VipPackShopItem;
+        if (vip.IsActive && (MonoSingleton<TimeManager>.Instance.ServerUtcTime.Date - vip.startDate.Value.Date).Days + 1 > vip.collectedDays)
+        {
+            PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.VIP_PACK_CLAIM);
         }
         CheckEventPopUps();
         StartCoroutine(CheckServerGifts());

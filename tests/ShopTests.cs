@@ -1,4 +1,5 @@
 using System.Linq;
+using Parse;
 using UnityEngine;
 using Xunit;
 
@@ -75,17 +76,25 @@ public class ShopTests : EconomyTest
         Assert.Equal(180, (int)PlayerSystem.Instance.Gems);
     }
 
-    [Fact]
-    public void Vip_APaidSubscriptionsFirstDayIsClaimedWithItsPearlsAndThePearlCrabs()
+    /// <summary>The first tap on the offer column slides it out; the next opens the offer.</summary>
+    static void TapOffer(SpriteButton button)
     {
+        Click(button);
+        FrameLoop.RunSeconds(1);
+        Click(button);
+    }
+
+    [Fact]
+    public void Vip_APaidSubscriptionsDaysAreClaimedEachOnItsDayWithTheirPearlsAndThePearlCrabs()
+    {
+        ParseServerStandIn.Clock = () => new System.DateTime(2090, 5, 1, 12, 0, 0, System.DateTimeKind.Utc);
+        SavedBefore(new PlayerSystemSaveData { Name = "Pinchy" });
         StartGame();
         FrameLoop.RunFrames(20);
-        // The first tap on the offer column slides it out; the next opens the offer.
-        Click(UIManager.Instance.vipSubscriptionOfferButton);
-        FrameLoop.RunSeconds(1);
-        Click(UIManager.Instance.vipSubscriptionOfferButton);
+        TapOffer(UIManager.Instance.vipSubscriptionOfferButton);
         var offer = (VipSubscriptionOfferPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.VIP_PACK_OFFER);
         Assert.True(offer.gameObject.activeSelf);
+        Assert.Equal("250 gems a day for 15 days", offer.extraInfoText1.text);
         SubscriptionShopItem vip = ShopManager.Instance.VipPackShopItem;
         Click(offer.buyButton);
         Assert.False(vip.IsActive);
@@ -100,6 +109,52 @@ public class ShopTests : EconomyTest
         FrameLoop.RunSeconds(1.5f);
         Assert.False(claim.gameObject.activeSelf);
         Assert.True(EffectsManager.Instance.GetSceneEffect(EffectsManager.Effects.PearlCrab).gameObject.activeSelf);
+        Assert.Empty(FrameLoop.Exceptions);
+
+        // The next day the claim opens at the start, its day lit apart from the days to come.
+        Reopen(keepLocalData: true);
+        ParseServerStandIn.Clock = () => new System.DateTime(2090, 5, 2, 12, 0, 0, System.DateTimeKind.Utc);
+        StartGame();
+        claim = (VipSubscriptionClaimPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.VIP_PACK_CLAIM);
+        Assert.True(claim.gameObject.activeSelf);
+        Assert.NotEqual(claim.dayItems[2].highlightSprite.color, claim.dayItems[1].highlightSprite.color);
+        Click(claim.claimButton);
+        Assert.Equal(500, (int)PlayerSystem.Instance.Gems);
+        Assert.Equal(2, (int)ShopManager.Instance.VipPackShopItem.collectedDays);
+    }
+
+    [Fact]
+    public void Offers_AValuePackAndTheSuperBundleAreBoughtOnlyWhenPaidAndCloseTheirOffers()
+    {
+        var promotion = new ParseObject("Promotions");
+        (promotion["isActive"], promotion["minVersion"], promotion["maxCompleteCount"]) = (true, 0, 1);
+        (promotion["startDate"], promotion["endDate"]) = (System.DateTime.UtcNow.AddDays(-1), System.DateTime.UtcNow.AddDays(1));
+        promotion["productId"] = "com.evmevan.crabwar.super.bundle";
+        promotion.SaveAsync().Wait();
+        // A player who has seen the skill tree is offered the first gene pack.
+        SavedBefore(new PlayerSystemSaveData { Name = "Pinchy" }, tutorial: "{\"Intro\":true,\"EnteredSkillTree\":true}");
+        StartGame();
+        FrameLoop.RunFrames(20);
+        TapOffer(UIManager.Instance.firstGeneValuePackOfferButton);
+        var pack = (ValuePackPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.VALUEPACK_GENE1);
+        Click(pack.buyButton);
+        Assert.Equal(0, (int)PlayerSystem.Instance.Gems);
+        Assert.True(pack.gameObject.activeSelf);
+
+        IAPAgent.MarkNextPurchasePaid(pack.productId);
+        Click(pack.buyButton);
+        Assert.Equal(500, (int)PlayerSystem.Instance.Gems);
+        Assert.False(pack.gameObject.activeSelf);
+
+        // The offer column slides back in after 5 s untouched.
+        FrameLoop.RunSeconds(6);
+        TapOffer(UIManager.Instance.superBundleOfferButton);
+        var bundle = (SuperBundleOfferPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.SUPER_BUNDLE_OFFER);
+        Assert.True(bundle.gameObject.activeSelf);
+        IAPAgent.MarkNextPurchasePaid("com.evmevan.crabwar.super.bundle");
+        Click(bundle.buyButton);
+        Assert.Equal(6500, (int)PlayerSystem.Instance.Gems);
+        Assert.False(bundle.gameObject.activeSelf);
         Assert.Empty(FrameLoop.Exceptions);
     }
 }
