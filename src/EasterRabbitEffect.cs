@@ -64,6 +64,7 @@ public class EasterRabbitEffect : VisualEffect
 				target2.DOKill();
 			}
 			base.gameObject.SetActive(value: false);
+			InvokeCompleteEvent();
 		});
 		MonoSingleton<AudioManager>.Instance.PlaySoundEffect(Audio.EASTER_SPECIAL_FLY);
 	}
