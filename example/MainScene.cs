@@ -144,9 +144,11 @@ public static class MainScene
         kingCrab.collectionTabUI = Piece<CollectionTabUI>(kingCrab, "CollectionTab");
         kingCrab.collectionCointainer = kingCrab.collectionTabUI.gameObject;
         kingCrab.collectionTabUI.customCreaturePartsUiPrefab = Prefab("CollectionItem", new[] { typeof(tk2dUIItem), typeof(SpriteButton), typeof(CollectionItemUI) }, active: true);
-        // A crab's details: a stage a tier of its evolutions. The golden crabs' details: a row of skin cells, each bought or worn with a tap.
+        // A crab's details: a stage a tier of its evolutions, and a tapped stage's panel with a line a bonus. The golden crabs' details: a row of skin cells, each bought or worn with a tap.
         PlayerCreatureDetailsPopUp crabDetails = (PlayerCreatureDetailsPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.PLAYER_CREATURE_DETAILS).popUp;
         crabDetails.evolutionItems = Pieces<PlayerCreatureDetailsPopUpEvolutionItem>(crabDetails, "EvolutionStage", CreatureSettings.Instance.PlayerCreatures.Max(crab => crab.evolutions.tiers.Length));
+        crabDetails.evolutionDetailsTransform = Piece<Transform>(crabDetails, "EvolutionDetails");
+        crabDetails.evolutionDetailsStatsText = Pieces<tk2dTextMesh>(crabDetails.evolutionDetailsTransform, "Stat", 2);
         SpecialCreatureDetailsPopUp specialDetails = (SpecialCreatureDetailsPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.SPECIAL_CREATURE_DETAILS).popUp;
         specialDetails.rows = 1;
         specialDetails.buttonPrefab = Prefab("SkinSelectionButton", new[] { typeof(tk2dUIItem), typeof(SkinSelectionButton) }, active: true).GetComponent<SkinSelectionButton>();
@@ -196,12 +198,16 @@ public static class MainScene
         }
         DailyDungeonPopUp dailyDungeon = (DailyDungeonPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.DAILY_DUNGEON).popUp;
         dailyDungeon.dayItems = Pieces<DailyDungeonPopUpDayItem>(dailyDungeon, "Day", 7);
-        // The daily dungeon's battle, its win pop-up, and its lightning (idle: the scene has no lightning bugs, so no start points).
+        // The daily dungeon's battle, its win pop-up, its ordinary and golden lightning bugs over the field, and the lightning from a
+        // tapped bug (its one start point) to the boss.
         DailyDungeonGameManager dungeonBattle = Add<DailyDungeonGameManager>();
         dungeonBattle.battleWinPopUp = Add<DailyDungeonBattleWinPopUp>(parent: popUps.transform);
-        dungeonBattle.lightningController = Piece<LightningController>(dungeonBattle, "Lightning");
-        dungeonBattle.lightningController.m_startPosList = new List<Vector2>();
-        dungeonBattle.lightningController.m_spotPrefab = Prefab("LightningSpot", new[] { typeof(tk2dSprite) });
+        dungeonBattle.lightningBugs = LightningBugs(dungeonBattle, "LightningBug", gameCamera, new Vector2(-220f, 80f), new Vector2(220f, 80f), new Vector2(-200f, 420f), new Vector2(200f, 420f));
+        dungeonBattle.goldenLightningBugs = LightningBugs(dungeonBattle, "GoldenLightningBug", gameCamera, new Vector2(0f, 500f));
+        dungeonBattle.lightningController = Piece<LightningController>(dungeonBattle, "Lightning", """{"m_thickScale":[1],"m_startPosList":[{"x":0,"y":0}]}""");
+        dungeonBattle.lightningController.m_spotPrefab = Prefab("LightningSpot", new[] { typeof(tk2dSprite) }, active: true);
+        dungeonBattle.lightningController.m_boltPrefab = Prefab("LightningBolt", new[] { typeof(tk2dSprite) }, active: true);
+        dungeonBattle.lightningController.m_glowPrefab = Prefab("LightningGlow", new[] { typeof(tk2dSlicedSprite) }, active: true);
         IdolQuestPopUp idolQuest = (IdolQuestPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.IDOLQUEST).popUp;
         idolQuest.subMissionTexts = Pieces<tk2dTextMesh>(idolQuest, "SubMission", 5);
         PowerUpDetailsPopUp powerUpDetails = (PowerUpDetailsPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.POWERUP_DETAILS).popUp;
@@ -226,6 +232,9 @@ public static class MainScene
             .Select(creature => Piece<EvolutionPopUpItem>(evolutions.scrollableAreas[i], creature.shortKey, "{\"shortKey\":\"" + creature.shortKey + "\"}")).ToArray()).ToArray();
         (evolutions.amethystItems, evolutions.emeraldItems, evolutions.garnetItems) = (families[0], families[1], families[2]);
         foreach (EvolutionPopUpItem item in families.SelectMany(f => f)) item.gameObject.AddComponent<tk2dUIItem>();
+        // A tapped tile's panel, with a line a bonus of its evolution.
+        evolutions.evolutionDataInfoObject = Piece<Transform>(evolutions, "EvolutionDataInfo").gameObject;
+        evolutions.evolutionDataInfoStatsText = Pieces<tk2dTextMesh>(evolutions.evolutionDataInfoObject.transform, "Stat", 2);
         // The crystal collection: a cell a crystal of each set.
         CrystalsPopUp crystalCollection = menu.entries.Select(e => e.popUp).OfType<CrystalsPopUp>().First();
         crystalCollection.set1Items = Pieces<CrystalsPopUpItem>(crystalCollection, "Amethyst", 6);
@@ -305,6 +314,11 @@ public static class MainScene
         crabList.listItemTemplate = Template<PlayerCreatureUpgradeListItem>(crabList, "CrabRowTemplate");
         crabList.specialCreatureListItemTemplate = Template<SpecialCreatureUpgradeListItem>(crabList, "SpecialCrabRowTemplate");
         crabList.listItemTemplate.evolutionChoices = Pieces<PlayerCreatureEvolutionChoiceItem>(crabList.listItemTemplate, "EvolutionChoice", 2);
+        // The row's "all evolutions done" panel, hidden until the last tier; its Evolve button's label while it can evolve.
+        crabList.listItemTemplate.evolutionMaxedPanel = Piece<Transform>(crabList.listItemTemplate, "EvolutionMaxedPanel").gameObject;
+        crabList.listItemTemplate.evolutionMaxedPanel.SetActive(false);
+        crabList.listItemTemplate.evolveButton = Piece<EvolveButton>(crabList.listItemTemplate, "EvolveButton");
+        crabList.listItemTemplate.evolveButton.enabledText = Piece<tk2dTextMesh>(crabList.listItemTemplate.evolveButton, "EnabledText", """{"_text":"Evolve"}""");
         AllPlayerCreatureUpgradeListItem allCrabs = Piece<AllPlayerCreatureUpgradeListItem>(crabList, "AllCrabsRow");
         allCrabs.playerCreatureUpgradeList = crabList;
         allCrabs.upgradeButton = Piece<UpgradeButton>(allCrabs, "UpgradeButton");
@@ -340,8 +354,12 @@ public static class MainScene
         ui.progressRuler = Piece<ProgressRuler>(ui, "ProgressRuler", """
             {"numberOfMetrics":5,"normalColor":{"r":1,"g":1,"b":1,"a":1},"miniBossColor":{"r":1,"g":0.8,"b":0.2,"a":1},"bossColor":{"r":1,"g":0.2,"b":0.2,"a":1}}
             """);
-        // The daily dungeon side button shows whether the day's battle is open or won.
+        // The daily dungeon side button shows whether the day's battle is open or won; the coop one a free entry and chests or thanks waiting.
         ui.dailyDungeonButton = Piece<DailyDungeonSideButton>(ui, "DailyDungeonButton");
+        ui.coopButton = Piece<CoopSideButton>(ui, "CoopButton");
+        // The dungeon's leave button waits at its hidden place until a dungeon battle shows it.
+        ui.leaveDungeonButton = Piece<SpriteButton>(ui, "LeaveDungeonButton");
+        ui.leaveDungeonButton.transform.localPosition = new Vector3(0f, 478f, 0f);
         ui.idolQuestButton = Piece<SpriteButton>(ui, "IdolQuestButton");
         ui.idolQuestButton.gameObject.AddComponent<IdolQuestSpriteButton>();
         // The offer buttons that spin their particles (the game reaches those through the button's object).
@@ -596,6 +614,23 @@ public static class MainScene
             parts[i].statTexts = Pieces<tk2dTextMesh>(parts[i], "StatText", 2);
         }
         return effect;
+    }
+
+    /// <summary>Lightning bugs at their places, each tapped (through the camera) on its own collider, which it turns on while it shows.</summary>
+    static LightningBug[] LightningBugs(Component battle, string name, Camera camera, params Vector2[] places)
+    {
+        return places.Select((place, i) =>
+        {
+            BoxCollider2D tapCollider = Piece<BoxCollider2D>(battle, name + i);
+            tapCollider.size = new Vector2(120f, 120f);
+            tapCollider.transform.localPosition = place;
+            CoopInputReceiver inputReceiver = tapCollider.gameObject.AddComponent<CoopInputReceiver>();
+            (inputReceiver.receiverCollider, inputReceiver.inputCamera) = (tapCollider, camera);
+            LightningBug bug = tapCollider.gameObject.AddComponent<LightningBug>();
+            foreach ((string field, object value) in new (string, object)[] { ("tapCollider", tapCollider), ("inputReceiver", inputReceiver), ("thisTransform", bug.transform) })
+                typeof(LightningBug).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(bug, value);
+            return bug;
+        }).ToArray();
     }
 
     /// <summary>A list's scroll area and the content container in it, where the list's rows go.</summary>

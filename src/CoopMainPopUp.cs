@@ -226,7 +226,8 @@ public class CoopMainPopUp : PopUp
         {
             CoopLevelSelector selector = levelSelectors[i];
             int level = selector.SelectorLevel;
-            selector.UpdateMonster(isBoss, tier);
+            // A battle of tier n fights the monster of tier n - 1's levels (CoopGameManager), so its selector shows that one.
+            selector.UpdateMonster(isBoss, tier - 1);
             selector.SetLocked(!Coop.IsLevelUnlocked(level));
             // A selector shows its selection frame while disabled.
             selector.IsEnabled = level != selectedLevel;

@@ -307,11 +307,20 @@ public class DailyDungeonGameManager : MonoSingleton<DailyDungeonGameManager>
 
     #endregion
 
+    /// <summary>The timer and the leave button show while the battle runs, as in a boss fight.</summary>
     private void ToggleTimerUI(bool isVisible)
     {
         if (MonoSingleton<UIManager>.isInstanceReady)
         {
             MonoSingleton<UIManager>.Instance.ToggleMonsterTimerUI(isVisible);
+            if (isVisible)
+            {
+                MonoSingleton<UIManager>.Instance.ShowLeaveDungeonButton(true);
+            }
+            else
+            {
+                MonoSingleton<UIManager>.Instance.HideLeaveDungeonButton(true);
+            }
         }
     }
 }

@@ -108,8 +108,14 @@ public class GameManager : MonoSingleton<GameManager>
         yield return StartCoroutine(MonoSingleton<UIManager>.Instance.LoadAsyncCoroutine());
         // The HUD shows the loaded game: progress ruler, gold, gems, relics, name and rank.
         MonoSingleton<UIManager>.Instance.RefreshAllUI();
-        // The menu's options start from the saved choices, so a saved power saving is in force from the start.
-        MonoSingleton<PopUpManager>.Instance.GetPopUp(PopUpManager.PopUpType.MENU).Init();
+        // The menu's options start from the saved choices, so a saved power saving is in force from the start; its entries' pop-ups
+        // hang their alerts under its buttons, so an evolution lights the evolution button before the collection was ever opened.
+        MenuPopUp menu = (MenuPopUp)MonoSingleton<PopUpManager>.Instance.GetPopUp(PopUpManager.PopUpType.MENU);
+        menu.Init();
+        foreach (MenuPopUp.Entry entry in menu.entries)
+        {
+            entry.popUp.Init();
+        }
         MonoSingleton<NotificationManager>.Instance.Load();
         onProgress(0.95f);
     }

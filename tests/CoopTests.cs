@@ -84,6 +84,8 @@ public class CoopTests : OnlineTest
     {
         ParseServerStandIn.LoadData(Players);
         OpenCoop();
+        CoopLevelSelector selector = MainPopUp.levelSelectors[0];
+        string hp = selector.monsterHealthText.text, exp = selector.expText.text;
         StartSelectedBattle();
         Assert.False(IsShown(PopUpManager.PopUpType.COOP_MAIN));
         Assert.True(FrameLoop.RunUntil(() => Battle.battleStartPopUp.gameObject.activeSelf, 600));
@@ -91,6 +93,8 @@ public class CoopTests : OnlineTest
         // Helpers come from the nearest tier first, at most three; the start pop-up names them.
         Assert.Equal(new[] { "Coral Knight", "Reef Guard", "Tide Runner" }, Battle.battleStartPopUp.helperNameText.Select(t => t.text).OrderBy(n => n));
         BeginFight();
+        // The selector showed the monster the battle has.
+        Assert.Equal(string.Format(Evmevan.Language.Get("ui_textformat_hp", "Game"), Battle.ActiveMonster.MaxHealth.ToGameDisplayString(true)), hp);
 
         // The helpers' king crabs come on their own; a tap sends the player's beside them.
         Assert.True(FrameLoop.RunUntil(() => CustomCreatureManager.Instance.ActiveCustomCreatures.Any(c => !IsPlayers(c)), 600));
@@ -105,7 +109,7 @@ public class CoopTests : OnlineTest
 
         CoopManager.BattleResult result = Coop.LastBattleResult;
         Assert.True(result.isWin);
-        Assert.True(result.exp > 0);
+        Assert.Equal(string.Format(Evmevan.Language.Get("ui_textformat_exp", "Game"), result.exp), exp);
         Assert.Equal(result.exp, Coop.Exp);
         Assert.Equal(1, Coop.UnopenedChests);
         Assert.Equal(2, Coop.UnlockedLevel);
@@ -114,10 +118,16 @@ public class CoopTests : OnlineTest
         Assert.Equal(3, battle.Get<List<object>>("helpers").Count);
         Assert.Equal(Coop.PlayerLevel, Rows(CoopManager.PLAYER_CLASS, "user", ParseUser.CurrentUser).Single().Get<int>("playerLevel"));
 
+        // The side button alerts while a chest waits.
+        AlertIcon sideAlert = ((CoopSideButton)UIManager.Instance.coopButton).alertIcon;
+        FrameLoop.RunSeconds(1.5f);
+        Assert.True(sideAlert.IsAlerting);
         OpenCoop();
         Click(MainPopUp.chestButton);
         Click(MainPopUp.chestPopUp.chestButton);
         Assert.Equal(0, Coop.UnopenedChests);
+        FrameLoop.RunSeconds(1.5f);
+        Assert.False(sideAlert.IsAlerting);
     }
 
     [Fact]

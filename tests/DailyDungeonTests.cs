@@ -64,7 +64,7 @@ public class DailyDungeonTests : OnlineTest
     public void DailyDungeon_TheSideButtonsFightIsWonByTapsTheWinPopUpLeavesAndTheRewardIsCollectedOnce()
     {
         Unlock();
-        PlayerCreatureSystem.Instance.UpgradeAllCreatures(100);
+        PlayerCreatureSystem.Instance.UpgradeAllCreatures(3);
         var side = (DailyDungeonSideButton)UIManager.Instance.dailyDungeonButton;
         FrameLoop.RunSeconds(1.5f);
         Assert.True(side.availableEffectObject.activeSelf);
@@ -79,17 +79,28 @@ public class DailyDungeonTests : OnlineTest
         Assert.True(Battle.IsInDailyDungeon);
         Assert.Equal(GameManager.GameMode.Special_DailyDungeon, GameManager.Instance.CurrentGameMode);
         Assert.Equal(Monster.Type.DailyBoss, Battle.Boss.type);
+        Assert.True(UIManager.Instance.leaveDungeonButton.IsEnabled);
 
+        // The player taps the field and where the fireflies show; the win pop-up counts those tapped.
+        LightningBug[] bugs = Battle.lightningBugs;
         int frame = 0;
-        Assert.True(FrameLoop.RunUntil(() => { if (frame++ % 5 == 0) Tap(); return Battle.State == DailyDungeonGameManager.BattleState.Won; }, 60 * 30));
+        Assert.True(FrameLoop.RunUntil(() =>
+        {
+            if (frame++ % 5 == 0) Tap();
+            if (frame % 5 == 2) FrameLoop.Tap(GameManager.Instance.gameCamera.WorldToScreenPoint(bugs[frame / 5 % bugs.Length].transform.position));
+            return Battle.State == DailyDungeonGameManager.BattleState.Won;
+        }, 60 * 30));
         DailyDungeonBattleWinPopUp win = Battle.battleWinPopUp;
         Assert.True(win.gameObject.activeSelf);
+        Assert.True(Battle.LightningBugTapped > 0);
+        Assert.Equal(string.Format(Evmevan.Language.Get("ui_textformat_firefliestapped", "Game"), Battle.LightningBugTapped), win.infoText1.text);
         FrameLoop.RunSeconds(3);
         Assert.True(Battle.IsInDailyDungeon);
         Assert.True(win.uiItem.SimulateClick());
         FrameLoop.RunFrames(2);
         Assert.False(win.gameObject.activeSelf);
         Assert.False(Battle.IsInDailyDungeon);
+        Assert.False(UIManager.Instance.leaveDungeonButton.IsEnabled);
         Assert.Equal(GameManager.GameMode.Normal, GameManager.Instance.CurrentGameMode);
         Assert.Equal(1, Dungeon.ConsecutiveDays);
         FrameLoop.RunSeconds(1.5f);
@@ -148,6 +159,14 @@ public class DailyDungeonTests : OnlineTest
         Assert.True(Battle.EnterDailyDungeon());
         Assert.Equal(left, Battle.Boss.CurrentHealth);
         Assert.Equal(full, Battle.Boss.MaxHealth);
+
+        // The leave button leaves this try and the next.
+        Click(UIManager.Instance.leaveDungeonButton);
+        Assert.False(Battle.IsInDailyDungeon);
+        PassTime(TimeSpan.FromMinutes(31));
+        Assert.True(Battle.EnterDailyDungeon());
+        Click(UIManager.Instance.leaveDungeonButton);
+        Assert.False(Battle.IsInDailyDungeon);
     }
 
     [Fact]

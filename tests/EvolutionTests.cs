@@ -40,6 +40,8 @@ public class EvolutionTests : CombatTest
         LevelCrabsTo(tier.levelRequirement);
         PlayerCreatureUpgradeListItem row = RowOf(Krill);
         Assert.True(row.evolveButton.IsEnabled);
+        Assert.Equal("Evolve", row.evolveButton.enabledText.text);
+        Assert.False(row.evolutionMaxedPanel.activeSelf);
 
         Assert.True(row.evolveButton.GetUIItem().SimulateClick());
         FrameLoop.RunFrames(30);
@@ -62,21 +64,36 @@ public class EvolutionTests : CombatTest
         FrameLoop.RunSeconds(2);
         Assert.Equal(Krill.CreatureThumbnailSprite.SpriteName, row.creatureThumbnailSprite.GetCurrentSpriteData().SpriteName);
 
-        // The crab's details show the stage reached, and a tap on it that evolution.
+        // The crab's details show the stage reached, and a tap on it that evolution with its bonus.
         Assert.True(row.listItem.SimulateClick());
         FrameLoop.RunFrame();
         var details = (PlayerCreatureDetailsPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.PLAYER_CREATURE_DETAILS);
         Assert.Equal("2/3", details.evolutionStageCountText.text);
         Assert.True(details.evolutionItems[0].uiItem.SimulateClick());
         Assert.Equal(choice.CreatureName, details.evolutionDetailsNameText.text);
-        // The menu's evolution collection counts it, its button alerting until the collection is closed.
-        EvolutionPopUp collection = AchievementTests.OpenFromMenu<EvolutionPopUp>();
-        Assert.Equal("1", collection.amethystItems.Single(tile => tile.shortKey == choice.creatureData.shortKey).countText.text);
-        Assert.Equal("???", collection.amethystItems.Single(tile => tile.shortKey == tier.evolutionChoices[0].creatureData.shortKey).nameText.text);
+        Assert.Equal(choice.statBonus[0].GetDescription(), details.evolutionDetailsStatsText[0].text);
+        // The menu's evolution button alerts before its collection was ever opened, until the collection (which counts the
+        // evolution and shows a tapped one's bonus) is closed.
         MenuPopUp menu = (MenuPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.MENU);
         Assert.True(menu.evolutionButtonAlertIcon.IsAlerting);
+        EvolutionPopUp collection = AchievementTests.OpenFromMenu<EvolutionPopUp>();
+        EvolutionPopUpItem tile = collection.amethystItems.Single(t => t.shortKey == choice.creatureData.shortKey);
+        Assert.Equal("1", tile.countText.text);
+        Assert.Equal("???", collection.amethystItems.Single(t => t.shortKey == tier.evolutionChoices[0].creatureData.shortKey).nameText.text);
+        Assert.True(tile.uiItem.SimulateClick());
+        Assert.Equal(choice.statBonus[0].GetDescription(true), collection.evolutionDataInfoStatsText[0].text);
         Assert.True(collection.closeButton.GetUIItem().SimulateClick());
         Assert.False(menu.evolutionButtonAlertIcon.IsAlerting);
+
+        // At the last tier the row shows that all evolutions are done.
+        LevelCrabsTo(Krill.NextEvolutionTierData.levelRequirement);
+        Assert.True(row.evolveButton.GetUIItem().SimulateClick());
+        FrameLoop.RunFrames(30);
+        Assert.True(row.evolutionChoices[0].uiItem.SimulateClick());
+        FrameLoop.RunFrames(30);
+        Assert.Null(Krill.NextEvolutionTierData);
+        Assert.True(row.evolutionMaxedPanel.activeSelf);
+        Assert.False(row.evolveButton.gameObject.activeSelf);
         Assert.Empty(FrameLoop.Exceptions);
     }
 
