@@ -8,7 +8,8 @@ using Xunit;
 /// <summary>
 /// Coop battles from the coop pop-up, beside other players of the game server. The player never
 /// signed in to the game service: the first battle signs in to the game server anonymously. The
-/// game never shows the coop side button, so each test shows it first.
+/// game shows the coop side button once coop unlocks (past progress 250, or after a prestige); each
+/// test starts a new player before that, so it shows the button first.
 /// </summary>
 public class CoopTests : OnlineTest
 {
