@@ -612,8 +612,6 @@ public class CustomCreatureManager : MonoSingleton<CustomCreatureManager>, ISave
                 {
                     OnNewSetAcquired();
                 }
-                // The king crab with its completed set is revealed.
-                PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.CUSTOM_CREATURE_UNLOCKED);
             }
 
             return partData;
@@ -690,7 +688,7 @@ public class CustomCreatureManager : MonoSingleton<CustomCreatureManager>, ISave
 
     /// <summary>
     /// Starts the creature with the default parts and gives each one level through AcquireNewPart,
-    /// so their stats and unique counts are added like a normal drop.
+    /// so their stats and unique counts are added like a normal drop. The unlock reveal then shows it.
     /// </summary>
     public void UnlockPlayerCustomCreature()
     {
@@ -711,6 +709,8 @@ public class CustomCreatureManager : MonoSingleton<CustomCreatureManager>, ISave
         {
             PlayerCustomCreatureUpdated();
         }
+
+        PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.CUSTOM_CREATURE_UNLOCKED);
     }
 
     /// <summary>

@@ -31,7 +31,7 @@ public class CoopTests : OnlineTest
     static CoopMainPopUp MainPopUp => (CoopMainPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.COOP_MAIN);
 
     /// <summary>The coop side button opens the coop pop-up (the first tap slides the side buttons out).</summary>
-    static void OpenCoop()
+    internal static void OpenCoop()
     {
         UIManager.Instance.ShowCoopButton();
         Click(UIManager.Instance.coopButton);
@@ -63,7 +63,7 @@ public class CoopTests : OnlineTest
     }
 
     /// <summary>Fights with the king crab until the win pop-up shows, and closes it.</summary>
-    static void WinBattle()
+    internal static void WinBattle()
     {
         BeginFight();
         TapField();

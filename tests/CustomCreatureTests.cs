@@ -52,7 +52,7 @@ public class CustomCreatureTests : EconomyTest
     }
 
     [Fact]
-    public void CompletedSet_ChestsOpenedUntilASetIsCompleteRevealTheKingCrab()
+    public void KingCrabReveal_SetsCompletedFromChestsRevealNothingTheFirstCoopBattleRevealsTheAssembledCrabOnce()
     {
         GameAgent.SimulateSignIn("alice");
         SavedBefore(new PlayerSystemSaveData { Name = "Pinchy" });
@@ -61,22 +61,39 @@ public class CustomCreatureTests : EconomyTest
         Tap();
         FrameLoop.RunFrames(5);
         Click(PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.GIFT).closeButton);
-        UIManager.Instance.ShowCoopButton();
-        Click(UIManager.Instance.coopButton);
-        FrameLoop.RunSeconds(1);
-        Click(UIManager.Instance.coopButton);
-        CoopChestPopUp chests = ((CoopMainPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.COOP_MAIN)).chestPopUp;
-        Click(((CoopMainPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.COOP_MAIN)).chestButton);
+        CoopTests.OpenCoop();
+        CoopMainPopUp coop = (CoopMainPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.COOP_MAIN);
+        CoopChestPopUp chests = coop.chestPopUp;
+        Click(coop.chestButton);
 
         Random.InitState(7);
         while (CustomCreatureManager.Instance.CurrentBonusSetDmg == 0 && CoopManager.Instance.UnopenedChests > 0)
         {
-            Assert.False(IsShown(PopUpManager.PopUpType.CUSTOM_CREATURE_UNLOCKED));
             Click(chests.chestButton);
             Assert.True(FrameLoop.RunUntil(() => chests.nextUiItem.enabled, 600));
             chests.nextUiItem.SimulateClick();
             FrameLoop.RunSeconds(1);
         }
-        Assert.True(IsShown(PopUpManager.PopUpType.CUSTOM_CREATURE_UNLOCKED));
+        Assert.True(CustomCreatureManager.Instance.CurrentBonusSetDmg > 0);
+        Assert.False(IsShown(PopUpManager.PopUpType.CUSTOM_CREATURE_UNLOCKED));
+
+        // The first coop battle unlocks the player's king crab, revealed with its parts.
+        Click(chests.closeButton);
+        Click(coop.startButton);
+        Assert.True(FrameLoop.RunUntil(() => CoopGameManager.Instance.battleStartPopUp.gameObject.activeSelf, 600));
+        var reveal = (CustomCreatureUnlockedPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.CUSTOM_CREATURE_UNLOCKED);
+        Assert.True(reveal.gameObject.activeSelf);
+        Assert.Equal("kc_1_body_sprite", reveal.customCreatureUI.bodySprite.CurrentSprite.name);
+        Click(reveal.closeButton);
+        FrameLoop.RunSeconds(2);
+        Assert.False(reveal.gameObject.activeSelf);
+
+        // After a won battle, the next one reveals nothing.
+        CoopTests.WinBattle();
+        GiveGems(CoopManager.Instance.entryGemCost);
+        CoopTests.OpenCoop();
+        Click(coop.startButton);
+        Assert.True(FrameLoop.RunUntil(() => CoopGameManager.Instance.battleStartPopUp.gameObject.activeSelf, 600));
+        Assert.False(reveal.gameObject.activeSelf);
     }
 }
