@@ -129,6 +129,11 @@ public static class MainScene
         // Each chest's open effect reveals the parts its pop-up gave; the coop chest pop-up sells the shop's three chest packs.
         coopMain.chestPopUp.openChestEffect = OpenChestEffect(coopMain.chestPopUp, coopMain.chestPopUp.chestCustomCreatureParts);
         coopMain.chestPopUp.chestIAPItemList = Pieces<ChestIAPItem>(coopMain.chestPopUp, "ChestPack", 3);
+        // The event chest pop-up opens the event chests the same way; it sells the event chest pack.
+        coopMain.eventChestPopUp = Piece<CoopEventChestPopUp>(coopMain, "EventChestPopUp");
+        coopMain.eventChestPopUp.chestCustomCreatureParts = Pieces<ChestCustomCreaturePartUI>(coopMain.eventChestPopUp, "Part", 3);
+        coopMain.eventChestPopUp.openChestEffect = OpenChestEffect(coopMain.eventChestPopUp, coopMain.eventChestPopUp.chestCustomCreatureParts);
+        coopMain.eventChestPopUp.eventChestIAPItems = new[] { Piece<EventChestIAPItem>(coopMain.eventChestPopUp, "EventChestPack", """{"productId":"com.evmevan.crabwar.eventchest"}""") };
         EventInstantChestPopUp eventChest = (EventInstantChestPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.EVENTINSTANTCHEST).popUp;
         eventChest.chestCustomCreatureParts = Pieces<ChestCustomCreaturePartUI>(eventChest, "Part", 3);
         eventChest.openChestEffect = OpenChestEffect(eventChest, eventChest.chestCustomCreatureParts);

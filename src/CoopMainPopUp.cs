@@ -6,8 +6,8 @@ using Evmevan;
 /// The co-op main screen (PopUpType.COOP_MAIN): player rank and exp, the tier buttons and the level
 /// selectors (one selected at a time; locked levels can't be picked), the normal/boss choice and
 /// the start button, which spends the free entry or the gem cost through CoopManager.StartBattle.
-/// It also opens the allies (claiming waiting thanks first), the chests and the creature
-/// collection, with alert icons on those buttons.
+/// It also opens the allies (claiming waiting thanks first), the chests (the event chests while
+/// any are held) and the creature collection, with alert icons on those buttons.
 /// </summary>
 public class CoopMainPopUp : PopUp
 {
@@ -31,6 +31,8 @@ public class CoopMainPopUp : PopUp
     public AlertIcon alliesAlertIcon;
     public SpriteButton chestButton;
     public CoopChestPopUp chestPopUp;
+    /// <summary>Opens the event chests; the chest button shows it while any are held.</summary>
+    public CoopEventChestPopUp eventChestPopUp;
     public AlertIcon chestAlertIcon;
     public SpriteButton collectionButton;
     /// <summary>Lights while the creature collection has new parts (CollectionTabUI adds its icon).</summary>
@@ -177,7 +179,7 @@ public class CoopMainPopUp : PopUp
 
     private void ChestButtonClickHandler()
     {
-        chestPopUp.ShowPopUp();
+        (Coop.UnopenedEventChests > 0 ? eventChestPopUp : chestPopUp).ShowPopUp();
     }
 
     private void CollectionButtonClickHandler()

@@ -1,3 +1,4 @@
+using System.Linq;
 using Parse;
 using UnityEngine;
 using Xunit;
@@ -54,6 +55,16 @@ public class GiftTests : OnlineTest
         StartGame();
         Assert.False(IsShown(PopUpManager.PopUpType.COMPENSATION));
         Assert.Equal(1, CoopManager.Instance.UnopenedEventChests);
+
+        // The coop screen's chest button opens the event chest, which shows and gives its three parts.
+        CoopTests.OpenCoop();
+        var coop = (CoopMainPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.COOP_MAIN);
+        Click(coop.chestButton);
+        Click(coop.eventChestPopUp.chestButton);
+        FrameLoop.RunSeconds(6);
+        Assert.Equal(0, CoopManager.Instance.UnopenedEventChests);
+        Assert.All(coop.eventChestPopUp.chestCustomCreatureParts, part => Assert.True(part.gameObject.activeInHierarchy));
+        Assert.Equal(3, CustomCreatureManager.Instance.GetAllPartsDictionary().Values.Sum(part => part.Level));
     }
 
     [Fact]
