@@ -1,3 +1,4 @@
+using System.Linq;
 using Parse;
 using UnityEngine;
 using Xunit;
@@ -16,9 +17,10 @@ public class CrystalTests : OnlineTest
     [Fact]
     public void CrystalsAndChests_TheCrystalSetChosenAtAButterflyMilestoneIsGrantedAndCollected()
     {
-        // The butterfly event runs; the first milestone (one fairy caught) offers a crystal set of choice.
+        // The butterfly event runs; the first milestone (one fairy caught) offers a crystal set of choice, the fifth (twelve) an event chest.
         ParseServerStandIn.AddEvent("TRADEWAR2019_BFLY", ServerNow.AddHours(-1), ServerNow.AddDays(1));
         FairyTests.TapOn(FairyTests.PlayUntilTheFairyComes(151));
+        MissionManager.Instance.UpdateObjective(MissionManager.Objective.FairiesActivated, 11);
         Click(UIManager.Instance.butterflyEventButton);
         FrameLoop.RunSeconds(1);
         var milestones = (ButterflyMilestoneEventPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.MILESTONEEVENT);
@@ -39,6 +41,15 @@ public class CrystalTests : OnlineTest
         // Each crystal of the set adds its percent, doubled by the complete set.
         Assert.Equal(crystals.crystalsPerType * crystals.damagePerCrystal * 2, GlobalStatSystem.Instance.AllCrabDamageIncrease);
         Assert.Equal(0, GlobalStatSystem.Instance.AllKrillDamageIncrease);
+
+        // The event chest opens at once; a tap gives its three parts.
+        Click(milestones.scrollableContentParent.GetComponentsInChildren<EventMissionItem>()[4].claimButton);
+        var chest = (EventInstantChestPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.EVENTINSTANTCHEST);
+        Assert.True(chest.gameObject.activeSelf);
+        Assert.True(FrameLoop.RunUntil(() => chest.uiItem.enabled, 600));
+        chest.uiItem.SimulateClick();
+        Assert.Equal(3, CustomCreatureManager.Instance.GetAllPartsDictionary().Values.Sum(part => part.Level));
+        Assert.True(MissionManager.Instance.FairyEventMission.RewardsClaimed[4]);
 
         // The menu's crystal collection counts them, its button alerting until it is seen.
         CrystalsPopUp collection = AchievementTests.OpenFromMenu<CrystalsPopUp>();
