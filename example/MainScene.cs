@@ -139,9 +139,9 @@ public static class MainScene
         eventChest.openChestEffect = OpenChestEffect(eventChest, eventChest.chestCustomCreatureParts);
         // The VIP claim pop-up has a slot for each of the subscription's 15 days: a claimable day lit gold, days to come greyed.
         VipSubscriptionClaimPopUp vipClaim = (VipSubscriptionClaimPopUp)popUps.popUps.First(e => e.type == PopUpManager.PopUpType.VIP_PACK_CLAIM).popUp;
-        vipClaim.dayItems = Enumerable.Range(0, 15).Select(i => Piece<VipSubscriptionClaimPopUpDayItem>(vipClaim, "Day" + i, """
+        vipClaim.dayItems = Pieces<VipSubscriptionClaimPopUpDayItem>(vipClaim, "Day", 15, """
             {"backgroundColor":{"r":1,"g":1,"b":1,"a":1},"highlightColor":{"r":1,"g":0.8,"b":0.2,"a":1},"notAvailableColor":{"r":0.5,"g":0.5,"b":0.5,"a":1}}
-            """)).ToArray();
+            """);
         // Each value pack's pop-up sells its pack, the one UIManager.ValuePackOfferButtonClickHandler opens it for (genepack1 VALUEPACK_GENE1...).
         foreach (string pack in "genepack1 genepack2 genepack3 conchpack1 conchpack2 conchpack3 legendarypack burrowpack gempack beginnerpack goldenraypack".Split(' '))
         {
@@ -667,9 +667,9 @@ public static class MainScene
         return (area, content);
     }
 
-    static T[] Pieces<T>(Component owner, string name, int count) where T : Component
+    static T[] Pieces<T>(Component owner, string name, int count, string json = null) where T : Component
     {
-        return Enumerable.Range(0, count).Select(i => Piece<T>(owner, name + i)).ToArray();
+        return Enumerable.Range(0, count).Select(i => Piece<T>(owner, name + i, json)).ToArray();
     }
 
     /// <summary>
