@@ -370,9 +370,13 @@ public static class MainScene
         // The daily dungeon side button shows whether the day's battle is open or won; the coop one a free entry and chests or thanks waiting.
         ui.dailyDungeonButton = Piece<DailyDungeonSideButton>(ui, "DailyDungeonButton");
         ui.coopButton = Piece<CoopSideButton>(ui, "CoopButton");
-        // The dungeon's leave button waits at its hidden place until a dungeon battle shows it.
+        // The game-mode buttons wait at their hidden place until a boss fight, a dungeon battle or a tournament's reconnect shows them.
+        ui.leaveBossButton = Piece<SpriteButton>(ui, "LeaveBossButton");
+        ui.fightBossButton = Piece<SpriteButton>(ui, "FightBossButton");
         ui.leaveDungeonButton = Piece<SpriteButton>(ui, "LeaveDungeonButton");
-        ui.leaveDungeonButton.transform.localPosition = new Vector3(0f, 478f, 0f);
+        ui.reconnectTournamentButton = Piece<SpriteButton>(ui, "ReconnectTournamentButton");
+        foreach (SpriteButton button in new[] { ui.leaveBossButton, ui.fightBossButton, ui.leaveDungeonButton, ui.reconnectTournamentButton })
+            button.transform.localPosition = new Vector3(0f, 478f, 0f);
         ui.idolQuestButton = Piece<SpriteButton>(ui, "IdolQuestButton");
         ui.idolQuestButton.gameObject.AddComponent<IdolQuestSpriteButton>();
         // The offer buttons that spin their particles (the game reaches those through the button's object).

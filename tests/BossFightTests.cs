@@ -8,6 +8,8 @@ public class BossFightTests : CombatTest
     static Monster ReachTheBoss()
     {
         StartGame();
+        UIManager ui = UIManager.Instance;
+        Assert.All(new[] { ui.leaveBossButton, ui.fightBossButton, ui.reconnectTournamentButton }, b => Assert.Equal(478f, b.transform.localPosition.y));
         PlayerSystem.Instance.IncreaseProgress(MonsterSystem.BOSS_PROGRESS_INTERVAL - 2);
         Assert.True(TapUntil(() => MonsterSystem.Instance.ActiveMonster.IsBoss));
         Assert.Equal(MonsterSystem.BOSS_PROGRESS_INTERVAL, (int)PlayerSystem.Instance.Progress);
@@ -56,8 +58,11 @@ public class BossFightTests : CombatTest
         int left = 0;
         GameManager.Instance.OnLeaveBoss += () => left++;
         FrameLoop.RunFrames(60 * 5);
+        Assert.Equal(-10f, UIManager.Instance.leaveBossButton.transform.localPosition.y);
 
         Assert.True(UIManager.Instance.leaveBossButton.uiItem.SimulateClick());
+        FrameLoop.RunFrames(60);
+        Assert.Equal(-10f, UIManager.Instance.fightBossButton.transform.localPosition.y);
         Assert.Equal(1, left);
         Assert.True(MonsterSystem.Instance.IsBossLeft);
         Assert.False(MonsterSystem.Instance.ActiveMonster.IsBoss);
