@@ -35,9 +35,7 @@ public class CoopTests : OnlineTest
     internal static void OpenCoop()
     {
         UIManager.Instance.ShowCoopButton();
-        Click(UIManager.Instance.coopButton);
-        FrameLoop.RunSeconds(1);
-        Click(UIManager.Instance.coopButton);
+        SlideOutAndClick(UIManager.Instance.coopButton);
         Assert.True(IsShown(PopUpManager.PopUpType.COOP_MAIN));
     }
 

@@ -70,9 +70,7 @@ public class DailyDungeonTests : OnlineTest
         Assert.True(side.availableEffectObject.activeSelf);
         Assert.False(side.completedObject.activeSelf);
         // The first tap slides the side buttons out.
-        Click(side);
-        FrameLoop.RunSeconds(1);
-        Click(side);
+        SlideOutAndClick(side);
         var popUp = (DailyDungeonPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.DAILY_DUNGEON);
         Assert.True(popUp.gameObject.activeSelf);
         Click(popUp.fightButton);

@@ -31,6 +31,14 @@ public abstract class EconomyTest : GameTest, IDisposable
         FrameLoop.RunFrame();
     }
 
+    /// <summary>The first tap on a side or offer column's button slides the column out; the next opens what it opens.</summary>
+    protected static void SlideOutAndClick(SpriteButton button)
+    {
+        Click(button);
+        FrameLoop.RunSeconds(1);
+        Click(button);
+    }
+
     protected static bool IsShown(PopUpManager.PopUpType type)
     {
         return PopUpManager.Instance.GetPopUp(type).gameObject.activeSelf;

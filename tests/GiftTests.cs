@@ -99,9 +99,7 @@ public class GiftTests : OnlineTest
     {
         GameAgent.SimulateSignIn("alice");
         StartGame();
-        Click(UIManager.Instance.joinTournamentButton);
-        FrameLoop.RunSeconds(1);
-        Click(UIManager.Instance.joinTournamentButton);
+        SlideOutAndClick(UIManager.Instance.joinTournamentButton);
         Click(((TournamentPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.TOURNAMENT)).joinButton);
         FrameLoop.RunFrames(5);
 

@@ -76,14 +76,6 @@ public class ShopTests : EconomyTest
         Assert.Equal(180, (int)PlayerSystem.Instance.Gems);
     }
 
-    /// <summary>The first tap on the offer column slides it out; the next opens the offer.</summary>
-    static void TapOffer(SpriteButton button)
-    {
-        Click(button);
-        FrameLoop.RunSeconds(1);
-        Click(button);
-    }
-
     [Fact]
     public void Vip_APaidSubscriptionsDaysAreClaimedEachOnItsDayWithTheirPearlsAndThePearlCrabs()
     {
@@ -91,7 +83,7 @@ public class ShopTests : EconomyTest
         SavedBefore(new PlayerSystemSaveData { Name = "Pinchy" });
         StartGame();
         FrameLoop.RunFrames(20);
-        TapOffer(UIManager.Instance.vipSubscriptionOfferButton);
+        SlideOutAndClick(UIManager.Instance.vipSubscriptionOfferButton);
         var offer = (VipSubscriptionOfferPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.VIP_PACK_OFFER);
         Assert.True(offer.gameObject.activeSelf);
         Assert.Equal("250 gems a day for 15 days", offer.extraInfoText1.text);
@@ -138,7 +130,7 @@ public class ShopTests : EconomyTest
         SavedBefore(new PlayerSystemSaveData { Name = "Pinchy" }, tutorial: "{\"Intro\":true,\"EnteredSkillTree\":true}");
         StartGame();
         FrameLoop.RunFrames(20);
-        TapOffer(UIManager.Instance.firstGeneValuePackOfferButton);
+        SlideOutAndClick(UIManager.Instance.firstGeneValuePackOfferButton);
         var pack = (ValuePackPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.VALUEPACK_GENE1);
         Click(pack.buyButton);
         Assert.Equal(0, (int)PlayerSystem.Instance.Gems);
@@ -151,7 +143,7 @@ public class ShopTests : EconomyTest
 
         // The offer column slides back in after 5 s untouched.
         FrameLoop.RunSeconds(6);
-        TapOffer(UIManager.Instance.superBundleOfferButton);
+        SlideOutAndClick(UIManager.Instance.superBundleOfferButton);
         var bundle = (SuperBundleOfferPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.SUPER_BUNDLE_OFFER);
         Assert.True(bundle.gameObject.activeSelf);
         IAPAgent.MarkNextPurchasePaid("com.evmevan.crabwar.super.bundle");

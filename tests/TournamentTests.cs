@@ -70,9 +70,7 @@ public class TournamentTests : OnlineTest
     {
         StartGame();
         // The game shows the side button; its first tap slides the side buttons out.
-        Click(UIManager.Instance.joinTournamentButton);
-        FrameLoop.RunSeconds(1);
-        Click(UIManager.Instance.joinTournamentButton);
+        SlideOutAndClick(UIManager.Instance.joinTournamentButton);
         var popUp = (TournamentPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.TOURNAMENT);
         Assert.True(popUp.gameObject.activeSelf);
         Click(popUp.joinButton);
