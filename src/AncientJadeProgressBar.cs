@@ -21,6 +21,15 @@ public class AncientJadeProgressBar : ClippedProgressBar
 		MonoSingleton<MonthlyLevelManager>.Instance.OnLevelUp += OnExpChangedHandler;
 	}
 
+	protected virtual void OnDestroy()
+	{
+		if (!MonoSingleton<MonthlyLevelManager>.isInstanceReady)
+			return;
+		MonoSingleton<MonthlyLevelManager>.Instance.OnInit -= OnExpChangedHandler;
+		MonoSingleton<MonthlyLevelManager>.Instance.OnExpChanged -= OnExpChangedHandler;
+		MonoSingleton<MonthlyLevelManager>.Instance.OnLevelUp -= OnExpChangedHandler;
+	}
+
 	public void UpdateProgressBar(float ratio)
 	{
 		// Rounding to two places limits the fill to 100 distinct steps.
