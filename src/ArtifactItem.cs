@@ -247,7 +247,7 @@ public class ArtifactItem : MonoBehaviour
                 {
                     // Below 10 levels, the option that was just completed is replaced rather than
                     // adding another one.
-                    if (i < 10 && validIndex > 0)
+                    if ((i < 10 && validIndex > 0) || validIndex == MAX_OPTIONS)
                     {
                         validIndex--;
                     }
