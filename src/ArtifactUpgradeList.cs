@@ -173,16 +173,17 @@ public class ArtifactUpgradeList : MonoBehaviour
         return null;
     }
     /// <summary>
-    /// Always removes index 0, because RemoveLayout shifts the remaining layouts down.
+    /// Always removes index 2, because RemoveLayout shifts the remaining layouts down.
     /// </summary>
     private void ResetList() {
-        // Every layout in the container is removed, so allListItems is left holding destroyed
-        // items.
-        while (scrollableArea.ContentLayoutContainer.layoutItems.Count > 0) {
-            tk2dUILayout layout = scrollableArea.ContentLayoutContainer.layoutItems[0].layout;
+        // Every layout after the two helper entries is removed, and allListItems is cleared to
+        // match.
+        while (scrollableArea.ContentLayoutContainer.layoutItems.Count > 2) {
+            tk2dUILayout layout = scrollableArea.ContentLayoutContainer.layoutItems[2].layout;
             scrollableArea.ContentLayoutContainer.RemoveLayout(layout);
             Destroy(layout.gameObject);
         }
+        allListItems.Clear();
     }
     public void PrestigeReset()
     {
