@@ -37,7 +37,7 @@ public class AutoVerticalLayout : MonoBehaviour {
             }
             // Worked example: width 100, margins 10 and 10, section margins 0, height 20 at
             // currentY 5 gives a center of (50, -15) and a size of 80 by 20.
-            var bounds = new Bounds(new Vector3((width - marginLeft - marginRight - section.marginLeft - section.marginRight) / 2f + marginLeft, -currentY - section.Height / 2f, 0f), new Vector3(width - marginLeft - marginRight - section.marginLeft - section.marginRight, section.Height, section.Depth));
+            var bounds = new Bounds(new Vector3((width - marginLeft - marginRight - section.marginLeft - section.marginRight) / 2f + marginLeft + section.marginLeft, -currentY - section.Height / 2f, 0f), new Vector3(width - marginLeft - marginRight - section.marginLeft - section.marginRight, section.Height, section.Depth));
             section.CreateSection(this, bounds);
             currentY += section.Height + section.marginBottom;
         }
