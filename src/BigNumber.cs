@@ -364,6 +364,9 @@ public struct BigNumber {
 				return 1;
 			}
 		}
+		if(leftSide.significand == 0f || rightSide.significand == 0f) {
+			return leftSide.significand.CompareTo(rightSide.significand);
+		}
 		// This ordering relies on every value being normalized; an unnormalized significand would
 		// make exponent comparison wrong.
 		if(leftSide.exponent > rightSide.exponent) {
@@ -383,14 +386,14 @@ public struct BigNumber {
 		//exponents were equal if we reach here.
 		if(leftSide.significand > rightSide.significand) {
 			if(leftSide.IsNegative) {
-				return -1;
+				return 1;
 			} else {
 				return 1;
 			}
 		}
 		if(leftSide.significand < rightSide.significand) {
 			if(leftSide.IsNegative) {
-				return 1;
+				return -1;
 			} else {
 				return -1;
 			}
@@ -400,15 +403,15 @@ public struct BigNumber {
 
 	public static BigNumber Round(BigNumber leftSide) {
 		// At an exponent of 8 or more there are no fractional digits left to round, and at -8 or
-		// less scaling to a plain number would overflow the tables of fine digits kept.
-		if(leftSide.exponent >= SIGNIFICANT_DIGITS || leftSide.exponent <= -SIGNIFICANT_DIGITS) {//Rounding nullified by precision.
+		// less the value is scaled as if its exponent were -8, which keeps its sign for rounding.
+		if(leftSide.exponent >= SIGNIFICANT_DIGITS) {//Rounding nullified by precision.
 			return new BigNumber(leftSide);
 		} else {//Changing exponent by SIGNIFICANT_DIGITS would mean that significand was lost completely.
 			float significand;
 			int exponent = 0;
 			// The value is expanded to a plain float with exponent 0 so Mathf can round it, then
 			// normalized again.
-			significand = leftSide.significand * FastExponent(leftSide.exponent);
+			significand = leftSide.significand * FastExponent(Math.Max(leftSide.exponent, -SIGNIFICANT_DIGITS));
 			significand = Mathf.Round(significand);
 			CheckSignificand(ref significand, ref exponent);
 			return new BigNumber(significand, exponent);
@@ -416,12 +419,12 @@ public struct BigNumber {
 	}
 
 	public static BigNumber Floor(BigNumber leftSide) {
-		if(leftSide.exponent >= SIGNIFICANT_DIGITS || leftSide.exponent <= -SIGNIFICANT_DIGITS) {//Rounding nullified by precision.
+		if(leftSide.exponent >= SIGNIFICANT_DIGITS) {//Rounding nullified by precision.
 			return new BigNumber(leftSide);
 		} else {//Changing exponent by SIGNIFICANT_DIGITS would mean that significand was lost completely.
 			float significand;
 			int exponent = 0;
-			significand = leftSide.significand * FastExponent(leftSide.exponent);
+			significand = leftSide.significand * FastExponent(Math.Max(leftSide.exponent, -SIGNIFICANT_DIGITS));
 			significand = Mathf.Floor(significand);
 			CheckSignificand(ref significand, ref exponent);
 			return new BigNumber(significand, exponent);
@@ -429,12 +432,12 @@ public struct BigNumber {
 	}
 
 	public static BigNumber Ceil(BigNumber leftSide) {
-		if(leftSide.exponent >= SIGNIFICANT_DIGITS || leftSide.exponent <= -SIGNIFICANT_DIGITS) {//Rounding nullified by precision.
+		if(leftSide.exponent >= SIGNIFICANT_DIGITS) {//Rounding nullified by precision.
 			return new BigNumber(leftSide);
 		} else {//Changing exponent by SIGNIFICANT_DIGITS would mean that significand was lost completely.
 			float significand;
 			int exponent = 0;
-			significand = leftSide.significand * FastExponent(leftSide.exponent);
+			significand = leftSide.significand * FastExponent(Math.Max(leftSide.exponent, -SIGNIFICANT_DIGITS));
 			significand = Mathf.Ceil(significand);
 			CheckSignificand(ref significand, ref exponent);
 			return new BigNumber(significand, exponent);
@@ -508,12 +511,12 @@ public struct BigNumber {
             int limitBreaks = exponentNumber / exponentLimitBreak;
             int remainder = exponentNumber % exponentLimitBreak;
 
-            // The remainder power still goes through double, so a base whose remainder power
-            // exceeds double range is clamped by the double constructor.
-            BigNumber result = new BigNumber(Math.Pow(baseNumber, remainder));
+            // A chunk power beyond double range is built by repeated squaring in BigNumber
+            // instead of going through double.
+            BigNumber result = PowChunk(baseNumber, remainder);
 
             if (limitBreaks > 0) {
-                var limitBreakCache = new BigNumber(Math.Pow(baseNumber, exponentLimitBreak));
+                var limitBreakCache = PowChunk(baseNumber, exponentLimitBreak);
                 for (int i = 0; i < limitBreaks; i++) {
                     result *= limitBreakCache;
                 }
@@ -521,6 +524,25 @@ public struct BigNumber {
 
             return result;
         }
+    }
+
+    private static BigNumber PowChunk(double baseNumber, int exponentNumber) {
+        double direct = Math.Pow(baseNumber, exponentNumber);
+        if (!double.IsInfinity(direct)) {
+            return new BigNumber(direct);
+        }
+        BigNumber result = new BigNumber(1f, 0);
+        BigNumber factor = new BigNumber(baseNumber);
+        while (exponentNumber > 0) {
+            if ((exponentNumber & 1) == 1) {
+                result *= factor;
+            }
+            exponentNumber >>= 1;
+            if (exponentNumber > 0) {
+                factor *= factor;
+            }
+        }
+        return result;
     }
 
     #region arithmetic operators
@@ -531,6 +553,11 @@ public struct BigNumber {
     /// <param name="leftSide">Left side.</param>
     /// <param name="rightSide">Right side.</param>
     public static BigNumber operator +(BigNumber leftSide, BigNumber rightSide) {
+        if (leftSide.significand == 0f) {
+            return new BigNumber(rightSide);
+        } else if (rightSide.significand == 0f) {
+            return new BigNumber(leftSide);
+        }
         int deltaExponent = leftSide.exponent - rightSide.exponent;
 
         // An operand more than eight decimal places smaller cannot change the kept digits, so the
@@ -571,10 +598,15 @@ public struct BigNumber {
     public static BigNumber Increment(BigNumber leftSide) {
         // Increment returns a new value; the argument is a copy, so the caller's variable is not
         // changed.
-        return leftSide++;
+        return ++leftSide;
     }
 
     public static BigNumber operator -(BigNumber leftSide, BigNumber rightSide) {
+        if (rightSide.significand == 0f) {
+            return new BigNumber(leftSide);
+        } else if (leftSide.significand == 0f) {
+            return -rightSide;
+        }
         int deltaExponent = leftSide.exponent - rightSide.exponent;
 
         if (deltaExponent > SIGNIFICANT_DIGITS) {//maximum precision reached. The additions will have no effect!
@@ -608,7 +640,7 @@ public struct BigNumber {
     }
 
     public static BigNumber Decrement(BigNumber leftSide) {
-        return leftSide--;
+        return --leftSide;
     }
 
     /// <summary>
@@ -730,6 +762,9 @@ public struct BigNumber {
 				return true;
 			}
 		}
+		if(leftSide.significand == 0f || rightSide.significand == 0f) {
+			return leftSide.significand > rightSide.significand;
+		}
 		if(leftSide.exponent > rightSide.exponent) {
 			if(leftSide.IsNegative) {
 				return false;
@@ -739,14 +774,14 @@ public struct BigNumber {
 		}
 		if(leftSide.exponent == rightSide.exponent && leftSide.significand > rightSide.significand) {
 			if(leftSide.IsNegative) {
-				return false;
+				return true;
 			} else {
 				return true;
 			}
 		}
-		// Reached when the values are equal or left is smaller in magnitude; for equal negatives
-		// this returns true.
-		if(leftSide.IsNegative) {
+		// Reached when the values are equal or left is smaller in magnitude; for negatives
+		// this returns true only when the exponents differ.
+		if(leftSide.IsNegative && leftSide.exponent != rightSide.exponent) {
 			return true;
 		} else {
 			return false;
@@ -761,6 +796,9 @@ public struct BigNumber {
 				return false;
 			}
 		}
+		if(leftSide.significand == 0f || rightSide.significand == 0f) {
+			return leftSide.significand < rightSide.significand;
+		}
 		if(leftSide.exponent < rightSide.exponent) {
 			if(leftSide.IsNegative) {
 				return false;
@@ -770,14 +808,14 @@ public struct BigNumber {
 		}
 		if(leftSide.exponent == rightSide.exponent && leftSide.significand < rightSide.significand) {
 			if(leftSide.IsNegative) {
-				return false;
+				return true;
 			} else {
 				return true;
 			}
 		}
-		// Reached when the values are equal or left is larger in magnitude; for equal negatives
-		// this returns true.
-		if(leftSide.IsNegative) {
+		// Reached when the values are equal or left is larger in magnitude; for negatives
+		// this returns true only when the exponents differ.
+		if(leftSide.IsNegative && leftSide.exponent != rightSide.exponent) {
 			return true;
 		} else {
 			return false;
@@ -865,6 +903,8 @@ public struct BigNumber {
             return Single.PositiveInfinity;
         } else if (this < FLOATMIN) {
             return Single.NegativeInfinity;
+        } else if (exponent <= -allNegativeFloatExponents.Length) {
+            return 0f;
         } else {
             // FastExponent covers exponents up to 38 only, which this branch keeps within after
             // the FLOATMAX check.
@@ -878,6 +918,8 @@ public struct BigNumber {
 			return Int32.MaxValue;
 		} else if(this <= INTMIN) {
 			return Int32.MinValue;
+		} else if(exponent <= -allNegativeFloatExponents.Length) {
+			return 0;
 		} else {
 			float value = significand * FastExponent(exponent);
 			return Mathf.RoundToInt(value);

@@ -45,4 +45,19 @@ public class BigNumberTests : CombatTest
         Assert.DoesNotContain(Convert.ToHexString(BitConverter.GetBytes(plain.Significand)), memory);
         Assert.DoesNotContain(Convert.ToHexString(BitConverter.GetBytes(plain.Exponent)), memory);
     }
+
+    [Fact]
+    public void Arithmetic_NegativesAndZeroCompareInOrderAndSmallValuesSurviveSumsStepsAndPowers()
+    {
+        Assert.True(new BigNumber(-2) > new BigNumber(-3));
+        Assert.False(new BigNumber(-2) < new BigNumber(-2));
+        Assert.Equal(1, BigNumber.Compare(new BigNumber(-2), new BigNumber(-3)));
+        Assert.True(BigNumber.ZERO < new BigNumber(0.5f));
+        Assert.Equal(-1, BigNumber.Compare(BigNumber.ZERO, new BigNumber(0.5f)));
+        Assert.Equal(new BigNumber(1f, -9), BigNumber.ZERO + new BigNumber(1f, -9));
+        Assert.Equal(new BigNumber(1f, -9), new BigNumber(1f, -9) - BigNumber.ZERO);
+        Assert.Equal(BigNumber.ONE, BigNumber.Ceil(new BigNumber(1f, -9)));
+        Assert.Equal(new BigNumber(2), BigNumber.Increment(BigNumber.ONE));
+        Assert.Equal(400, BigNumber.Pow(10, 400).Exponent);
+    }
 }
