@@ -247,7 +247,7 @@ public class BingoCard<T> where T : BingoCard.IBingoItem
                 // A line with no items, such as the default one, counts as completed.
                 for (int i = 0; i < items.Length; ++i)
                 {
-                    if (items[i].IsCompleted == false)
+                    if (items[i] == null || items[i].IsCompleted == false)
                         return false;
                 }
 
