@@ -406,7 +406,11 @@ public class ButterflyMilestoneEventPopUp : PopUp {
                     itemInstance.transform.localPosition = new Vector3(480, (i + 1) * -ITEM_GAP + OFFSET_Y, 0);
 
                     var eventMissionItem = itemInstance.GetComponent<EventMissionItem>();
-                    eventMissionItem.Init(mission.Data.rewards[i], (int)mission.Data.targets[i], i);
+                    int dataRewardIndex = i;
+                    if (dataRewardIndex > mission.Data.rewards.Length - 1) {
+                        dataRewardIndex = mission.Data.rewards.Length - 1;
+                    }
+                    eventMissionItem.Init(mission.Data.rewards[dataRewardIndex], (int)mission.Data.targets[i], i);
 
                     if (EventsManager.Instance.CheckIsEventActive("TRADEWAR2019") && PlayerSystem.Instance.IsSecondFaction) {
                         if (i == 6) {
