@@ -1103,6 +1103,11 @@ public class CustomCreatureManager : MonoSingleton<CustomCreatureManager>, ISave
     /// </summary>
     public void AddForSaleSkinCache(string eventCode)
     {
+        if (!isCacheLoaded)
+        {
+            LoadCache();
+        }
+
         if(skinCacheDict == null)
         {
             skinCacheDict = new Dictionary<string, SkinCache>();
