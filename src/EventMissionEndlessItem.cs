@@ -24,7 +24,7 @@ public class EventMissionEndlessItem : EventMissionItem
 			rewardAmountText.gameObject.SetActiveWithCheck(false);
 			break;
 		default:
-			rewardAmountText.gameObject.SetActiveWithCheck(false);
+			rewardAmountText.gameObject.SetActiveWithCheck(true);
 			break;
 		}
 	}
