@@ -263,6 +263,9 @@ public class EventsManager : MonoSingleton<EventsManager>, ISaveGameDataHandler
             {
                 List<JsonObject> jsonObjects = SecureUtils.DecryptParseObjectList(task.Result);
 
+                activeEventsList.Clear();
+                activeEventsByEventCode.Clear();
+
                 List<CachedEvent> cacheEventList = new List<CachedEvent>(jsonObjects.Count);
                 for (int i = 0; i < jsonObjects.Count; i++)
                 {
@@ -507,7 +510,7 @@ public class EventsManager : MonoSingleton<EventsManager>, ISaveGameDataHandler
     {
         DateTime nearestStateChangeDateTime = DateTime.MaxValue;
 
-        for (int i = 0; i < activeEventsList.Count; i++)
+        for (int i = activeEventsList.Count - 1; i >= 0; i--)
         {
             Event evt = activeEventsList[i];
 
@@ -606,7 +609,7 @@ public class EventsManager : MonoSingleton<EventsManager>, ISaveGameDataHandler
 
         if (task.IsFaulted || task.IsCanceled || timeout.HasReached)
         {
-            if (task.IsFaulted || task.IsCanceled)
+            if (task.IsFaulted)
             {
                 Debug.LogWarningFormat("UpdateFactionsInternal Error {0}", task.Exception.InnerExceptions[0].Message);
             }
@@ -851,7 +854,7 @@ public class EventsManager : MonoSingleton<EventsManager>, ISaveGameDataHandler
 
         if (task.IsFaulted || task.IsCanceled || timeout.HasReached)
         {
-            if (task.IsFaulted || task.IsCanceled)
+            if (task.IsFaulted)
             {   
                 Debug.LogWarningFormat("GetFactionPlayerDataInternal Error {0}", task.Exception.InnerExceptions[0].Message);
             }
