@@ -15,13 +15,13 @@ public static class GizmosEx
     {
         int segments = 50;
         float step_angle = 360f / segments;
-        Vector3 perpendicularVector = Vector3.Cross(Vector3.forward, normal) * radius;
+        Vector3 perpendicularVector = Vector3.Cross(Vector3.forward, normal).normalized * radius;
         // The cross product is zero when the normal is parallel to forward, so up is used as the
-        // fallback reference. The radius vector is scaled by the normal's length unless the normal
-        // is unit length.
+        // fallback reference. The radius vector is normalised before scaling, so its length is the
+        // radius whatever the normal's length.
         if (perpendicularVector.sqrMagnitude == 0)
         {
-            perpendicularVector = Vector3.Cross(Vector3.up, normal) * radius;
+            perpendicularVector = Vector3.Cross(Vector3.up, normal).normalized * radius;
         }
         Vector3 pos_prev, pos;
 
@@ -44,7 +44,7 @@ public static class GizmosEx
         // Eight side lines, one every 45 degrees, join the two caps.
         int vectors = 8;
         float step_angle = 360f / vectors;
-        Vector3 perpendicularVector = Vector3.Cross(Vector3.forward, normal) * radius;
+        Vector3 perpendicularVector = Vector3.Cross(Vector3.forward, normal).normalized * radius;
         if (perpendicularVector.sqrMagnitude == 0)
         {
             perpendicularVector = Vector3.Cross(Vector3.up, normal) * radius;
