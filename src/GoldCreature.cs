@@ -232,6 +232,8 @@ public class GoldCreature : MonoBehaviour {
 	}
 
 	public void Deactivate() {
+		DOTween.Kill(thisTransform);
+
 		// Removing the handlers here keeps a later Activate from subscribing them twice.
 		MonsterSystem.Instance.OnMonsterDied -= MonsterDiedHandler;
 		MonsterSystem.Instance.OnMonsterSettled -= MonsterSettledHandler;
