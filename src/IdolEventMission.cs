@@ -28,6 +28,7 @@ public class IdolEventMission {
 	}
 	int subMissionCompletionCount;
 	bool isInitialized;
+	HashSet<MissionManager.Mission> completionHandlerAttached;
 
 	public List<MissionManager.Mission> MissionList {
 		get {
@@ -117,6 +118,12 @@ public class IdolEventMission {
 	void RegisterSubMission(MissionManager.Mission mission) {
 		MonoSingleton<MissionManager>.Instance.RegisterMission(mission);
 		mission.OnProgressChange += MonoSingleton<IdolQuestManager>.Instance.CallActionDelegates;
+		if (completionHandlerAttached == null) {
+			completionHandlerAttached = new HashSet<MissionManager.Mission>();
+		}
+		if (!completionHandlerAttached.Add(mission)) {
+			return;
+		}
 		// Reaching the target unregisters the mission first, then notifies listeners.
 		mission.OnTargetComplete += () => {
 			UnRegisterSubMission(mission);
