@@ -19,7 +19,7 @@ public class IdolPieceEffect : MonoBehaviour
     {
         SetActiveHolder(true);
         SetParent(parent);
-        transform.localPosition = Vector3.zero;
+        particleEffectHolder.localPosition = Vector3.zero;
         PlayAllParticleEffects();
     }
 
