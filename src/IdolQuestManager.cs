@@ -199,6 +199,9 @@ public class IdolQuestManager : MonoSingleton<IdolQuestManager> {
 						MonoSingleton<MissionManager>.Instance.idolQuestActivated = IdolQuests.MiniCrabIdol;
 						ReceiveIdolQuestHandler(CurrentIdolQuest);
 					}
+				} else if (!MonoSingleton<MissionManager>.Instance.burrowerCrabIdolQuest.MainMission.IsMissionComplete) {
+					MonoSingleton<MissionManager>.Instance.idolQuestActivated = IdolQuests.BurrowerCrabIdol;
+					ReceiveIdolQuestHandler(CurrentIdolQuest);
 				} else if (!MonoSingleton<MissionManager>.Instance.evmevanMiniCrabIdolQuest.MainMission.IsMissionComplete) {
 					#if UNITY_EDITOR
 					Debug.LogError("burrower missions is complete, check mini crab idol");
@@ -342,6 +345,7 @@ public class IdolQuestManager : MonoSingleton<IdolQuestManager> {
 			MonoSingleton<MissionManager>.Instance.UnregisterMission(idolMissions.MainMission);
 
 			MonoSingleton<MissionManager>.Instance.idolQuestActivated = IdolQuestManager.IdolQuests.None;
+			hasCalledCompleteQuestRoutine = false;
 			#if !UNITY_EDITOR
 			MonoSingleton<GameManager>.Instance.SaveGame(true);
 			#endif
@@ -357,8 +361,6 @@ public class IdolQuestManager : MonoSingleton<IdolQuestManager> {
 		});
 
 		MonoSingleton<AudioManager>.Instance.PlaySoundEffect(Audio.CHEST_BURST, false, 1f);
-
-		hasCalledCompleteQuestRoutine = false;
 	}
 
 	public void TrackQuest(MissionManager.Mission mainMission) {

@@ -87,6 +87,16 @@ public class IdolQuestTests : OnlineTest
     }
 
     [Fact]
+    public void AfterAPrestigeWithoutTheRayIdolTheBurrowerIdolComesBeforeTheMiniCrabs()
+    {
+        PlayerSystem.Instance.IncreaseProgress(599);
+        PrestigeTests.Restart();
+        Assert.Equal(1, PlayerSystem.Instance.PrestigeCount);
+        KillAMonster();
+        Assert.Equal(IdolQuestManager.IdolQuests.BurrowerCrabIdol, Quests.CurrentIdolQuest);
+    }
+
+    [Fact]
     public void SaveAndLoad_TheQuestAndItsFragmentsSurviveAReopen()
     {
         PlayerSystem.Instance.IncreaseProgress(60);
