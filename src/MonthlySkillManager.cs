@@ -69,6 +69,8 @@ public class MonthlySkillManager : MonoSingleton<MonthlySkillManager>, ISaveGame
 
 	private ObscuredInt[] memoryTriggersCount = new ObscuredInt[0];
 	private ObscuredInt[] previousMemoryTriggersCount = new ObscuredInt[0];
+	private List<int> memoryPointsTriggerIndices = new List<int>();
+	private List<int> memoryLaserTriggerIndices = new List<int>();
 
 	public string CurrentEventId {get; private set;}
 	public string CurrentEventDataId {get; private set;}
@@ -219,11 +221,15 @@ public class MonthlySkillManager : MonoSingleton<MonthlySkillManager>, ISaveGame
 			switch(settings.triggers[i])
 			{
 				case MonthlyMultiLevelSkillSettings.TriggerType.RunesCollected:
-					// Each memory skill adds its own handler, and none are removed here.
-					OnSkillPointsAcquired += count => IncreaseMemoryTriggerCount(stableI, count);
+					// Each memory skill adds its own counter index; the shared handler is removed when the card is destroyed.
+					OnSkillPointsAcquired -= MemoryPointsAcquiredHandler;
+					OnSkillPointsAcquired += MemoryPointsAcquiredHandler;
+					memoryPointsTriggerIndices.Add(stableI);
 					break;
 				case MonthlyMultiLevelSkillSettings.TriggerType.LasersActivated:
-					MonoSingleton<KingMountManager>.Instance.kingMount.OnAttackSkillActivated += () => IncreaseMemoryTriggerCount(stableI);
+					MonoSingleton<KingMountManager>.Instance.kingMount.OnAttackSkillActivated -= MemoryLaserActivatedHandler;
+					MonoSingleton<KingMountManager>.Instance.kingMount.OnAttackSkillActivated += MemoryLaserActivatedHandler;
+					memoryLaserTriggerIndices.Add(stableI);
 					break;
 			}
 		}
@@ -348,6 +354,11 @@ public class MonthlySkillManager : MonoSingleton<MonthlySkillManager>, ISaveGame
 	{
 		if (monthlyBingoCard != null) {
 			monthlyBingoCard.OnLineCompleted -= BingoCardLineCompletedHandler;
+			OnSkillPointsAcquired -= MemoryPointsAcquiredHandler;
+			memoryPointsTriggerIndices.Clear();
+			if (memoryLaserTriggerIndices.Count > 0)
+				MonoSingleton<KingMountManager>.Instance.kingMount.OnAttackSkillActivated -= MemoryLaserActivatedHandler;
+			memoryLaserTriggerIndices.Clear();
 			foreach (var item in monthlyBingoCard.Items)
 				if (item.IsCompleted)
 					RemoveMonthlySkillStats(item, true);
@@ -583,6 +594,18 @@ public class MonthlySkillManager : MonoSingleton<MonthlySkillManager>, ISaveGame
 	private void IncreaseMemoryTriggerCount(int index, int count = 1)
 	{
 		memoryTriggersCount[index] += count;
+	}
+
+	private void MemoryPointsAcquiredHandler(int count)
+	{
+		for(int i = 0; i < memoryPointsTriggerIndices.Count; i++)
+			IncreaseMemoryTriggerCount(memoryPointsTriggerIndices[i], count);
+	}
+
+	private void MemoryLaserActivatedHandler()
+	{
+		for(int i = 0; i < memoryLaserTriggerIndices.Count; i++)
+			IncreaseMemoryTriggerCount(memoryLaserTriggerIndices[i]);
 	}
 
 	#region Save Load
