@@ -28,7 +28,10 @@ public class ObjectPoolManager : MonoSingleton<ObjectPoolManager>
         {
             if (!allPools[i].IsInit)
             {
-                AddPool(allPools[i]);
+                if (!objectPools.ContainsValue(allPools[i]))
+                {
+                    AddPool(allPools[i]);
+                }
                 yield return StartCoroutine(allPools[i].LoadAsyncCoroutine());
                 yield return null;
             }
@@ -37,11 +40,12 @@ public class ObjectPoolManager : MonoSingleton<ObjectPoolManager>
 
     private void AddPool(ObjectPool objectPool)
     {
-        // An empty or taken name becomes "ObjectPool" plus count + 1, repeated until free, so each
-        // registered pool has a unique key.
+        // An empty or taken name becomes "ObjectPool" plus a number counting up from count + 1
+        // until free, so each registered pool has a unique key.
+        int suffix = objectPools.Count + 1;
         while (objectPools.ContainsKey(objectPool.poolName) || objectPool.poolName == string.Empty)
         {
-            string newName = "ObjectPool" + (objectPools.Count + 1);
+            string newName = "ObjectPool" + suffix++;
             Debug.LogWarning("ObjectPool named [" + objectPool.poolName + "] already exists. It has been renamed to " + newName);
             objectPool.poolName = newName;
         }
