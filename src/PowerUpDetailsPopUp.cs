@@ -90,8 +90,10 @@ public class PowerUpDetailsPopUp : PopUp {
             AnalyticsManager.SendResourceEvent(AnalyticsManager.ResourceFlowType.Sink, "Pearl", 50, "ResetTalent", talent);
             MonoSingleton<AudioManager>.Instance.PlaySoundEffect(Audio.TALENT_RESET);
             // Rebuilds the whole pop-up, because after a reset no talent is learned and the apply
-            // button must return.
+            // button must return. The rebuild disables the buttons of a delayed opening, so they
+            // are enabled again at once.
             PrepareBeforeShowPopUp();
+            EnableButtons();
         } else {
             MonoSingleton<UIManager>.Instance.ShowNotEnoughGemPopUp(50);
         }
