@@ -37,13 +37,17 @@ public class PremiumBurstSpawnPopup : OptionPopUp {
     private void OnSpawnBegin() {
         isPremiumSpawning = true;
         yesButton.IsEnabled = false;
-        confirmButton.IsEnabled = false;
+        if (confirmButton != null) {
+            confirmButton.IsEnabled = false;
+        }
     }
 
     private void OnSpawnEnd() {
         isPremiumSpawning = false;
         yesButton.IsEnabled = true;
-        confirmButton.IsEnabled = true;
+        if (confirmButton != null) {
+            confirmButton.IsEnabled = true;
+        }
     }
 
     private void ConfirmButtonClickHandler() {
