@@ -251,7 +251,7 @@ public class PromotionManager : MonoSingleton<PromotionManager>, ISaveGameDataHa
             // so the caller falls back to the device cache and starts the two-minute retry loop.
             if (promoTask.IsFaulted || promoTask.IsCanceled || promoTimeout.HasReached)
             {
-                if (promoTask.IsFaulted || promoTask.IsCanceled)
+                if (promoTask.IsFaulted)
                 {
                     Debug.LogWarningFormat("GetPromotionsCoroutine Error {0}", promoTask.Exception.InnerExceptions[0].Message);
                 }
