@@ -63,6 +63,8 @@ public class ReceiveGemEffect : VisualEffect
                 {
                     gameObject.SetActive(false);
                     glowTransform.DOKill();
+                    InvokeTriggerEvent();
+                    InvokeCompleteEvent();
                 });
 
         // The glow spin runs outside the sequence and is killed when the sequence completes.
