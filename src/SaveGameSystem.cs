@@ -159,10 +159,12 @@ public class SaveGameSystem
 
         loadedGameDataDictionary = JsonConvert.DeserializeObject<Dictionary<string, string>>(stringDictionary);
 
-        // Data saved by a newer version is refused and handlers are not called, though the
-        // dictionary stays loaded.
+        // Data saved by a newer version is refused, handlers are not called and the dictionary
+        // is not kept.
         if (LoadedGameDataVersion > currentGameDataVersion)
         {
+            loadedGameDataDictionary = null;
+            loadedGameDataVersion = 0;
             return false;
         }
 
