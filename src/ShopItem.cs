@@ -249,12 +249,12 @@ public class GemCrystalBundleShopItem : ShopItem
 
     public override string Name
     {
-        get { return string.Format(base.Name, quantity); }
+        get { return string.Format(base.Name, quantity, quantity2); }
     }
 
     public override string Description
     {
-        get { return string.Format(base.Description, quantity); }
+        get { return string.Format(base.Description, quantity, quantity2); }
     }
 }
 
