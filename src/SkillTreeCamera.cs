@@ -337,6 +337,8 @@ public class SkillTreeCamera : MonoBehaviour {
 	/// </summary>
 	/// <param name="tapPosition">Tap position.</param>
 	private void ToggleZoom(Vector2 tapPosition) {
+		// The zoom below replaces any running snap tween, whose completion callback will not run.
+		isSnapping = false;
 		if (isZoomedIn == true) {
 			ZoomOut (cameraTransform.position, ZOOM_DURATION);
 		} else {
@@ -391,7 +393,7 @@ public class SkillTreeCamera : MonoBehaviour {
 
 	private void SnapZoom() {
 		// Stops a second snap from starting while the first one's tween is still running. The flag
-		// is cleared only by the completion callback.
+		// is cleared by the completion callback, or when a double tap zoom replaces the snap.
 		if (isSnapping)
 			return;
 
