@@ -474,7 +474,7 @@ public class TournamentManager : MonoSingleton<TournamentManager>, ISaveGameData
                     callback = null;
                 }
 
-                if (task.IsFaulted || task.IsCanceled)
+                if (task.IsFaulted)
                 {
                     Debug.LogWarning("CheckTimeLeftToJoinTournamentCoroutine Error " + task.Exception.InnerExceptions[0].Message);
                 }
@@ -630,7 +630,7 @@ public class TournamentManager : MonoSingleton<TournamentManager>, ISaveGameData
                         callback = null;
                     }
 
-                    if (task.IsFaulted || task.IsCanceled)
+                    if (task.IsFaulted)
                     {
                         Debug.LogWarning("JoinTournamentCoroutine Error " + task.Exception.InnerExceptions[0].Message);
                     }
@@ -689,6 +689,7 @@ public class TournamentManager : MonoSingleton<TournamentManager>, ISaveGameData
         if (joinedTournamentId != string.Empty)
         {
             tournamentRoomPlayer = null;
+            tournamentRoom = null;
             _tournamentPlayerEndTime = null;
 
             _tournamentId = joinedTournamentId;
@@ -1078,7 +1079,7 @@ public class TournamentManager : MonoSingleton<TournamentManager>, ISaveGameData
 
             if (task.IsFaulted || task.IsCanceled)
             {
-                Debug.LogWarningFormat("GetTournamentRoomPlayer Error {0}", task.Exception.InnerExceptions[0].Message);
+                Debug.LogWarningFormat("GetTournamentRoomPlayer Error {0}", task.Exception != null ? task.Exception.InnerExceptions[0].Message : string.Empty);
             }
             else if (!timeout.HasReached)
             {
@@ -1125,7 +1126,7 @@ public class TournamentManager : MonoSingleton<TournamentManager>, ISaveGameData
 
             if (task.IsFaulted || task.IsCanceled)
             {
-                Debug.LogWarningFormat("GetTournamentRoom Error {0}", task.Exception.InnerExceptions[0].Message);
+                Debug.LogWarningFormat("GetTournamentRoom Error {0}", task.Exception != null ? task.Exception.InnerExceptions[0].Message : string.Empty);
             }
             else if (!timeout.HasReached)
             {
@@ -1170,7 +1171,7 @@ public class TournamentManager : MonoSingleton<TournamentManager>, ISaveGameData
 
                 if (task.IsFaulted || task.IsCanceled)
                 {
-                    Debug.LogWarningFormat("FetchTournamentRoom Error {0}", task.Exception.InnerExceptions[0].Message);
+                    Debug.LogWarningFormat("FetchTournamentRoom Error {0}", task.Exception != null ? task.Exception.InnerExceptions[0].Message : string.Empty);
                     yield break;
                 }
                 else if (timeout.HasReached)
@@ -1248,7 +1249,7 @@ public class TournamentManager : MonoSingleton<TournamentManager>, ISaveGameData
 
         if (task.IsFaulted || task.IsCanceled || timeout.HasReached)
         {
-            if (task.IsFaulted || task.IsCanceled)
+            if (task.IsFaulted)
             {
                 Debug.LogWarningFormat("RetrieveTournamentRoomPlayersRankingInternal Error {0}", task.Exception.InnerExceptions[0].Message);
             }
