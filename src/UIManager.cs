@@ -2495,7 +2495,10 @@ public class UIManager : MonoSingleton<UIManager>
                 // animation, so the queued button snaps straight into its row.
                 DOVirtual.DelayedCall(0.5f, () =>
                 {
-                    ShowLeftSideOfferButton(offerButtonsFullQueue.Dequeue(), false);
+                    if (offerButtonsFullQueue.Count > 0)
+                    {
+                        ShowLeftSideOfferButton(offerButtonsFullQueue.Dequeue(), false);
+                    }
                 });
             }
         }
