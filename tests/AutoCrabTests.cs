@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 5: queens are bought and levelled with gold, learn skills at their levels and send crabs by themselves.</summary>
+/// <summary>Queens are bought and levelled with gold, learn skills at their levels and send crabs by themselves.</summary>
 public class AutoCrabTests : CombatTest
 {
     static AutoCreatureSlot FirstQueen

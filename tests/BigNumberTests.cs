@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 34: huge amounts are kept, compared, spent and shown, and stay obscured in memory.</summary>
+/// <summary>Huge amounts are kept, compared, spent and shown, and stay obscured in memory.</summary>
 public class BigNumberTests : CombatTest
 {
     static string GoldShown => UIManager.Instance.playerGoldText.text.text;

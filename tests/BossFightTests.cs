@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 3: every tenth step is a boss fought against its timer; beat it to move on, or leave it.</summary>
+/// <summary>Every tenth step is a boss fought against its timer; beat it to move on, or leave it.</summary>
 public class BossFightTests : CombatTest
 {
     /// <summary>Starts the game one step before the first boss and kills that step's monster.</summary>

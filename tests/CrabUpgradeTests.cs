@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 4: the player's crabs are levelled together with gold, a level or several at once.</summary>
+/// <summary>The player's crabs are levelled together with gold, a level or several at once.</summary>
 public class CrabUpgradeTests : CombatTest
 {
     static AllPlayerCreatureUpgradeListItem AllCrabsRow

@@ -3,7 +3,7 @@ using Parse;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 20: crystals won from rewards and chests, their sets and the damage they give.</summary>
+/// <summary>Crystals won from rewards and chests, their sets and the damage they give.</summary>
 public class CrystalTests : OnlineTest
 {
     static RewardItemData Reward(RewardItemData.RewardType type, int amount)

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 21: the custom crab's parts, collected from chests, the sets they complete, and the pop-up showing them.</summary>
+/// <summary>The custom crab's parts, collected from chests, the sets they complete, and the pop-up showing them.</summary>
 public class CustomCreatureTests : EconomyTest
 {
     static CustomCreaturePartData Acquire(string shortKey)

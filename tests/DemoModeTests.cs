@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Job 33: the hidden demo-mode switch (eight taps on its trigger) and its way out.</summary>
+/// <summary>The hidden demo-mode switch (eight taps on its trigger) and its way out.</summary>
 public class DemoModeTests : EconomyTest
 {
     [Fact]

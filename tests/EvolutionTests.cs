@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 7: a crab evolves at each tier's level into the evolution the player chooses.</summary>
+/// <summary>A crab evolves at each tier's level into the evolution the player chooses.</summary>
 public class EvolutionTests : CombatTest
 {
     static PlayerCreatureSlot Krill

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 24: the fairy passes now and then; a tap on it gives its bonus or asks for an ad.</summary>
+/// <summary>The fairy passes now and then; a tap on it gives its bonus or asks for an ad.</summary>
 public class FairyTests : EconomyTest
 {
     /// <summary>Plays at the given distance until the fairy comes (at most its longest interval).</summary>

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 25: gifts and notices, each opened by the game at the start or on what it follows: the
+/// Gifts and notices, each opened by the game at the start or on what it follows: the
 /// introduction and welcome of a first start, the compensation of a converted save, the server's
 /// gifts, the entry gift of a tournament join and the butterfly event's notice.
 /// </summary>

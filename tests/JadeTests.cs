@@ -67,7 +67,7 @@ public abstract class MonthlyEventTest : EconomyTest
     }
 }
 
-/// <summary>Job 32: the scarab's burst of bugs fills the jade bar of the monthly level; its lootbox takes the levels.</summary>
+/// <summary>The scarab's burst of bugs fills the jade bar of the monthly level; its lootbox takes the levels.</summary>
 public class JadeTests : MonthlyEventTest
 {
     [Fact]

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 22: the king mount awakens on the monthly screen for a player who has collected rune points;
+/// The king mount awakens on the monthly screen for a player who has collected rune points;
 /// a tap on its king crab opens the pop-up that fires its laser skill, free when ready, else for gems.
 /// </summary>
 public class KingMountTests : MonthlyEventTest

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 19: the monthly event's rune card on the monthly screen. Jade levels give rune points; the
+/// The monthly event's rune card on the monthly screen. Jade levels give rune points; the
 /// screen's activate button spends one on the next rune (the seeded event's card: rune 1, damage
 /// +10%, on its first cell). The rule tests start from a save holding the points.
 /// </summary>

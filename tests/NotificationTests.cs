@@ -4,7 +4,7 @@ using Parse;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 29: local reminders are set while the app is away and cleared when it comes back.</summary>
+/// <summary>Local reminders are set while the app is away and cleared when it comes back.</summary>
 public class NotificationTests : EconomyTest
 {
     static System.Collections.Generic.List<PluginAgent.Notification> Scheduled => PluginAgent.Instance.Notifications;

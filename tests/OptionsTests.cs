@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 28: the options (name, power saving, language and sound, community links) reached through the menu, and the rate app request.</summary>
+/// <summary>The options (name, power saving, language and sound, community links) reached through the menu, and the rate app request.</summary>
 public class OptionsTests : EconomyTest
 {
     /// <summary>Opens the menu with the HUD's settings button.</summary>

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 6: the special crabs: the golden (Evmevan) crabs that come by themselves once owned, their skins, the burrow crab.</summary>
+/// <summary>The special crabs: the golden (Evmevan) crabs that come by themselves once owned, their skins, the burrow crab.</summary>
 public class SpecialCreatureTests : CombatTest
 {
     static SpecialCreatureSlot GoldenCrab

@@ -36,7 +36,7 @@ public abstract class CombatTest : GameTest
     }
 }
 
-/// <summary>Job 2: taps send the player's crabs at the area's monsters; kills pay gold and move progress.</summary>
+/// <summary>Taps send the player's crabs at the area's monsters; kills pay gold and move progress.</summary>
 public class TapToAttackTests : CombatTest
 {
     [Fact]

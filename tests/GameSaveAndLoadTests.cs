@@ -8,8 +8,8 @@ using Parse;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 26: every system saves and loads back; old formats convert; offline gold is kept.</summary>
-public class SaveLoadJobTests : EconomyTest
+/// <summary>Every system saves and loads back; old formats convert; offline gold is kept.</summary>
+public class GameSaveAndLoadTests : EconomyTest
 {
     /// <summary>The save's entries, with what changes by itself from one save to the next (clock, play time, monsters met) left out.</summary>
     static Dictionary<string, JToken> StableEntries()
