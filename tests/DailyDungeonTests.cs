@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Base of the tests of the online jobs (daily dungeon, tournament, coop, events, idol quest, monthly
+/// Base of the tests of the online modes (daily dungeon, tournament, coop, events, idol quest, monthly
 /// skills): the game server's clock stands at <see cref="ServerNow"/> until a test moves it on, and
 /// the server holds only what each test puts there.
 /// </summary>
