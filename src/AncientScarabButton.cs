@@ -193,8 +193,7 @@ public class AncientScarabButton : SpriteButton
 	{
 		var bossHealthBarEndPoint = MonoSingleton<UIManager>.Instance.monsterHealthBar.slicedSpriteBar.transform.position.x + MonoSingleton<UIManager>.Instance.monsterHealthBar.slicedSpriteBar.dimensions.x;
 		var distanceToLeftmostPoint = bossHealthBarEndPoint - MonoSingleton<UIManager>.Instance.ancientScarabButton.slicedBg.transform.position.x;
-		var dimensionX = distanceToLeftmostPoint + spriteOffsetX;
-		return dimensionX;
+		return distanceToLeftmostPoint + spriteOffsetX;
 	}
 
 	private void SetAwakenMsgState(bool isActive)

@@ -22,8 +22,7 @@ public struct BigNumber {
 			var serialized = serializer.Deserialize<BigNumberSerialized>(reader);
 			// The stored pair goes back through the checking constructor, so a saved NaN or
 			// unnormalized significand is repaired on load.
-			var ret = new BigNumber(serialized.s, serialized.e);
-			return ret;
+			return new BigNumber(serialized.s, serialized.e);
 		}
 
 		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) {
@@ -731,8 +730,7 @@ public struct BigNumber {
 		var inv = Floor(leftSide / (BigNumber)rightSide);
 		// Rounding removes float error left by the subtraction, so the remainder comes back as a
 		// whole number when the inputs are whole.
-		var remainder = Round(leftSide - inv * (BigNumber)rightSide);
-        return remainder;
+		return Round(leftSide - inv * (BigNumber)rightSide);
     }
 
     public static BigNumber Mod(BigNumber leftSide, int rightSide) {

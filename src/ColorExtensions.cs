@@ -8,14 +8,12 @@ public static class ColorExtensions  {
     /// </summary>
     public static string ToRGBHex(this Color color) {
         Color32 color32 = color;
-        string hex = color32.r.ToString("X2") + color32.g.ToString("X2") + color32.b.ToString("X2");
-        return hex;
+        return color32.r.ToString("X2") + color32.g.ToString("X2") + color32.b.ToString("X2");
     }
 
     public static string ToRGBAHex(this Color color) {
         Color32 color32 = color;
-        string hex = color32.r.ToString("X2") + color32.g.ToString("X2") + color32.b.ToString("X2") + color32.a.ToString("X2");
-        return hex;
+        return color32.r.ToString("X2") + color32.g.ToString("X2") + color32.b.ToString("X2") + color32.a.ToString("X2");
     }
 
 }

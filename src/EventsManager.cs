@@ -890,8 +890,7 @@ public class EventsManager : MonoSingleton<EventsManager>, ISaveGameDataHandler
         {
             completedEvents = new List<string>(completedEventsList)
         };
-        string json = JsonConvert.SerializeObject(saveData);
-        return json;
+        return JsonConvert.SerializeObject(saveData);
     }
 
     public void LoadSaveGameData(int versionNumber, string dataString)

@@ -15,8 +15,7 @@ public class GameVersion : MonoSingleton<GameVersion>
 
 	public string GetVersionNumber()
 	{
-		var version = versionNumber;
-		return version;
+		return versionNumber;
 	}
 
 	public string GetVersionString()

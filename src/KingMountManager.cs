@@ -306,8 +306,7 @@ public class KingMountManager : MonoSingleton<KingMountManager>, ISaveGameDataHa
             KingMount = _hasKingMount
         };
         
-        string json = JsonConvert.SerializeObject(dataObj);
-        return json;
+        return JsonConvert.SerializeObject(dataObj);
         
     }
 

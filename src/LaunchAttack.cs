@@ -60,8 +60,7 @@ public class LaunchAttack : MonoBehaviour {
 	/// tween.
 	/// </summary>
 	protected virtual Sequence DoBehaviourTween(Vector3 targetPos) {
-		Sequence oneTween = DOTween.Sequence();
-		return oneTween;
+		return DOTween.Sequence();
 	}
 
 	/// <summary>

@@ -10,8 +10,7 @@ public static class SecureUtils {
     /// </summary>
     public static string EncryptDictionary(Dictionary<string, object> valueParams) {
         ISec cipher = new ISec(CIPHER_PASS);
-        string result = cipher.EncryptS(JsonConvert.SerializeObject(valueParams));
-        return result;
+        return cipher.EncryptS(JsonConvert.SerializeObject(valueParams));
     }
     /// <summary>
     /// Cloud functions get a single "values" entry holding the encrypted JSON of all parameters.
@@ -50,8 +49,7 @@ public static class SecureUtils {
         ISec cipher = new ISec(CIPHER_PASS);
         string decryptedString;
         if (cipher.TryDecryptS(encryptedSerializedString, out decryptedString)) {
-            var result = JsonConvert.DeserializeObject<T>(decryptedString);
-            return result;
+            return JsonConvert.DeserializeObject<T>(decryptedString);
         }
         return default(T);
     }
