@@ -24,7 +24,7 @@ public class CoopAlliesPopUp : PopUp
         {
             // All twenty rows are created up front, one per possible entry, hidden and parented to
             // the pop-up, so each show only reuses them.
-            for (int i = 0; i < 20; i++)
+            for (int i = 0; i < MAX_LIST_ITEMS; i++)
             {
                 CoopThanksListItem coopThanksListItem = Object.Instantiate(listItemTemplate);
                 coopThanksListItem.gameObject.SetActiveWithCheck(false);
@@ -53,7 +53,7 @@ public class CoopAlliesPopUp : PopUp
 
     private void UpdateList()
     {
-        for (int i = 0; i < 20; i++)
+        for (int i = 0; i < MAX_LIST_ITEMS; i++)
         {
             if (!MonoSingleton<CoopManager>.Instance.RecentThanksList.HasIndex(i))
             {

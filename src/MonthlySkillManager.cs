@@ -285,8 +285,8 @@ public class MonthlySkillManager : MonoSingleton<MonthlySkillManager>, ISaveGame
 			BingoCard.LineAxis.DiagonalTopLeft,
 			BingoCard.LineAxis.DiagonalTopRight
 		}, new[]{
-			10, //BINGO_WIDTH,
-			10, //BINGO_HEIGHT,
+			BINGO_WIDTH,
+			BINGO_HEIGHT,
 			1, //DIAGONAL_COUNT,
 			1 //DIAGONAL_COUNT
 		});
