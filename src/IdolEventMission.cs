@@ -28,7 +28,7 @@ public class IdolEventMission {
 	}
 	int subMissionCompletionCount;
 	bool isInitialized;
-	HashSet<MissionManager.Mission> completionHandlerAttached;
+	HashSet<MissionManager.Mission> completionHandlerAttached = new HashSet<MissionManager.Mission>();
 
 	public List<MissionManager.Mission> MissionList {
 		get {
@@ -118,9 +118,6 @@ public class IdolEventMission {
 	void RegisterSubMission(MissionManager.Mission mission) {
 		MonoSingleton<MissionManager>.Instance.RegisterMission(mission);
 		mission.OnProgressChange += MonoSingleton<IdolQuestManager>.Instance.CallActionDelegates;
-		if (completionHandlerAttached == null) {
-			completionHandlerAttached = new HashSet<MissionManager.Mission>();
-		}
 		if (!completionHandlerAttached.Add(mission)) {
 			return;
 		}
