@@ -367,6 +367,8 @@ public static class MainScene
         ui.progressRuler = Piece<ProgressRuler>(ui, "ProgressRuler", """
             {"numberOfMetrics":5,"normalColor":{"r":1,"g":1,"b":1,"a":1},"miniBossColor":{"r":1,"g":0.8,"b":0.2,"a":1},"bossColor":{"r":1,"g":0.2,"b":0.2,"a":1}}
             """);
+        // The ruler's marks are its children, so they scroll with it.
+        pools.GetComponents<ObjectPool>().First(pool => pool.poolName == "ProgressRulerText").poolContainer = ui.progressRuler.transform;
         // The daily dungeon side button shows whether the day's battle is open or won; the coop one a free entry and chests or thanks waiting.
         ui.dailyDungeonButton = Piece<DailyDungeonSideButton>(ui, "DailyDungeonButton");
         ui.coopButton = Piece<CoopSideButton>(ui, "CoopButton");

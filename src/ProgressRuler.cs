@@ -104,13 +104,13 @@ public class ProgressRuler : MonoBehaviour {
         // The move is split evenly, e.g. 2 steps over 1 second gives 0.5 seconds per step.
         float durationPerProgress = tweenDuration/moveProgress;
 
+        // Completing earlier tweens keyed to this object first keeps positions and the list final
+        // before they are read and the new marks are placed.
+        this.DOComplete();
+
         float lastBottomPosY = this.rulerTextList[rulerTextList.Count - 1].transform.position.y;
 
         int originalListCount = rulerTextList.Count;
-
-        // Completing earlier tweens keyed to this object first keeps positions and the list final
-        // before the new marks are placed.
-        this.DOComplete();
 
         sequence = DOTween.Sequence();
 

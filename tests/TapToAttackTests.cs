@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -58,6 +59,17 @@ public class TapToAttackTests : CombatTest
         Assert.True(FrameLoop.RunUntil(() => PlayerSystem.Instance.DisplayedGold == bounty, 60 * 5));
         Assert.NotEqual(monster, MonsterSystem.Instance.ActiveMonster);
         Assert.True(MonsterSystem.Instance.ActiveMonster.IsAlive);
+    }
+
+    [Fact]
+    public void KillsThatComeWhileTheRulerStillMovesAddItsMarksOneStepApart()
+    {
+        StartOnAnEmptyField();
+        Assert.True(TapUntil(() => MonsterSystem.Instance.MonstersKilled == 4, 1));
+        FrameLoop.RunSeconds(2);
+        float[] marks = UIManager.Instance.progressRuler.GetComponentsInChildren<tk2dTextMesh>().Select(mark => mark.transform.position.y).OrderBy(y => y).ToArray();
+        Assert.True(marks.Length >= 5);
+        Assert.All(marks.Skip(1).Zip(marks, (y, below) => y - below), step => Assert.Equal(GameManager.Instance.distancePerProgress, step, 3));
     }
 
     [Fact]
