@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
@@ -96,10 +97,20 @@ public class MonthlySkillTests : MonthlyEventTest
         int damage = GlobalStatSystem.Instance.AllCreatureDamageIncrease;
         SpendRunePoints(OpenTheMonthlyScreen(), 1);
         GameManager.Instance.SaveGame(true);
+        Assert.Equal(0, (int)Saved("MonthlySkill")["ChestSetIndex"]);
 
+        // The new build names its second chest set for the coming events.
+        SceneManager.RegisterScene("Main", () =>
+        {
+            SceneManager.RegisterScene("Main", Program.BuildMainScene);
+            Program.BuildMainScene();
+            Monthly.chestRewardDataSets = new[] { Monthly.chestRewardDataSets[0], Monthly.chestRewardDataSets[0] };
+            Monthly.currentChestRewardDataSetIndex = 1;
+        });
         Reopen(keepLocalData: true);
         ServerNow = ServerNow.AddMonths(1);
         StartGame();
+        Assert.Equal(1, (int)Saved("MonthlySkill")["ChestSetIndex"]);
         Assert.Equal(0, Monthly.ActivatedSkillsCount);
         Assert.Equal(0, Monthly.SkillPoints);
         Assert.False(Card.GetItem(0).IsCompleted);
