@@ -341,9 +341,8 @@ public class CollectionTabUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Assumes creatureSetList has no more entries than collectionItemUIList. Otherwise
-    /// collectionItemUIList[i] throws. A set with no entry in setDict keeps its cell icon
-    /// unchanged. The tab icon lights if any set is new.
+    /// Sets past the last cell are skipped. A set with no entry in setDict keeps its cell icon
+    /// unchanged. The tab icon lights if any set with a cell is new.
     /// </summary>
     private void UpdateAlertIcons()
     {
@@ -351,7 +350,7 @@ public class CollectionTabUI : MonoBehaviour
 
         var creatureSetList = MonoSingleton<CustomCreatureManager>.Instance.setData.creatureSetList;
         bool updateButtonIcon = false;
-        for (int i = 0; i < creatureSetList.Count; i++)
+        for (int i = 0; i < creatureSetList.Count && i < collectionItemUIList.Count; i++)
         {
             if (collectionItemUIList[i] != null && setDict.ContainsKey(creatureSetList[i].shortKey))
             {

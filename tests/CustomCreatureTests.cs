@@ -52,6 +52,32 @@ public class CustomCreatureTests : EconomyTest
     }
 
     [Fact]
+    public void WithMoreSetsThanCellsTheCollectionShowsTwentyOneAndTheSeenNewSetAlertGoesDark()
+    {
+        // The set data lists 22 sets, one more than the grid's 21 cells.
+        CustomCreatureSetObject sets = Resources.Load<CustomCreatureSetObject>("Data/CustomCreatures/Sets");
+        CreatureSet first = sets.creatureSetList[0];
+        for (int i = sets.creatureSetList.Count; i < 22; i++)
+            sets.creatureSetList.Add(new CreatureSet { shortKey = "kc_set_" + i, creatureData = first.creatureData });
+        StartGame();
+        foreach (string part in new[] { "kc_1_body", "kc_1_clawleft", "kc_1_clawright", "kc_1_legs" })
+            Acquire(part);
+
+        Click(UIManager.Instance.uiMenuTabButtons[0]);
+        Assert.True(UIManager.Instance.uiPlayerCreatureList.GetComponentInChildren<AllPlayerCreatureUpgradeListItem>().listItem.SimulateClick());
+        FrameLoop.RunFrame();
+        var details = (CustomCreatureDetailsPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.CUSTOM_CREATURE_DETAILS);
+        Assert.True(details.collectionTabUI.buttonAlertIcon.gameObject.activeSelf);
+        Click(details.collectionButton);
+        CollectionItemUI[] cells = details.collectionTabUI.GetComponentsInChildren<CollectionItemUI>();
+        Assert.Equal(21, cells.Length);
+        Assert.True(cells[0].itemAlertIcon.gameObject.activeSelf);
+        // The new set seen, its alert goes dark.
+        Click(details.closeButton);
+        Assert.False(details.collectionTabUI.buttonAlertIcon.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void KingCrabReveal_SetsCompletedFromChestsRevealNothingTheFirstCoopBattleRevealsTheAssembledCrabOnce()
     {
         GameAgent.SimulateSignIn("alice");
