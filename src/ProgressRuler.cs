@@ -104,8 +104,9 @@ public class ProgressRuler : MonoBehaviour {
         // The move is split evenly, e.g. 2 steps over 1 second gives 0.5 seconds per step.
         float durationPerProgress = tweenDuration/moveProgress;
 
-        // Completing earlier tweens keyed to this object first keeps positions and the list final
-        // before they are read and the new marks are placed.
+        // Completing earlier tweens keyed to this object first puts the marks at their final
+        // places before they are read. Their trimming callback is skipped, so the extra marks stay
+        // in the list, which the alpha below allows for through originalListCount.
         this.DOComplete();
 
         float lastBottomPosY = this.rulerTextList[rulerTextList.Count - 1].transform.position.y;
